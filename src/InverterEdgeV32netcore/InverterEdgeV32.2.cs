@@ -1,0 +1,1053 @@
+using System;
+using Capacitor_V2._1;
+using System.Collections;
+using System.Collections.Generic;
+using System.Linq;
+using System.Text.Json;
+using MySql.Data.MySqlClient;
+using System.Diagnostics;
+using Sharp7;
+using System.Net.Sockets;
+using System.Net.NetworkInformation;
+using static MethodLibrary;
+using MySqlX.XDevAPI.Relational;
+using System.Data;
+using Newtonsoft.Json;
+using MQTTnet;
+using AlibabaCloud.SDK.Dysmsapi20170525.Models;
+using System.Runtime.ConstrainedExecution;
+using System.Net.Http;
+using System.Transactions;
+using Capacitor_V2;
+
+namespace InverterEdgeV32netcore  //InverterEdge V3.0
+{
+    partial class InverterEdgeV32
+    {
+        public partial class Program
+        {
+            
+            public static ThreadParameterStruct[][] Intialization()
+            {
+                // num is the number of module slots read per controller and also the number of
+                // indices read from each P107 parameter.
+                int CUOnnumber = 0, num = 14, num_mulitiM = 0;
+                DataTable dt;
+                DataTable dt1;
+                dt = MySQL.ReadDataFromSQL(SQLname, SQLInverterConfig);//读取变频器配置
+                dt1 = dt.Clone();
+                for (int n = 0; n < dt.Rows.Count; n++)
+                {
+                    // The type text must match exactly. Only rows whose type is not "Simotion"
+                    // become controllers.
+                    if (dt.Rows[n][1].ToString() != "Simotion")
+                        dt1.ImportRow(dt.Rows[n]);
+                }
+                CUnumber = dt1.Rows.Count;
+                // Rows after MaxCUnumber are never connected, but they stay in dt1.
+                if (CUnumber > MaxCUnumber)
+                {
+                    CUnumber = MaxCUnumber;
+                }
+                ThreadParameterStruct[][] output = new ThreadParameterStruct[CUnumber][];
+                // P107 has two columns per row (number, type), so Length / 2 is its row count. The
+                // tables read with Length / 3 have a third column for the index.
+                ParameterStruct[][] parameterInitial = new ParameterStruct[(P107.Length / 2)][];
+                ReadWriteResult[] temResults = new ReadWriteResult[num];
+                SQLData[] sqldata = new SQLData[CUnumber];
+                S7Struct[] S7client = new S7Struct[CUnumber];
+                ParameterStruct[][] parameterInititial = new ParameterStruct[100][];
+                ThreadParameterStruct[][] temp1 = new ThreadParameterStruct[CUnumber][];
+                int[] invalid = new int[CUnumber];
+                int finnum = CUnumber;
+                ArrayList System_Offline = new ArrayList();
+                if (CUnumber != 0)
+                {
+                    // Column 17 of the first row switches data collection for all controllers, and
+                    // the text is compared case-sensitively. When it is "false", no controller is
+                    // connected and temp1 is returned as allocated.
+                    if (dt1.Rows[0][17].ToString() == "false")
+                    {
+                        dataon = false;
+                        WriteLog(MySQL.Logpath, "配置页面中，系统状态设置中未激活数据采集");
+                    }
+                    else
+                    {
+                        dataon = true;
+                        try
+                        { 
+                            for (int i1 = 0; i1 < finnum; i1++)
+                            {
+                                string VectorType = dt1.Rows[i1][1].ToString();
+                                int invalid_temp = 0;
+                                sqldata[i1] = new SQLData();
+                                S7client[i1].client = new S7Client();
+                                sqldata[i1].SheetName = SQLRealDataSheetName;
+                                Inverter.VectorInfo[i1, 2] = dt1.Rows[i1][2].ToString().Trim();
+                                WriteLog(MySQL.Logpath, "设备IP地址 ： " + dt1.Rows[i1][2].ToString());
+                                // The connection uses rack 0, slot 0. The result of the call is
+                                // not checked; Connected decides below.
+                                S7client[i1].client.ConnectTo(Inverter.VectorInfo[i1, 2], 0, 0);
+                                // The multi-variable reader is created even when the connection
+                                // fails. Offline controllers are told apart by the fresh entry
+                                // they receive further down, not by this reader.
+                                S7client[i1].s7multivar = new S7MultiVar(S7client[i1].client);
+                                WriteLog(LogPath,"连接状态="+ S7client[i1].client.Connected.ToString());
+                                ArrayList valid_temp = new ArrayList();
+                                if (S7client[i1].client.Connected == true)//当连接成功时
+                                {
+
+                                    if (VectorType == "G120" || VectorType == "g120")
+                                    {
+                                        //G120读取
+                                        output[i1] = new ThreadParameterStruct[1];
+                                        output[i1][0].Client = S7client[i1];
+                                        output[i1][0].insertdata = sqldata[i1];
+                                        output[i1][0].VectorName = dt1.Rows[i1][5].ToString().Trim();
+                                        output[i1][0].VectorType = "G120"; //修改成　Ｇ１２０
+                                        output[i1][0].DeviceName = dt1.Rows[i1][0].ToString().Trim();
+                                        output[i1][0].HostIP = Inverter.VectorInfo[i1, 2].ToString();
+                                        // G120Paramters has three columns per row, so a table of
+                                        // 12 rows has Length 36 and gives 12 parameters.
+                                        parameterInititial[0] = new ParameterStruct[G120Paramters.Length / 3];
+                                        for (int j1 = 0; j1 < (G120Paramters.Length / 3); j1++)
+                                        {
+                                            parameterInititial[0][j1].InverterNo = 1;
+                                            parameterInititial[0][j1].ParameterDataType = G120Paramters[j1, 1];
+                                            parameterInititial[0][j1].ParameterNo = G120Paramters[j1, 0];
+                                            parameterInititial[0][j1].ParameterIndex = Convert.ToInt32(G120Paramters[j1, 2]);
+                                        }
+                                        output[i1][0].parameters = parameterInititial[0];
+                                        output[0][0].NoAxis = true;
+                                    }
+                                    else
+                                    {
+                                        for (int j1 = 0; j1 < (P107.Length / 2); j1++)
+                                        {
+                                            parameterInitial[j1] = new ParameterStruct[num];
+                                            for (int k = 0; k < num; k++)
+                                            {
+                                                parameterInitial[j1][k].InverterNo = 1;
+                                                parameterInitial[j1][k].ParameterNo = P107[j1, 0];
+                                                parameterInitial[j1][k].ParameterDataType = P107[j1, 1];
+                                                parameterInitial[j1][k].ParameterIndex = k;
+                                            }
+                                        }
+                                        // Only the first two P107 rows are read. Row 0 gives a
+                                        // code for each of the 14 slots, which selects the module
+                                        // kind. Row 1 gives the drive object number, which becomes
+                                        // InverterNo for every parameter of that slot.
+                                        for (int k = 0; k < 2; k++)
+                                        {
+                                            temResults[k] = new ReadWriteResult();
+                                            temResults[k] = MethodLibrary.ReadInverterParameterwithIndexbyS7(S7client[i1], parameterInitial[k]);
+                                        }
+                                        ParameterStruct[] parameter7 = new ParameterStruct[7];
+                                        for (int i = 0; i < 7; i++)
+                                        {
+                                            parameter7[i].ParameterNo = "964";
+                                            parameter7[i].ParameterDataType = "u16";
+                                            parameter7[i].ParameterIndex = i;
+                                            parameter7[i].InverterNo = 1;
+                                        }
+                                        // Seven indices of p964 are read, but only index 1 is
+                                        // used, to tell G150 from G130.
+                                        ReadWriteResult temResults1 = MethodLibrary.ReadInverterParameterwithIndexbyS7(
+                                            S7client[i1], parameter7);
+                                        for (int i = 0; i < num; i++)
+                                        {
+                                            //asm no
+                                            if (temResults[0].Readresult[i] == "1")  //asm no
+                                            {
+
+                                                parameterInititial[i] = new ParameterStruct[CUParamters.Length / 3];
+                                                for (int j = 0; j < (CUParamters.Length / 3); j++)
+                                                {
+                                                    // Convert.ToInt32 throws if the drive object number
+                                                    // was not read as a number, which ends detection in
+                                                    // the catch below.
+                                                    parameterInititial[i][j].InverterNo = Convert.ToInt32(temResults[1].Readresult[i]);
+                                                    parameterInititial[i][j].ParameterNo = CUParamters[j, 0];
+                                                    parameterInititial[i][j].ParameterDataType = CUParamters[j, 1];
+                                                    parameterInititial[i][j].ParameterIndex = Convert.ToInt32(CUParamters[j, 2]);
+                                                }
+                                                // This replaces the whole row for this controller.
+                                                // Entries filled for earlier slots are lost, so a
+                                                // module slot is kept only if it comes after the
+                                                // control unit slot. Branches further down do not
+                                                // allocate the row, so a module code seen before any
+                                                // of 1, 102 or 2 leaves output[i1] null and throws
+                                                // into the outer catch.
+                                                output[i1] = new ThreadParameterStruct[num];
+                                                output[i1][i].OfflineNO = new ArrayList();
+                                                output[i1][i].invaidNO = new ArrayList();
+                                                output[i1][i].Client = S7client[i1];
+                                                output[i1][i].insertdata = sqldata[i1];
+                                                output[i1][i].parameters = parameterInititial[i];
+                                                CUOnnumber++;
+                                                output[i1][i].VectorName = dt1.Rows[i1][3].ToString().Trim();
+                                                output[i1][i].VectorType = "S120CU";
+                                                valid_temp.Add(i);
+                                    }
+
+                                            //ASM NO
+                                            if (temResults[0].Readresult[i] == "102")  //asm no
+                                            {
+
+                                                parameterInititial[i] = new ParameterStruct[CUParamters.Length / 3];
+                                                for (int j = 0; j < (CUParamters.Length / 3); j++)
+                                                {
+                                                    parameterInititial[i][j].InverterNo = Convert.ToInt32(temResults[1].Readresult[i]);
+                                                    parameterInititial[i][j].ParameterNo = CUParamters[j, 0];
+                                                    parameterInititial[i][j].ParameterDataType = CUParamters[j, 1];
+                                                    parameterInititial[i][j].ParameterIndex = Convert.ToInt32(CUParamters[j, 2]);
+                                                }
+                                                output[i1] = new ThreadParameterStruct[num];
+                                                output[i1][i].invaidNO = new ArrayList();
+                                                output[i1][i].OfflineNO = new ArrayList();
+                                                output[i1][i].Client = S7client[i1];
+                                                output[i1][i].insertdata = sqldata[i1];
+                                                output[i1][i].parameters = parameterInititial[i];
+                                                CUOnnumber++;
+                                                output[i1][i].VectorName = dt1.Rows[i1][3].ToString().Trim();
+                                                // This scans every slot, not only slot i. The last
+                                                // slot holding 16, 13 or 18 decides the controller
+                                                // type. If none holds one of these, VectorType is
+                                                // left unset.
+                                                for (int n = 0; n < num; n++)
+                                                {
+                                                    switch (temResults[0].Readresult[n]) //使用switch来优化
+                                                    {
+                                                        case "16":
+                                    output[i1][i].VectorType = "SL150CU";
+                                                            break;
+                                                        case "13":
+                                    output[i1][i].VectorType = "GM150CU";
+                                    break;
+                                                            case "18":
+                                    output[i1][i].VectorType = "GH150CU";
+                                                           break;
+                                    }
+                                }
+                                                valid_temp.Add(i);
+                            }
+                                            //G150
+                                            if (temResults[0].Readresult[i] == "2")
+                                {
+                                    parameterInititial[i] = new ParameterStruct[CUParamters.Length / 3];
+                                    for (int j = 0; j < (CUParamters.Length / 3); j++)
+                                    {
+                                        parameterInititial[i][j].InverterNo = Convert.ToInt32(temResults[1].Readresult[i]);
+                                        parameterInititial[i][j].ParameterNo = CUParamters[j, 0];
+                                        parameterInititial[i][j].ParameterDataType = CUParamters[j, 1];
+                                        parameterInititial[i][j].ParameterIndex = Convert.ToInt32(CUParamters[j, 2]);
+                                    }
+                                    output[i1] = new ThreadParameterStruct[num];
+                                    output[i1][i].OfflineNO = new ArrayList();
+                                    output[i1][i].invaidNO = new ArrayList();
+                                    output[i1][i].Client = S7client[i1];
+                                    output[i1][i].insertdata = sqldata[i1];
+                                    output[i1][i].parameters = parameterInititial[i];
+                                    CUOnnumber++;
+                                    output[i1][i].VectorName = dt1.Rows[i1][3].ToString().Trim();
+                                    // Index 1 of the p964 read separates G150 from G130 here. The
+                                    // motor module branch below uses the same four values.
+                                    if (temResults1.Readresult[1] == "5200" || temResults1.Readresult[1] == "5201")
+                                    {
+                                        output[i1][i].VectorType = "G150CU";
+                                    }
+                                    else
+                                    {
+                                        output[i1][i].VectorType = "G130CU";
+                                    }                                    
+                                    valid_temp.Add(i);
+                                }
+                                            if (temResults[0].Readresult[i] == "10")//ALM
+                                {
+                                    // ALM, SLM and BLM branches do not create the OfflineNO and
+                                    // invaidNO lists, so only control unit entries and entry 0
+                                    // carry them.
+                                    parameterInititial[i] = new ParameterStruct[ALMParamters.Length / 3];
+                                    for (int j = 0; j < (ALMParamters.Length / 3); j++)
+                                    {
+                                        parameterInititial[i][j].InverterNo = Convert.ToInt32(temResults[1].Readresult[i]);
+                                        parameterInititial[i][j].ParameterNo = ALMParamters[j, 0];
+                                        parameterInititial[i][j].ParameterDataType = ALMParamters[j, 1];
+                                        parameterInititial[i][j].ParameterIndex = Convert.ToInt32(ALMParamters[j, 2]);
+                                    }
+                                    output[i1][i].Client = S7client[i1];
+                                    output[i1][i].insertdata = sqldata[i1];
+                                    output[i1][i].parameters = parameterInititial[i];
+                                    CUOnnumber++;
+                                    output[i1][i].VectorName = dt1.Rows[i1][4].ToString().Trim();
+                                    output[i1][i].VectorType = "ALM";
+                                    valid_temp.Add(i);
+                                }
+                                if (temResults[0].Readresult[i] == "20")//SLM
+                                {
+                                    parameterInititial[i] = new ParameterStruct[SLMParamters.Length / 3];
+                                    for (int j = 0; j < (SLMParamters.Length / 3); j++)
+                                    {
+                                        parameterInititial[i][j].InverterNo = Convert.ToInt32(temResults[1].Readresult[i]);
+                                        parameterInititial[i][j].ParameterNo = SLMParamters[j, 0];
+                                        parameterInititial[i][j].ParameterDataType = SLMParamters[j, 1];
+                                        parameterInititial[i][j].ParameterIndex = Convert.ToInt32(SLMParamters[j, 2]);
+                                    }
+
+                                    output[i1][i].Client = S7client[i1];
+                                    output[i1][i].insertdata = sqldata[i1];
+                                    output[i1][i].parameters = parameterInititial[i];
+                                    CUOnnumber++;
+                                    output[i1][i].VectorName = dt1.Rows[i1][4].ToString().Trim();
+                                    output[i1][i].VectorType = "SLM";
+                                    valid_temp.Add(i);
+                                }
+
+                                // BLM and BLM_MV share one parameter table and differ only in type
+                                // name.
+                                if (temResults[0].Readresult[i] == "30")////BLM
+                                {
+                                    parameterInititial[i] = new ParameterStruct[BLMParamters.Length / 3];
+                                    for (int j = 0; j < (BLMParamters.Length / 3); j++)
+                                    {
+                                        parameterInititial[i][j].InverterNo = Convert.ToInt32(temResults[1].Readresult[i]);
+                                        parameterInititial[i][j].ParameterNo = BLMParamters[j, 0];
+                                        parameterInititial[i][j].ParameterDataType = BLMParamters[j, 1];
+                                        parameterInititial[i][j].ParameterIndex = Convert.ToInt32(BLMParamters[j, 2]);
+                                    }
+
+                                    output[i1][i].Client = S7client[i1];
+                                    output[i1][i].insertdata = sqldata[i1];
+                                    output[i1][i].parameters = parameterInititial[i];
+                                    CUOnnumber++;
+                                    output[i1][i].VectorName = dt1.Rows[i1][4].ToString().Trim();
+                                    output[i1][i].VectorType = "BLM";
+                                    valid_temp.Add(i);
+                                }
+                                if (temResults[0].Readresult[i] == "41")////BLM MV 
+                                {
+                                    parameterInititial[i] = new ParameterStruct[BLMParamters.Length / 3];
+                                    for (int j = 0; j < (BLMParamters.Length / 3); j++)
+                                    {
+                                        parameterInititial[i][j].InverterNo = Convert.ToInt32(temResults[1].Readresult[i]);
+                                        parameterInititial[i][j].ParameterNo = BLMParamters[j, 0];
+                                        parameterInititial[i][j].ParameterDataType = BLMParamters[j, 1];
+                                        parameterInititial[i][j].ParameterIndex = Convert.ToInt32(BLMParamters[j, 2]);
+                                    }
+                                    output[i1][i].Client = S7client[i1];
+                                    output[i1][i].insertdata = sqldata[i1];
+                                    output[i1][i].parameters = parameterInititial[i];
+                                    CUOnnumber++;
+                                    output[i1][i].VectorName = dt1.Rows[i1][4].ToString().Trim();
+                                    output[i1][i].VectorType = "BLM_MV";
+                                    valid_temp.Add(i);
+                                }
+                                if (temResults[0].Readresult[i] == "12" || temResults[0].Readresult[i] == "11" || temResults[0].Readresult[i] == "13")
+                                {
+                                    parameterInititial[i] = new ParameterStruct[S120MMParamters.Length / 3];
+                                    for (int j = 0; j < (S120MMParamters.Length / 3); j++)
+                                    {
+                                        parameterInititial[i][j].InverterNo = Convert.ToInt32(temResults[1].Readresult[i]);
+                                        parameterInititial[i][j].ParameterNo = S120MMParamters[j, 0];
+                                        parameterInititial[i][j].ParameterDataType = S120MMParamters[j, 1];
+                                        parameterInititial[i][j].ParameterIndex = Convert.ToInt32(S120MMParamters[j, 2]);
+                                    }
+                                    output[i1][i].Client = S7client[i1];
+                                    output[i1][i].insertdata = sqldata[i1];
+                                    output[i1][i].parameters = parameterInititial[i];
+                                    CUOnnumber++;
+                                    num_mulitiM++;
+                                    // Motor modules take their names from column 5 onward, one
+                                    // column per motor module in slot order. Column 4 holds the
+                                    // line module name and column 3 the control unit name.
+                                    output[i1][i].VectorName = dt1.Rows[i1][4 + num_mulitiM].ToString().Trim();  //修改这里的序号，来保证万一G130G150 S120混合接入，不会造成工况条件判断错误
+
+                                    switch (temResults1.Readresult[1]) //使用switch来优化
+                                    {
+                                        case "5200":
+                                            output[i1][i].VectorType = "G150MM";
+                                            break;
+                                        case "5201":
+                                            output[i1][i].VectorType = "G150MM";
+                                            break;
+                                        case "5210":
+                                            output[i1][i].VectorType = "G130MM";
+                                            break;
+                                        case "5211":
+                                            output[i1][i].VectorType = "G130MM";
+                                            break;
+                                        default:
+                                            output[i1][i].VectorType = "S120MM";
+                                            break;
+                                    }
+
+
+                                    valid_temp.Add(i);
+                                }
+                                // Code 13 also matches the previous branch, so a 13 slot passes
+                                // through both. The parameter set and VectorType assigned here are
+                                // the ones that remain, num_mulitiM is advanced twice, and the
+                                // slot is added to valid_temp twice.
+                                if (temResults[0].Readresult[i] == "13" || temResults[0].Readresult[i] == "14" || temResults[0].Readresult[i] == "18")
+                                {
+                                    parameterInititial[i] = new ParameterStruct[S120MMParamters.Length / 3];
+                                    for (int j = 0; j < (S120MMParamters.Length / 3); j++)
+                                    {
+                                        parameterInititial[i][j].InverterNo = Convert.ToInt32(temResults[1].Readresult[i]);
+                                        parameterInititial[i][j].ParameterNo = S120MMParamters[j, 0];
+                                        parameterInititial[i][j].ParameterDataType = S120MMParamters[j, 1];
+                                        parameterInititial[i][j].ParameterIndex = Convert.ToInt32(S120MMParamters[j, 2]);
+                                    }
+                                    output[i1][i].Client = S7client[i1];
+                                    output[i1][i].insertdata = sqldata[i1];
+                                    output[i1][i].parameters = parameterInititial[i];
+                                    CUOnnumber++;
+                                    num_mulitiM++;
+                                    output[i1][i].VectorName = dt1.Rows[i1][4 + num_mulitiM].ToString().Trim();  //修改这里的序号，来保证万一G130G150 S120混合接入，不会造成工况条件判断错误
+
+                                    switch (temResults[0].Readresult[i]) //使用switch来优化
+                                    {
+                                        case "13":
+                                            output[i1][i].VectorType = "GM150MM";
+                                            break;
+                                        case "14":
+                                            output[i1][i].VectorType = "GL150MM";
+                                            break;
+                                        case "18":
+                                            output[i1][i].VectorType = "GH150MM";
+                                            break;
+                                        default:
+                                            output[i1][i].VectorType = "S120MM";
+                                            break;
+                                    }
+                                    valid_temp.Add(i);
+                                }
+                                // SL150 motor modules also take a name column from num_mulitiM.
+                                if (temResults[0].Readresult[i] == "16")
+                                {
+                                    parameterInititial[i] = new ParameterStruct[SL150MMParamters.Length / 3];
+                                    for (int j = 0; j < (SL150MMParamters.Length / 3); j++)
+                                    {
+                                        parameterInititial[i][j].InverterNo = Convert.ToInt32(temResults[1].Readresult[i]);
+                                        parameterInititial[i][j].ParameterNo = SL150MMParamters[j, 0];
+                                        parameterInititial[i][j].ParameterDataType = SL150MMParamters[j, 1];
+                                        parameterInititial[i][j].ParameterIndex = Convert.ToInt32(SL150MMParamters[j, 2]);
+                                    }
+                                    output[i1][i].Client = S7client[i1];
+                                    output[i1][i].insertdata = sqldata[i1];
+                                    output[i1][i].parameters = parameterInititial[i];
+                                    CUOnnumber++;
+                                    num_mulitiM++;
+                                    output[i1][i].VectorName = dt1.Rows[i1][4 + num_mulitiM].ToString().Trim();
+                                    output[i1][i].VectorType = "SL150MM";
+                                    valid_temp.Add(i);
+                                }
+
+                                // Codes that are neither recognised nor the 0 terminator are
+                                // counted here so they can be subtracted from the slot position at
+                                // the terminator. Codes 1, 10, 11, 99, 0 give i = 4 and
+                                // invalid_temp = 1, so three modules are kept. If no slot reads 0
+                                // within the 14, invalid[i1] stays 0 and this controller later
+                                // gets an empty module list.
+                                if (temResults[0].Readresult[i] != "1" && temResults[0].Readresult[i] != "2" && temResults[0].Readresult[i] != "10"
+                                    && temResults[0].Readresult[i] != "20" && temResults[0].Readresult[i] != "30" && temResults[0].Readresult[i] != "12" &&
+                                    temResults[0].Readresult[i] != "11" && temResults[0].Readresult[i] != "0" && temResults[0].Readresult[i] != "13" &&
+                                    temResults[0].Readresult[i] != "41" && temResults[0].Readresult[i] != "102"&& temResults[0].Readresult[i] != "16" && temResults[0].Readresult[i] != "14" && temResults[0].Readresult[i] != "18")
+
+                                {
+                                    invalid_temp++;
+                                }
+                                if (temResults[0].Readresult[i] == "0")   //未接入的模块声明为0，结束
+                                {
+                                    // invalid[i1] becomes the number of recognised slots before
+                                    // the first 0. The compaction step later uses it as the length
+                                    // of this controller's module array.
+                                    invalid[i1] = i - invalid_temp;
+                                    break;
+                                }
+                                          // This runs for every slot before the terminator,
+                                          // including unrecognised ones. Each filled slot of a
+                                          // controller therefore carries the same host and device
+                                          // name.
+                                          output[i1][i].HostIP = Inverter.VectorInfo[i1, 2].ToString();
+                                          output[i1][i].DeviceName = dt1.Rows[i1][0].ToString().Trim();
+                            }
+                            // The list of recognised slot positions is stored on entry 0 only. The
+                            // compaction step reads it from there to pick the entries to keep.
+                            output[i1][0].invaidNO = valid_temp;
+                            // The motor module name counter restarts for each controller, so every
+                            // controller reads its names from column 5 again.
+                            num_mulitiM = 0;
+                        }
+                                }
+                        else
+                        {
+                            // A fresh default entry is used instead of S7client[i1]. This leaves
+                            // both Client.client and s7multivar null, which is how the removal
+                            // step and the filter further down find offline controllers.
+                            output[i1] = new ThreadParameterStruct[1];
+                            output[i1][0] = new ThreadParameterStruct();
+                            System_Offline.Add(i1);
+                            // CUnumber is reduced for each offline controller so that it matches
+                            // the length of output after the filter.
+                            CUnumber--;
+                            WriteLog(LogPath, "S7建立连接失败");
+                        }
+                    }
+
+                            //////删除连接失败的对象
+                            ArrayList pptemp = new ArrayList();
+                            List<int> number = new List<int>(invalid);
+                            for (int q = 0; q < output.Length; q++)
+                            {
+                                // A null client marks a controller that failed to connect. pptemp
+                                // collects their positions in ascending order.
+                                if (output[q][0].Client.client == null)
+                                {
+                                    pptemp.Add(q);
+                                }
+                            }
+                            if (pptemp.Count > 0)
+                            {
+
+                                int e = 0;
+                                for (int q = 0; q < pptemp.Count; q++)
+                                {
+                                    // Each removal shifts later items left by one, so the position
+                                    // is reduced by the number already removed. Offline positions
+                                    // 1 and 3 give RemoveAt(1), then RemoveAt(2).
+                                    number.RemoveAt((Convert.ToInt16(pptemp[q]) - e));
+                                    e++;
+                                }
+                                invalid = number.ToArray();
+
+                                int eN = 0;
+                                for (int q = 0; q < pptemp.Count; q++)
+                                {
+                                    // dt1 rows are removed the same way, so that row q of dt1
+                                    // stays aligned with output[q], invalid[q] and temp1[q] from
+                                    // here on.
+                                    dt1.Rows.RemoveAt((Convert.ToInt16(pptemp[q]) - eN));
+                                    eN++;
+                                }
+
+
+                            }
+
+                            // A row is kept if any entry has a multi-variable reader. Only the
+                            // offline placeholders have none, because every connected controller's
+                            // entries share S7client[i1], which was created right after
+                            // connecting.
+                            output = output.Where(data => data.Any(item => item.Client.s7multivar != null)).ToArray(); //删除对象里面对应client 为空的对象
+                            // The original positions of offline controllers travel on the first
+                            // remaining entry. If every controller is offline, output is empty and
+                            // this indexing throws into the catch below.
+                            output[0][0].OfflineNO = System_Offline;  //这个避免了CU报错错误
+
+                            temp1 = new ThreadParameterStruct[CUnumber][];
+                            for (int q = 0; q < CUnumber; q++)
+                            {
+                                if(output[q][0].VectorType == "G120" || output[q][0].VectorType == "g120")
+                                {
+                                    temp1[q] = new ThreadParameterStruct[1];
+                                    // temp1[q] refers to the same array as output[q], so the array
+                                    // allocated on the previous line is discarded. Changes through
+                                    // temp1[q] also show in output[q].
+                                    temp1[q]= output[q];
+                                    temp1[q][0].DeviceName = output[q][0].DeviceName;
+
+                                }
+                                else
+                                {
+                                    temp1[q] = new ThreadParameterStruct[invalid[q]];
+                                    for (int qq = 0; qq < invalid[q]; qq++)
+                                    {
+                                        // Position qq in the compacted array takes the entry at
+                                        // the qq-th recognised slot. Slots 0, 1, 3 become
+                                        // positions 0, 1, 2.
+                                        temp1[q][qq] = output[q][(Convert.ToInt16(output[q][0].invaidNO[qq]))];
+                                        // This copies the name from the slot at position qq rather
+                                        // than from the chosen slot. Every filled slot of a
+                                        // controller holds the same device name, so the value is
+                                        // the same.
+                                        temp1[q][qq].DeviceName = output[q][qq].DeviceName;
+                                    }
+
+                                }
+
+
+                            }
+
+                        }
+                        catch (Exception ex)
+                        {
+                            // An exception here ends detection for all remaining controllers. The
+                            // trace and serial-number steps then work with whatever temp1 already
+                            // holds.
+                            WriteLog(LogPath, ex.ToString()+ex.StackTrace + "初始化");
+                        }
+
+
+                        try//master bit
+                        {
+                            for (int i = 0; i < CUnumber; i++)
+                            {
+                                for (int j = 0; j < temp1[i].Count(); j++)
+                                {
+                                    // Column 16 is compared as text, so any value other than
+                                    // "false" turns the trace on for all modules of that
+                                    // controller.
+                                    if(dt1.Rows[i][16].ToString() == "false")
+                                    {
+                                        temp1[i][j].traceon = false;
+                                    }
+                                    else
+                                    {
+                                        temp1[i][j].traceon = true;
+                                    }
+                                    
+                                }
+                            }
+                            TraceStruct[] temp10 = new TraceStruct[CUnumber];
+                            TraceStruct[] temp11 = new TraceStruct[CUnumber];
+                            ParameterStruct[] wordout = new ParameterStruct[1];
+                            ParameterStruct[] wordout1 = new ParameterStruct[1];
+                            ReadWriteResult temp20 = new ReadWriteResult();
+                            for (int i = 0; i < CUnumber; i++)
+                            {
+                                // These static arrays are replaced on every pass, but nothing is
+                                // written to them in this loop. Only the final allocation receives
+                                // the selections made below.
+                                Auxnumber = new int[CUnumber];
+                                Auxnumber2 = new int[CUnumber];
+                                for (int k = 0; k < temp1[i].Count(); k++)
+                                {
+                                    temp1[i][k].trace1 = new TraceStruct();
+                                    temp1[i][k].trace1.TraceInverterNo = new ArrayList();
+                                    temp1[i][k].trace1.VectorName = new ArrayList();
+                                    temp1[i][k].trace1.VectorType = new ArrayList();
+                                    temp1[i][k].trace2 = new TraceStruct();
+                                    temp1[i][k].trace2.TraceInverterNo = new ArrayList();
+                                    temp1[i][k].trace2.VectorName = new ArrayList();
+                                    temp1[i][k].trace2.VectorType = new ArrayList();
+
+                                }
+                                temp10[i].VectorType = new ArrayList();
+                                temp10[i].VectorName = new ArrayList();
+                                temp10[i].TraceInverterNo = new ArrayList();
+                                temp11[i].VectorType = new ArrayList();
+                                temp11[i].VectorName = new ArrayList();
+                                temp11[i].TraceInverterNo = new ArrayList();
+                                if (temp1[i].Count() != 0)
+                                {
+                                    for (int k = 0; k < temp1[i].Count(); k++)
+                                    {
+                                        // Only these five module types take part in tracing. Each
+                                        // one is appended to both trace lists, so the two lists
+                                        // always have the same length and order.
+                                        if (temp1[i][k].VectorType == "S120MM" || temp1[i][k].VectorType == "SLM" || temp1[i][k].VectorType == "ALM" || temp1[i][k].VectorType == "G130MM" || temp1[i][k].VectorType == "G150MM")
+                                        {
+                                            temp10[i].VectorType.Add((temp1[i][k].VectorType));
+                                            temp10[i].DeviceName = temp1[i][0].DeviceName;
+                                            temp10[i].TraceS7Client = temp1[i][0].Client;
+                                            temp10[i].TraceInverterNo.Add((temp1[i][k].parameters[0].InverterNo));
+                                            temp10[i].VectorName.Add((temp1[i][k].VectorName));
+                                            temp11[i].VectorType.Add((temp1[i][k].VectorType));
+                                            temp11[i].DeviceName = temp1[i][0].DeviceName;
+                                            temp11[i].TraceS7Client = temp1[i][0].Client;
+                                            temp11[i].TraceInverterNo.Add(temp1[i][k].parameters[0].InverterNo);
+                                            temp11[i].VectorName.Add((temp1[i][k].VectorName));
+
+                                            // The DC voltage is taken from the sixth entry of the
+                                            // module's parameter set. This needs each of the five
+                                            // parameter tables to have at least six rows. The
+                                            // index is never set and stays 0.
+                                            wordout[0].InverterNo = temp1[i][k].parameters[5].InverterNo;
+                                            wordout[0].ParameterNo = temp1[i][k].parameters[5].ParameterNo;
+                                            wordout[0].ParameterDataType = temp1[i][k].parameters[5].ParameterDataType;
+                                            temp20 = ReadInverterParameterwithIndexbyS7(temp1[i][k].Client, wordout);
+                                            temp1[i][k].DCVoltage = temp20.Readresult[0];
+                                        }
+                                        // Every entry, including control units and G120, reads the
+                                        // first parameter of its own set at index 0 into r2.
+                                        wordout1[0].InverterNo = temp1[i][k].parameters[0].InverterNo;
+                                        wordout1[0].ParameterNo = temp1[i][k].parameters[0].ParameterNo;
+                                        wordout1[0].ParameterDataType = temp1[i][k].parameters[0].ParameterDataType;
+                                        temp1[i][k].r2 = ReadInverterParameterwithIndexbyS7(temp1[i][k].Client, wordout1).Readresult[0];
+                                    }
+                                }
+                                // The trace lists are stored on entry 0 only. The per-entry lists
+                                // created above remain on the other entries.
+                                temp1[i][0].trace1 = temp10[i];
+                                temp1[i][0].trace2 = temp11[i];
+                                WriteLog(LogPath, temp1[i][0].trace1.VectorName.Count.ToString() );
+                            }
+
+
+                            //WRITE trace
+                            if (dt1.Rows.Count > 0)
+                            {
+                                // temp1 is indexed by dt1 row here. This holds while dt1 has no
+                                // more rows than CUnumber, because only offline rows were removed
+                                // from dt1.
+                                string[] temp30 = new string[dt1.Rows.Count];
+                                string[] temp31 = new string[dt1.Rows.Count];
+                                string[] temp32 = new string[dt1.Rows.Count];
+
+
+                                for (int i = 0; i < dt1.Rows.Count; i++)
+                                {
+                                    temp30[i] = dt1.Rows[i][12].ToString();
+                                    temp31[i] = dt1.Rows[i][13].ToString();
+                                    // Column 14 holds the speed setting that is passed to trace 2.
+                                    temp1[i][0].trace2.speed = dt1.Rows[i][14].ToString();
+                                    for (int k = 0; k < temp1[i][0].trace1.VectorName.Count; k++)
+                                    {
+                                        // Column 12 names the module the customer chose for trace
+                                        // 1. If no module matches, the selection falls back to
+                                        // position 0, the first trace-capable module.
+                                        if (temp1[i][0].trace1.VectorName[k].ToString() == temp30[i])
+                                        {
+                                            temp1[i][0].trace1.TraceByCustomer = k;
+                                            Auxnumber[i] = k;
+                                            break;
+                                        }
+                                        else
+                                        {
+                                            temp1[i][0].trace1.TraceByCustomer = 0;
+                                            Auxnumber[i] = 0;
+                                        }
+                                    }
+                                    // The bound comes from trace1 but trace2 is indexed. This
+                                    // works because both lists are filled together above and have
+                                    // the same length.
+                                    for (int k = 0; k < temp1[i][0].trace1.VectorName.Count; k++)
+                                    {
+                                        if (temp1[i][0].trace2.VectorName[k].ToString() == temp31[i])
+                                        {
+                                            temp1[i][0].trace2.TraceByCustomer = k;
+                                            Auxnumber2[i] = k;
+                                            break;
+                                        }
+                                        else
+                                        {
+                                            temp1[i][0].trace2.TraceByCustomer = 0;
+                                            Auxnumber2[i] = 0;
+                                        }
+                                    }
+                                   
+                                        // A controller without trace-capable modules has empty
+                                        // trace lists and starts neither trace.
+                                        if (temp1[i][0].trace2.VectorType.Count != 0)
+                                        {
+                                            // Trace 2 is started only when the chosen module is a
+                                            // motor module of these three types. A selected line
+                                            // module starts nothing.
+                                            if (temp1[i][0].trace2.VectorType[(temp1[i][0].trace2.TraceByCustomer)].ToString() == "S120MM" || temp1[i][0].trace2.VectorType[(temp1[i][0].trace2.TraceByCustomer)].ToString() == "G130MM" || temp1[i][0].trace2.VectorType[(temp1[i][0].trace2.TraceByCustomer)].ToString() == "G150MM")
+                                            {
+                                                if (temp1[i][0].traceon == true)
+                                                {
+                                                    // The drive object number is stored boxed in an
+                                                    // ArrayList, so it is converted back to a 16-bit
+                                                    // value before the call.
+                                                    Trace2Active(temp1[i][0].trace2.TraceS7Client, System.Convert.ToInt16(temp1[i][0].trace2.TraceInverterNo[temp1[i][0].trace2.TraceByCustomer]), temp1[i][0].trace2.VectorName[(temp1[i][0].trace2.TraceByCustomer)].ToString(), temp1[i][0].trace2.speed);
+                                                }
+                                            }
+                                        }
+                                    
+                                    for (int k = 0; k < temp1[i].Count(); k++)
+                                    {
+                                        if (temp1[i][k].VectorType == "S120MM" || temp1[i][k].VectorType == "SLM" || temp1[i][k].VectorType == "ALM" || temp1[i][k].VectorType == "G130MM" || temp1[i][k].VectorType == "G150MM")
+                                        {
+                                            if (temp1[i][0].traceon == true)
+                                            {
+                                                // DCVoltage is the text read from the drive and is
+                                                // parsed with the current culture. Text that does
+                                                // not parse throws and ends trace setup for all
+                                                // later controllers.
+                                                if (System.Convert.ToSingle(temp1[i][k].DCVoltage) > 500)
+                                                {
+                                                    // Trace 1 always records the customer-selected
+                                                    // module, not module k. Module k only has to show
+                                                    // more than 500 on its DC voltage. The break limits
+                                                    // the start to one call per controller.
+                                                    Trace1Active(temp1[i][0].trace1.TraceS7Client, System.Convert.ToInt16(temp1[i][0].trace1.TraceInverterNo[temp1[i][0].trace1.TraceByCustomer]), temp1[i][0].trace1.VectorType[(temp1[i][0].trace1.TraceByCustomer)].ToString(), temp1[i][0].trace1.VectorName[(temp1[i][0].trace1.TraceByCustomer)].ToString());
+                                                    break;
+                                                }
+                                            }
+
+                                        }
+                                    }
+
+                                }
+                            }
+                            else
+                            {
+                                WriteLog(LogPath, "检查trace配置情况，没有trace对象");
+                            }
+                        }
+                        catch (Exception ex)
+                        {
+                            WriteLog(LogPath, ex.ToString()+ex.StackTrace +"初始化设置trace");
+                        }
+                        try
+                        {
+                            try
+
+                            {
+                                // The 20 words of p7758 are read in two requests: indices 0 to 15
+                                // first, then 16 to 19 together with p2114.
+                                int num7758 = 16;
+                                ParameterStruct[] wordout = new ParameterStruct[5];//设置7758
+                                ReadWriteResult temp20;
+                                temp20 = new ReadWriteResult();
+                                wordout[4].ParameterDataType = "u32";
+                                wordout[4].ParameterIndex = 1;
+                                wordout[4].InverterNo = 1;
+                                wordout[4].ParameterNo = "2114";
+                                // This loop fills wordout[0] to wordout[3] with indices 16 to 19.
+                                // wordout[4] was already set to p2114 index 1, so the second
+                                // request returns the last four words and the run time.
+                                for (int i = num7758; i < 20; i++)
+                                {
+                                    wordout[i - num7758].ParameterDataType = "u16";
+                                    wordout[i - num7758].ParameterIndex = i;
+                                    wordout[i - num7758].ParameterNo = "7758";
+                                    wordout[i - num7758].InverterNo = 1;
+                                }
+                                ParameterStruct[] wordout1 = new ParameterStruct[num7758];//设置7758
+                                ReadWriteResult temp21;
+                                temp21 = new ReadWriteResult();
+                                for (int i = 0; i < num7758; i++)
+                                {
+                                    wordout1[i].ParameterDataType = "u16";
+                                    wordout1[i].ParameterIndex = i;
+                                    wordout1[i].ParameterNo = "7758";
+                                    wordout1[i].InverterNo = 1;
+                                }
+                                for (int i = 0; i < CUnumber; i++)
+                                {
+                                    string temp74 = null;
+                                    string temp7 = null;
+                                    string[] all = new string[20];
+                                    temp21 = ReadInverterParameterwithIndexbyS7(temp1[i][0].Client, wordout1);
+                                    // When the first p7758 read fails, only the run time is read
+                                    // and the serial number is left empty.
+                                    if (!temp21.success)
+                                    {
+                                        ParameterStruct[] wordout2114 = new ParameterStruct[1];
+                                        wordout2114[0].ParameterDataType = "u32";
+                                        wordout2114[0].ParameterIndex = 1;
+                                        wordout2114[0].InverterNo = 1;
+                                        wordout2114[0].ParameterNo = "2114";
+                                        temp20 = ReadInverterParameterwithIndexbyS7(temp1[i][0].Client, wordout2114);
+                                        // In the fallback the run time is the only item read, so
+                                        // it is at position 0. In the combined read below it
+                                        // follows the four serial words, at position 4.
+                                        temp1[i][0].CUOperateTime = temp20.Readresult[0];
+                                        temp1[i][0].SNnumber = "";
+                                    }
+                                    else
+                                    {
+                                        // p2114 index 1 was read with the control unit as drive
+                                        // object 1.
+                                        temp20 = ReadInverterParameterwithIndexbyS7(temp1[i][0].Client, wordout);
+                                        for (int t = 0; t < num7758; t++)//WRITE serial data
+                                        {
+                                            all[t] = temp21.Readresult[t];
+                                        }
+                                        for (int t = 0; t < 20 - num7758; t++)
+                                        {
+                                            all[t + num7758] = temp20.Readresult[t];
+                                        }
+                                        for (int t = 0; t < 20; t++)
+                                        {
+                                            // Each word is turned into one character. A word above
+                                            // 32767 overflows Convert.ToInt16 and throws, and the
+                                            // serial numbers of the remaining controllers are then
+                                            // not read.
+                                            temp74 = temp74 + ((char)(Convert.ToInt16(all[t]))).ToString();
+                                        }
+                                        // Unused words read as 0 and become '\0', so removing them
+                                        // trims the padding. Words 65, 66, 0, 0 … give "AB".
+                                        temp7 = temp74.Replace("\0", "");
+                                        temp1[i][0].SNnumber = temp7;
+                                        temp1[i][0].CUOperateTime = temp20.Readresult[4];
+
+                                    }
+                                }
+
+                            }
+                            catch (Exception ex)
+                            {
+                                WriteLog(LogPath, ex.ToString() + "初始化设置7758");
+                            }
+                            //license
+                            try
+                            {
+                                ParameterStruct[] wordout12 = new ParameterStruct[16];
+                                ReadWriteResult temp30;
+                                temp30 = new ReadWriteResult();
+                                ParameterStruct[] wordout13 = new ParameterStruct[4];
+                                ReadWriteResult temp31;
+                                temp31 = new ReadWriteResult();
+                                string temp14 = "";
+                                string temp77 = "";
+                                // The buffer is shared by all controllers, but all 20 positions
+                                // are overwritten on each pass, so no value carries over.
+                                string[] all7843 = new string[20];
+                                for (int i = 0; i < 16; i++)
+                                {
+                                    wordout12[i].InverterNo = 1;
+                                    wordout12[i].ParameterNo = "7843";
+                                    wordout12[i].ParameterDataType = "u16";
+                                    wordout12[i].ParameterIndex = i;
+                                }
+                                for (int i = 0; i < 4; i++)
+                                {
+                                    wordout13[i].InverterNo = 1;
+                                    wordout13[i].ParameterNo = "7843";
+                                    wordout13[i].ParameterDataType = "u16";
+                                    wordout13[i].ParameterIndex = 16 + i;
+                                }
+
+                                for (int i = 0; i < CUnumber; i++)
+                                {
+                                    temp14 = "";
+                                    // Unlike p7758, no success check is made here. A failed read
+                                    // surfaces only if it throws on indexing or conversion.
+                                    temp30 = ReadInverterParameterwithIndexbyS7(temp1[i][0].Client, wordout12);
+                                    for (int t = 0; t < 16; t++)//WRITE serial data
+                                    {
+                                        all7843[t] = temp30.Readresult[t];
+                                    }
+                                    temp31 = ReadInverterParameterwithIndexbyS7(temp1[i][0].Client, wordout13);
+                                    for (int t = 0; t < 4; t++)//WRITE serial data
+                                    {
+                                        all7843[t + 16] = temp31.Readresult[t];
+                                    }
+                                    for (int t = 0; t < 20; t++)
+                                    {
+                                        temp14 = temp14 + ((char)(Convert.ToInt16(all7843[t]))).ToString();
+                                    }
+                                    temp77 = temp14.Replace("\0", "");
+                                    temp1[i][0].r7843SNnumber = temp77;
+
+                                }
+                            }
+                            catch (Exception ex)
+                            {
+                                WriteLog(LogPath, ex.ToString()+"初始化设置7843");
+                            }
+                        }
+                            catch(System.Exception ex)
+                            {
+                                // This outer catch only sees failures outside the two inner
+                                // blocks. A failure in the serial-number block does not skip the
+                                // licence read.
+                                WriteLog(LogPath, ex.ToString()+"初始化设置license");
+                            }
+                        //AESS table
+
+                        try
+                        {
+                            // Asset records are written from temp1 as compacted, so offline
+                            // controllers are not included.
+                            AessettoMySQL(temp1);  //连接数据库并创建资产库
+                        }
+                        catch(Exception ex)
+                        {
+                            WriteLog(LogPath, ex.ToString()+"初始化设置资产信息");
+                        }
+
+                    //////////只在初始化时读取的参数，不需要每1h实时读取
+                    for (int i = 0; i < CUnumber; i++)
+                    {
+                        for (int n = 0; n < temp1[i].Count(); n++)
+                        {
+                            // Control units are skipped because all their type names contain "CU".
+                            // G120 does not, so it is read here with drive object 1.
+                            if (temp1[i][n].VectorType.Contains("CU") == false)
+                            {
+                                ParameterStruct[] P505 = new ParameterStruct[1];
+                                P505[0].ParameterDataType = "i16";
+                                P505[0].ParameterIndex = 0;
+                                P505[0].ParameterNo = "505";
+                                P505[0].InverterNo = temp1[i][n].parameters[0].InverterNo;
+                                
+                                    ReadWriteResult temp30 = ReadInverterParameterwithIndexbyS7(temp1[i][n].Client, P505);
+                                    temp1[i][n].P505 = temp30.Readresult[0];
+
+
+                                        // The line module types ALM, SLM, BLM and BLM_MV contain
+                                        // "LM" and take the six-parameter branch. All other
+                                        // modules read p2000 to p2006.
+                                        if (temp1[i][n].VectorType.Contains("LM") == false)
+                                        {
+                                            ParameterStruct[] P2000 = new ParameterStruct[7];
+                                            for (int ii = 0; ii < 7; ii++)
+                                            {
+                                                P2000[ii].ParameterDataType = "float";
+                                                P2000[ii].ParameterNo = (2000 + ii).ToString();
+                                                P2000[ii].ParameterIndex = 0;
+                                                P2000[ii].InverterNo = temp1[i][n].parameters[0].InverterNo;
+                                            }
+
+                                            ReadWriteResult temp11 = ReadInverterParameterwithIndexbyS7(temp1[i][n].Client, P2000);
+                                            // P2000 holds all seven results in order, p2000 first.
+                                            temp1[i][n].P2000 = temp11.Readresult;
+
+                                        }
+                                        else
+                                        {
+
+                                            ParameterStruct[] P2000 = new ParameterStruct[6];
+                                            for (int ii = 0; ii < 6; ii++)
+                                            {
+                                                if (ii < 3)
+                                                {
+                                                    P2000[ii].ParameterDataType = "float";
+                                                    P2000[ii].ParameterNo = (2000 + ii).ToString();
+                                                    P2000[ii].ParameterIndex = 0;
+                                                    P2000[ii].InverterNo = temp1[i][n].parameters[0].InverterNo;
+                                                }
+                                                else
+                                                {
+                                                    P2000[ii].ParameterDataType = "float";
+                                                    // From the fourth item on, the number is shifted by
+                                                    // one, so line modules skip p2003. ii = 3 reads
+                                                    // p2004 and ii = 5 reads p2006.
+                                                    P2000[ii].ParameterNo = (2000 + ii+1).ToString();
+                                                    P2000[ii].ParameterIndex = 0;
+                                                    P2000[ii].InverterNo = temp1[i][n].parameters[0].InverterNo;
+                                                }
+                                            }
+
+                                            ReadWriteResult temp11 = ReadInverterParameterwithIndexbyS7(temp1[i][n].Client, P2000);
+                                            temp1[i][n].P2000 = temp11.Readresult;
+                                        }
+                                    
+                            }
+                        }
+                    }
+
+
+
+                    //end
+                    }
+                }
+                else
+                {
+                    temp1[0][0].NoAxis = true;
+                                        
+                    WriteLog(MySQL.Logpath, "非simoition没有对象");
+                }
+                if (CUnumber == 0)
+                {
+                    temp1[0][0].NoAxis = true;
+                }
+                return temp1;
+            }         
+        }
+    }
+}
