@@ -1,6 +1,6 @@
 using Dec;
 using InverterEdgeV32netcore;
-using InverterEdgeV32netcore.SimotionOPCUA;
+using static InverterEdgeV32netcore.SimotionOPCUA;
 using OpcUaHelper;
 using Opc.Ua;
 using Sharp7;

@@ -696,7 +696,7 @@ namespace InverterEdgeNetCore
                             WriteLog(LogPath, "配置发生变化");
                             if (!windowsSystem)
                             {
-                                Process.Start(Path.Combine(Environment.CurrentDirectory, "InverterEdgeNetCore.dll"));
+                                Process.Start(Path.Combine(Environment.CurrentDirectory, "InverterEdgeNetCore"));
                                 Process.GetCurrentProcess().Kill();
                             }
                             else
@@ -740,16 +740,13 @@ namespace InverterEdgeNetCore
 
                                     ussparp .Add(defivaluesetp.Rows[nn][5].ToString());
                                     indexp .Add(defivaluesetp.Rows[nn][6].ToString());
-                                    // The row's position in the table is stored as its key for
-                                    // UpdateLifeDays. This assumes the position lines up with the
-                                    // "id" that UpdateLifeDays matches on.
-                                    rowindexp.Add(nn.ToString());
+                                    rowindexp.Add(defivaluesetp.Rows[nn][0].ToString());
                                 }
                                 if (defivaluesetp.Rows[nn][9].ToString() == "1" && device[mm].DeviceName == defivaluesetp.Rows[nn][3].ToString() && device[mm].InverterName == defivaluesetp.Rows[nn][4].ToString())
                                 {
                                     putparnamep.Add(defivaluesetp.Rows[nn][5].ToString());
                                     putparindexp.Add(defivaluesetp.Rows[nn][6].ToString());
-                                    putstatep.Add(nn.ToString());
+                                    putstatep.Add(defivaluesetp.Rows[nn][0].ToString());
                                     putparvaluep.Add(defivaluesetp.Rows[nn][7].ToString());
                                 }
                             }
@@ -779,7 +776,6 @@ namespace InverterEdgeNetCore
                                     // stays set, so the write is retried.
                                     if (putstatep1 == "1")
                                     {
-                                        // The column name "写入 " ends with a space.
                                         UpdateLifeDays(SQLname, SQLParameters, "写入 ", putstatep[ii].ToString(), "0");
                                     }
                                     else

@@ -1,6 +1,6 @@
 using Dec;
 using InverterEdgeV32netcore;
-using InverterEdgeV32netcore.InverterEdgeV32;
+using static InverterEdgeV32netcore.InverterEdgeV32;
 using System;
 using System.Collections;
 using System.Collections.Generic;

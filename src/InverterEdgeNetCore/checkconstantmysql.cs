@@ -71,8 +71,8 @@ namespace InverterEdgeNetCore
                     break;
             }
             string server = "localhost";
-            string password = "YOUR_DB_PASSWORD";
-            string database = "inverteredge";
+            string password = InverterEdgeV32netcore.MySQL.SQLpassword;
+            string database = InverterEdgeV32netcore.InverterEdgeV32.Program.SQLname;
             string connectionString = $"server={server};port=3306;user=root;password='{password}'; database='{database}';";
             using (var connection = new MySqlConnection(connectionString))
             {

@@ -229,6 +229,7 @@ namespace InverterEdgeV32netcore
                     try
                     {
                         MySQL.WriteLogMySQL(MySQL.Logpath, "写入offline," + msg.SQLTabelname + "," + string.Join(",", (string[])msg.Data.ToArray(typeof(string))) + ssum);
+                        msg.URL = msg.URL ?? MySQL.ReadDataFromSQL(InverterEdgeV32.Program.SQLname, DataInterface.SQLprotocolSet).Rows[0][4].ToString();
                         for (int i = 0; i < ssum; i++)
                         {
                             // Always posts the head of the queue and removes it afterwards, so a

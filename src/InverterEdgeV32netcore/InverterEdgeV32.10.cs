@@ -7,11 +7,9 @@ using Newtonsoft.Json;
 using System.Dynamic;
 using MySql.Data.MySqlClient;
 using static InverterEdgeV32netcore.InverterEdgeV32.Program;
-using static Dec.aes;
 using Dec;
 using System.Diagnostics.CodeAnalysis;
 using MQTTnet;
-using static EventPublish;
 using Microsoft.Win32;
 
 namespace InverterEdgeV32netcore

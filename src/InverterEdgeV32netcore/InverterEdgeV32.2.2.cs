@@ -1,6 +1,6 @@
 using System;
 using System.Collections;
-using MethodLibrary;
+using static InverterEdgeV32netcore.MethodLibrary;
 
 namespace InverterEdgeV32netcore
 {

@@ -1,5 +1,4 @@
 using System;
-using Capacitor_V2._1;
 using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
@@ -9,16 +8,14 @@ using System.Diagnostics;
 using Sharp7;
 using System.Net.Sockets;
 using System.Net.NetworkInformation;
-using static MethodLibrary;
+using static InverterEdgeV32netcore.MethodLibrary;
 using MySqlX.XDevAPI.Relational;
 using System.Data;
 using Newtonsoft.Json;
 using MQTTnet;
-using AlibabaCloud.SDK.Dysmsapi20170525.Models;
 using System.Runtime.ConstrainedExecution;
 using System.Net.Http;
 using System.Transactions;
-using Capacitor_V2;
 
 namespace InverterEdgeV32netcore  //InverterEdge V3.0
 {
@@ -750,7 +747,7 @@ namespace InverterEdgeV32netcore  //InverterEdge V3.0
                                                     // The drive object number is stored boxed in an
                                                     // ArrayList, so it is converted back to a 16-bit
                                                     // value before the call.
-                                                    Trace2Active(temp1[i][0].trace2.TraceS7Client, System.Convert.ToInt16(temp1[i][0].trace2.TraceInverterNo[temp1[i][0].trace2.TraceByCustomer]), temp1[i][0].trace2.VectorName[(temp1[i][0].trace2.TraceByCustomer)].ToString(), temp1[i][0].trace2.speed);
+                                                    Trace2Active(temp1[i][0].trace2.TraceS7Client, System.Convert.ToInt16(temp1[i][0].trace2.TraceInverterNo[temp1[i][0].trace2.TraceByCustomer]), temp1[i][0].trace2.VectorType[(temp1[i][0].trace2.TraceByCustomer)].ToString(), temp1[i][0].trace2.speed);
                                                 }
                                             }
                                         }

@@ -1,6 +1,4 @@
 using Opc.Ua;
-using Opc.Ua.Client;
-using Opc.Ua.Configuration;
 using Org.BouncyCastle.Ocsp;
 using System;
 using System.Buffers.Text;
@@ -138,7 +136,7 @@ namespace InverterEdgeV32netcore
                             if (RuntimeInformation.IsOSPlatform(OSPlatform.Linux))
                             {
                                 //主进程重启
-                                Process.Start(Path.Combine(System.Environment.CurrentDirectory, "InverterEdgeNetCore.dll"));
+                                Process.Start(Path.Combine(System.Environment.CurrentDirectory, "InverterEdgeNetCore"));
                                 Process.GetCurrentProcess().Kill();
                             }
                             else

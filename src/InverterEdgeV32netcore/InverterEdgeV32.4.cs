@@ -407,13 +407,15 @@ namespace InverterEdgeV32netcore
                     alarmandfaultdata.Add(r2EventToSQL.DataToSQL[3]);
                     if (r2EventToSQL.DataToSQL[7].ToString() != "0")
                     {
-                        // In the status-only branch the row is filled but never published. The
-                        // next published row is built from a fresh list only in the both-codes
-                        // branch.
                         if (r2EventToSQL.DataToSQL[5].ToString() == "0" && r2EventToSQL.DataToSQL[6].ToString() == "0")
                         {
                             r2 = Eventr2(r2EventToSQL.VectorType, r2EventToSQL.DataToSQL[4].ToString());
                             alarmandfaultdata.Add(r2[0]); alarmandfaultdata.Add(r2[1]); alarmandfaultdata.Add("0"); alarmandfaultdata.Add("0"); alarmandfaultdata.Add("0"); alarmandfaultdata.Add("-");
+                            DataToSQLOutside.SQLname = Program.SQLname;
+                            DataToSQLOutside.SQLTableName = Program.SQLEventDataSheetName + r2EventToSQL.DataToSQL[2].ToString().Substring(0, 7).Replace("/", "_");
+                            DataToSQLOutside.DatatoMySQL = alarmandfaultdata;
+                            DataToSQLOutside.Update = false;
+                            EventPublish.DataToProtocols(DataToSQLOutside);
                         }
                         else
                         {

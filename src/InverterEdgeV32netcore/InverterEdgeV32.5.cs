@@ -1,4 +1,3 @@
-using Capacitor_V2._1;
 using Microsoft.EntityFrameworkCore;
 using MySqlConnector;
 using System;

@@ -3,8 +3,8 @@ using System.Linq;
 using System.Data;
 using System.Collections;
 using System.Diagnostics;
-using static MethodLibrary;
-using static EventPublish;
+using static InverterEdgeV32netcore.MethodLibrary;
+using static InverterEdgeV32netcore.EventPublish;
 
 namespace InverterEdgeV32netcore
 {

@@ -18,69 +18,6 @@ namespace InverterEdgeV32netcore
 
 
             /// <summary>
-            /// 日志写入路径
-            /// </summary>
-            public static string LogPath;
-
-            /// <summary>
-            /// 数据的数据库名字
-            /// </summary>
-            public static string SQLname;
-
-
-            /// <summary>
-            /// 资产信息的表名
-            /// </summary>
-            public static string SQLAsset;
-
-            /// <summary>
-            /// 变频器配置信息的表名
-            /// </summary>
-            public static string SQLInverterConfig;
-
-            /// <summary>
-            /// Each row is {parameter number, data type}. The row count, 14, sizes Readparameter,
-            /// but only rows 0 and 1 are sent. Each request covers indices 0 to ParameterCount - 1.
-            /// </summary>
-            public static string[,] P107 = new string[,]
-            {
-
-                { "964","u16"},
-                { "722","u16"},
-                {"947","u16"},
-                {"947","u16"},
-                {"947","u16"},
-                {"947","u16"},
-                {"947","u16"},
-                {"947","u16"},
-                {"947","u16"},
-                {"947","u16"},
-                {"947","u16"},
-                {"947","u16"},
-                {"947","u16"},
-                {"947","u16"}
-
-            };
-
-
-            /// <summary>
-            /// Rows 0 and 1 feed the order-number reads and rows 2 to 6 the motor-data reads.
-            /// Moving a row changes which fields it fills. asset.Length counts all elements, so
-            /// asset.Length / 2 - 2 = 14 / 2 - 2 = 5 motor parameters.
-            /// </summary>
-            public static string[,] asset = new string[,]
-            {
-                {"964","u16"},
-                {"966","u16"},
-                {"7826","i16" },
-                {"7831","i16"},
-                {"7841","i16"},
-                {"7844","i16"},
-                {"7848","i16"}
-
-            };
-
-            /// <summary>
             /// 资产管理数据刷写
             /// </summary>
             /// <param name="Deviceinfo">所有装置的基本信息</param>
@@ -547,6 +484,7 @@ namespace InverterEdgeV32netcore
                                             eventargslt.Update = true;
                                             eventargslt.DeviceName = ReadSQL.Rows[n][1].ToString();
                                             eventargslt.InverterName = ReadSQL.Rows[n][2].ToString();
+                                            EventPublish.DataToProtocols(eventargslt);
                                             update = true;
                                         }
 

@@ -6,9 +6,7 @@ using System.Timers;
 using System.Threading;
 using System.Diagnostics;
 using Sharp7;
-using static MethodLibrary.MethodLibrary;
-using MethodLibraryV4;
-using TimerSharpFor30In60;
+using static InverterEdgeV32netcore.MethodLibrary;
 using System.Linq;
 
 namespace InverterEdgeV32netcore
@@ -47,8 +45,8 @@ namespace InverterEdgeV32netcore
                     // Reset only stops readers at their next WaitOne. A reader already inside a
                     // pass (its 400 ms delay plus the S7 reads) keeps running, and this 1 s wait
                     // gives that pass room before this method starts its own drive access.
-                    MethodLibrary.MethodLibrary.Delayms(1000);
-                    MethodLibrary.MethodLibrary.WriteLog(LogPath, "辅助线程1开始");
+                    MethodLibrary.Delayms(1000);
+                    MethodLibrary.WriteLog(LogPath, "辅助线程1开始");
                     bool w = false;
                     try
                     {
@@ -58,18 +56,18 @@ namespace InverterEdgeV32netcore
                         DataTable dt = MySQL.ReadDataFromSQL(SQLname, "licensekey");//读取数据中授权是否为一年
                         if (Havesimotion)
                         {
-                            MethodLibrary.MethodLibrary.WriteLog(LogPath, "授权检测");
+                            MethodLibrary.WriteLog(LogPath, "授权检测");
                             // For a temporary licence the status is checked again on every tick
                             // and replaced by the result. The gate below then reads
                             // PermanentLicesence from that new status.
                             if (LicenseStatus.TempLicesence)
                             {
-                                MethodLibrary.MethodLibrary.WriteLog(LogPath, "非永久授权");
+                                MethodLibrary.WriteLog(LogPath, "非永久授权");
                                 LicenseStatus = InverterEdgeNetCore.CheckLisence.CheckLicenseOK(LogPath);
                             }
                             else
                             {
-                                MethodLibrary.MethodLibrary.WriteLog(LogPath, "永久授权");
+                                MethodLibrary.WriteLog(LogPath, "永久授权");
                             }
                         }
                        else if(dt.Rows[0][2].ToString() == "1")
@@ -87,13 +85,13 @@ namespace InverterEdgeV32netcore
                         if (w || LicenseStatus.PermanentLicesence)
                         {
                             ThreadParameterStruct[][] md = cf.DataToAux;
-                            MethodLibrary.MethodLibrary.WriteLog(LogPath, "事件记录");
+                            MethodLibrary.WriteLog(LogPath, "事件记录");
                             AuxEvent(md);//读报警状态并存数据库
-                            MethodLibrary.MethodLibrary.WriteLog(LogPath, "辅助1故障记录");
+                            MethodLibrary.WriteLog(LogPath, "辅助1故障记录");
                             FaultAlarmRecord(md);//故障记录
-                            MethodLibrary.MethodLibrary.WriteLog(LogPath, "辅助1固定参数写入");
+                            MethodLibrary.WriteLog(LogPath, "辅助1固定参数写入");
                             FixParameters(md);//固定参数
-                            MethodLibrary.MethodLibrary.WriteLog(LogPath, "删除无效数据");
+                            MethodLibrary.WriteLog(LogPath, "删除无效数据");
                             DelValidData();
 
                             DataTable dx = MySQL.ReadDataFromSQL(SQLname, SQLInverterConfig);
@@ -126,7 +124,7 @@ namespace InverterEdgeV32netcore
                                 }
                             }
 
-                            MethodLibrary.MethodLibrary.WriteLog(LogPath, "切换trace轴");
+                            MethodLibrary.WriteLog(LogPath, "切换trace轴");
                             int[] num = new int[WittenData.Rows.Count];
                             if (WittenData != null)
                             {
@@ -218,15 +216,15 @@ namespace InverterEdgeV32netcore
                                             }
 
                                         }
-                                        MethodLibrary.MethodLibrary.WriteLog(LogPath, "trace设置," + Auxnumber[i].ToString() + "," + md[i][0].trace1.VectorName[Auxnumber[i]].ToString());
+                                        MethodLibrary.WriteLog(LogPath, "trace设置," + Auxnumber[i].ToString() + "," + md[i][0].trace1.VectorName[Auxnumber[i]].ToString());
                                         Trace1Active(md[i][0].trace1.TraceS7Client, Convert.ToInt16(md[i][0].trace1.TraceInverterNo[Auxnumber[i]]), md[i][0].trace1.VectorType[Auxnumber[i]].ToString(), md[i][0].trace1.VectorName[Auxnumber[i]].ToString());
 
                                         // Trace2 is switched only when the axis just chosen for
                                         // trace1 has type S120MM. Otherwise only trace1 changes.
                                         if (md[i][0].trace1.VectorType[Auxnumber[i]].ToString() == "S120MM")
                                         {
-                                            Trace2Active(md[i][0].trace2.TraceS7Client, Convert.ToInt16(md[i][0].trace2.TraceInverterNo[Auxnumber2[i]]), md[i][0].VectorName[Auxnumber2[i]].ToString(), trace2Sampling[i]);
-                                            MethodLibrary.MethodLibrary.WriteLog(LogPath, "trace2设置，" + Auxnumber2[i].ToString() + "," + md[i][0].trace2.VectorName[Auxnumber2[i]].ToString() + "，自定义速度：" + trace2Sampling[i]);
+                                            Trace2Active(md[i][0].trace2.TraceS7Client, Convert.ToInt16(md[i][0].trace2.TraceInverterNo[Auxnumber2[i]]), md[i][0].trace2.VectorType[Auxnumber2[i]].ToString(), trace2Sampling[i]);
+                                            MethodLibrary.WriteLog(LogPath, "trace2设置，" + Auxnumber2[i].ToString() + "," + md[i][0].trace2.VectorName[Auxnumber2[i]].ToString() + "，自定义速度：" + trace2Sampling[i]);
 
                                         }
                                     }
@@ -234,7 +232,7 @@ namespace InverterEdgeV32netcore
                             }
                             else
                             {
-                                MethodLibrary.MethodLibrary.WriteLog(LogPath, "请检查配置数据库");
+                                MethodLibrary.WriteLog(LogPath, "请检查配置数据库");
                             }
 
                             // Readers stay paused for another 5 s after the trace switch. They
@@ -244,7 +242,7 @@ namespace InverterEdgeV32netcore
                         }
                         else
                         {
-                            MethodLibrary.MethodLibrary.WriteLog(LogPath, "授权不正确");
+                            MethodLibrary.WriteLog(LogPath, "授权不正确");
                             Process.Start(new ProcessStartInfo
                             {
                                 FileName = AppDomain.CurrentDomain.SetupInformation.ApplicationBase + "\\InverterEdgeNetCore.exe",
@@ -257,12 +255,12 @@ namespace InverterEdgeV32netcore
 
 
                         }
-                        MethodLibrary.MethodLibrary.WriteLog(LogPath, "辅助线程1结束");
+                        MethodLibrary.WriteLog(LogPath, "辅助线程1结束");
                     }
                     catch (Exception ex)
                     {
-                        MethodLibrary.MethodLibrary.WriteLog(LogPath, ex.ToString() + "辅助线程1错误");
-                        Thread.Sleep(5000);
+                        MethodLibrary.WriteLog(LogPath, ex.ToString() + "辅助线程1错误");
+                        System.Threading.Thread.Sleep(5000);
                         // Readers are released on failure too, after a pause. Without this, one
                         // exception here would leave every ThreadDefined loop blocked until a
                         // later tick gets through.
@@ -298,7 +296,7 @@ namespace InverterEdgeV32netcore
                 /// </summary>
                 public void AuxThread2(object sender, ElapsedEventArgs e)
                 {
-                    MethodLibrary.MethodLibrary.WriteLog(LogPath, "进入辅助线程2");
+                    MethodLibrary.WriteLog(LogPath, "进入辅助线程2");
                     Stopwatch sw2 = System.Diagnostics.Stopwatch.StartNew();
                     try
                     {
@@ -343,7 +341,7 @@ namespace InverterEdgeV32netcore
                     }
                     catch (Exception ex)
                     {
-                        MethodLibrary.MethodLibrary.WriteLog(LogPath, "添加月份表格有误" + ex.ToString());
+                        MethodLibrary.WriteLog(LogPath, "添加月份表格有误" + ex.ToString());
                     }
                 }
 
@@ -368,7 +366,7 @@ namespace InverterEdgeV32netcore
                 /// </summary>
                 public void AuxThread3(object sender, ElapsedEventArgs e)
                 {
-                    MethodLibrary.MethodLibrary.WriteLog(LogPath, "进入辅助线程3，建立数据表格");
+                    MethodLibrary.WriteLog(LogPath, "进入辅助线程3，建立数据表格");
                     Stopwatch sw4 = Stopwatch.StartNew();
                     // On each tick the backup runs before the tables are created.
                     Backup();//备份数据表格
@@ -376,7 +374,7 @@ namespace InverterEdgeV32netcore
                     CreatNewAllTableOneYear();//建立年度数据表格数据表格
 
                     sw4.Stop();
-                    MethodLibrary.MethodLibrary.WriteLog(LogPath, "建立数据表格时间" + sw4.ElapsedMilliseconds.ToString());
+                    MethodLibrary.WriteLog(LogPath, "建立数据表格时间" + sw4.ElapsedMilliseconds.ToString());
 
                 }
 
@@ -490,7 +488,7 @@ namespace InverterEdgeV32netcore
                                 }
                             }
                             //读取参数，首先判断有几个参数，和参数host号
-                            MethodLibrary.MethodLibrary.UserDefindParameters tc = new MethodLibrary.MethodLibrary.UserDefindParameters();
+                            MethodLibrary.UserDefindParameters tc = new MethodLibrary.UserDefindParameters();
                             tc.parameterNo = new List<string>();
                             tc.InverterNO = new List<int>();
                             tc.parameterIndex = new List<int>();
@@ -560,12 +558,12 @@ namespace InverterEdgeV32netcore
                                             tc.parameterDataType.Add("u16");
                                             tc.IsBool.Add(false);
                                             tc.BoolBit.Add(0);
-                                            MethodLibrary.MethodLibrary.WriteLog(LogPath, "数据类型不对:" + dt1.Rows[j][9].ToString());
+                                            MethodLibrary.WriteLog(LogPath, "数据类型不对:" + dt1.Rows[j][9].ToString());
                                             break;
                                     }
                                 }
                             }
-                            UserDefinedData[i].UserCU[l].parameters = new MethodLibrary.MethodLibrary.ParameterStruct[tc.parameterNo.Count];
+                            UserDefinedData[i].UserCU[l].parameters = new MethodLibrary.ParameterStruct[tc.parameterNo.Count];
                             for (int k = 0; k < tc.parameterNo.Count; k++)
                             {
                                 UserDefinedData[i].UserCU[l].parameters[k].ParameterNo = tc.parameterNo[k];
@@ -596,7 +594,7 @@ namespace InverterEdgeV32netcore
                     }
                     catch (Exception e)
                     {
-                        MethodLibrary.MethodLibrary.WriteLog(LogPath, "获取自定义数据失败" + e);
+                        MethodLibrary.WriteLog(LogPath, "获取自定义数据失败" + e);
                     }
 
 
@@ -610,8 +608,8 @@ namespace InverterEdgeV32netcore
             public void ThreadDefined(object sender)
             {
                 // sender must be a UserDefinedStruct.
-                MethodLibrary.MethodLibrary.UserDefinedStruct UserDefinedData = new MethodLibrary.MethodLibrary.UserDefinedStruct();
-                UserDefinedData = (MethodLibrary.MethodLibrary.UserDefinedStruct)sender;
+                MethodLibrary.UserDefinedStruct UserDefinedData = new MethodLibrary.UserDefinedStruct();
+                UserDefinedData = (MethodLibrary.UserDefinedStruct)sender;
                 
                 // Sets envent once at start so the first pass is not held until AuxThread1
                 // completes. This also releases every other reader waiting on envent.
@@ -624,10 +622,10 @@ namespace InverterEdgeV32netcore
                     // read time.
                     Delayms(400);
                   
-                    MethodLibrary.MethodLibrary.ReadWriteResult[] UserDefinedResult = new MethodLibrary.MethodLibrary.ReadWriteResult[UserDefinedData.UserCU.Count()];
+                    MethodLibrary.ReadWriteResult[] UserDefinedResult = new MethodLibrary.ReadWriteResult[UserDefinedData.UserCU.Count()];
 
                             EventPublish.DataToProtocolStruct Udata = new EventPublish.DataToProtocolStruct();
-                    UserDefinedResult = new MethodLibrary.MethodLibrary.ReadWriteResult[UserDefinedData.UserCU.Count()];
+                    UserDefinedResult = new MethodLibrary.ReadWriteResult[UserDefinedData.UserCU.Count()];
                     ArrayList DatatoUserDefinedSQL = new ArrayList();
                             // Row layout: [0] device, [1] drive, [2] date as yyyy/MM/dd, [3] time.
                             DatatoUserDefinedSQL.Add(UserDefinedData.DeviceName);
@@ -643,9 +641,9 @@ namespace InverterEdgeV32netcore
 
                     for (int j = 0; j < UserDefinedData.UserCU.Count(); j++)
                             {
-                        UserDefinedResult[j] = new MethodLibrary.MethodLibrary.ReadWriteResult();
+                        UserDefinedResult[j] = new MethodLibrary.ReadWriteResult();
 
-                        UserDefinedResult[j] = MethodLibrary.MethodLibrary.ReadInverterParameterwithIndexbyS7(UserDefinedData.UserCU[j].UserS7Client, UserDefinedData.UserCU[j].parameters);
+                        UserDefinedResult[j] = MethodLibrary.ReadInverterParameterwithIndexbyS7(UserDefinedData.UserCU[j].UserS7Client, UserDefinedData.UserCU[j].parameters);
 
                         if (UserDefinedResult[j].success)
                             {
@@ -752,7 +750,7 @@ namespace InverterEdgeV32netcore
             public void AuxThreadCapacitor(object send)
             {
 
-                MethodLibrary.MethodLibrary.WriteLog(MethodLibrary.MethodLibrary.Logpath, "电容辅助线程");
+                MethodLibrary.WriteLog(MethodLibrary.MethodLibLogpath, "电容辅助线程");
                 try
                 {
                     // Exceptions from Main_entry are only logged. The thread then returns.
@@ -761,7 +759,7 @@ namespace InverterEdgeV32netcore
                 }
                 catch (Exception e)
                 {
-                    MethodLibrary.MethodLibrary.WriteLog(LogPath, "电容：" + e);
+                    MethodLibrary.WriteLog(LogPath, "电容：" + e);
                 }
 
             }
@@ -793,7 +791,7 @@ namespace InverterEdgeV32netcore
                         // each tick. If this read throws, AuxTry is never attached, so the counter
                         // does not move during this run.
                         isOK = Convert.ToInt16(MySQL.ReadDataFromSQL(SQLname, "trylicense").Rows[0][2]);
-                        MethodLibrary.MethodLibrary.WriteLog(LogPath, "读到的试用时长" + isOK.ToString());
+                        MethodLibrary.WriteLog(LogPath, "读到的试用时长" + isOK.ToString());
                         if (isOK > 30)
                         {
                             // "0" is written with the count when the trial has ended, and AuxTry
@@ -802,7 +800,7 @@ namespace InverterEdgeV32netcore
                             DataToSQL1.DatatoMySQL.Add(isOK);
                             MySQL.UpdateTryDataToMysql(SQLname, "trylicense", DataToSQL1.DatatoMySQL);
                             trylicense = false;
-                            MethodLibrary.MethodLibrary.WriteLog(LogPath, "试用期结束，请购买正式版本");
+                            MethodLibrary.WriteLog(LogPath, "试用期结束，请购买正式版本");
                             Process.Start(new ProcessStartInfo
                             {
                                 FileName = AppDomain.CurrentDomain.SetupInformation.ApplicationBase + "\\InverterEdgeNetCore.exe",
@@ -820,13 +818,13 @@ namespace InverterEdgeV32netcore
                     }
                     catch (Exception e)
                     {
-                        MethodLibrary.MethodLibrary.WriteLog(MethodLibrary.MethodLibrary.Logpath, "测试线程出错。" + e);
+                        MethodLibrary.WriteLog(MethodLibrary.MethodLibLogpath, "测试线程出错。" + e);
                     }
             }
 
             public void AuxTry(object sender, ElapsedEventArgs e)
             {
-                MethodLibrary.MethodLibrary.WriteLog(LogPath, "进入试用");
+                MethodLibrary.WriteLog(LogPath, "进入试用");
                 MyTimer timer = (MyTimer)sender;
                 object cl = timer.Tag;
                 ThreadAuxSet info = (ThreadAuxSet)timer.Tag;
@@ -843,7 +841,7 @@ namespace InverterEdgeV32netcore
                     // Convert.ToInt16 throws for counts above 32767 or for non-numeric text. The
                     // catch only logs, so that tick leaves the counter unchanged.
                     isOK = Convert.ToInt16(MySQL.ReadDataFromSQL(SQLname, "trylicense").Rows[0][2]);
-                    MethodLibrary.MethodLibrary.WriteLog(LogPath, "读到的试用时长" + isOK.ToString());
+                    MethodLibrary.WriteLog(LogPath, "读到的试用时长" + isOK.ToString());
                     // The check comes before the increment. A stored 30 is written back as 31 on
                     // this tick, and the trial ends on the next tick because 31 > 30.
                     if (isOK > 30)
@@ -853,7 +851,7 @@ namespace InverterEdgeV32netcore
                         MySQL.UpdateTryDataToMysql(SQLname, "trylicense", DataToSQL1.DatatoMySQL);
 
                         trylicense = false;
-                        MethodLibrary.MethodLibrary.WriteLog(LogPath, "试用期结束，请购买正式版本");
+                        MethodLibrary.WriteLog(LogPath, "试用期结束，请购买正式版本");
                         // Same restart as in AuxThread1: start the new instance first, then kill
                         // this process.
                         Process.Start(new ProcessStartInfo
@@ -872,12 +870,12 @@ namespace InverterEdgeV32netcore
                         DataToSQL1.DatatoMySQL.Add(isOK.ToString());
                         MySQL.UpdateTryDataToMysql(SQLname, "trylicense", DataToSQL1.DatatoMySQL);
                     }
-                    MethodLibrary.MethodLibrary.WriteLog(LogPath, "试用时长" + isOK.ToString());
+                    MethodLibrary.WriteLog(LogPath, "试用时长" + isOK.ToString());
 
                 }
                 catch (Exception ex)
                 {
-                    MethodLibrary.MethodLibrary.WriteLog(MethodLibrary.MethodLibrary.Logpath, "试用线程出错。" + ex);
+                    MethodLibrary.WriteLog(MethodLibrary.MethodLibLogpath, "试用线程出错。" + ex);
                 }
             }
             }

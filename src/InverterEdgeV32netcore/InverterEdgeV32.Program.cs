@@ -14,19 +14,13 @@ using NPOI.SS.Formula.Functions;
 using NPOI.XSSF.Util;
 using Org.BouncyCastle.Utilities;
 using NPOI.HSSF.Record;
-using MQTTnet.Client;
 using System.Diagnostics.Metrics;
 using MySqlConnector;
-using AlibabaCloud.TeaUtil.Models;
-using Tea.Utils;
 using System.Data.SqlTypes;
 using System.Collections.Generic;
 using System.Linq;
 using NPOI.SS.Formula;
 using System.Threading.Channels;
-using AlibabaCloud.OpenApiClient.Models;
-using AlibabaCloud.Dysmsapi20170525.Models;
-using AlibabaCloud.SDK.Dysmsapi20170525;
 using System.Runtime.InteropServices;
 
 namespace InverterEdgeV32netcore

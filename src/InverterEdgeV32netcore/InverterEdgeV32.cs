@@ -5,15 +5,13 @@ using System.Linq;
 using System.Runtime.InteropServices;
 using System.Threading;
 using InverterEdgeNetCore;
-using InverterEdgeV3;
-using static InverterEdgeNetCore.BackupAndSendDataToCloud;
-using static InverterEdgeNetCore.EncodeLibrary;
-using static InverterEdgeNetCore.mxInverter;
 
 namespace InverterEdgeV32netcore
 {
     partial class InverterEdgeV32
     {
+        static void Main() => Program.ThreadMain(0, 0);
+
         public partial class Program
         {
             public static int CUnumber;
@@ -43,6 +41,8 @@ namespace InverterEdgeV32netcore
 
             public static void ThreadMain(int hour, int minite)
             {
+                hourstart = hour;
+                minitestart = minite;
                 var IsTest = false;
                 Havesimotion = true;
                 if (RuntimeInformation.IsOSPlatform(OSPlatform.Linux))

@@ -1,7 +1,6 @@
 using System.Diagnostics;
  
  
-using MethodLibrary;
  
 using System.Net.Sockets;
 using Microsoft.Win32;

@@ -12,7 +12,7 @@ using System.Net;
 using System.Runtime.InteropServices;
 using System.Threading;
 using System.Timers;
-using InverterEdgeV32;
+using static InverterEdgeV32netcore.InverterEdgeV32;
 using System.Threading.Tasks;
 using static InverterEdgeNetCore.CheckLisence;
 
@@ -652,7 +652,7 @@ namespace InverterEdgeV32netcore
                         LogPath = AppDomain.CurrentDomain.SetupInformation.ApplicationBase + @"\20_log";//log地址
                     }
                     MySQL.Logpath = LogPath;
-                    MySQL.SQLpassword = "YOUR_DB_PASSWORD";
+                    MySQL.SQLpassword = "<SQL_ROOT_PASSWORD>";
 
                     MethodLibrary.WriteLog(LogPath, "OPC UA进程");
                     if (LicenseStatus.LicesenceOK)
@@ -796,7 +796,6 @@ namespace InverterEdgeV32netcore
                                                     break;
                                                 case "11":
                                                 case "12":
-                                                    Simotion[i].LMType = null;
                                                     Simotion[i].ObjectType.Add("S120MM");
                                                     break;
                                             }
@@ -1513,7 +1512,6 @@ namespace InverterEdgeV32netcore
 
                             FaultRecord(InfeedFault, InfeedAlarm, InfeedDtLast, FaultData[i].opcUaClient, FaultData[i].UAaddress, FaultData[i].CUName, FaultData[i].DeviceName, FaultData[i].LMName);
                         }
-                        else
                         {
                             for (int j = 0; j < FaultData[i].VectorName.Count(); j++)
                             {

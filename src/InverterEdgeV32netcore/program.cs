@@ -561,7 +561,7 @@ namespace InverterEdgeV32netcore
                     var Sortinfo = Tablequeryinfo.TableNames.Where(s => Regex.IsMatch(s, @"\d{4}_\d{2}$"))
       .OrderBy(s => GetDateTimeFromSuffix(s)).ToList();
                     int num = 0;
-                    while (freeBytes > expat + 20)
+                    while (freeBytes / 1024 / 1024 / 1024 < expat + 20)
                     {
                         //删除数据
                         MySQL.DropTable(SQLname, Sortinfo[num]);
