@@ -11,7 +11,6 @@ using static InverterEdgeV32netcore.MySQL;
 using static InverterEdgeV32netcore.InverterEdgeV32.Program;
 using System.Data;
 using System.IO.Pipes;
-using static InverterEdgeNetCore.V20.ConstManage;
 
 namespace InverterEdgeNetCore
 {

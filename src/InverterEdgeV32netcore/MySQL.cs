@@ -168,7 +168,7 @@ namespace InverterEdgeV32netcore
             {
                 List<string> columns = GetTableFieldNameListFromMysql(sqlName, tableName);
                 ArrayList parameters = new ArrayList(values) { deviceName, inverterName };
-                string sql = $"UPDATE {Quote(tableName)} SET {SetList(columns, values.Count)} WHERE `设备名称`=@p{values.Count} AND `变频器名称`=@p{values.Count + 1}";
+                string sql = $"UPDATE {Quote(tableName)} SET {SetList(columns, Math.Min(values.Count, columns.Count - 1))} WHERE `设备名称`=@p{values.Count} AND `变频器名称`=@p{values.Count + 1}";
                 using (MySqlConnection conn = Connect(sqlName))
                 using (MySqlCommand cmd = Command(conn, sql, parameters))
                 {

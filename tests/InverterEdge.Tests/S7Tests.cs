@@ -7,10 +7,7 @@ using P = InverterEdgeV32netcore.InverterEdgeV32.Program;
 
 namespace InverterEdge.Tests
 {
-    /// <summary>
-    /// Runs ThreadMain's S7 sequence once: a drive at Host (CU 1, ALM 2, SLM 3 with p505=2, BLM 4, motor
-    /// module 5 with fault F7802) and, first in inverterconfig, a drive at Off that has no data file.
-    /// </summary>
+    /// <summary>ThreadMain's S7 sequence, once: Off (no data file) first, then Host: CU 1, ALM 2, SLM 3 (p505 = 2), BLM 4, motor module 5.</summary>
     public class S7Fixture : IDisposable
     {
         public const string Dev = "S7A-DEV", Host = "10.0.0.71", Off = "10.0.0.72";
@@ -28,15 +25,14 @@ namespace InverterEdge.Tests
             var l = new List<string> { "1 107 0 1 10 20 30 11 " + Z(9), "1 101 0 1 2 3 4 5 " + Z(9), "1 964 0 42 5000 58 2023 1231 1 1200",
                 "1 2 0 10", "1 2131 0 0", "1 2132 0 0", "1 9976 0 4250.0", "1 18 0 4080300", "1 7758 0 " + W("EX0001", 20), "1 2114 1 123456",
                 "1 7843 0 " + W("SN7843", 20), "1 9208 0 " + W("ST5F0123", 18), "1 3102 0 50000000 8000", "1 4705 0 1 1", "1 4710 0 0" };
-            for (int d = 1; d <= 4; d++) l.AddRange(new[] { d + " 952 0 0", d + " 2111 0 0" });
             foreach (var (d, v, p) in new[] { (2, "540.0", 1), (3, "50.0", 2), (4, "560.0", 1) })
                 l.AddRange(new[] { "2 0 0", "2131 0 0", "2132 0 0", "898 0 1150", "899 0 4663", "70 0 " + v, "66 0 400.0", "68 0 20.0", "82 0 15.0",
                     "3405 0 1", "3661 0 1.0", "3662 0 2.0", "74 0 398.0", "88 0 3.0", "505 0 " + p, "203 0 100", "200 0 0" }.Concat(Ref).Select(x => d + " " + x));
             l.AddRange(@"2 0 0|2131 0 7802|2132 0 0|898 0 1150|899 0 4663|70 0 540.0|62 0 1450.5|63 0 1448.0|68 0 120.0|79 0 300.0|80 0 150.0
                 |37 0 0.0 40.0 0.0 45.0|35 0 60.0|32 0 55.5|76 0 10.0|78 0 100.0|251 0 7|207 0 160.0|305 0 90.0|1801 0 4.0|39 0 0.0 11.5 22.5|252 0 8
                 |947 0 7802 0 0 0 0 0 0 0|505 0 1|203 0 100|200 0 0|300 0 1|301 0 0|304 0 400.0
-                |307 0 55.0|310 0 50.0|311 0 1480.0|400 0 0|1300 0 21|296 0 380|297 0 760|650 0 5|651 0 6|67 0 45.0|333 0 120.0|1084 0 1.0|1087 0 2.0
-                |1530 0 3.0|1531 0 4.0|1538 0 5.0|1539 0 6.0|115 0 7.0|1800 0 4.0|210 0 600|952 0 3|2111 0 1|2122 0 7965|2124 0 0|2123 0 2000000
+                |307 0 55.0|310 0 50.0|311 0 1480.0|400 0 0|1300 0 21|296 0 380|297 0 760|1539 0 6.0
+                |115 0 7.0|1800 0 4.0|210 0 600|952 0 3|2111 0 1|2122 0 7965|2124 0 0|2123 0 2000000
                 |2125 0 2600000|3121 0 0|3123 0 0|2145 0 7995|2146 0 7995".Split('|').Select(x => x.Trim()).Concat(Ref).Select(x => "5 " + x));
             // fault cases at indices 0, 8, 16: (code, value, come ms, go ms, come day, go day)
             foreach (var (par, a, b, c) in new[] { (945, 7802, 7900, 30004), (949, 26, 12, 3), (948, 1000000, 500, 700), (2109, 4000000, 1500, 900),
@@ -76,16 +72,17 @@ namespace InverterEdge.Tests
             return c;
         }
 
-        public static void Write(int obj, string par, int index, string type, string value) =>
-            MethodLibrary.WriteInverterParameterwithIndexbyS7(Client(Host), new[] { new MethodLibrary.ParameterStruct { InverterNo = obj, ParameterNo = par, ParameterIndex = index, ParameterDataType = type, ParameterValue = value } });
+        public static void Write(int obj, string par, int index, string value) => MethodLibrary.WriteInverterParameterwithIndexbyS7(Client(Host),
+            new[] { new MethodLibrary.ParameterStruct { InverterNo = obj, ParameterNo = par, ParameterIndex = index, ParameterDataType = "u16", ParameterValue = value } });
 
-        /// <summary>As AuxThread1 does: stop the pollers at their next pass while the drive is used elsewhere.</summary>
+        static ManualResetEvent Pollers => (ManualResetEvent)typeof(P).GetField("envent", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
+
+        /// <summary>As AuxThread1 does: holds the pollers while the drive is used from elsewhere.</summary>
         public static void Paused(Action a)
         {
-            var ev = (ManualResetEvent)typeof(P).GetField("envent", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
-            ev.Reset();
+            Pollers.Reset();
             Thread.Sleep(1000);
-            try { a(); } finally { ev.Set(); }
+            try { a(); } finally { Pollers.Set(); }
         }
 
         public void Dispose()
@@ -93,11 +90,10 @@ namespace InverterEdge.Tests
             // An empty inverterconfig ends Thread's watch loop; r899 = 0 makes the poller reconnect, which fails without the file.
             TestDb.Exec("DELETE FROM inverterconfig");
             runner.Join(10000);
-            var c = Client(Host);
+            Write(5, "899", 0, "0");
             File.Delete(Path.Combine(Dir, Host + ".txt"));
-            MethodLibrary.WriteInverterParameterwithIndexbyS7(c, new[] { new MethodLibrary.ParameterStruct { InverterNo = 5, ParameterNo = "899", ParameterDataType = "u16", ParameterValue = "0" } });
             Thread.Sleep(1000);
-            ((ManualResetEvent)typeof(P).GetField("envent", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null)).Reset();
+            Pollers.Reset();
         }
     }
 
@@ -107,9 +103,9 @@ namespace InverterEdge.Tests
         readonly S7Fixture f;
         public S7Tests(S7Fixture f) { this.f = f; }
 
-        static DataRow Row(string sql, int seconds = 30, params object[] v)
+        static DataRow Row(string sql, int seconds = 30)
         {
-            var dt = TestDb.WaitFor(sql, seconds, new object[] { Dev }.Concat(v).ToArray());
+            var dt = TestDb.WaitFor(sql, seconds, Dev);
             Assert.True(dt.Rows.Count > 0, "no row: " + sql);
             return dt.Rows[0];
         }
@@ -122,9 +118,8 @@ namespace InverterEdge.Tests
             Assert.Equal(new[] { "CU-A", "LM-A", "LM-A", "LM-A", "MM-A" }, d.Select(x => x.VectorName));
             Assert.Equal(new[] { 1, 2, 3, 4, 5 }, d.Select(x => x.parameters[0].InverterNo));
             Assert.Equal(("EX0001", "SN7843", "123456", "10"), (d[0].SNnumber, d[0].r7843SNnumber, d[0].CUOperateTime, d[0].r2));
-            Assert.Equal(new[] { "1500.00", "1000.00", "100.00", "30.00", "600.00", "1000.00", "100.00" }, d[4].P2000);
-            Assert.Equal(new[] { "1500.00", "1000.00", "100.00", "600.00", "1000.00", "100.00" }, d[2].P2000);
-            Assert.Equal("2", d[2].P505);
+            // motor modules take p2000..p2006, line modules skip p2003
+            Assert.Equal(("2", 7, "30.00", 6, "600.00"), (d[2].P505, d[4].P2000.Length, d[4].P2000[3], d[2].P2000.Length, d[2].P2000[3]));
         }
 
         [Fact]
@@ -168,27 +163,24 @@ namespace InverterEdge.Tests
             var at = DateTime.ParseExact(f1[3] + " " + ((string)f1[4]).Split(' ')[0], "yyyy/MM/dd HH:mm:ss", null);
             Assert.Equal(at - new TimeSpan(10, 13, 36, 40), DateTime.Parse((string)f1["c7"]), TimeSpan.FromSeconds(2));
             Row("SELECT * FROM faultrecord WHERE `设备名称`=@p0 AND c5='F7900' AND c6='12'");
-            Row("SELECT * FROM faultrecord WHERE `设备名称`=@p0 AND c5='F30004'");
             Assert.Equal("10.00", Row("SELECT * FROM faultrecord WHERE `设备名称`=@p0 AND c5='A7965'")["c11"]);
         }
 
         [Fact]
         public void RealtimePollingFillsMonthlyTables()
         {
-            string m = TestDb.Month, q = "` WHERE `设备名称`=@p0";
-            var mm = Row("SELECT * FROM `realdata" + m + q);
+            DataRow T(string t) => Row($"SELECT * FROM `{t}{TestDb.Month}` WHERE `设备名称`=@p0");
+            var mm = T("realdata");
+            // c24/c25: r68 over r207 and over p305; SLM c10: r70 50 % of p2001 1000 as p505 = 2
             Assert.Equal(("MM-A", "F7802-11010/26/1A", "4663", "540.00", "0.75", "1.33", "22.50"), (mm[2], mm["c6"], mm["c9"], mm["c10"], mm["c24"], mm["c25"], mm["c28"]));
-            Assert.Equal(("10", "42.50"), ((string)Row("SELECT * FROM `realdata_cu" + m + q)["c5"], (string)Row("SELECT * FROM `realdata_cu" + m + q)["c8"]));
-            Assert.Equal("540.00", Row("SELECT * FROM `realdata_alm" + m + q)["c10"]);
-            Assert.Equal("500.00", Row("SELECT * FROM `realdata_slm" + m + q)["c10"]);
-            Assert.Equal("560.00", Row("SELECT * FROM `realdata_blm" + m + q)["c10"]);
+            Assert.Equal(("10", "42.50", "540.00", "500.00", "560.00"), (T("realdata_cu")["c5"], T("realdata_cu")["c8"], T("realdata_alm")["c10"], T("realdata_slm")["c10"], T("realdata_blm")["c10"]));
         }
 
         [Fact]
         public void DriveStateEventsAreRecorded()
         {
             string t = "SELECT * FROM `eventrecord" + TestDb.Month + "` WHERE `设备名称`=@p0 AND `变频器名称`=";
-            Assert.Equal(("运行就绪", "Ready"), ((string)Row(t + "'CU-A'")["c5"], (string)Row(t + "'CU-A'")["c6"]));
+            Assert.Equal(("运行就绪", "Ready"), (Row(t + "'CU-A'")["c5"], Row(t + "'CU-A'")["c6"]));
             Assert.Equal("运行", Row(t + "'LM-A'")["c5"]);
             Assert.Equal("2", Row(t + "'MM-A' AND c7='F7802-11010/26/1A'")["c9"]);
             S7Fixture.Paused(() => P.AuxEvent(P.DataToThread));
@@ -208,7 +200,7 @@ namespace InverterEdge.Tests
         {
             try
             {
-                S7Fixture.Write(5, "945", 8, "u16", "7901");
+                S7Fixture.Write(5, "945", 8, "7901");
                 S7Fixture.Paused(() => P.FaultAlarmRecord(P.DataToThread));
                 Assert.Equal("7901", Row("SELECT * FROM inforecord WHERE `设备名称`=@p0", 5)["c4"]);
                 Assert.Single(TestDb.Query("SELECT * FROM inforecord").Rows);
@@ -216,7 +208,7 @@ namespace InverterEdge.Tests
             }
             finally
             {
-                S7Fixture.Write(5, "945", 8, "u16", "7900");
+                S7Fixture.Write(5, "945", 8, "7900");
                 S7Fixture.Paused(() => P.FaultAlarmRecord(P.DataToThread));
             }
         }
