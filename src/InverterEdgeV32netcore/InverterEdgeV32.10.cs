@@ -317,7 +317,7 @@ namespace InverterEdgeV32netcore
                                             if (result_D.Readresult[1] == "4")
                                             {
                                                 //读G电流trace并点击上传
-                                                RecordCurrentTraceData(DispathInfo[0].Client, DispathInfo[0].trace1.DeviceName, DispathInfo[0].trace1.VectorName[Program.Auxnumber[inumber]].ToString(), DispathInfo[0].trace1.VectorType[Program.Auxnumber[inumber]].ToString());
+                                                RecordCurrentTraceData(DispathInfo[0].Client, DispathInfo[0].trace1.DeviceName, DispathInfo[0].trace2.VectorName[Program.Auxnumber2[inumber]].ToString(), DispathInfo[0].trace2.VectorType[Program.Auxnumber2[inumber]].ToString());
                                                 //记录trace完，将ip251(CU) r4700 2070有功电流复位
                                                 MethodLibrary.ParameterStruct[] p1 = new MethodLibrary.ParameterStruct[1];
                                                 // Once the current trace is recorded, parameter 4700

@@ -60,9 +60,9 @@ namespace InverterEdgeV32netcore
                     ReadInverterParameter[0].InverterNo = inverterNO; ReadInverterParameter[0].ParameterNo = "311"; ReadInverterParameter[0].ParameterDataType = "float"; ReadInverterParameter[0].ParameterIndex = 0;
                     string gain = "";
                     ReadResults = MethodLibrary.ReadInverterParameterwithIndexbyS7(TraceS7client, ReadInverterParameter);
-                    // A non-null speed argument replaces the live reading, but 311 is still read
+                    // A non-empty speed argument replaces the live reading, but 311 is still read
                     // either way.
-                    if (speed == null)
+                    if (string.IsNullOrEmpty(speed))
                     {
                         // The gain is the speed read from parameter 311 scaled by 0.01. Example:
                         // 1480.0 becomes "14.8". float.Parse uses the current culture and throws

@@ -645,7 +645,7 @@ namespace InverterEdgeV32netcore
                     {
                         for (int i = 0; i < dis.Length; i++)
                         {
-                            len += GetDirectoryLength(dis[i].FullName);
+                            if (dis[i].LinkTarget == null) len += GetDirectoryLength(dis[i].FullName);
                         }
                     }
                 }
