@@ -1,4 +1,5 @@
 using System.Data;
+using System.Reflection;
 using InverterEdgeNetCore;
 using InverterEdgeV32netcore;
 using Xunit;
@@ -6,8 +7,11 @@ using Xunit;
 namespace InverterEdge.Tests
 {
     /// <summary>The Simotion path behind the gate: OPCUAThreadMain against stubs/OpcUa.cs data files.</summary>
-    public class OpcUaTests
+    public class OpcUaTests : IDisposable
     {
+        /// <summary>Parks the realtime readers OPCUAThreadMain started, so they do not run on into later tests.</summary>
+        public void Dispose() => ((ManualResetEvent)typeof(SimotionOPCUA.Prgram).GetField("enventOPC", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null)).Reset();
+
         const string Dev = "OPCTDEV";
         const string P = "ns=2;s=drv/SINAMICS_Integrated1/";
         static readonly string Dir = Path.Combine(Path.GetTempPath(), "opct");
