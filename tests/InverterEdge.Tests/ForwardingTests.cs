@@ -13,8 +13,16 @@ namespace InverterEdge.Tests
     /// Jobs 13 and 14: a realdata row published through EventPublish.DataToProtocols, as the S7
     /// reader publishes it, stored and forwarded by the active row of protocoloptions.
     /// </summary>
-    public class ForwardingTests
+    public class ForwardingTests : IDisposable
     {
+        /// <summary>Leaves no active protocol row behind, so readings of later tests are only stored.</summary>
+        public void Dispose()
+        {
+            Idle();
+            TestDb.Reset("protocoloptions", "protocolpost");
+            EventPublish.offlinedata.Clear();
+        }
+
         static string Table => "realdata" + TestDb.Month;
 
         const string Expected = "&plc={\"data\":[{\"eqpId\":\"EQP7\",\"{0}_INV1r0063\":\"1500\",\"{0}_INV1r0027\":\"3.5\"}]}";

@@ -27,6 +27,7 @@ namespace InverterEdge.Tests
             checkconstantmysql.JsonImporter.ImportFromJson("protocoloptions", json, fields, "protocoloptions");
 
             var dt = TestDb.Query("SELECT * FROM protocoloptions ORDER BY id");
+            TestDb.Reset("protocoloptions"); // an active row would forward the readings of later tests
             Assert.Equal(2, dt.Rows.Count);
             Assert.Equal(new object[] { 1, "HTTP", "1", "2m", "http://127.0.0.1:8080/post", "json" }, dt.Rows[0].ItemArray.Take(6));
             Assert.Equal(new object[] { 2, "MQTT", "0", "30s", "127.0.0.1:1883", DBNull.Value }, dt.Rows[1].ItemArray.Take(6));
