@@ -34,7 +34,7 @@ namespace InverterEdge.Tests
 
     public class S7HelperThreadTests : IClassFixture<S7ProgramChild>
     {
-        internal const string Addr = "10.0.0.81";
+        internal const string Addr = "127.0.0.81";
         static readonly string M = TestDb.Month;
         readonly S7ProgramChild fx;
 
@@ -211,8 +211,8 @@ namespace InverterEdge.Tests
             P.CreatNewAllTableOneYear();
             string dir = Environment.GetEnvironmentVariable("S7_DRIVE_DIR") ?? NewDir();
             Environment.SetEnvironmentVariable("S7_DRIVE_DIR", dir);
-            File.WriteAllText(Path.Combine(dir, "10.0.0.82.txt"), DriveFile());
-            var c = Connect("10.0.0.82");
+            File.WriteAllText(Path.Combine(dir, "127.0.0.82.txt"), DriveFile());
+            var c = Connect("127.0.0.82");
 
             P.Trace2Active(c, 3, "S120MM", "");
             var read = MethodLibrary.ReadInverterParameterwithIndexbyS7(c, new[] { Par(1, "4712", 1, "float"), Par(1, "4711", 1, "u32") });

@@ -10,7 +10,7 @@ namespace InverterEdge.Tests
     /// <summary>ThreadMain's S7 sequence, once: Off (no data file) first, then Host: CU 1, ALM 2, SLM 3 (p505 = 2), BLM 4, motor module 5.</summary>
     public class S7Fixture : IDisposable
     {
-        public const string Dev = "S7A-DEV", Host = "10.0.0.71", Off = "10.0.0.72";
+        public const string Dev = "S7A-DEV", Host = "127.0.0.71", Off = "127.0.0.72";
         public static readonly string Dir = Path.Combine(Path.GetTempPath(), "s7a-drives");
         internal InverterEdgeV32.ThreadParameterStruct[][] Found;
         readonly Thread runner;
@@ -47,7 +47,7 @@ namespace InverterEdge.Tests
                 "realdata_slm", "realdata_blm", "eventrecord");
             Directory.CreateDirectory(Dir);
             File.WriteAllLines(Path.Combine(Dir, Host + ".txt"), Memory());
-            File.WriteAllLines(Path.Combine(Dir, "10.0.0.76.txt"), new[] { "1 10 0 -5", "1 11 0 65535", "1 12 0 4000000000", "1 13 0 -2", "1 14 0 1.5", "1 4720 0 0.125" });
+            File.WriteAllLines(Path.Combine(Dir, "127.0.0.76.txt"), new[] { "1 10 0 -5", "1 11 0 65535", "1 12 0 4000000000", "1 13 0 -2", "1 14 0 1.5", "1 4720 0 0.125" });
             File.Delete(Path.Combine(Dir, Off + ".txt"));
             Environment.SetEnvironmentVariable("S7_DRIVE_DIR", Dir);
             const string ins = "INSERT INTO inverterconfig (device,type,address,cu,drive1,drive2,remark,UpdateFlag,traceon,collect) VALUES ";
@@ -216,7 +216,7 @@ namespace InverterEdge.Tests
         [Fact]
         public void S7ReadDecodesEachDataTypeAndFailsOnMissingItem()
         {
-            var c = S7Fixture.Client("10.0.0.76");
+            var c = S7Fixture.Client("127.0.0.76");
             MethodLibrary.ParameterStruct Par(string no, string type) => new() { InverterNo = 1, ParameterNo = no, ParameterDataType = type };
             var r = MethodLibrary.ReadInverterParameterwithIndexbyS7(c, new[] { Par("10", "i16"), Par("11", "u16"), Par("12", "u32"), Par("13", "i32"), Par("14", "float"), Par("4720", "float") });
             Assert.True(r.success);
