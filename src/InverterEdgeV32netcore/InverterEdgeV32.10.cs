@@ -470,9 +470,9 @@ namespace InverterEdgeV32netcore
 
                                                         break;
                                                     }
-                                                    string binaryString = Convert.ToString(Int32.Parse(result_fault_value.Readresult[j]), 2);
+                                                    string binaryString = Convert.ToString(UInt32.Parse(result_fault_value.Readresult[j]), 2);
                                                     string decimalString = result_fault_value.Readresult[j];
-                                                    string hexString = Convert.ToString(Int32.Parse(result_fault_value.Readresult[j]), 16).ToUpper();
+                                                    string hexString = Convert.ToString(UInt32.Parse(result_fault_value.Readresult[j]), 16).ToUpper();
                                                     string fs = "F" + result_fault.Readresult[j] + "-" + binaryString + "/" + decimalString + "/" + hexString;
 
                                                     tmp_1[5] += fs + ":";
@@ -608,9 +608,9 @@ namespace InverterEdgeV32netcore
 
                                                         break;
                                                     }
-                                                    string binaryString = Convert.ToString(Int32.Parse(result_fault_value.Readresult[j]), 2);
+                                                    string binaryString = Convert.ToString(UInt32.Parse(result_fault_value.Readresult[j]), 2);
                                                     string decimalString = result_fault_value.Readresult[j];
-                                                    string hexString = Convert.ToString(Int32.Parse(result_fault_value.Readresult[j]), 16).ToUpper();
+                                                    string hexString = Convert.ToString(UInt32.Parse(result_fault_value.Readresult[j]), 16).ToUpper();
                                                     string fs = "F" + result_fault.Readresult[j] + "-" + binaryString + "/" + decimalString + "/" + hexString;
 
                                                     tmp_1[5] += fs + ":";
@@ -738,9 +738,9 @@ namespace InverterEdgeV32netcore
 
                                                             break;
                                                         }
-                                                        string binaryString = Convert.ToString(Int32.Parse(result_fault_value.Readresult[j]), 2);
+                                                        string binaryString = Convert.ToString(UInt32.Parse(result_fault_value.Readresult[j]), 2);
                                                         string decimalString = result_fault_value.Readresult[j];
-                                                        string hexString = Convert.ToString(Int32.Parse(result_fault_value.Readresult[j]), 16).ToUpper();
+                                                        string hexString = Convert.ToString(UInt32.Parse(result_fault_value.Readresult[j]), 16).ToUpper();
                                                         string fs = "F" + result_fault.Readresult[j] + "-" + binaryString + "/" + decimalString + "/" + hexString;
 
                                                         tmp_1[5] += fs + ":";
@@ -795,12 +795,12 @@ namespace InverterEdgeV32netcore
 
                                             CapacitorVoltage = DatatoMySQL[9].ToString();
 
-                                            // DataToProtocol is created once per pass, and nothing
-                                            // in this method clears the topic. Entries handled
-                                            // after an ALM entry in the same pass still carry
-                                            // "Realdata_ALM".
+                                            // DataToProtocol is shared by every entry of the pass,
+                                            // so the topic is cleared again once the ALM record
+                                            // is sent; later entries keep their table name.
                                             DataToProtocol.MQTTtopic = "Realdata_ALM";
                                             EventPublish.DataToProtocols(DataToProtocol);
+                                            DataToProtocol.MQTTtopic = null;
 
                                             DatatoMySQL.Clear();
 
@@ -936,9 +936,9 @@ namespace InverterEdgeV32netcore
 
                                                         break;
                                                     }
-                                                    string binaryString = Convert.ToString(Int32.Parse(result_fault_value.Readresult[j]), 2);
+                                                    string binaryString = Convert.ToString(UInt32.Parse(result_fault_value.Readresult[j]), 2);
                                                     string decimalString = result_fault_value.Readresult[j];
-                                                    string hexString = Convert.ToString(Int32.Parse(result_fault_value.Readresult[j]), 16).ToUpper();
+                                                    string hexString = Convert.ToString(UInt32.Parse(result_fault_value.Readresult[j]), 16).ToUpper();
                                                     string fs = "F" + result_fault.Readresult[j] + "-" + binaryString + "/" + decimalString + "/" + hexString;
 
                                                     tmp_1[5] += fs + ":";
@@ -1171,9 +1171,9 @@ namespace InverterEdgeV32netcore
 
                                                         break;
                                                     }
-                                                    string binaryString = Convert.ToString(Int32.Parse(result_fault_value.Readresult[j]), 2);
+                                                    string binaryString = Convert.ToString(UInt32.Parse(result_fault_value.Readresult[j]), 2);
                                                     string decimalString = result_fault_value.Readresult[j];
-                                                    string hexString = Convert.ToString(Int32.Parse(result_fault_value.Readresult[j]), 16).ToUpper();
+                                                    string hexString = Convert.ToString(UInt32.Parse(result_fault_value.Readresult[j]), 16).ToUpper();
                                                     string fs = "F" + result_fault.Readresult[j] + "-" + binaryString + "/" + decimalString + "/" + hexString;
 
                                                     tmp_1[5] += fs + ":";
