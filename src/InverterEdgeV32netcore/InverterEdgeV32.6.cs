@@ -27,8 +27,8 @@ namespace InverterEdgeV32netcore
                     MethodLibrary.ReadWriteResult paraValues = new MethodLibrary.ReadWriteResult();
                     ParameterStruct[] parameter1 = new ParameterStruct[2];
                     MethodLibrary.ReadWriteResult paraValues1 = new MethodLibrary.ReadWriteResult();
-                    UInt32 totlaservicetimespan; UInt32 totlaservicetimespanday; UInt32 totlaservicetimespanmsleft;
-                    UInt32 totlaservicetimespanhour; UInt32 totlaservicetimespanminute; UInt32 totlaservicetimespansecond;
+                    Int64 totlaservicetimespan; Int64 totlaservicetimespanday; Int64 totlaservicetimespanmsleft;
+                    Int64 totlaservicetimespanhour; Int64 totlaservicetimespanminute; Int64 totlaservicetimespansecond;
                     DateTime starttime;
                     //策略电柜运行时间（天数+ms数）
                     for (int i = 0; i < 2; i++)
@@ -71,7 +71,7 @@ namespace InverterEdgeV32netcore
 
                     //故障时间计算
                     //comming故障发生时间
-                    totlaservicetimespan = (Convert.ToUInt32(readresult[1]) - Convert.ToUInt32(cometimeday)) * (1000 * 3600 * 24) + Convert.ToUInt32(readresult[0]) - Convert.ToUInt32(comtimems);
+                    totlaservicetimespan = (Convert.ToInt64(readresult[1]) - Convert.ToInt64(cometimeday)) * (1000 * 3600 * 24) + Convert.ToInt64(readresult[0]) - Convert.ToInt64(comtimems);
                     // This is the time elapsed since the fault came, in ms. It is split into day,
                     // hour, minute and second parts and subtracted from now. The part below one
                     // second is dropped. For example, 3,723,500 ms gives 0 d, 1 h, 2 min, 3 s.
@@ -89,7 +89,7 @@ namespace InverterEdgeV32netcore
                     starttime=starttime.AddSeconds(-totlaservicetimespansecond);                    
                     faulttiems[0] = starttime.ToString();
                     //gomming故障发生时间
-                    totlaservicetimespan = (Convert.ToUInt32(readresult[1]) - Convert.ToUInt32(gotimeday)) * (1000 * 3600 * 24) + Convert.ToUInt32(readresult[0]) - Convert.ToUInt32(gotimems);
+                    totlaservicetimespan = (Convert.ToInt64(readresult[1]) - Convert.ToInt64(gotimeday)) * (1000 * 3600 * 24) + Convert.ToInt64(readresult[0]) - Convert.ToInt64(gotimems);
                     totlaservicetimespanday = totlaservicetimespan / (1000 * 3600 * 24);                   
                     totlaservicetimespanhour = (totlaservicetimespan % (1000 * 3600 * 24)) / (1000 * 3600);
                     totlaservicetimespanminute = (totlaservicetimespan % (1000 * 3600 * 24)) % (1000 * 3600) / (1000 * 60);
@@ -102,7 +102,7 @@ namespace InverterEdgeV32netcore
                     starttime = starttime.AddSeconds(-totlaservicetimespansecond);                    
                     faulttiems[1] = starttime.ToString();
                     //故障持续时间,单位min
-                    totlaservicetimespan = (Convert.ToUInt32(gotimeday) - Convert.ToUInt32(cometimeday)) * (1000 * 3600 * 24) + Convert.ToUInt32(gotimems) - Convert.ToUInt32(comtimems);
+                    totlaservicetimespan = (Convert.ToInt64(gotimeday) - Convert.ToInt64(cometimeday)) * (1000 * 3600 * 24) + Convert.ToInt64(gotimems) - Convert.ToInt64(comtimems);
                     // The duration is formatted with two decimals in the current culture.
                     faulttiems[2] = (Convert.ToDouble(totlaservicetimespan) / (1000 * 60)).ToString("0.00");
 
@@ -284,8 +284,8 @@ namespace InverterEdgeV32netcore
                                             // When P505 is "2", these columns are turned from
                                             // percent into absolute values using the P2000 array.
                                             // For example, 50 with a reference of 1500 gives
-                                            // 750.00.
-                                            if (Fixparameters[i][j].P505 == "2")
+                                            // 750.00. Only the first match scales the list.
+                                            if (Fixparameters[i][j].P505 == "2" && !testupdate)
                                             {
                                                 DatatoMySQL[12] = (Convert.ToSingle(DatatoMySQL[12]) * Convert.ToSingle(Fixparameters[i][j].P2000[2]) / 100).ToString("0.00");
                                                 DatatoMySQL[15] = (Convert.ToSingle(DatatoMySQL[15]) * Convert.ToSingle(Fixparameters[i][j].P2000[0]) / 100).ToString("0.00");
@@ -410,7 +410,7 @@ namespace InverterEdgeV32netcore
                 {
                     // The cast to string[] needs every element to be a string. Non-string entries
                     // make this logging line throw as well.
-                    WriteLog(LogPath, e.ToString() + "FixParameters" + String.Join(",", (string[])datatoprotocol.DatatoMySQL.ToArray(typeof(string))));
+                    WriteLog(LogPath, e.ToString() + "FixParameters" + String.Join(",", (string[])datatoprotocol.DatatoMySQL?.ToArray(typeof(string)) ?? new string[0]));
                 }
             }
             /// <summary>
@@ -426,13 +426,14 @@ namespace InverterEdgeV32netcore
                 string dir = System.AppDomain.CurrentDomain.SetupInformation.ApplicationBase + "bin";
                 //设置文件的目录
                 p.WorkingDirectory = dir;
+                p.FileName = System.IO.Path.Combine(dir, p.FileName);
 
                 // WaitForExit blocks the calling thread until the analysis program ends. Only
                 // start failures of type Win32Exception are caught and logged.
                 try
                 {
                     //启动进程
-                    Process.Start(p).WaitForExit();
+                    using (Process proc = Process.Start(p)) proc.WaitForExit();
 
                 }
                 catch (System.ComponentModel.Win32Exception ex)
