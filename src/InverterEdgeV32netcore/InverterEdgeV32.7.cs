@@ -741,11 +741,10 @@ namespace InverterEdgeV32netcore
                 List<string> DeviceDelList = new List<string>();
                 if (config.Count > aesset.Count)
                 {
-                    // This returns the entries of the longer list that are absent from the shorter
-                    // one, with spaces stripped and duplicates collapsed by Except. With equal
-                    // counts, the asset side is the one returned. Example: config {"A","B","C"}
-                    // and aesset {"A","B"} give {"C"}.
-                    DeviceDelList = config.Select(c => c.Replace(" ", "")).Except(aesset.Select(a => a.Replace(" ", ""))).ToList();
+                    // Either way this returns the asset entries absent from the configuration, the
+                    // stale rows to delete, with spaces stripped and duplicates collapsed by
+                    // Except. Example: config {"A","B","C"} and aesset {"A","D"} give {"D"}.
+                    DeviceDelList = aesset.Select(a => a.Replace(" ", "")).Except(config.Select(c => c.Replace(" ", ""))).ToList();
                 }
                 else
                 {
