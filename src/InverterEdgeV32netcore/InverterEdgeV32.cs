@@ -80,10 +80,10 @@ namespace InverterEdgeV32netcore
                 {
                     // This count covers every process with this name, the current one included, so
                     // it is above 1 whenever any other copy runs; the loop then kills every
-                    // matching process, including this one if it is reached first.
+                    // other matching process and leaves this one running.
                     if (Process.GetProcessesByName("InverterEdgeNetCore").ToList().Count > 1)
                     {
-                        if (process.ProcessName.Contains("InverterEdgeNetCore"))
+                        if (process.ProcessName.Contains("InverterEdgeNetCore") && process.Id != Environment.ProcessId)
                         {
                             try
                             {
