@@ -108,6 +108,7 @@ namespace InverterEdgeV32netcore
                     p.StartInfo.RedirectStandardError = true;   // 可以重定向错误输出
                     p.StartInfo.CreateNoWindow = true;          // 不创建窗口
                     p.Start();                                  // 启动程序
+                    p.BeginErrorReadLine();                     // 错误输出异步读走，管道不会写满
                     p.StandardInput.WriteLine(command);         //输入命令
                     // Without "exit" cmd.exe keeps waiting on its redirected input and ReadToEnd
                     // below never returns.
