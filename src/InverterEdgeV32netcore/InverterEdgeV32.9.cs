@@ -311,7 +311,7 @@ namespace InverterEdgeV32netcore
 
                         // Works out next month as two digits from the "yyyy_MM_dd" string. Month
                         // 03 gives "yyyy_04". Month 12 gives 13, which goes to the else branch and
-                        // becomes the first five characters (year and underscore) plus "01".
+                        // becomes next year plus "_01".
                         datenowforSheetnext = Convert.ToInt32(datenowforSheet.Substring(5, 2)) + 1;
                         string datenowforSheetnext2 = "0";
                         if (datenowforSheetnext <= 12)
@@ -320,7 +320,7 @@ namespace InverterEdgeV32netcore
                         }
                         else
                         {
-                            datenowforSheetnext2 = datenowforSheet.Substring(0, 5) + "01";
+                            datenowforSheetnext2 = (ds2.Year + 1).ToString() + "_01";
                         }
 
                         // Only next month's real-data table is checked. When it is missing, all

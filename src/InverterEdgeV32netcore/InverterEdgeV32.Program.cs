@@ -642,7 +642,7 @@ namespace InverterEdgeV32netcore
                 {
                     string bb = MySQL.GetDateForSendDatarecord(SQLname, "datarecord");
 
-                    if (bb.Length >= 9)
+                    if (bb.Length >= 10)
                     {
                         // Characters 8-9 of bb are taken as its day of month, the same place aa
                         // takes them from.
@@ -830,11 +830,10 @@ namespace InverterEdgeV32netcore
             public static ThreadParameterStruct[][] ReorganizeData(ThreadParameterStruct[][] dataToThread, int newGroupSize)
             {
                 int total = dataToThread.Length;
-                // The group count assumes every row has the length of row 0, and an empty outer
-                // array throws here. A row longer than row 0 can push the slot index past
-                // newGroupSize and throw. Example: 3 rows of 4 items with newGroupSize 5 give
+                // The group count covers the items of every row, so no slot index passes
+                // newGroupSize. Example: 3 rows of 4 items with newGroupSize 5 give
                 // ceil(12 / 5) = 3 groups, and item 7 goes to group 1, slot 2.
-                int numGroups = (int)Math.Ceiling((double)(total * dataToThread[0].Length) / newGroupSize);
+                int numGroups = (int)Math.Ceiling((double)dataToThread.Sum(row => row.Length) / newGroupSize);
 
                 ThreadParameterStruct[][] threadParametersArray = new ThreadParameterStruct[numGroups][];
                 int currentIndex = 0;

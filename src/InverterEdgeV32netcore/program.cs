@@ -181,7 +181,7 @@ namespace InverterEdgeV32netcore
                         break;
 
                     case "1003":
-                        mocollection = "旋转变压器 4 速度";
+                        mocollection = "旋转变压器 3 速度";
                         break;
 
                     case "1004":
