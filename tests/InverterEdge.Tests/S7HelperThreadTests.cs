@@ -187,6 +187,7 @@ namespace InverterEdge.Tests
             P.CreatNewAllTableOneYear();
             TestDb.Exec($"DROP TABLE `{T("realdata", 1)}`");
             TestDb.Exec($"DROP TABLE `{T("userdefined", 1)}`");
+            TestDb.Exec($"CREATE TABLE IF NOT EXISTS `realdata{DateTime.Now.Year}_01` LIKE realdata");
             new P.ThreadStruct().AuxThread2(null, null);
             Assert.Contains(T("userdefined", 1), Tables());
 
@@ -223,6 +224,21 @@ namespace InverterEdge.Tests
             var rows = TestDb.Query($"SELECT `c5`,`c12` FROM `inverterfaultrecord{M}` WHERE `设备名称`='S7B-R' ORDER BY id").Rows;
             Assert.Equal(1024, rows.Count);
             Assert.Equal(new[] { V(0, 5).ToString("0.0000"), V(7, 5).ToString("0.0000") }, rows[5].ItemArray);
+        }
+
+        [Fact]
+        public void StartExe_RunsTheAnalysisProgramInBin()
+        {
+            string bin = Path.Combine(AppContext.BaseDirectory, "bin"), exe = Path.Combine(bin, "AnalyzingMyDrive_V3.0.exe");
+            Directory.CreateDirectory(bin);
+            File.WriteAllText(exe, "#!/bin/sh\necho ran > ran.txt\n");
+            File.SetUnixFileMode(exe, UnixFileMode.UserRead | UnixFileMode.UserWrite | UnixFileMode.UserExecute);
+            try
+            {
+                P.startEXE();
+                Assert.True(File.Exists(Path.Combine(bin, "ran.txt")));
+            }
+            finally { Directory.Delete(bin, true); }
         }
     }
 }

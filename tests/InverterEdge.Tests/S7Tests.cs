@@ -1,6 +1,7 @@
 using System.Data;
 using System.Reflection;
 using InverterEdgeV32netcore;
+using MQTTnet;
 using Sharp7;
 using Xunit;
 using P = InverterEdgeV32netcore.InverterEdgeV32.Program;
@@ -224,6 +225,80 @@ namespace InverterEdge.Tests
             r = MethodLibrary.ReadInverterParameterwithIndexbyS7(c, new[] { Par("99", "u16"), Par("10", "i16") });
             Assert.False(r.success);
             Assert.All(r.Readresult, x => Assert.Null(x));
+        }
+
+        static void WriteU32(int obj, string par, params string[] values) => MethodLibrary.WriteInverterParameterwithIndexbyS7(S7Fixture.Client(S7Fixture.Host),
+            values.Select((v, i) => new MethodLibrary.ParameterStruct { InverterNo = obj, ParameterNo = par, ParameterIndex = i, ParameterDataType = "u32", ParameterValue = v }).ToArray());
+
+        [Fact]
+        public void BlmFaultValueWithTopBitSetIsRecorded()
+        {
+            WriteU32(4, "947", "7802", "0", "0", "0", "0", "0", "0", "0");
+            WriteU32(4, "949", "2147483649", "0", "0", "0", "0", "0", "0", "0");
+            try
+            {
+                S7Fixture.Write(4, "2131", 0, "7802");
+                Row($"SELECT * FROM `realdata_blm{TestDb.Month}` WHERE `设备名称`=@p0 AND c6='F7802-1{new string('0', 30)}1/2147483649/80000001'");
+            }
+            finally { S7Fixture.Write(4, "2131", 0, "0"); }
+        }
+
+        [Fact]
+        public void ReadingsAfterAnAlmEntryKeepTheirOwnMqttTopic()
+        {
+            TestDb.Reset("protocoloptions");
+            TestDb.Exec("INSERT INTO protocoloptions (protocol,isactive,cycle,parameter1) VALUES ('HTTP','0','0s',''),('MQTT','1','0s','127.0.0.1:1883')");
+            var factory = new MqttClientFactory();
+            using var sub = factory.CreateMqttClient();
+            var got = new TaskCompletionSource<bool>();
+            sub.ApplicationMessageReceivedAsync += e =>
+            {
+                if (e.ApplicationMessage.ConvertPayloadToString().Contains("MM-A")) got.TrySetResult(true);
+                return Task.CompletedTask;
+            };
+            try
+            {
+                sub.ConnectAsync(new MqttClientOptionsBuilder().WithTcpServer("127.0.0.1", 1883).Build()).Wait();
+                sub.SubscribeAsync(factory.CreateSubscribeOptionsBuilder().WithTopicFilter("realdata" + TestDb.Month).Build()).Wait();
+                Assert.True(got.Task.Wait(30000));
+            }
+            finally
+            {
+                TestDb.Exec("DELETE FROM protocoloptions");
+                for (var end = DateTime.Now.AddSeconds(30); EventPublish.MQTTstart && DateTime.Now < end; ) Thread.Sleep(20);
+            }
+        }
+
+        [Fact]
+        public void FixParametersOfAnOfflineEntryOnlyLogs()
+        {
+            P.FixParameters(new[] { new[] { new InverterEdgeV32.ThreadParameterStruct() } });
+        }
+
+        [Fact]
+        public void FaultTimeOfAFaultLongAgo()
+        {
+            // the drive's counter is day 8000, 50000000 ms; the fault came and went 1000 days before
+            var t = P.FaultTime(S7Fixture.Client(S7Fixture.Host), "S120", "7000", "7000", "50000000", "50000000");
+            Assert.Equal(DateTime.Now.AddDays(-1000), DateTime.Parse(t[0]), TimeSpan.FromSeconds(2));
+            Assert.Equal("0.00", t[2]);
+        }
+
+        [Fact]
+        public void StaleAssetRowIsDeletedWhenConfigurationHasMoreNames()
+        {
+            TestDb.Exec("DELETE FROM assetrecord WHERE `变频器名称`='LM-A'");
+            TestDb.Exec("UPDATE assetrecord SET `变频器名称`='OLD-MM' WHERE `变频器名称`='MM-A'");
+            S7Fixture.Paused(() => P.AessettoMySQL(P.DataToThread));
+            Assert.Empty(TestDb.Query("SELECT id FROM assetrecord WHERE `变频器名称`='OLD-MM'").Rows);
+            Row("SELECT * FROM assetrecord WHERE `设备名称`=@p0 AND `变频器名称`='MM-A'");
+        }
+
+        [Fact]
+        public void ReorganizeDataDealsOutRowsLongerThanTheFirst()
+        {
+            var groups = P.ReorganizeData(new[] { new InverterEdgeV32.ThreadParameterStruct[1], new InverterEdgeV32.ThreadParameterStruct[3] }, 2);
+            Assert.Equal(new[] { 2, 2 }, groups.Select(g => g.Length));
         }
     }
 }
