@@ -61,22 +61,28 @@ namespace InverterEdgeV32netcore
             public static void GetBack(DataToProtocol msg)
             {
                 WriteToMySQL(msg);
-                // MQTTstart is set while a send is running; readings that come in meanwhile are
-                // stored in MySQL only and are not forwarded.
-                if (!MQTTstart)
+                // Readers call this from their own threads, so the flags are tested and set under
+                // one lock: at most one send and one drain run at a time.
+                lock (offlinedata.SyncRoot)
                 {
-                    MethodAsync(msg);//开启写入线程
-                    MethodOffline(msg);
-                }
-                // The offline queue is drained only after a post has marked the server online and
-                // no drain is running; OfflineExist stops a second drain from starting.
-                if (!OfflineExist && offlinedata.Count != 0 && Online)
-                {
+                    // MQTTstart is set while a send is running; readings that come in meanwhile are
+                    // stored in MySQL only and are not forwarded.
+                    if (!MQTTstart)
+                    {
+                        MethodAsync(msg);//开启写入线程
+                        if (!OfflineExist)
+                            MethodOffline(msg);
+                    }
+                    // The offline queue is also drained after a post has marked the server online and
+                    // no drain is running; OfflineExist stops a second drain from starting.
+                    if (!OfflineExist && offlinedata.Count != 0 && Online)
+                    {
           
-                    MySQL.WriteLogMySQL(MySQL.Logpath, "进入离线线程");
-                    MethodOffline(msg);
+                        MySQL.WriteLogMySQL(MySQL.Logpath, "进入离线线程");
+                        MethodOffline(msg);
 
                     
+                    }
                 }
             }
 
@@ -284,7 +290,8 @@ namespace InverterEdgeV32netcore
         public static bool MQTTstart = false;
         public static bool OfflineExist = false;
 
-        public static ArrayList offlinedata = new ArrayList();
+        // Posts add to the queue from the send tasks while a drain removes from it.
+        public static ArrayList offlinedata = ArrayList.Synchronized(new ArrayList());
         public static bool Online = false;
         public static bool test = false;
 
@@ -547,10 +554,10 @@ namespace InverterEdgeV32netcore
                         int i = 0;
                         for (int k = 0; k < deletepost.Count; k++)
                         {
-                            // SLM rows are offset by all four counters, so this relies on SLM rows
-                            // coming after the KPI, MOMO, ALM rows and the SLM rows counted in
-                            // mulu4.
-                            parameter.RemoveAt(Convert.ToInt16(deletepost[k]) - mulu1 - mulu2 - mulu3 - mulu4 - i);
+                            // Same offset rule: SLM rows are expected after all KPI, MOMO and ALM
+                            // rows, so those three counts turn the row index into a position in
+                            // parameter.
+                            parameter.RemoveAt(Convert.ToInt16(deletepost[k]) - mulu1 - mulu2 - mulu3 - i);
                             i++;
                         }
                     }

@@ -32,7 +32,7 @@ namespace InverterEdge.Tests
             readonly HttpListener listener = new HttpListener();
             public readonly BlockingCollection<string> Bodies = new BlockingCollection<string>();
 
-            public Server(string url)
+            public Server(string url, int delay = 0)
             {
                 listener.Prefixes.Add(url);
                 listener.Start();
@@ -44,6 +44,7 @@ namespace InverterEdge.Tests
                         {
                             var c = await listener.GetContextAsync();
                             Bodies.Add(new StreamReader(c.Request.InputStream).ReadToEnd());
+                            await Task.Delay(delay);
                             c.Response.Close();
                         }
                     }
@@ -159,6 +160,35 @@ namespace InverterEdge.Tests
             Assert.Contains(bodies, b => b != null && b.EndsWith(Expected.Replace("{0}", "FwdBack")));
             Idle();
             Assert.Empty(EventPublish.offlinedata);
+        }
+
+        [Fact]
+        public void ReadingDuringDrainPostsEachQueuedItemOnce()
+        {
+            string url = Setup("1", "0", "0s");
+            for (int q = 0; q < 4; q++)
+                EventPublish.offlinedata.Add(new Dictionary<string, string> { { "timestamp", "t" }, { "plc", "Q" + q } });
+            using var server = new Server(url, 300);
+            Publish("FwdA");
+            while (EventPublish.MQTTstart) Thread.Sleep(10);
+            Assert.True(EventPublish.OfflineExist);
+            Publish("FwdB");
+            Idle();
+            for (int q = 0; q < 4; q++)
+                Assert.Single(server.Bodies, b => b.EndsWith("&plc=Q" + q));
+            Assert.Empty(EventPublish.offlinedata);
+        }
+
+        [Fact]
+        public void SlmRowPostsEnabledSlmVariables()
+        {
+            using var server = new Server(Setup("1", "0", "0s"));
+            string table = "realdata_slm" + TestDb.Month;
+            MySQL.CreatNewTable(TestDb.Name, table, "realdata_slm");
+            TestDb.Exec("INSERT INTO protocolpost (recordname,variablename,devicetype,isactive) VALUES ('status','r0002','SLM','1'),('dc','r0070','SLM','0')");
+            var row = new ArrayList { "FwdSlm", "INV1", DateTime.Now.ToString("yyyy/MM/dd"), DateTime.Now.ToString("HH:mm:ss"), "0", "600" };
+            EventPublish.DataToProtocols(new EventPublish.DataToProtocolStruct { SQLname = TestDb.Name, SQLTableName = table, DatatoMySQL = row, DeviceName = "FwdSlm", InverterName = "INV1" });
+            Assert.EndsWith("&plc={\"data\":[{\"eqpId\":\"EQP7\",\"FwdSlm_INV1r0002\":\"0\"}]}", server.Next());
         }
     }
 }
