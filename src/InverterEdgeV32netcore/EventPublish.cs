@@ -636,7 +636,7 @@ namespace InverterEdgeV32netcore
             }
             catch (Exception ex)
             {
-                MySQL.WriteLogMySQL(MySQL.Logpath, "发送有误," + string.Join(",", (string[])deletepost.ToArray(typeof(string))) + ex.ToString() + "," + data.SQLTabelname + "，变量内容，" + string.Join(",", (string[])nesservice.ToArray(typeof(string))) + ex.ToString());
+                MySQL.WriteLogMySQL(MySQL.Logpath, "发送有误," + string.Join(",", deletepost.ToArray()) + ex.ToString() + "," + data.SQLTabelname + "，变量内容，" + string.Join(",", (string[])nesservice.ToArray(typeof(string))) + ex.ToString());
                 // On any failure the form fields built so far are queued for resend. If the
                 // failure came before dic was filled, an empty dictionary is queued.
                 offlinedata.Add(dic);
@@ -733,7 +733,11 @@ namespace InverterEdgeV32netcore
                 ServicePointManager.DefaultConnectionLimit = 200;
                 try
                 {
-                    HttpWebResponse resp = (HttpWebResponse)req.GetResponse();
+                    using (HttpWebResponse resp = (HttpWebResponse)req.GetResponse())
+                    using (StreamReader reader = new StreamReader(resp.GetResponseStream(), Encoding.UTF8))
+                    {
+                        result = reader.ReadToEnd();
+                    }
                     // Any answer from the server counts as online, whatever its status code, and
                     // this lets GetBack start draining the queue.
                     Online = true;
