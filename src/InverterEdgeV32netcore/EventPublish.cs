@@ -738,8 +738,8 @@ namespace InverterEdgeV32netcore
                     {
                         result = reader.ReadToEnd();
                     }
-                    // Any answer from the server counts as online, whatever its status code, and
-                    // this lets GetBack start draining the queue.
+                    // A success answer marks the server online (an error status throws and counts
+                    // as offline below), and this lets GetBack start draining the queue.
                     Online = true;
                 }
                 catch (WebException E)
