@@ -219,7 +219,7 @@ namespace InverterEdgeV32netcore
                 FileInfo file = new FileInfo(filePath);
                 if (file.Exists)
                 {
-                    FileStream stream = file.OpenRead(); //读取文件
+                    using FileStream stream = file.OpenRead(); //读取文件
                     switch (file.Extension)
                     {
                         case ".xls":
@@ -403,6 +403,7 @@ namespace InverterEdgeV32netcore
             catch (Exception e)
             {
                 WriteLog(MethodLibLogpath, "读参数错误" + e.ToString() + "," + ClientName.client?.ToString());
+                ReaddataResult.Readresult = new string[Paramters.Count()];
                 return ReaddataResult;
             }
 
@@ -616,7 +617,7 @@ namespace InverterEdgeV32netcore
                 {
                     if (Paramters[j].ParameterDataType == "u16") //写参数的时候，将16+16位写为0
                     {
-                        BitConvert = System.BitConverter.GetBytes(Convert.ToInt16(Paramters[j].ParameterValue));
+                        BitConvert = System.BitConverter.GetBytes(Convert.ToUInt16(Paramters[j].ParameterValue));
 
                         DB35201[j][0] = BitConvert[0];
                         DB35201[j][1] = BitConvert[1];
@@ -666,8 +667,9 @@ namespace InverterEdgeV32netcore
 
                 }
                 int s7Result = ClientName.s7multivar.Write();
-                string status = ClientName.client.ErrorText(ClientName.s7multivar.Results[0]);
-                if (status == "OK" && ClientName.s7multivar.Results[0] == 0)
+                int errorcode = ClientName.s7multivar.Results.FirstOrDefault(r => r != 0);
+                string status = ClientName.client.ErrorText(errorcode);
+                if (status == "OK" && errorcode == 0)
                 {
                     result = 0;
                     ReaddataResult.success = true;
@@ -676,7 +678,7 @@ namespace InverterEdgeV32netcore
                 }
                 else
                 {
-                    log = "写入参数错误，status=" + status + ",错误代码，" + ClientName.s7multivar.Results[0].ToString() + "，参数号第一个" + Paramters[0].ParameterNo;
+                    log = "写入参数错误，status=" + status + ",错误代码，" + errorcode.ToString() + "，参数号第一个" + Paramters[0].ParameterNo;
                     result = 1;
                     ReaddataResult.success = false;
                     ReaddataResult.log = log;
@@ -1264,6 +1266,7 @@ namespace InverterEdgeV32netcore
             {
                 WriteLog(MethodLibLogpath, "trace设置错误：" + ex.ToString());
             }
+            TraceS7client.client.Disconnect();
 
 
         }
@@ -1512,6 +1515,7 @@ namespace InverterEdgeV32netcore
             {
                 WriteLog(MethodLibLogpath, "采样时间设置错误，最大采样时间=" + maxvalue.ToString() + "设置的时间是：" + Traceparamters.RecordTime);
             }
+            TraceS7client.client.Disconnect();
         }
 
         /// <summary>
@@ -1543,6 +1547,7 @@ namespace InverterEdgeV32netcore
                 }
             }
 
+            mysqlProcess = Process.GetProcessesByName("mysqld");
             if (result && mysqlProcess.Length > 0)
             {
                 long finalProcessMemorySize = mysqlProcess[0].PrivateMemorySize64;
@@ -1579,13 +1584,14 @@ namespace InverterEdgeV32netcore
                 string tempExt2 = process.StandardError.ReadToEnd();
                 WriteLog(MethodLibLogpath, tempExt2);
                 process.WaitForExit();
+                int exitCode = process.ExitCode;
                 process.Close();
 
                 if (command == "ipconfig")
                 {
                     Console.WriteLine(tempExt1);
                 }
-                if (process.ExitCode == 0)
+                if (exitCode == 0)
                 {
                     WriteLog(MethodLibLogpath, "执行数据库成功！" + command);
                     return true;
