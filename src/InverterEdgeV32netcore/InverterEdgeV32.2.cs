@@ -339,7 +339,7 @@ namespace InverterEdgeV32netcore  //InverterEdge V3.0
                                     output[i1][i].VectorType = "BLM_MV";
                                     valid_temp.Add(i);
                                 }
-                                if (temResults[0].Readresult[i] == "12" || temResults[0].Readresult[i] == "11" || temResults[0].Readresult[i] == "13")
+                                if (temResults[0].Readresult[i] == "12" || temResults[0].Readresult[i] == "11")
                                 {
                                     parameterInititial[i] = new ParameterStruct[S120MMParamters.Length / 3];
                                     for (int j = 0; j < (S120MMParamters.Length / 3); j++)
@@ -381,10 +381,8 @@ namespace InverterEdgeV32netcore  //InverterEdge V3.0
 
                                     valid_temp.Add(i);
                                 }
-                                // Code 13 also matches the previous branch, so a 13 slot passes
-                                // through both. The parameter set and VectorType assigned here are
-                                // the ones that remain, num_mulitiM is advanced twice, and the
-                                // slot is added to valid_temp twice.
+                                // Code 13 is handled here only, so it takes one name column and
+                                // one valid_temp entry.
                                 if (temResults[0].Readresult[i] == "13" || temResults[0].Readresult[i] == "14" || temResults[0].Readresult[i] == "18")
                                 {
                                     parameterInititial[i] = new ParameterStruct[S120MMParamters.Length / 3];
@@ -444,8 +442,7 @@ namespace InverterEdgeV32netcore  //InverterEdge V3.0
                                 // counted here so they can be subtracted from the slot position at
                                 // the terminator. Codes 1, 10, 11, 99, 0 give i = 4 and
                                 // invalid_temp = 1, so three modules are kept. If no slot reads 0
-                                // within the 14, invalid[i1] stays 0 and this controller later
-                                // gets an empty module list.
+                                // within the 14, the count is taken after the loop.
                                 if (temResults[0].Readresult[i] != "1" && temResults[0].Readresult[i] != "2" && temResults[0].Readresult[i] != "10"
                                     && temResults[0].Readresult[i] != "20" && temResults[0].Readresult[i] != "30" && temResults[0].Readresult[i] != "12" &&
                                     temResults[0].Readresult[i] != "11" && temResults[0].Readresult[i] != "0" && temResults[0].Readresult[i] != "13" &&
@@ -468,6 +465,12 @@ namespace InverterEdgeV32netcore  //InverterEdge V3.0
                                           // name.
                                           output[i1][i].HostIP = Inverter.VectorInfo[i1, 2].ToString();
                                           output[i1][i].DeviceName = dt1.Rows[i1][0].ToString().Trim();
+                            }
+                            // With all 14 slots in use no slot reads the 0 terminator, so the
+                            // recognised slots are counted here.
+                            if (!temResults[0].Readresult.Contains("0"))
+                            {
+                                invalid[i1] = num - invalid_temp;
                             }
                             // The list of recognised slot positions is stored on entry 0 only. The
                             // compaction step reads it from there to pick the entries to keep.
@@ -579,9 +582,16 @@ namespace InverterEdgeV32netcore  //InverterEdge V3.0
                         catch (Exception ex)
                         {
                             // An exception here ends detection for all remaining controllers. The
-                            // trace and serial-number steps then work with whatever temp1 already
-                            // holds.
+                            // rows it left unfilled become empty, so the later steps and the
+                            // callers pass over those controllers.
                             WriteLog(LogPath, ex.ToString()+ex.StackTrace + "初始化");
+                            for (int q = 0; q < temp1.Length; q++)
+                            {
+                                if (temp1[q] == null)
+                                {
+                                    temp1[q] = new ThreadParameterStruct[0];
+                                }
+                            }
                         }
 
 
@@ -1035,12 +1045,15 @@ namespace InverterEdgeV32netcore  //InverterEdge V3.0
                 }
                 else
                 {
+                    temp1 = new ThreadParameterStruct[1][] { new ThreadParameterStruct[1] };
                     temp1[0][0].NoAxis = true;
                                         
                     WriteLog(MySQL.Logpath, "非simoition没有对象");
                 }
                 if (CUnumber == 0)
                 {
+                    // No controller is left, so one entry carries NoAxis for the callers.
+                    temp1 = new ThreadParameterStruct[1][] { new ThreadParameterStruct[1] };
                     temp1[0][0].NoAxis = true;
                 }
                 return temp1;
