@@ -490,8 +490,9 @@ namespace InverterEdgeV32netcore
                                             string[] FaultTimeforMySQL = FaultTime(Fault[j][0].Client, Fault[j][0].VectorType,
                                             ReadFaultParameter[7][l].ParameterValue, ReadFaultParameter[8][l].ParameterValue,
                                             ReadFaultParameter[3][l].ParameterValue, ReadFaultParameter[4][l].ParameterValue);
-                                            // The record is written and the list is cleared only
-                                            // when the second converted time is not "0".
+                                            // The record is written only when the second
+                                            // converted time is not "0"; the list is cleared
+                                            // either way.
                                             if (FaultTimeforMySQL[1] != "0")
                                             {
                                                 FaultDatetoMySQL.Add(FaultTimeforMySQL[0]);
@@ -508,9 +509,8 @@ namespace InverterEdgeV32netcore
 
                                                 //写入SQL
                                                 EventPublish.DataToProtocols(DatatoProtocol2);
-
-                                                FaultDatetoMySQL.Clear();
                                             }
+                                            FaultDatetoMySQL.Clear();
                                         }
                                     }
                                 }
@@ -569,7 +569,9 @@ namespace InverterEdgeV32netcore
                                     // alarm code.
                                     for (int j1 = 0; j1 < 8; j1++)
                                     {
-                                        if (ReadAlarmParameter[1][j1].ParameterValue != "0")
+                                        // The read result is counted, because row 1 is replaced
+                                        // below while this loop still runs.
+                                        if (InverterFaultInf[1].Readresult[j1] != "0")
                                         {
                                             AlarmCount++;
                                         }
