@@ -130,8 +130,8 @@ namespace InverterEdgeV32netcore
                             MySQL.TruncateTable(SQLname, SQLAsset);
                             boolValue = true;
                             WriteLog(LogPath, "配置发生变化");
-                            // On Linux the process launches its own dll again and then kills
-                            // itself. On other platforms it only kills processes and relies on
+                            // On Linux the process launches its program file from the working
+                            // directory again and then kills itself. On other platforms it only kills processes and relies on
                             // something outside to start it again.
                             if (RuntimeInformation.IsOSPlatform(OSPlatform.Linux))
                             {
