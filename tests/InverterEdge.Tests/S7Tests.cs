@@ -213,6 +213,52 @@ namespace InverterEdge.Tests
             }
         }
 
+        /// <summary>Intialization over a configuration ("type address" per row) and asset table of its own, the pollers held
+        /// and the statics the running program uses put back.</summary>
+        static InverterEdgeV32.ThreadParameterStruct[][] Discover(params string[] rows)
+        {
+            InverterEdgeV32.ThreadParameterStruct[][] found = null;
+            TestDb.Exec("DROP TABLE IF EXISTS s7a_config, s7a_asset; CREATE TABLE s7a_config LIKE inverterconfig; CREATE TABLE s7a_asset LIKE assetrecord");
+            foreach (var r in rows.Select(r => r.Split(' ')))
+                TestDb.Exec("INSERT INTO s7a_config (device,type,address,cu,drive1,drive2,drive3,drive4,drive5,drive6,drive7,remark,UpdateFlag,traceon,collect) " +
+                    "VALUES ('S7A-T',@p0,@p1,'CU-T','LM-T','MM-2','MM-3','MM-4','MM-5','MM-6','MM-7','','0','false','true')", r[0], r[1]);
+            var saved = (P.SQLInverterConfig, P.SQLAsset, P.CUnumber, P.dataon, P.Auxnumber, P.Auxnumber2);
+            try
+            {
+                S7Fixture.Paused(() =>
+                {
+                    (P.SQLInverterConfig, P.SQLAsset) = ("s7a_config", "s7a_asset");
+                    try { found = P.Intialization(); }
+                    finally { (P.SQLInverterConfig, P.SQLAsset, P.CUnumber, P.dataon, P.Auxnumber, P.Auxnumber2) = saved; }
+                });
+            }
+            finally { TestDb.Exec("DROP TABLE s7a_config, s7a_asset"); }
+            return found;
+        }
+
+        [Fact]
+        public void DiscoveryKeepsEachModuleOfAFullControllerOnce()
+        {
+            // 14 slots in use (no 0 terminator), a GM150 motor module (code 13) among them, terminal modules (200) skipped
+            File.WriteAllLines(Path.Combine(S7Fixture.Dir, "127.0.0.77.txt"), new[] { "1 107 0 1 10 11 13 11 200 200 200 200 200 200 200 200 11",
+                "1 101 0 1 2 3 4 5 6 7 8 9 10 11 12 13 14" });
+            var d = Assert.Single(Discover("S120 127.0.0.77"));
+            Assert.Equal(new[] { "S120CU", "ALM", "S120MM", "GM150MM", "S120MM", "S120MM" }, d.Select(x => x.VectorType));
+            Assert.Equal(new[] { "CU-T", "LM-T", "MM-2", "MM-3", "MM-4", "MM-5" }, d.Select(x => x.VectorName));
+            Assert.Equal(new[] { 1, 2, 3, 4, 5, 14 }, d.Select(x => x.parameters[0].InverterNo));
+        }
+
+        [Fact]
+        public void DiscoveryReturnsWithoutReachableDriveOrWhenDetectionFails()
+        {
+            // no S7 row, only an offline drive: one entry marked NoAxis
+            Assert.True(Assert.Single(Assert.Single(Discover("Simotion 127.0.0.1"))).NoAxis);
+            Assert.True(Assert.Single(Assert.Single(Discover("S120 127.0.0.79"))).NoAxis);
+            // a line module listed before the control unit ends detection: the controller is left without modules
+            File.WriteAllLines(Path.Combine(S7Fixture.Dir, "127.0.0.78.txt"), new[] { "1 107 0 10 1 11 0", "1 101 0 2 1 3 0" });
+            Assert.Empty(Assert.Single(Discover("S120 127.0.0.78")));
+        }
+
         [Fact]
         public void S7ReadDecodesEachDataTypeAndFailsOnMissingItem()
         {
