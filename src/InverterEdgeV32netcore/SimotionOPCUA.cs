@@ -265,6 +265,7 @@ namespace InverterEdgeV32netcore
                                 myClasss[i] = new InverterEdgeV32.Program.MyClass();
                                 myClasss[i].OnMyValueChanged += new InverterEdgeV32.Program.MyClass.MyValueChanged(Program.r2Changed);
                             }
+                            System.Diagnostics.Stopwatch watch2 = System.Diagnostics.Stopwatch.StartNew();
                             enventOPC.Set();
                             while (true)
                             {
@@ -273,10 +274,8 @@ namespace InverterEdgeV32netcore
                                     enventOPC.WaitOne();
                                     if (p.opcUaClient.Connected)
                                     {
-                                        System.Diagnostics.Stopwatch watch1, watch2;
-                                        watch2 = new System.Diagnostics.Stopwatch();
+                                        System.Diagnostics.Stopwatch watch1;
                                         watch1 = new System.Diagnostics.Stopwatch();
-                                        watch2.Start();
                                         watch1.Start();
 
                                         List<DataValue> myV2DataValueList = new List<DataValue>();//从OPC Nodes收到的list
@@ -376,7 +375,7 @@ namespace InverterEdgeV32netcore
                                                 }
                                                 else
                                                 {
-                                                    ReadTraceData(p.opcUaClient, p.UAaddress, p.CUName, p.DeviceName, p.VectorName[trace], p.ObjectType[trace]);
+                                                    ReadTraceData(p.opcUaClient, p.UAaddress, p.CUName, p.DeviceName, p.VectorName[p.ObjectType.Take(trace).Count(t => t == "S120MM")], p.ObjectType[trace]);//trace是对象序号，之前的电机数才是变频器序号
                                                 }
                                                 Trace1ActiveOPC(p.opcUaClient, p.UAaddress, p.CUName, trace);
                                                 Trace1Active = false;
@@ -514,6 +513,7 @@ namespace InverterEdgeV32netcore
                                         MethodLibrary.Delayms(connectNo);
                                         p.opcUaClient.Disconnect();
                                         p.opcUaClient = new OpcUaClient();
+                                        DataToThread[Array.FindIndex(DataToThread, d => d.DeviceName == p.DeviceName)].opcUaClient = p.opcUaClient;//辅助线程也用新的client
                                         try
                                         {
                                             p.opcUaClient.ConnectServer(p.OPCAddress).Wait();
@@ -530,6 +530,7 @@ namespace InverterEdgeV32netcore
                                     MethodLibrary.WriteLog(LogPath, "新增日志badconnect" + e);
                                     p.opcUaClient.Disconnect();
                                     p.opcUaClient = new OpcUaClient();
+                                    DataToThread[Array.FindIndex(DataToThread, d => d.DeviceName == p.DeviceName)].opcUaClient = p.opcUaClient;//辅助线程也用新的client
                                     try
                                     {
                                         p.opcUaClient.ConnectServer(p.OPCAddress).Wait();
@@ -819,7 +820,7 @@ namespace InverterEdgeV32netcore
                                         {//要写入的变频器的序号。
                                             if (Simotion[i].VectorName[j] == OPCdt.Rows[i][12].ToString())
                                             {
-                                                Simotion[i].tracenumber = j;
+                                                Simotion[i].tracenumber = j + Simotion[i].ObjectType.Count(t => t != "S120MM");//对象序号，整流单元在电机之前
                                             }
                                         }
                                     }
@@ -868,7 +869,7 @@ namespace InverterEdgeV32netcore
                     Simotion = new SimotionThreadStruct[1];
                 }
                 //寄存
-                Simotion = new List<SimotionThreadStruct>(Simotion).Where(item => item.opcUaClient.Connected == true).ToArray();
+                Simotion = new List<SimotionThreadStruct>(Simotion).Where(item => item.opcUaClient != null && item.opcUaClient.Connected == true).ToArray();
 
                 return Simotion;
             }
@@ -1385,7 +1386,6 @@ namespace InverterEdgeV32netcore
                             datatype.Clear();
                             ParameterNameList.Clear();
                         }
-                        else
                         {
                             for (int j = 0; j < AuxEvent[i].VectorName.Count(); j++)
                             {
@@ -1770,12 +1770,12 @@ namespace InverterEdgeV32netcore
                         TimeData[j] = myV2DataValueList2[j].ToString();
                     }
                     //故障发生时间
-                    UInt32 timesum;
-                    UInt32 days;
-                    UInt32 hours;
-                    UInt32 minutes;
-                    UInt32 seconds;
-                    timesum = (Convert.ToUInt32(TimeData[1]) - Convert.ToUInt32(cometimeday)) * 1000 * 60 * 60 * 24 + Convert.ToUInt32(TimeData[0]) - Convert.ToUInt32(comtimems);
+                    Int64 timesum;
+                    Int64 days;
+                    Int64 hours;
+                    Int64 minutes;
+                    Int64 seconds;
+                    timesum = (Convert.ToInt64(TimeData[1]) - Convert.ToInt64(cometimeday)) * 1000 * 60 * 60 * 24 + Convert.ToInt64(TimeData[0]) - Convert.ToInt64(comtimems);
                     days = timesum / 1000 / 60 / 60 / 24;
                     hours = (timesum % (1000 * 60 * 60 * 24)) / 1000 / 60 / 60;
                     minutes = (timesum % (1000 * 60 * 60 * 24)) % (1000 * 60 * 60) / 1000 / 60;
@@ -1790,7 +1790,7 @@ namespace InverterEdgeV32netcore
 
                     GetMMData[0] = date.ToString();
                     //故障消除时间
-                    timesum = (Convert.ToUInt32(TimeData[1]) - Convert.ToUInt32(gotimeday)) * 1000 * 60 * 60 * 24 + Convert.ToUInt32(TimeData[0]) - Convert.ToUInt32(gotimems);
+                    timesum = (Convert.ToInt64(TimeData[1]) - Convert.ToInt64(gotimeday)) * 1000 * 60 * 60 * 24 + Convert.ToInt64(TimeData[0]) - Convert.ToInt64(gotimems);
                     days = timesum / 1000 / 60 / 60 / 24;
                     hours = (timesum % (1000 * 60 * 60 * 24)) / 1000 / 60 / 60;
                     minutes = (timesum % (1000 * 60 * 60 * 24)) % (1000 * 60 * 60) / 1000 / 60;
@@ -1804,7 +1804,7 @@ namespace InverterEdgeV32netcore
                     date = date.AddSeconds(-seconds);    //减去秒数
                     GetMMData[1] = date.ToString();
 
-                    timesum = (Convert.ToUInt32(gotimeday) - Convert.ToUInt32(cometimeday)) * 1000 * 60 * 60 * 24 + Convert.ToUInt32(gotimems) - Convert.ToUInt32(comtimems);
+                    timesum = (Convert.ToInt64(gotimeday) - Convert.ToInt64(cometimeday)) * 1000 * 60 * 60 * 24 + Convert.ToInt64(gotimems) - Convert.ToInt64(comtimems);
                     GetMMData[2] = (Convert.ToDouble(timesum) / 60 / 1000).ToString("0.##");
                 }
                 catch (Exception e)

@@ -62,9 +62,9 @@ namespace InverterEdge.Tests
             if (nodes != null) File.WriteAllLines(Path.Combine(Dir, host + ".txt"), nodes.Select(kv => kv.Key + " " + kv.Value));
         }
 
-        static bool Start(string host, string dev = Dev, string lm = null)
+        static bool Start(string host, string dev = Dev, string lm = null, string trace = null)
         {
-            TestDb.Exec("INSERT INTO inverterconfig (device,type,address,cu,drive1,drive2) VALUES (@p0,'Simotion',@p1,'CU',@p2,'Axis1')", dev, host + ":diag", lm);
+            TestDb.Exec("INSERT INTO inverterconfig (device,type,address,cu,drive1,drive2,trace1) VALUES (@p0,'Simotion',@p1,'CU',@p2,'Axis1',@p3)", dev, host + ":diag", lm, trace);
             var status = new CheckLisence.Licesences { LicesenceOK = true, PermanentLicesence = true };
             InverterEdgeV32.Program.LicenseStatus = status;
             bool have = SimotionOPCUA.Prgram.OPCUAThreadMain(status);
@@ -127,28 +127,62 @@ namespace InverterEdge.Tests
             { Tag = new SimotionOPCUA.Prgram.ThreadAuxSetOPC { DataToAux = SimotionOPCUA.Prgram.DataToThread } }, null);
             Row($"SELECT * FROM `eventrecord{TestDb.Month}` WHERE `设备名称`=@p0 AND `变频器名称`='Axis1' AND c7='F7900'", 5);
             Assert.Single(TestDb.Query("SELECT * FROM inverterparameter WHERE `设备名称`=@p0", Dev).Rows);
+
+            // the connection drops: the reader reconnects, and the helper's client is the new one
+            SimotionOPCUA.Prgram.DataToThread[0].opcUaClient.Disconnect();
+            var until = DateTime.Now.AddSeconds(15);
+            while (!SimotionOPCUA.Prgram.DataToThread[0].opcUaClient.Connected && DateTime.Now < until) Thread.Sleep(200);
+            Assert.True(SimotionOPCUA.Prgram.DataToThread[0].opcUaClient.Connected);
         }
 
         [Fact]
         public void LineModuleIsCollectedBesideTheDrive()
         {
             const string dev = Dev + "LM";
-            TestDb.Reset("inverterconfig", "assetrecord", "faultrecord", "inforecord");
+            TestDb.Reset("inverterconfig", "assetrecord", "faultrecord", "inforecord", "realdata_alm", "eventrecord", "inverterfaultrecord");
             InverterEdgeV32.Program.CreatNewAllTableOneYear();
             var n = Nodes("10", "11");
-            n[P + "CU.Params.4705"] = "0";
             foreach (var k in new[] { "2", "2131", "2132", "898", "899", "70", "66", "68", "82", "3405", "3661", "3662", "74", "88" })
                 n[$"{P}ALM1.Params.{k}"] = k == "70" ? "560" : "0";
             Faults(n, "ALM1");
             n[P + "ALM1.Params.945[0]"] = "30003";
             Serve("opct-lm", n);
-            Start("opct-lm", dev, "ALM1");
+            Start("opct-lm", dev, "ALM1", "Axis1");
 
             Assert.Equal("ALM", Row("SELECT * FROM assetrecord WHERE `设备名称`=@p0 AND `变频器名称`='ALM1'", 30, dev)["矢量类型"]);
             Assert.Equal("560", Row($"SELECT * FROM `realdata_alm{TestDb.Month}` WHERE `设备名称`=@p0 AND `变频器名称`='ALM1'", 30, dev)["c10"]);
             TestDb.WaitFor("SELECT 1 FROM faultrecord WHERE `设备名称`=@p0 HAVING COUNT(*)>=3", 20, dev);
             var faults = TestDb.Query("SELECT `变频器名称`, c5 FROM faultrecord WHERE `设备名称`=@p0", dev).Rows.Cast<DataRow>().Select(r => r[0] + ":" + r[1]);
             Assert.Equal(new[] { "ALM1:30003", "Axis1:30005", "Axis1:7900" }, faults.OrderBy(f => f));
+
+            // the drive's events beside the line module's, and the trace of the drive the trace setting names
+            SimotionOPCUA.Prgram.EventOPCAux(SimotionOPCUA.Prgram.DataToThread);
+            Row($"SELECT * FROM `eventrecord{TestDb.Month}` WHERE `设备名称`=@p0 AND `变频器名称`='Axis1' AND c7='F7900'", 5, dev);
+            var drive = new OpcUaHelper.OpcUaClient();
+            drive.ConnectServer("opc.tcp://opct-lm:4840").Wait();
+            drive.WriteNodes(new[] { P + "CU.Params.4705" }, new object[] { "4" });
+            Assert.Equal("Axis1", Row($"SELECT * FROM `inverterfaultrecord{TestDb.Month}` WHERE `设备名称`=@p0", 30, dev)["变频器名称"]);
+        }
+
+        [Fact]
+        public void DeviceThatFailsSetUpLeavesTheOthersCollected()
+        {
+            TestDb.Reset("inverterconfig");
+            SimotionOPCUA.Prgram.LogPath = TestDb.LogDir;
+            Serve("opct-sim", Nodes("11"));
+            TestDb.Exec("INSERT INTO inverterconfig (device,type,address,cu,drive1) VALUES (@p0,'Simotion','opct-sim:diag','CU','Axis1'), ('NOPORT','Simotion','opct-sim','CU','Axis1')", Dev);
+            var devices = SimotionOPCUA.Prgram.Intialization(TestDb.Query("SELECT * FROM inverterconfig ORDER BY id"));
+            Assert.Equal(new[] { Dev }, devices.Select(d => d.DeviceName));
+        }
+
+        [Fact]
+        public void FaultOfSixtyDaysAgoIsDatedSixtyDaysBack()
+        {
+            Serve("opct-time", new Dictionary<string, string> { [P + "CU.Params.3102[0]"] = "0", [P + "CU.Params.3102[1]"] = "100" });
+            var cu = new OpcUaHelper.OpcUaClient();
+            cu.ConnectServer("opc.tcp://opct-time:4840").Wait();
+            var came = DateTime.Parse(SimotionOPCUA.Prgram.FaultTimeOPC(cu, "drv/SINAMICS_Integrated1/", "CU", "40", "40", "0", "60000")[0]);
+            Assert.InRange((DateTime.Now - came).TotalDays, 59.99, 60.01);
         }
 
         [Fact]
