@@ -602,7 +602,7 @@ namespace InverterEdgeV32netcore
                             EventOPCAux(DataToThread);
 
                             MethodLibrary.WriteLog(LogPath, "OPC写入故障信息");
-                            FaultAndAlarmOPC(DataToThread);
+                            FaultAndAlarmOPC(DataToThread).Wait();
 
                             MethodLibrary.WriteLog(LogPath, "OPC写入固定参数");
                             FixParameters(DataToThread);
@@ -671,7 +671,7 @@ namespace InverterEdgeV32netcore
                             {
                                 OPCAesset(DataToThread);//资产管理
                                 FixParameters(DataToThread);//固定参数
-                                FaultAndAlarmOPC(DataToThread);//故障和预警
+                                FaultAndAlarmOPC(DataToThread).Wait();//故障和预警
 
                                 OPCUAThread(DataToThread);//启动线程
                             }
@@ -1460,12 +1460,13 @@ namespace InverterEdgeV32netcore
 
                     }
                 }
-                catch (Exception)
+                catch (Exception e)
                 {
+                    MethodLibrary.WriteLog(LogPath, "写入变频器事件错误：" + e);
                 }
             }
 
-            public static async void FaultAndAlarmOPC(SimotionThreadStruct[] FaultData)
+            public static async Task FaultAndAlarmOPC(SimotionThreadStruct[] FaultData)
             {
                 string[] faultParameterNo = new string[] { 945.ToString(), 949.ToString(), 948.ToString(), 2109.ToString(), 3120.ToString(), 3122.ToString(), 2130.ToString(), 2136.ToString() };
                 string[] alarmParameterNo = new string[] { 2122.ToString(), 2124.ToString(), 2123.ToString(), 2125.ToString(), 3121.ToString(), 3123.ToString(), 2145.ToString(), 2146.ToString() };//5是最老，0是最新，6，7分别是turning on及of时间
@@ -1562,8 +1563,9 @@ namespace InverterEdgeV32netcore
                     {
                         dataValues = await cu.ReadNodesAsync(nodeIdList.ToArray());
                     }
-                    catch (Exception)
+                    catch (Exception e)
                     {
+                        MethodLibrary.WriteLog(LogPath, "批量读取OPC数据错误：" + e);
                     }
                 }
 
