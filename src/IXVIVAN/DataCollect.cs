@@ -75,8 +75,9 @@ namespace IXVIVAN
 
             #region 读取配置表
 
-            // This keeps polling until the config table has at least one row. Once rows are found,
-            // the tables are created and the collection threads are started in the same pass.
+            // This keeps polling until the config table has at least one row and initialisation
+            // succeeds. Once rows are found, the tables are created and the collection threads are
+            // started in the same pass; a failed initialisation clears configok again.
             while (!configok)
             {
                 if (MySQL.ReadDataFromSQL(SQLname, SQLInverterConfig).Rows.Count == 0)
@@ -162,7 +163,7 @@ namespace IXVIVAN
                     MethodLibrary.SQLData[] outdata = new MethodLibrary.SQLData[CUnumber];
 
                     #region S7
-                    for (int i = 0; i < CUnumber; i++)
+                    for (int i = 0; i < S7ConnectStruct.Length; i++)
                     {
                         S7ConnectStruct[i].client = new S7Client();
                         // Column 2 of the config row is the PLC address. Rack 0 and slot 0 are
@@ -238,8 +239,8 @@ namespace IXVIVAN
                         }
                         else
                         {
-                            // A PLC that fails to connect lowers CUnumber, so the compacting loop
-                            // below covers fewer entries of PLCSetupData.
+                            // A PLC that fails to connect lowers CUnumber (the count of connected
+                            // PLCs) and keeps no slot array, so the compacting loop below skips it.
                             CUnumber -= 1;
                             MethodLibrary.WriteLog(LogPath, "S7建立连接失败");
                         }
@@ -250,9 +251,14 @@ namespace IXVIVAN
                     data = new MethodLibrary.ThreadParameterStruct[CUnumber][];
                     // This step compacts each PLC's 14 slots into only those with a non-zero
                     // vectornumber. Default slots have vectornumber 0, and so does slot index 0,
-                    // because vectornumber is set to j.
-                    for (int i = 0; i < CUnumber; i++)//优化数据
+                    // because vectornumber is set to j. data[k] is the k-th connected PLC.
+                    int k = 0;
+                    for (int i = 0; i < PLCSetupData.Length; i++)//优化数据
                     {
+                        if (PLCSetupData[i] == null)
+                        {
+                            continue;
+                        }
                         ArrayList arrayList = new ArrayList();
                         for (int j = 0; j < maxInverter; j++)//去除默认为0的信息
                         {
@@ -261,27 +267,30 @@ namespace IXVIVAN
                                 arrayList.Add(j);
                             }
                         }
-                        // With no surviving slots, data[i] stays null.
+                        // With no surviving slots, data[k] stays null.
                         if (arrayList.Count > 0)
                         {
-                            data[i] = new MethodLibrary.ThreadParameterStruct[arrayList.Count];
+                            data[k] = new MethodLibrary.ThreadParameterStruct[arrayList.Count];
                             for (int ii = 0; ii < arrayList.Count; ii++)
                             {
-                                data[i][ii] = PLCSetupData[i][(System.Convert.ToInt16(arrayList[ii]))];//分配没有问题
+                                data[k][ii] = PLCSetupData[i][(System.Convert.ToInt16(arrayList[ii]))];//分配没有问题
                             }
                         }
                         // The setup connections are closed here. Each worker thread opens its own
                         // S7Client from HostIP.
                         S7ConnectStruct[i].client.Disconnect();
+                        k++;
                     }
                 }
                 else
                 {
+                    configok = false;
                     MethodLibrary.WriteLog(LogPath, "检查配置文件");
                 }
             }
             catch (Exception ex)
             {
+                configok = false;
                 MethodLibrary.WriteLog(LogPath, "初始化出错" + ex);
             }
 
