@@ -311,7 +311,7 @@ namespace IXVIVAN
             //线程开始
             for (int i = 0; i < DataToThread.Count(); i++)
             {
-                if (DataToThread[i].Count() != 0)//没有设备跳过
+                if (DataToThread[i] != null && DataToThread[i].Count() != 0)//没有设备跳过
                 {
                     Data4Thread = new MethodLibrary.ThreadParameterStruct[DataToThread[i].Count()];
                     for (int j = 0; j < DataToThread[i].Count(); j++)
@@ -319,30 +319,27 @@ namespace IXVIVAN
                         Data4Thread[j] = DataToThread[i][j];
                     }
                     threads1[i] = new Thread(new ParameterizedThreadStart(threadStruct.ThreadLowRealData));//参数化线程，用对象数组传递参数
-
+                    threads1[i].Start(Data4Thread);
                 }
             }
 
-            // After this loop, Data4Thread holds the drive list of the last PLC with a non-empty
-            // list.
+            // High-speed threads are started one per drive, for the drives of every PLC.
             for (int i = 0; i < DataToThread.Count(); i++)
             {
-                if (DataToThread[i].Count() != 0)
+                if (DataToThread[i] != null && DataToThread[i].Count() != 0)
                 {
                     Data4Thread = new MethodLibrary.ThreadParameterStruct[DataToThread[i].Count()];
                     for (int j = 0; j < DataToThread[i].Count(); j++)
                     {
                         Data4Thread[j] = DataToThread[i][j];
                     }
+                    threads2 = new Thread[Data4Thread.Count()];
+                    for (int ii = 0; ii < Data4Thread.Count(); ii++)
+                    {
+                        threads2[ii] = new Thread(new ParameterizedThreadStart(threadStruct.ThreadHighRealData));
+                        threads2[ii].Start(Data4Thread[ii]);
+                    }
                 }
-            }
-
-            // High-speed threads are started one per drive in that last list. threads2 holds two
-            // entries.
-            for (int i = 0; i < Data4Thread.Count(); i++)
-            {
-                threads2[i] = new Thread(new ParameterizedThreadStart(threadStruct.ThreadHighRealData));
-                threads2[i].Start(Data4Thread[i]);
             }
         }
 
