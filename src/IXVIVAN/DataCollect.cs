@@ -500,15 +500,15 @@ namespace IXVIVAN
             // Three payload entries are needed: host, drive number and name.
             if (r2EventToSQL.DataToSQL.Count > 2)
             {
+                MethodLibrary.S7Struct ConnectedS7;
+                ConnectedS7 = new MethodLibrary.S7Struct();
                 try
                 {
                     string hostip = r2EventToSQL.DataToSQL[0].ToString();
-                    MethodLibrary.S7Struct ConnectedS7;
-                    ConnectedS7 = new MethodLibrary.S7Struct();
                     ConnectedS7.client = new S7Client();
                     ConnectedS7.s7multivar = new S7MultiVar(ConnectedS7.client);
                     // Each capture opens its own connection, separate from the polling thread's
-                    // client.
+                    // client, and closes it when the capture ends.
                     ConnectedS7.client.ConnectTo(hostip, 0, 0);
                     if(ConnectedS7.client.Connected)
                     {
@@ -651,6 +651,10 @@ namespace IXVIVAN
                 catch (Exception e)
                 {
                     MethodLibrary.WriteLog(LogPath, "r2事件处理有误，," + e.ToString());
+                }
+                finally
+                {
+                    ConnectedS7.client?.Disconnect();
                 }
             }
         }
