@@ -10,7 +10,7 @@ namespace InverterEdge.Tests
     public class DataCollectTests : IDisposable
     {
         // Host: S120 drives in slots 1 and 2 (p107 11, 12; p101 2, 3). Idle: only its CU. Off: no data file.
-        const string Host = "127.0.0.91", Off = "127.0.0.92", Idle = "127.0.0.93";
+        const string Host = "127.0.0.111", Off = "127.0.0.112", Idle = "127.0.0.113";
 
         static readonly string Dir = Path.Combine(Path.GetTempPath(), "ixv-drives");
 
