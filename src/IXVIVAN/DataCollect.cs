@@ -75,8 +75,9 @@ namespace IXVIVAN
 
             #region 读取配置表
 
-            // This keeps polling until the config table has at least one row. Once rows are found,
-            // the tables are created and the collection threads are started in the same pass.
+            // This keeps polling until the config table has at least one row and initialisation
+            // succeeds. Once rows are found, the tables are created and the collection threads are
+            // started in the same pass; a failed initialisation clears configok again.
             while (!configok)
             {
                 if (MySQL.ReadDataFromSQL(SQLname, SQLInverterConfig).Rows.Count == 0)
@@ -162,7 +163,7 @@ namespace IXVIVAN
                     MethodLibrary.SQLData[] outdata = new MethodLibrary.SQLData[CUnumber];
 
                     #region S7
-                    for (int i = 0; i < CUnumber; i++)
+                    for (int i = 0; i < S7ConnectStruct.Length; i++)
                     {
                         S7ConnectStruct[i].client = new S7Client();
                         // Column 2 of the config row is the PLC address. Rack 0 and slot 0 are
@@ -238,8 +239,8 @@ namespace IXVIVAN
                         }
                         else
                         {
-                            // A PLC that fails to connect lowers CUnumber, so the compacting loop
-                            // below covers fewer entries of PLCSetupData.
+                            // A PLC that fails to connect lowers CUnumber (the count of connected
+                            // PLCs) and keeps no slot array, so the compacting loop below skips it.
                             CUnumber -= 1;
                             MethodLibrary.WriteLog(LogPath, "S7建立连接失败");
                         }
@@ -250,9 +251,14 @@ namespace IXVIVAN
                     data = new MethodLibrary.ThreadParameterStruct[CUnumber][];
                     // This step compacts each PLC's 14 slots into only those with a non-zero
                     // vectornumber. Default slots have vectornumber 0, and so does slot index 0,
-                    // because vectornumber is set to j.
-                    for (int i = 0; i < CUnumber; i++)//优化数据
+                    // because vectornumber is set to j. data[k] is the k-th connected PLC.
+                    int k = 0;
+                    for (int i = 0; i < PLCSetupData.Length; i++)//优化数据
                     {
+                        if (PLCSetupData[i] == null)
+                        {
+                            continue;
+                        }
                         ArrayList arrayList = new ArrayList();
                         for (int j = 0; j < maxInverter; j++)//去除默认为0的信息
                         {
@@ -261,27 +267,30 @@ namespace IXVIVAN
                                 arrayList.Add(j);
                             }
                         }
-                        // With no surviving slots, data[i] stays null.
+                        // With no surviving slots, data[k] stays null.
                         if (arrayList.Count > 0)
                         {
-                            data[i] = new MethodLibrary.ThreadParameterStruct[arrayList.Count];
+                            data[k] = new MethodLibrary.ThreadParameterStruct[arrayList.Count];
                             for (int ii = 0; ii < arrayList.Count; ii++)
                             {
-                                data[i][ii] = PLCSetupData[i][(System.Convert.ToInt16(arrayList[ii]))];//分配没有问题
+                                data[k][ii] = PLCSetupData[i][(System.Convert.ToInt16(arrayList[ii]))];//分配没有问题
                             }
                         }
                         // The setup connections are closed here. Each worker thread opens its own
                         // S7Client from HostIP.
                         S7ConnectStruct[i].client.Disconnect();
+                        k++;
                     }
                 }
                 else
                 {
+                    configok = false;
                     MethodLibrary.WriteLog(LogPath, "检查配置文件");
                 }
             }
             catch (Exception ex)
             {
+                configok = false;
                 MethodLibrary.WriteLog(LogPath, "初始化出错" + ex);
             }
 
@@ -302,7 +311,7 @@ namespace IXVIVAN
             //线程开始
             for (int i = 0; i < DataToThread.Count(); i++)
             {
-                if (DataToThread[i].Count() != 0)//没有设备跳过
+                if (DataToThread[i] != null && DataToThread[i].Count() != 0)//没有设备跳过
                 {
                     Data4Thread = new MethodLibrary.ThreadParameterStruct[DataToThread[i].Count()];
                     for (int j = 0; j < DataToThread[i].Count(); j++)
@@ -310,30 +319,27 @@ namespace IXVIVAN
                         Data4Thread[j] = DataToThread[i][j];
                     }
                     threads1[i] = new Thread(new ParameterizedThreadStart(threadStruct.ThreadLowRealData));//参数化线程，用对象数组传递参数
-
+                    threads1[i].Start(Data4Thread);
                 }
             }
 
-            // After this loop, Data4Thread holds the drive list of the last PLC with a non-empty
-            // list.
+            // High-speed threads are started one per drive, for the drives of every PLC.
             for (int i = 0; i < DataToThread.Count(); i++)
             {
-                if (DataToThread[i].Count() != 0)
+                if (DataToThread[i] != null && DataToThread[i].Count() != 0)
                 {
                     Data4Thread = new MethodLibrary.ThreadParameterStruct[DataToThread[i].Count()];
                     for (int j = 0; j < DataToThread[i].Count(); j++)
                     {
                         Data4Thread[j] = DataToThread[i][j];
                     }
+                    threads2 = new Thread[Data4Thread.Count()];
+                    for (int ii = 0; ii < Data4Thread.Count(); ii++)
+                    {
+                        threads2[ii] = new Thread(new ParameterizedThreadStart(threadStruct.ThreadHighRealData));
+                        threads2[ii].Start(Data4Thread[ii]);
+                    }
                 }
-            }
-
-            // High-speed threads are started one per drive in that last list. threads2 holds two
-            // entries.
-            for (int i = 0; i < Data4Thread.Count(); i++)
-            {
-                threads2[i] = new Thread(new ParameterizedThreadStart(threadStruct.ThreadHighRealData));
-                threads2[i].Start(Data4Thread[i]);
             }
         }
 
@@ -494,15 +500,15 @@ namespace IXVIVAN
             // Three payload entries are needed: host, drive number and name.
             if (r2EventToSQL.DataToSQL.Count > 2)
             {
+                MethodLibrary.S7Struct ConnectedS7;
+                ConnectedS7 = new MethodLibrary.S7Struct();
                 try
                 {
                     string hostip = r2EventToSQL.DataToSQL[0].ToString();
-                    MethodLibrary.S7Struct ConnectedS7;
-                    ConnectedS7 = new MethodLibrary.S7Struct();
                     ConnectedS7.client = new S7Client();
                     ConnectedS7.s7multivar = new S7MultiVar(ConnectedS7.client);
                     // Each capture opens its own connection, separate from the polling thread's
-                    // client.
+                    // client, and closes it when the capture ends.
                     ConnectedS7.client.ConnectTo(hostip, 0, 0);
                     if(ConnectedS7.client.Connected)
                     {
@@ -645,6 +651,10 @@ namespace IXVIVAN
                 catch (Exception e)
                 {
                     MethodLibrary.WriteLog(LogPath, "r2事件处理有误，," + e.ToString());
+                }
+                finally
+                {
+                    ConnectedS7.client?.Disconnect();
                 }
             }
         }
