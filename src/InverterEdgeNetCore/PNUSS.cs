@@ -144,16 +144,18 @@ namespace InverterEdgeNetCore
         }
 
         /// <summary>
-        /// p505 (unit system, "2" = percent), then p2001..p2004, so that entries 2..4 are the S7 path's P2000[2..4].
+        /// p505 (unit system, "2" = percent), then p2001..p2004, so that entries 1..4 are the S7 path's P2000[1..4],
+        /// and p2000 (reference speed, the S7 path's P2000[0]) last.
         /// </summary>
         public string[] ParameterP500()
         {
-            string[] values = new string[5];
+            string[] values = new string[6];
             values[0] = Read("505", 0);
             for (int i = 1; i < 5; i++)
             {
                 values[i] = Read((2000 + i).ToString(), 0);
             }
+            values[5] = Read("2000", 0);
             return values;
         }
 

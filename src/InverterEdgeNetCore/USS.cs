@@ -338,9 +338,10 @@ namespace InverterEdgeNetCore
         public static void FixRecod(ArrayList fixdata)
         {
             // Entries 0–25 are the stored columns. Everything from 26 on is the P500 answer, used
-            // only for scaling.
+            // only for scaling. Fixdata is a view of fixdata, so P500 is a copy: a second view would
+            // be invalid once the scaling writes into fixdata.
             ArrayList Fixdata = fixdata.GetRange(0,26);
-            ArrayList P500 = fixdata.GetRange(26,fixdata.Count-26);
+            ArrayList P500 = new ArrayList(fixdata.GetRange(26,fixdata.Count-26));
             DataToProtocolStruct FixRecodtoprotocol = new DataToProtocolStruct();
             try
             {
@@ -350,13 +351,13 @@ namespace InverterEdgeNetCore
                 FixRecodtoprotocol.DeviceName = fixdata[0].ToString();
                 FixRecodtoprotocol.InverterName = fixdata[1].ToString();
                 // When P500[0] is "2", some fixed values are scaled as percentages of P500
-                // entries. Example: 50.00 with a factor of 80 gives 40.00. Fields 15 and 16 use
-                // P500[0] itself, which is 2 here.
+                // entries. Example: 50.00 with a factor of 80 gives 40.00. Fields 15 and 16 (the
+                // speed limits) use P500[5], the reference speed p2000.
                 if (P500[0].ToString() == "2")
                 {
                     Fixdata[12] = (Convert.ToSingle(Fixdata[12]) * Convert.ToSingle(P500[2]) / 100).ToString("0.00");
-                    Fixdata[15] = (Convert.ToSingle(Fixdata[15]) * Convert.ToSingle(P500[0]) / 100).ToString("0.00");
-                    Fixdata[16] = (Convert.ToSingle(Fixdata[16]) * Convert.ToSingle(P500[0]) / 100).ToString("0.00");
+                    Fixdata[15] = (Convert.ToSingle(Fixdata[15]) * Convert.ToSingle(P500[5]) / 100).ToString("0.00");
+                    Fixdata[16] = (Convert.ToSingle(Fixdata[16]) * Convert.ToSingle(P500[5]) / 100).ToString("0.00");
                     Fixdata[17] = (Convert.ToSingle(Fixdata[17]) * Convert.ToSingle(P500[4]) / 100).ToString("0.00");
                     Fixdata[18] = (Convert.ToSingle(Fixdata[18]) * Convert.ToSingle(P500[4]) / 100).ToString("0.00");
                     Fixdata[19] = (Convert.ToSingle(Fixdata[19]) * Convert.ToSingle(P500[3]) / 100).ToString("0.00");
@@ -599,17 +600,16 @@ namespace InverterEdgeNetCore
                 string[] cumstime = cutime;
                 // Age in ms is the control-unit clock (cutime[1] days, cutime[0] ms) minus the
                 // event stamp. Example: 2 days and 1000 ms gives 172,801,000 ms = 2 d 0 h 0 m 1 s
-                // before now. UInt32 wraps if the stamp is later than the clock, and stops at
-                // about 49.7 days.
-                UInt32 timesub = ((Convert.ToUInt32(cumstime[1]) - Convert.ToUInt32(cometimeday)) * 86400000+ Convert.ToUInt32(cumstime[0]) - Convert.ToUInt32(comtimems));
-                UInt32 daydiff = timesub / 86400000;
-                UInt32 hourdiff = timesub % 86400000 / 3600000;
-                UInt32 minutediff = timesub % 86400000 % 3600000 / 60000;
-                UInt32 secdiff = timesub % 86400000 % 3600000 % 60000 / 1000;
+                // before now. The sums are 64-bit, so an event of any age gives its real time.
+                long timesub = ((Convert.ToInt64(cumstime[1]) - Convert.ToInt64(cometimeday)) * 86400000+ Convert.ToInt64(cumstime[0]) - Convert.ToInt64(comtimems));
+                long daydiff = timesub / 86400000;
+                long hourdiff = timesub % 86400000 / 3600000;
+                long minutediff = timesub % 86400000 % 3600000 / 60000;
+                long secdiff = timesub % 86400000 % 3600000 % 60000 / 1000;
                 
                 faulttime[0] = DateTime.Now.ToLocalTime().AddDays(0L - daydiff).AddHours(0L - hourdiff).AddMinutes(0L - minutediff).AddSeconds(0L - secdiff).ToString();
 
-                timesub = ((Convert.ToUInt32(cumstime[1]) - Convert.ToUInt32(gotimeday)) * 86400000 + Convert.ToUInt32(cumstime[0]) - Convert.ToUInt32(gotimems));
+                timesub = ((Convert.ToInt64(cumstime[1]) - Convert.ToInt64(gotimeday)) * 86400000 + Convert.ToInt64(cumstime[0]) - Convert.ToInt64(gotimems));
                 daydiff = timesub / 86400000;
                 hourdiff = timesub % 86400000 / 3600000;
                 minutediff = timesub % 86400000 % 3600000 / 60000;
@@ -618,7 +618,7 @@ namespace InverterEdgeNetCore
                
                 // Duration from coming to going, in minutes with two decimals. Example: 90,000 ms
                 // gives "1.50".
-                timesub = ((Convert.ToUInt32(gotimeday) - Convert.ToUInt32(cometimeday)) * 86400000 + Convert.ToUInt32(gotimems) - Convert.ToUInt32(comtimems));
+                timesub = ((Convert.ToInt64(gotimeday) - Convert.ToInt64(cometimeday)) * 86400000 + Convert.ToInt64(gotimems) - Convert.ToInt64(comtimems));
                 faulttime[2] = (Convert.ToDouble(timesub) / 60000).ToString("0.00");
             }
             catch (Exception ex)
@@ -659,15 +659,14 @@ namespace InverterEdgeNetCore
 
                 int recodtime = 0;//记录循环次数
                 int recodtimeP = 0;//记录循环次数
-                string[] P500Type = new string[0];
+                string[][] P500Type = new string[device.Count()][];
                 MyClass[] FaultRecodMonitor = new MyClass[device.Count()];//实时参数监测类
                 DataToSQLMonitor[] myClass2T1 = new DataToSQLMonitor[device.Count()];
                 DataToSQLMonitor[] myClass2T2 = new DataToSQLMonitor[device.Count()];
                 for (int mn = 0; mn < device.Count(); mn++)
                 {
-                    // After the loop, P500Type holds the answer of the last device only, and it is
-                    // used to scale every device in this thread.
-                    P500Type = device[mn].USSpro.ParameterP500();
+                    // Each device keeps its own P500 answer, used to scale that device's values.
+                    P500Type[mn] = device[mn].USSpro.ParameterP500();
                     FaultRecodMonitor[mn] = new MyClass();
                     myClass2T1[mn] = new DataToSQLMonitor();
                     myClass2T2[mn] = new DataToSQLMonitor();
@@ -682,35 +681,43 @@ namespace InverterEdgeNetCore
                     enventUSS.WaitOne();
 
                     // About every 1000 loops, the thread checks the config flag in column 15 of
-                    // the first row. If set, it clears the flag and the asset table, then starts a
-                    // new process and kills this one.
-                    if (recodtime >1000)
+                    // the first row. If set, it clears the flag and the asset table, then starts the
+                    // program from its own folder again and kills this process. An error here (no
+                    // configuration row, database not reachable) is logged and the loop goes on.
+                    try
                     {
-                        String UpdataFlag = ReadDataFromSQL(SQLname, SQLInverterConfig).Rows[0][15].ToString();
-                        recodtime = 0;
-                        if (UpdataFlag == "1")
+                        if (recodtime >1000)
                         {
-                            UpdateLifeDays(SQLname, SQLInverterConfig, "UpdateFlag", "id", "0");
-                            TruncateTable(SQLname, SQLAsset);
-                            WriteLog(LogPath, "配置发生变化");
-                            if (!windowsSystem)
+                            String UpdataFlag = ReadDataFromSQL(SQLname, SQLInverterConfig).Rows[0][15].ToString();
+                            recodtime = 0;
+                            if (UpdataFlag == "1")
                             {
-                                Process.Start(Path.Combine(Environment.CurrentDirectory, "InverterEdgeNetCore"));
-                                Process.GetCurrentProcess().Kill();
-                            }
-                            else
-                            {
-                                WriteLog(LogPath, "配置发生变化，程序退出");
-                                ProcessStartInfo info = new ProcessStartInfo()
+                                UpdateLifeDays(SQLname, SQLInverterConfig, "UpdateFlag", "id", "0");
+                                TruncateTable(SQLname, SQLAsset);
+                                WriteLog(LogPath, "配置发生变化");
+                                if (!windowsSystem)
                                 {
-                                    FileName = AppDomain.CurrentDomain.SetupInformation.ApplicationBase + "\\InverterEdgeNetCore.exe",
-                                    Arguments = "",
-                                    WindowStyle = ProcessWindowStyle.Minimized,
-                                };
-                                Process.Start(info);
-                                Process.GetCurrentProcess().Kill();
+                                    Process.Start(Path.Combine(AppDomain.CurrentDomain.SetupInformation.ApplicationBase, "InverterEdgeNetCore"));
+                                    Process.GetCurrentProcess().Kill();
+                                }
+                                else
+                                {
+                                    WriteLog(LogPath, "配置发生变化，程序退出");
+                                    ProcessStartInfo info = new ProcessStartInfo()
+                                    {
+                                        FileName = AppDomain.CurrentDomain.SetupInformation.ApplicationBase + "\\InverterEdgeNetCore.exe",
+                                        Arguments = "",
+                                        WindowStyle = ProcessWindowStyle.Minimized,
+                                    };
+                                    Process.Start(info);
+                                    Process.GetCurrentProcess().Kill();
+                                }
                             }
                         }
+                    }
+                    catch (Exception ex)
+                    {
+                        WriteLog(LogPath, "检查配置变化出错" + ex);
                     }
                     recodtime++;
                     for (int mm = 0; mm < device.Count(); mm++)
@@ -832,9 +839,8 @@ namespace InverterEdgeNetCore
                                         FaultData[5] += formattedData + ":";
                                     }
                                     // This removes the trailing ":". If the first code is already
-                                    // "0", the string is empty and Substring throws, so the catch
-                                    // skips this device's row.
-                                    FaultData[5] = FaultData[5].ToString().Substring(0, FaultData[5].ToString().Length - 1);
+                                    // "0", the string stays empty.
+                                    FaultData[5] = FaultData[5].ToString().TrimEnd(':');
                                 }
                                 FaultRecodMonitor[mm].r2Data.r2status = UpdataNow[4].ToString();
                                 FaultRecodMonitor[mm].r2Data.DataToSQL = FaultData;
@@ -855,12 +861,12 @@ namespace InverterEdgeNetCore
                             string r169 = data3[20];
                             float efficiencyS = 0;
                             float efficiencyLOSS = 0;
-                            if(P500Type[0].ToString()== "2")
+                            if(P500Type[mm][0].ToString()== "2")
                             {
                                 // Index 12 is scaled before the efficiencies are worked out, so
                                 // both ratios use the scaled value. It is not scaled again in the
                                 // block below.
-                                UpdataNow[12] = (Convert.ToSingle(UpdataNow[12]) *Convert.ToSingle(P500Type[1])/100).ToString( "0.00");
+                                UpdataNow[12] = (Convert.ToSingle(UpdataNow[12]) *Convert.ToSingle(P500Type[mm][1])/100).ToString( "0.00");
                             }
                             // A zero divisor leaves the ratio at 0 instead of giving infinity.
                             if (Convert.ToSingle(r166) != 0)
@@ -876,15 +882,15 @@ namespace InverterEdgeNetCore
                             UpdataNow.Add(data3[21]);
                             UpdataNow.Add(data3[22]);
                             UpdataNow.Add(data3[23]);
-                            if (P500Type[0].ToString() == "2")
+                            if (P500Type[mm][0].ToString() == "2")
                             {
-                                UpdataNow[9] = (Convert.ToSingle(UpdataNow[9]) * Convert.ToSingle(P500Type[2]) / 100).ToString("0.00");
-                                UpdataNow[10] = (Convert.ToSingle(UpdataNow[10]) * Convert.ToSingle(P500Type[1]) / 100).ToString("0.00");
-                                UpdataNow[11] = (Convert.ToSingle(UpdataNow[11]) * Convert.ToSingle(P500Type[1]) / 100).ToString("0.00");
-                                UpdataNow[13] = (Convert.ToSingle(UpdataNow[13]) * Convert.ToSingle(P500Type[2]) / 100).ToString("0.00");
-                                UpdataNow[14] = (Convert.ToSingle(UpdataNow[14]) * Convert.ToSingle(P500Type[2]) / 100).ToString("0.00");
-                                UpdataNow[19] = (Convert.ToSingle(UpdataNow[19]) * Convert.ToSingle(P500Type[1]) / 100).ToString("0.00");
-                                UpdataNow[20] = (Convert.ToSingle(UpdataNow[20]) * Convert.ToSingle(P500Type[1]) / 100).ToString("0.00");
+                                UpdataNow[9] = (Convert.ToSingle(UpdataNow[9]) * Convert.ToSingle(P500Type[mm][2]) / 100).ToString("0.00");
+                                UpdataNow[10] = (Convert.ToSingle(UpdataNow[10]) * Convert.ToSingle(P500Type[mm][1]) / 100).ToString("0.00");
+                                UpdataNow[11] = (Convert.ToSingle(UpdataNow[11]) * Convert.ToSingle(P500Type[mm][1]) / 100).ToString("0.00");
+                                UpdataNow[13] = (Convert.ToSingle(UpdataNow[13]) * Convert.ToSingle(P500Type[mm][2]) / 100).ToString("0.00");
+                                UpdataNow[14] = (Convert.ToSingle(UpdataNow[14]) * Convert.ToSingle(P500Type[mm][2]) / 100).ToString("0.00");
+                                UpdataNow[19] = (Convert.ToSingle(UpdataNow[19]) * Convert.ToSingle(P500Type[mm][1]) / 100).ToString("0.00");
+                                UpdataNow[20] = (Convert.ToSingle(UpdataNow[20]) * Convert.ToSingle(P500Type[mm][1]) / 100).ToString("0.00");
 
                                 RealRecodtoprotocol.DatatoMySQL = UpdataNow;
                             }

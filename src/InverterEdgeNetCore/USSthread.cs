@@ -233,10 +233,12 @@ namespace InverterEdgeNetCore
                                     assetdata.Add(ThreadData[i].DeviceName);
                                     assetdata.Add(ThreadData[i].InverterName);
                                     assetdata.Add(dt.Replace("_", "/"));
-                                    // The fixed record is device, drive and date followed by the
-                                    // P500 values. FixRecod splits it at index 27, so P500 must
-                                    // supply at least 24 entries, and its first element must land
-                                    // at index 27.
+                                    // The fixed record is device, drive and date, the 24 fixed
+                                    // parameters ("500" in the column before the last three, as
+                                    // USS.FixRecod puts it) and then the P500 values, whose first
+                                    // element lands at index 27, where FixRecod splits the record.
+                                    assetdata.AddRange(ThreadData[i].USSpro.FixedParameter(ThreadData[i].InverterType));
+                                    assetdata.Insert(assetdata.Count - 3, "500");
                                     assetdata.AddRange(parameterp500);
                                     FixRecod(assetdata);
                                     assetdata.Clear();
@@ -256,37 +258,45 @@ namespace InverterEdgeNetCore
                             // Returns at once once the event has been set during startup; it does
                             // not pace the loop.
                             enventUSS.WaitOne();
-                            if (n > 1000)
+                            try
                             {
-                                // Column 15 of the first configuration row is the update flag. An
-                                // empty configuration table makes Rows[0] throw.
-                                string Flag = MySQL.ReadDataFromSQL(Program.SQLname, Program.SQLInverterConfig).Rows[0][15].ToString();
-                                n = 0;
-                                if (Flag == "1")
+                                if (n > 1000)
                                 {
-                                    // The flag is cleared and the asset table emptied before the
-                                    // restart, so the new process does not restart again straight
-                                    // away and rebuilds the asset records.
-                                    MySQL.UpdateLifeDays(Program.SQLname, Program.SQLInverterConfig, "UpdateFlag", "id", "0");
-                                    MySQL.TruncateTable(Program.SQLname, Program.SQLAsset);
-                                    MethodLibrary.WriteLog(LogPath,"配置发生变化");
-                                    if(!Program.windowsSystem)
+                                    // Column 15 of the first configuration row is the update flag. An
+                                    // empty configuration table (or a database error) makes Rows[0]
+                                    // throw; the catch below logs it and the loop goes on.
+                                    string Flag = MySQL.ReadDataFromSQL(Program.SQLname, Program.SQLInverterConfig).Rows[0][15].ToString();
+                                    n = 0;
+                                    if (Flag == "1")
                                     {
-                                    // Outside Windows a new process is started on the dll path and
-                                    // the current one is killed; threads are not stopped and
-                                    // pending publishes are not flushed first.
-                                    var executablePath=Path.Combine(Environment.CurrentDirectory,"InverterEdgeNetCore.dll");
-                                    Process.Start(executablePath);
-                                    Process.GetCurrentProcess().Kill();
-                                    }
-                                    else
-                                    {
-                                    MethodLibrary.WriteLog(LogPath,"配置发生变化，程序退出");
-                                    string newprograaddr= AppDomain.CurrentDomain.SetupInformation.ApplicationBase + "\\InverterEdgeNetCore.exe";
-                                    Process.Start(new ProcessStartInfo { FileName = newprograaddr, Arguments = "", WindowStyle = ProcessWindowStyle.Minimized });
-                                    Process.GetCurrentProcess().Kill();
+                                        // The flag is cleared and the asset table emptied before the
+                                        // restart, so the new process does not restart again straight
+                                        // away and rebuilds the asset records.
+                                        MySQL.UpdateLifeDays(Program.SQLname, Program.SQLInverterConfig, "UpdateFlag", "id", "0");
+                                        MySQL.TruncateTable(Program.SQLname, Program.SQLAsset);
+                                        MethodLibrary.WriteLog(LogPath,"配置发生变化");
+                                        if(!Program.windowsSystem)
+                                        {
+                                        // Outside Windows the program's own executable in its folder is
+                                        // started and the current process is killed; threads are not
+                                        // stopped and pending publishes are not flushed first.
+                                        var executablePath=Path.Combine(AppDomain.CurrentDomain.SetupInformation.ApplicationBase,"InverterEdgeNetCore");
+                                        Process.Start(executablePath);
+                                        Process.GetCurrentProcess().Kill();
+                                        }
+                                        else
+                                        {
+                                        MethodLibrary.WriteLog(LogPath,"配置发生变化，程序退出");
+                                        string newprograaddr= AppDomain.CurrentDomain.SetupInformation.ApplicationBase + "\\InverterEdgeNetCore.exe";
+                                        Process.Start(new ProcessStartInfo { FileName = newprograaddr, Arguments = "", WindowStyle = ProcessWindowStyle.Minimized });
+                                        Process.GetCurrentProcess().Kill();
+                                        }
                                     }
                                 }
+                            }
+                            catch (Exception ex)
+                            {
+                                MethodLibrary.WriteLog(LogPath, "检查配置变化出错" + ex);
                             }
                             n++;
                             if (ThreadData[i].Connected==true)
@@ -354,9 +364,9 @@ namespace InverterEdgeNetCore
                                                     arr4[5] += formattedString + ":";
                                                 }
                                                 // Removes the trailing ':'. If the first fault
-                                                // number is already "0" nothing was added, and
-                                                // Substring(0, -1) throws; the catch below logs it.
-                                                arr4[5] = arr4[5].ToString().Substring(0, arr4[5].ToString().Length - 1);
+                                                // number is already "0" nothing was added, and the
+                                                // string stays empty.
+                                                arr4[5] = arr4[5].ToString().TrimEnd(':');
                                             }
                                             mc[i].r2Data.r2status = arr2[4].ToString();
                                                 mc[i].r2Data.DataToSQL = arr4;
@@ -364,6 +374,9 @@ namespace InverterEdgeNetCore
                                                 mc[i].MyValue = arr2[4].ToString();
                                                 faultsqlmonitor[i].r2Data.DeviceName = ThreadData[i].DeviceName;
                                                 faultsqlmonitor[i].r2Data.InverterName = ThreadData[i].InverterName;
+                                                // The alarm handler reads the drive through its client
+                                                // and names its row by the drive's names.
+                                                alarmsqlmonitor[i].r2Data = ThreadData[i];
                                                 // The fault monitor fires only on a change to "0"
                                                 // from a value other than "0". Because arr4 aliases
                                                 // arr2, this receives the formatted fault string
@@ -642,9 +655,9 @@ namespace InverterEdgeNetCore
 
             DataToProtocolStruct fixdatatoMysql = new DataToProtocolStruct();
             ArrayList Min34Data1 = fixdata.GetRange(0, 27);
-            // GetRange returns a shallow copy, so the scaled values change Min34Data1 and not
-            // fixdata.
-            ArrayList PP5000 = fixdata.GetRange(27, fixdata.Count - 27);
+            // GetRange returns a view, so the scaled values change fixdata as well; PP5000 is a
+            // copy, because a second view would be invalid once the scaling writes into fixdata.
+            ArrayList PP5000 = new ArrayList(fixdata.GetRange(27, fixdata.Count - 27));
             try
             {
                 DataTable fixdatasql = MySQL.ReadDataFromSQL(Program.SQLname, Program.SQLInverterParameter);
@@ -656,8 +669,8 @@ namespace InverterEdgeNetCore
                 if (PP5000[0].ToString() == "2")
                 {
                     Min34Data1[12] = (Convert.ToSingle(Min34Data1[12]) * Convert.ToSingle(PP5000[2]) / 100).ToString("0.00");//额定输入电流
-                    Min34Data1[15] = (Convert.ToSingle(Min34Data1[15]) * Convert.ToSingle(PP5000[0]) / 100).ToString("0.00");//额定输入有功功率
-                    Min34Data1[16] = (Convert.ToSingle(Min34Data1[16]) * Convert.ToSingle(PP5000[0]) / 100).ToString("0.00");//额定输入无功功率
+                    Min34Data1[15] = (Convert.ToSingle(Min34Data1[15]) * Convert.ToSingle(PP5000[5]) / 100).ToString("0.00");//额定输入有功功率
+                    Min34Data1[16] = (Convert.ToSingle(Min34Data1[16]) * Convert.ToSingle(PP5000[5]) / 100).ToString("0.00");//额定输入无功功率
                     Min34Data1[17] = (Convert.ToSingle(Min34Data1[17]) * Convert.ToSingle(PP5000[4]) / 100).ToString("0.00");//额定输出视在功率
                     Min34Data1[18] = (Convert.ToSingle(Min34Data1[18]) * Convert.ToSingle(PP5000[4]) / 100).ToString("0.00");//额定输出有功功率
                     Min34Data1[19] = (Convert.ToSingle(Min34Data1[19]) * Convert.ToSingle(PP5000[3]) / 100).ToString("0.00");//额定输出有功功率
@@ -675,14 +688,13 @@ namespace InverterEdgeNetCore
                     {
                         fixdatatoMysql.Update = true;
                         EventPublish.DataToProtocols(fixdatatoMysql);
+                        lochangefix = true;
                     }
-                    // Set for every row, not only for a match, so the insert branch below runs
-                    // only when the table is empty. Both branches publish with Update true.
-                    lochangefix = true;
                 }
+                // With no row for this device and drive, the record is inserted.
                 if (!lochangefix)
                 {
-                    fixdatatoMysql.Update = true;
+                    fixdatatoMysql.Update = false;
                     EventPublish.DataToProtocols(fixdatatoMysql);
                 }
             }

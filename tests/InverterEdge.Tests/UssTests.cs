@@ -21,13 +21,17 @@ namespace InverterEdge.Tests
         /// <summary>One USSMain over one drive for the class, as ThreadMain hands it the "ip:port" rows; its reader thread is parked at the end.</summary>
         public class Run : IDisposable
         {
-            public readonly UssDriveStandIn Drive;
+            public readonly UssDriveStandIn Drive, Percent;
 
             public Run()
             {
                 TestDb.Reset("inverterconfig", "assetrecord", "inverterparameter", "inforecord", "faultrecord", "realdata", "eventrecord", "parametersetting");
                 InverterEdgeV32.Program.CreatNewAllTableOneYear(); // the month tables an earlier start left
-                Drive = UssDriveStandIn.Start(0, Path.Combine(TestDb.Root, "stubs", "UssDrive", "g120.txt"));
+                string g120 = Path.Combine(TestDb.Root, "stubs", "UssDrive", "g120.txt"), percent = Path.GetTempFileName();
+                Drive = UssDriveStandIn.Start(0, g120);
+                // the same G120 in percent units (p505 = 2): max speed p1084 50 % of the reference speed p2000
+                File.WriteAllText(percent, File.ReadAllText(g120).Replace("505 0 1", "505 0 2").Replace("1084 0 1500.0", "1084 0 50.0") + "\n2000 0 3000.0\n");
+                Percent = UssDriveStandIn.Start(0, percent);
                 TestDb.Exec("INSERT INTO inverterconfig (device,type,address,cu,drive1,drive2) VALUES (@p0,'G120',@p1,'CU1','','G120A')", Dev, "127.0.0.1:" + Drive.Port);
                 USS.USSMain(MySQL.ReadDataFromSQL(TestDb.Name, "inverterconfig"));
             }
@@ -35,9 +39,11 @@ namespace InverterEdge.Tests
             public void Dispose()
             {
                 // the reader threads loop forever without pause; they wait on this event at the top of each pass
-                ((ManualResetEvent)typeof(USS).GetField("enventUSS", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null)).Reset();
+                foreach (var t in new[] { typeof(USS), typeof(USSthread) })
+                    ((ManualResetEvent)t.GetField("enventUSS", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null)).Reset();
                 Thread.Sleep(1000);
                 Drive.Stop();
+                Percent.Stop();
             }
         }
 
@@ -84,6 +90,65 @@ namespace InverterEdge.Tests
             Assert.Equal(new[] { "7801:0:1.00", "30005:181:5.00" }, faults.Rows.Cast<DataRow>().Select(r => r["c5"] + ":" + r["c6"] + ":" + r["c11"]));
             // came on CU day 40 at 3,600,000 ms; the CU clock r969 is day 46 at 25,600,000 ms: 6 d 6 h 6 min 40 s ago
             Assert.InRange((DateTime.Now - DateTime.Parse(faults.Rows[0]["c7"].ToString())).TotalMinutes, 6 * 1440 + 366, 6 * 1440 + 370);
+        }
+
+        static USSClientStruct Client(UssDriveStandIn drive, string device, string inverter) => new USSClientStruct
+        {
+            HostIP = "127.0.0.1", HostPort = drive.Port.ToString(), InverterType = "G120", DeviceName = device, InverterName = inverter, CUName = "CU1",
+            USSpro = new PNUSS("G120", "127.0.0.1", drive.Port.ToString()),
+        };
+
+        [Fact]
+        public void PercentDriveIsScaledByItsOwnReferences()
+        {
+            var percent = Client(run.Percent, "USSTP", "G120P");
+            typeof(USS).GetMethod("FixParameters", BindingFlags.NonPublic | BindingFlags.Static).Invoke(null, new object[] { new[] { percent } });
+            Assert.Equal("1500.00", Row("SELECT * FROM inverterparameter WHERE `设备名称`=@p0", "USSTP")["c16"]); // p1084 50 % of p2000
+
+            // one reader thread for both drives, the SI one last
+            USS.USSThread(new[] { new List<USSClientStruct> { percent, Client(run.Drive, "USSTP", "G120N") } });
+            string real = $"SELECT * FROM `realdata{TestDb.Month}` WHERE `设备名称`='USSTP' AND `变频器名称`=@p0";
+            Assert.Equal("12.80", Row(real, "G120P")["c13"]); // r68 3.2 % of p2001 400
+            Assert.Equal("3.20", Row(real, "G120N")["c13"]);
+        }
+
+        [Fact]
+        public void SecondVersionStoresTheScaledFixedParametersOfANewDrive()
+        {
+            USSthread.LogPath = TestDb.LogDir;
+            USSthread.USSThread(new[] { new List<USSClientStruct> { Client(run.Percent, "USSTV", "G120V") } });
+            var par = Row("SELECT * FROM inverterparameter WHERE `设备名称`=@p0", "USSTV");
+            Assert.Equal("1500.00", par["c16"]);
+            Assert.Equal("500", par["c24"]);
+        }
+
+        [Fact]
+        public void FaultTimesOfOldFaultsAreRight()
+        {
+            // CU clock as r3102: day 15000 at 1 h; the fault came 100 days before and went a day later
+            var t = USS.FaultTimeUSS("S120", "14900", "14901", "3600000", "3600000", new[] { "3600000", "15000" });
+            Assert.InRange((DateTime.Now - DateTime.Parse(t[0])).TotalDays, 99.99, 100.01);
+            Assert.Equal("1440.00", t[2]);
+        }
+
+        [Fact]
+        public void ReaderGoesOnThroughADatabaseOutage()
+        {
+            int log = TestDb.Log().Length;
+            string db = InverterEdgeV32.Program.SQLname;
+            InverterEdgeV32.Program.SQLname = TestDb.Name + "_gone"; // every query fails, the flag check reads no row
+            bool logged = false;
+            try
+            {
+                for (var end = DateTime.Now.AddSeconds(60); !(logged = TestDb.Log().Substring(log).Contains("检查配置变化出错")) && DateTime.Now < end; Thread.Sleep(200)) { }
+            }
+            finally
+            {
+                InverterEdgeV32.Program.SQLname = db;
+            }
+            Assert.True(logged);
+            var last = TestDb.Query($"SELECT MAX(id) FROM `realdata{TestDb.Month}`").Rows[0][0];
+            Row($"SELECT id FROM `realdata{TestDb.Month}` WHERE `设备名称`=@p0 AND id>@p1", Dev, last);
         }
 
         [Fact]
