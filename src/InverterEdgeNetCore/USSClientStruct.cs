@@ -2,7 +2,7 @@ namespace InverterEdgeNetCore
 {
     /// <summary>
     /// One USS drive: its gateway address, names and client. A struct, because USSthread writes
-    /// fields of DataToSQLMonitor.r2Data, which nothing assigns.
+    /// fields of its fault monitor's DataToSQLMonitor.r2Data, which nothing assigns.
     /// </summary>
     internal struct USSClientStruct
     {
