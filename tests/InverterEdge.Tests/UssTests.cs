@@ -18,7 +18,8 @@ namespace InverterEdge.Tests
 
         public UssTests(Run run) => this.run = run;
 
-        /// <summary>One USSMain over one drive for the class, as ThreadMain hands it the "ip:port" rows; its reader thread is parked at the end.</summary>
+        /// <summary>One USSMain over one drive for the class, as ThreadMain hands it the "ip:port" rows, and a drive in percent units for
+        /// the readers that tests start; all reader threads are parked at the end.</summary>
         public class Run : IDisposable
         {
             public readonly UssDriveStandIn Drive, Percent;
@@ -32,6 +33,7 @@ namespace InverterEdge.Tests
                 // the same G120 in percent units (p505 = 2): max speed p1084 50 % of the reference speed p2000
                 File.WriteAllText(percent, File.ReadAllText(g120).Replace("505 0 1", "505 0 2").Replace("1084 0 1500.0", "1084 0 50.0") + "\n2000 0 3000.0\n");
                 Percent = UssDriveStandIn.Start(0, percent);
+                File.Delete(percent);
                 TestDb.Exec("INSERT INTO inverterconfig (device,type,address,cu,drive1,drive2) VALUES (@p0,'G120',@p1,'CU1','','G120A')", Dev, "127.0.0.1:" + Drive.Port);
                 USS.USSMain(MySQL.ReadDataFromSQL(TestDb.Name, "inverterconfig"));
             }
