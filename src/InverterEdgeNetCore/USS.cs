@@ -682,7 +682,7 @@ namespace InverterEdgeNetCore
 
                     // About every 1000 loops, the thread checks the config flag in column 15 of
                     // the first row. If set, it clears the flag and the asset table, then starts the
-                    // program from its own folder again and kills this process. An error here (no
+                    // program file in the working directory again and kills this process. An error here (no
                     // configuration row, database not reachable) is logged and the loop goes on.
                     try
                     {
@@ -697,7 +697,7 @@ namespace InverterEdgeNetCore
                                 WriteLog(LogPath, "配置发生变化");
                                 if (!windowsSystem)
                                 {
-                                    Process.Start(Path.Combine(AppDomain.CurrentDomain.SetupInformation.ApplicationBase, "InverterEdgeNetCore"));
+                                    Process.Start(Path.Combine(Environment.CurrentDirectory, "InverterEdgeNetCore"));
                                     Process.GetCurrentProcess().Kill();
                                 }
                                 else

@@ -277,10 +277,10 @@ namespace InverterEdgeNetCore
                                         MethodLibrary.WriteLog(LogPath,"配置发生变化");
                                         if(!Program.windowsSystem)
                                         {
-                                        // Outside Windows the program's own executable in its folder is
+                                        // Outside Windows the program file in the working directory is
                                         // started and the current process is killed; threads are not
                                         // stopped and pending publishes are not flushed first.
-                                        var executablePath=Path.Combine(AppDomain.CurrentDomain.SetupInformation.ApplicationBase,"InverterEdgeNetCore");
+                                        var executablePath=Path.Combine(Environment.CurrentDirectory,"InverterEdgeNetCore");
                                         Process.Start(executablePath);
                                         Process.GetCurrentProcess().Kill();
                                         }
