@@ -5,7 +5,8 @@
 // indices ('#' starts a comment). Values with a decimal point are 32-bit floats, others 32-bit
 // integers; each is kept as 4 bytes, big-endian, so a 16-bit value sits in the last two bytes.
 // Writes are kept in memory, shared by every client of the same address in the process. An
-// address with no file does not connect.
+// address with no file does not connect. An S7MultiVar keeps the items added to it until Clear;
+// Read and Write act on all of them.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -103,6 +104,8 @@ namespace Sharp7
             return true;
         }
 
+        public void Clear() => items.Clear();
+
         public int Read() => Run(false);
 
         public int Write() => Run(true);
@@ -122,7 +125,6 @@ namespace Sharp7
                     else Results[i] = S7Client.ErrItemNotAvailable;
                 }
             }
-            items.Clear();
             return client.Connected ? 0 : S7Client.ErrNotConnected;
         }
     }

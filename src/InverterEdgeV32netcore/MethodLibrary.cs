@@ -305,6 +305,7 @@ namespace InverterEdgeV32netcore
             int ParameterNo = 0;
             try
             {
+                ClientName.s7multivar.Clear();//同一个S7MultiVar多次读写，先清掉上一批的项
                 for (int j = 0; j < Paramters.Count(); j++)
                 {
                     DB35201[j] = new byte[4];
@@ -608,6 +609,7 @@ namespace InverterEdgeV32netcore
             ReaddataResult.log = log;
             try
             {
+                ClientName.s7multivar.Clear();//同一个S7MultiVar多次读写，先清掉上一批的项
                 for (int i = 0; i < Paramters.Count(); i++)
                 {
                     DB35201[i] = new byte[4];

@@ -34,6 +34,13 @@ namespace InverterEdge.Tests
         }
 
         [Fact]
+        public void SecondReadOnTheSameClientGetsOnlyItsOwnItems()
+        {
+            Assert.False(Read(Par("99", "i16")).success);
+            Assert.Equal(new[] { "-5" }, Read(Par("10", "i16")).Readresult);
+        }
+
+        [Fact]
         public void WriteStoresU16ValueAbove32767()
         {
             Assert.True(MethodLibrary.WriteInverterParameterwithIndexbyS7(c, new[] { Par("20", "u16", "40000") }).success);
