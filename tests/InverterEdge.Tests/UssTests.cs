@@ -36,6 +36,9 @@ namespace InverterEdge.Tests
                 File.Delete(percent);
                 TestDb.Exec("INSERT INTO inverterconfig (device,type,address,cu,drive1,drive2) VALUES (@p0,'G120',@p1,'CU1','','G120A')", Dev, "127.0.0.1:" + Drive.Port);
                 USS.USSMain(MySQL.ReadDataFromSQL(TestDb.Name, "inverterconfig"));
+                // the reader's first pass is stored before a test takes the database away
+                foreach (var table in new[] { "eventrecord", "realdata" })
+                    TestDb.WaitFor($"SELECT id FROM `{table}{TestDb.Month}` WHERE `设备名称`=@p0", 30, Dev);
             }
 
             public void Dispose()
