@@ -680,16 +680,16 @@ namespace IXVIVAN
 
             public event MyValueChanged OnMyValueChanged;
 
-            private void WhenMyValueChange(MethodLibrary.DataToEvent aa)
+            private void WhenMyValueChange(MethodLibrary.DataToEvent eventData)
             {
                 if (OnMyValueChanged != null)
                 {
-                    OnMyValueChanged(aa);
+                    OnMyValueChanged(eventData);
                 }
             }
 
 
-            public delegate void MyValueChanged(MethodLibrary.DataToEvent aa);
+            public delegate void MyValueChanged(MethodLibrary.DataToEvent eventData);
         }//自定义事件
 
 
