@@ -157,7 +157,7 @@ namespace IXVIVAN
                     // InverterSum1.Length / 2 is the number of rows, because each row has two
                     // cells.
                     MethodLibrary.ParameterStruct[][] ReadInverter1 = new MethodLibrary.ParameterStruct[InverterSum1.Length / 2][];
-                    MethodLibrary.ReadWriteResult[] ledResult = new MethodLibrary.ReadWriteResult[maxInverter];
+                    MethodLibrary.ReadWriteResult[] discoveryResults = new MethodLibrary.ReadWriteResult[maxInverter];
                     #endregion
                     MethodLibrary.S7Struct[] S7ConnectStruct = new MethodLibrary.S7Struct[CUnumber];
                     MethodLibrary.SQLData[] outdata = new MethodLibrary.SQLData[CUnumber];
@@ -185,12 +185,12 @@ namespace IXVIVAN
                                     ReadInverter1[ii][j].ParameterIndex = j;
                                 }
                             }
-                            // ledResult[0] holds the type codes and ledResult[1] holds the drive
+                            // discoveryResults[0] holds the type codes and discoveryResults[1] holds the drive
                             // numbers, in the same order as the rows of InverterSum1.
                             for (int l = 0; l < 2; l++)
                             {
-                                ledResult[l] = new MethodLibrary.ReadWriteResult();
-                                ledResult[l] = MethodLibrary.ReadInverterParameterwithIndexbyS7(S7ConnectStruct[i], ReadInverter1[l]);
+                                discoveryResults[l] = new MethodLibrary.ReadWriteResult();
+                                discoveryResults[l] = MethodLibrary.ReadInverterParameterwithIndexbyS7(S7ConnectStruct[i], ReadInverter1[l]);
                             }
                             MethodLibrary.ParameterStruct[][] SetLowpParameter = new MethodLibrary.ParameterStruct[100][];//保证固定
                             MethodLibrary.ParameterStruct[][] SetHigpParameter = new MethodLibrary.ParameterStruct[100][];//保证固定
@@ -200,7 +200,7 @@ namespace IXVIVAN
                             {
                                 // Only slots whose type code reads "12" or "11" get low and high
                                 // parameter lists. Every other slot is left as a default struct.
-                                if (ledResult[0].Readresult[j] == "12" || ledResult[0].Readresult[j] == "11")//S120
+                                if (discoveryResults[0].Readresult[j] == "12" || discoveryResults[0].Readresult[j] == "11")//S120
                                 {
                                     SetLowpParameter[j] = new MethodLibrary.ParameterStruct[LowDataArrary.Length / 3];
                                     for (int ii = 0; ii < LowDataArrary.Length / 3; ii++)
@@ -209,7 +209,7 @@ namespace IXVIVAN
                                         // configured parameter. Convert.ToInt32 throws if the
                                         // reading is not numeric, and the outer catch then ends
                                         // initialisation.
-                                        SetLowpParameter[j][ii].InverterNo = System.Convert.ToInt32(ledResult[1].Readresult[j]);
+                                        SetLowpParameter[j][ii].InverterNo = System.Convert.ToInt32(discoveryResults[1].Readresult[j]);
                                         SetLowpParameter[j][ii].ParameterNo = LowDataArrary[ii, 0];
                                         SetLowpParameter[j][ii].ParameterDataType = LowDataArrary[ii, 1];
                                         SetLowpParameter[j][ii].ParameterIndex = System.Convert.ToInt32(LowDataArrary[ii, 2]);
@@ -219,7 +219,7 @@ namespace IXVIVAN
                                     SetHigpParameter[j] = new MethodLibrary.ParameterStruct[HigData2Arrary.Length / 3];
                                     for (int ii = 0; ii < HigData2Arrary.Length / 3; ii++)
                                     {
-                                        SetHigpParameter[j][ii].InverterNo = System.Convert.ToInt32(ledResult[1].Readresult[j]);
+                                        SetHigpParameter[j][ii].InverterNo = System.Convert.ToInt32(discoveryResults[1].Readresult[j]);
                                         SetHigpParameter[j][ii].ParameterNo = HigData2Arrary[ii, 0];
                                         SetHigpParameter[j][ii].ParameterDataType = HigData2Arrary[ii, 1];
                                         SetHigpParameter[j][ii].ParameterIndex = System.Convert.ToInt32(HigData2Arrary[ii, 2]);
