@@ -371,7 +371,7 @@ namespace IXVIVAN
                             // Row layout: drive name, date as yyyy/MM/dd, time as HH:mm:ss plus "
                             // Nms", then the parameter values.
                             data2SQL.Add(DataArray[i].VectorName);//装载数据，矢量延时，矢量报警--数据表格的表头
-                            MethodLibrary.ReadWriteResult ledResult;
+                            MethodLibrary.ReadWriteResult lowResult;
                             string localMSeconds =
                                 DateTime.Now.ToLocalTime().ToString("yyyy_MM_dd");
                             // The first 7 characters of yyyy_MM_dd are yyyy_MM, so the row goes
@@ -383,14 +383,14 @@ namespace IXVIVAN
 
                             if (DataArray[i].VectorType == "S120MM")
                             {
-                                ledResult = MethodLibrary.ReadInverterParameterwithIndexbyS7(DataArray[i].Client, DataArray[i].lowparameters);
+                                lowResult = MethodLibrary.ReadInverterParameterwithIndexbyS7(DataArray[i].Client, DataArray[i].lowparameters);
                                 // If the first value is null, the whole read is treated as failed.
                                 // Nothing is written and only the log gets an entry.
-                                if (ledResult.Readresult[0] != null)
+                                if (lowResult.Readresult[0] != null)
                                 {
                                     for (int ii = 0; ii < DataArray[i].lowparameters.Count(); ii++)
                                     {
-                                        data2SQL.Add(ledResult.Readresult[ii].ToString());
+                                        data2SQL.Add(lowResult.Readresult[ii].ToString());
                                     }
                                     // Values are padded with "0.00" up to 10, so every row has the
                                     // same column count. A drive with more than 10 parameters adds
@@ -403,7 +403,7 @@ namespace IXVIVAN
                                 }
                                 else
                                 {
-                                    MethodLibrary.WriteLog(LogPath, "参数读取不成功" + ledResult.success.ToString() + ledResult.result);
+                                    MethodLibrary.WriteLog(LogPath, "参数读取不成功" + lowResult.success.ToString() + lowResult.result);
                                 }
 
                                 #endregion
