@@ -372,12 +372,12 @@ namespace IXVIVAN
                             // Nms", then the parameter values.
                             data2SQL.Add(DataArray[i].VectorName);//装载数据，矢量延时，矢量报警--数据表格的表头
                             MethodLibrary.ReadWriteResult lowResult;
-                            string localMSeconds =
+                            string localDate =
                                 DateTime.Now.ToLocalTime().ToString("yyyy_MM_dd");
                             // The first 7 characters of yyyy_MM_dd are yyyy_MM, so the row goes
                             // into the table for the current month.
-                            string localtime = localMSeconds.Substring(0, 7);
-                            data2SQL.Add(localMSeconds.Replace("_", "/"));
+                            string monthSuffix = localDate.Substring(0, 7);
+                            data2SQL.Add(localDate.Replace("_", "/"));
                             data2SQL.Add($"{DateTime.Now.ToLocalTime():HH:mm:ss}" + " " + DateTime.Now.ToLocalTime().Millisecond.ToString()+"ms");
                             #region 矢量读数据
 
@@ -399,7 +399,7 @@ namespace IXVIVAN
                                     {
                                         data2SQL.Add("0.00");
                                     }
-                                    MySQL.WriteInverterDataToMysql(SQLname, SQLLowRealdata + localtime, data2SQL);
+                                    MySQL.WriteInverterDataToMysql(SQLname, SQLLowRealdata + monthSuffix, data2SQL);
                                 }
                                 else
                                 {
