@@ -552,11 +552,11 @@ namespace IXVIVAN
 
 
 
-                            string localMSeconds =          //timenow   
+                            string localDate =          //timenow   
                                DateTime
                                .Now.ToLocalTime()
                                .ToString("yyyy_MM_dd");
-                            string localtime = localMSeconds.Substring(0, 7);
+                            string monthSuffix = localDate.Substring(0, 7);
 
                             #region 插入数据,报文头加三项
 
@@ -609,7 +609,7 @@ namespace IXVIVAN
                                 // same millisecond text.
                                 curstr = curstr.AddMilliseconds(-0.25);
                                 data2SQL.Add(r2EventToSQL.DataToSQL[2]);//进入该转辙机数据表
-                                data2SQL.Add(localMSeconds.Replace("_", "/"));//年月日
+                                data2SQL.Add(localDate.Replace("_", "/"));//年月日
                                 data2SQL.Add(curstr.ToString("HH:mm:ss.fff"));//时分秒，用循环变量
                                 for (int j = 0; j < Datainresult.Count(); j++)
                                 {
@@ -634,7 +634,7 @@ namespace IXVIVAN
                             stopw.Restart();
                             // All samples go to the current month's high-speed table in a single
                             // batch.
-                            MySQL.BatchSQL(SQLname, SQLHighRealdata + localtime, data4SQL);
+                            MySQL.BatchSQL(SQLname, SQLHighRealdata + monthSuffix, data4SQL);
                             MethodLibrary.WriteLog(LogPath, $"写入数据时间{stopw.ElapsedMilliseconds}");
 
                             #endregion
