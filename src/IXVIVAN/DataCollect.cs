@@ -600,17 +600,17 @@ namespace IXVIVAN
                             MethodLibrary.WriteLog(LogPath, $"读取数据时间{stopw.ElapsedMilliseconds}");
                             stopw.Restart();
                             List<String> data4SQL = new List<string>();
-                            DateTime curstr = DateTime.Now;
+                            DateTime sampleTime = DateTime.Now;
                             //读到配置表值，弯道才写，不然不写入数据,写32项数据
                             for (int i = 0; i < data32044; i++)
                             {
                                 // Timestamps step backwards 0.25 ms per sample from the time of
                                 // collection. With the .fff format, four rows in a row share the
                                 // same millisecond text.
-                                curstr = curstr.AddMilliseconds(-0.25);
+                                sampleTime = sampleTime.AddMilliseconds(-0.25);
                                 data2SQL.Add(r2EventToSQL.DataToSQL[2]);//进入该转辙机数据表
                                 data2SQL.Add(localDate.Replace("_", "/"));//年月日
-                                data2SQL.Add(curstr.ToString("HH:mm:ss.fff"));//时分秒，用循环变量
+                                data2SQL.Add(sampleTime.ToString("HH:mm:ss.fff"));//时分秒，用循环变量
                                 for (int j = 0; j < Datainresult.Count(); j++)
                                 {
                                     // Each trace must hold at least data32044 values, or this
