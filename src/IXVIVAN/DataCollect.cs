@@ -160,7 +160,6 @@ namespace IXVIVAN
                     MethodLibrary.ReadWriteResult[] discoveryResults = new MethodLibrary.ReadWriteResult[maxInverter];
                     #endregion
                     MethodLibrary.S7Struct[] S7ConnectStruct = new MethodLibrary.S7Struct[CUnumber];
-                    MethodLibrary.SQLData[] outdata = new MethodLibrary.SQLData[CUnumber];
 
                     #region S7
                     for (int i = 0; i < S7ConnectStruct.Length; i++)
@@ -170,7 +169,6 @@ namespace IXVIVAN
                         // passed to ConnectTo.
                         S7ConnectStruct[i].client.ConnectTo(dt.Rows[i][2].ToString().Trim(), 0, 0);
                         S7ConnectStruct[i].s7multivar = new S7MultiVar(S7ConnectStruct[i].client);
-                        outdata[i] = new MethodLibrary.SQLData();
                         #region 初始化数据
                         if (S7ConnectStruct[i].client.Connected)
                         {
