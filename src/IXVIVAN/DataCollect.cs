@@ -157,10 +157,9 @@ namespace IXVIVAN
                     // InverterSum1.Length / 2 is the number of rows, because each row has two
                     // cells.
                     MethodLibrary.ParameterStruct[][] ReadInverter1 = new MethodLibrary.ParameterStruct[InverterSum1.Length / 2][];
-                    MethodLibrary.ReadWriteResult[] ledResult = new MethodLibrary.ReadWriteResult[maxInverter];
+                    MethodLibrary.ReadWriteResult[] discoveryResults = new MethodLibrary.ReadWriteResult[maxInverter];
                     #endregion
                     MethodLibrary.S7Struct[] S7ConnectStruct = new MethodLibrary.S7Struct[CUnumber];
-                    MethodLibrary.SQLData[] outdata = new MethodLibrary.SQLData[CUnumber];
 
                     #region S7
                     for (int i = 0; i < S7ConnectStruct.Length; i++)
@@ -170,7 +169,6 @@ namespace IXVIVAN
                         // passed to ConnectTo.
                         S7ConnectStruct[i].client.ConnectTo(dt.Rows[i][2].ToString().Trim(), 0, 0);
                         S7ConnectStruct[i].s7multivar = new S7MultiVar(S7ConnectStruct[i].client);
-                        outdata[i] = new MethodLibrary.SQLData();
                         #region 初始化数据
                         if (S7ConnectStruct[i].client.Connected)
                         {
@@ -185,12 +183,12 @@ namespace IXVIVAN
                                     ReadInverter1[ii][j].ParameterIndex = j;
                                 }
                             }
-                            // ledResult[0] holds the type codes and ledResult[1] holds the drive
+                            // discoveryResults[0] holds the type codes and discoveryResults[1] holds the drive
                             // numbers, in the same order as the rows of InverterSum1.
                             for (int l = 0; l < 2; l++)
                             {
-                                ledResult[l] = new MethodLibrary.ReadWriteResult();
-                                ledResult[l] = MethodLibrary.ReadInverterParameterwithIndexbyS7(S7ConnectStruct[i], ReadInverter1[l]);
+                                discoveryResults[l] = new MethodLibrary.ReadWriteResult();
+                                discoveryResults[l] = MethodLibrary.ReadInverterParameterwithIndexbyS7(S7ConnectStruct[i], ReadInverter1[l]);
                             }
                             MethodLibrary.ParameterStruct[][] SetLowpParameter = new MethodLibrary.ParameterStruct[100][];//保证固定
                             MethodLibrary.ParameterStruct[][] SetHigpParameter = new MethodLibrary.ParameterStruct[100][];//保证固定
@@ -200,7 +198,7 @@ namespace IXVIVAN
                             {
                                 // Only slots whose type code reads "12" or "11" get low and high
                                 // parameter lists. Every other slot is left as a default struct.
-                                if (ledResult[0].Readresult[j] == "12" || ledResult[0].Readresult[j] == "11")//S120
+                                if (discoveryResults[0].Readresult[j] == "12" || discoveryResults[0].Readresult[j] == "11")//S120
                                 {
                                     SetLowpParameter[j] = new MethodLibrary.ParameterStruct[LowDataArrary.Length / 3];
                                     for (int ii = 0; ii < LowDataArrary.Length / 3; ii++)
@@ -209,7 +207,7 @@ namespace IXVIVAN
                                         // configured parameter. Convert.ToInt32 throws if the
                                         // reading is not numeric, and the outer catch then ends
                                         // initialisation.
-                                        SetLowpParameter[j][ii].InverterNo = System.Convert.ToInt32(ledResult[1].Readresult[j]);
+                                        SetLowpParameter[j][ii].InverterNo = System.Convert.ToInt32(discoveryResults[1].Readresult[j]);
                                         SetLowpParameter[j][ii].ParameterNo = LowDataArrary[ii, 0];
                                         SetLowpParameter[j][ii].ParameterDataType = LowDataArrary[ii, 1];
                                         SetLowpParameter[j][ii].ParameterIndex = System.Convert.ToInt32(LowDataArrary[ii, 2]);
@@ -219,7 +217,7 @@ namespace IXVIVAN
                                     SetHigpParameter[j] = new MethodLibrary.ParameterStruct[HigData2Arrary.Length / 3];
                                     for (int ii = 0; ii < HigData2Arrary.Length / 3; ii++)
                                     {
-                                        SetHigpParameter[j][ii].InverterNo = System.Convert.ToInt32(ledResult[1].Readresult[j]);
+                                        SetHigpParameter[j][ii].InverterNo = System.Convert.ToInt32(discoveryResults[1].Readresult[j]);
                                         SetHigpParameter[j][ii].ParameterNo = HigData2Arrary[ii, 0];
                                         SetHigpParameter[j][ii].ParameterDataType = HigData2Arrary[ii, 1];
                                         SetHigpParameter[j][ii].ParameterIndex = System.Convert.ToInt32(HigData2Arrary[ii, 2]);
@@ -371,26 +369,26 @@ namespace IXVIVAN
                             // Row layout: drive name, date as yyyy/MM/dd, time as HH:mm:ss plus "
                             // Nms", then the parameter values.
                             data2SQL.Add(DataArray[i].VectorName);//装载数据，矢量延时，矢量报警--数据表格的表头
-                            MethodLibrary.ReadWriteResult ledResult;
-                            string localMSeconds =
+                            MethodLibrary.ReadWriteResult lowResult;
+                            string localDate =
                                 DateTime.Now.ToLocalTime().ToString("yyyy_MM_dd");
                             // The first 7 characters of yyyy_MM_dd are yyyy_MM, so the row goes
                             // into the table for the current month.
-                            string localtime = localMSeconds.Substring(0, 7);
-                            data2SQL.Add(localMSeconds.Replace("_", "/"));
+                            string monthSuffix = localDate.Substring(0, 7);
+                            data2SQL.Add(localDate.Replace("_", "/"));
                             data2SQL.Add($"{DateTime.Now.ToLocalTime():HH:mm:ss}" + " " + DateTime.Now.ToLocalTime().Millisecond.ToString()+"ms");
                             #region 矢量读数据
 
                             if (DataArray[i].VectorType == "S120MM")
                             {
-                                ledResult = MethodLibrary.ReadInverterParameterwithIndexbyS7(DataArray[i].Client, DataArray[i].lowparameters);
+                                lowResult = MethodLibrary.ReadInverterParameterwithIndexbyS7(DataArray[i].Client, DataArray[i].lowparameters);
                                 // If the first value is null, the whole read is treated as failed.
                                 // Nothing is written and only the log gets an entry.
-                                if (ledResult.Readresult[0] != null)
+                                if (lowResult.Readresult[0] != null)
                                 {
                                     for (int ii = 0; ii < DataArray[i].lowparameters.Count(); ii++)
                                     {
-                                        data2SQL.Add(ledResult.Readresult[ii].ToString());
+                                        data2SQL.Add(lowResult.Readresult[ii].ToString());
                                     }
                                     // Values are padded with "0.00" up to 10, so every row has the
                                     // same column count. A drive with more than 10 parameters adds
@@ -399,11 +397,11 @@ namespace IXVIVAN
                                     {
                                         data2SQL.Add("0.00");
                                     }
-                                    MySQL.WriteInverterDataToMysql(SQLname, SQLLowRealdata + localtime, data2SQL);
+                                    MySQL.WriteInverterDataToMysql(SQLname, SQLLowRealdata + monthSuffix, data2SQL);
                                 }
                                 else
                                 {
-                                    MethodLibrary.WriteLog(LogPath, "参数读取不成功" + ledResult.success.ToString() + ledResult.result);
+                                    MethodLibrary.WriteLog(LogPath, "参数读取不成功" + lowResult.success.ToString() + lowResult.result);
                                 }
 
                                 #endregion
@@ -552,11 +550,11 @@ namespace IXVIVAN
 
 
 
-                            string localMSeconds =          //timenow   
+                            string localDate =          //timenow   
                                DateTime
                                .Now.ToLocalTime()
                                .ToString("yyyy_MM_dd");
-                            string localtime = localMSeconds.Substring(0, 7);
+                            string monthSuffix = localDate.Substring(0, 7);
 
                             #region 插入数据,报文头加三项
 
@@ -600,17 +598,17 @@ namespace IXVIVAN
                             MethodLibrary.WriteLog(LogPath, $"读取数据时间{stopw.ElapsedMilliseconds}");
                             stopw.Restart();
                             List<String> data4SQL = new List<string>();
-                            DateTime curstr = DateTime.Now;
+                            DateTime sampleTime = DateTime.Now;
                             //读到配置表值，弯道才写，不然不写入数据,写32项数据
                             for (int i = 0; i < data32044; i++)
                             {
                                 // Timestamps step backwards 0.25 ms per sample from the time of
                                 // collection. With the .fff format, four rows in a row share the
                                 // same millisecond text.
-                                curstr = curstr.AddMilliseconds(-0.25);
+                                sampleTime = sampleTime.AddMilliseconds(-0.25);
                                 data2SQL.Add(r2EventToSQL.DataToSQL[2]);//进入该转辙机数据表
-                                data2SQL.Add(localMSeconds.Replace("_", "/"));//年月日
-                                data2SQL.Add(curstr.ToString("HH:mm:ss.fff"));//时分秒，用循环变量
+                                data2SQL.Add(localDate.Replace("_", "/"));//年月日
+                                data2SQL.Add(sampleTime.ToString("HH:mm:ss.fff"));//时分秒，用循环变量
                                 for (int j = 0; j < Datainresult.Count(); j++)
                                 {
                                     // Each trace must hold at least data32044 values, or this
@@ -634,7 +632,7 @@ namespace IXVIVAN
                             stopw.Restart();
                             // All samples go to the current month's high-speed table in a single
                             // batch.
-                            MySQL.BatchSQL(SQLname, SQLHighRealdata + localtime, data4SQL);
+                            MySQL.BatchSQL(SQLname, SQLHighRealdata + monthSuffix, data4SQL);
                             MethodLibrary.WriteLog(LogPath, $"写入数据时间{stopw.ElapsedMilliseconds}");
 
                             #endregion
@@ -680,16 +678,16 @@ namespace IXVIVAN
 
             public event MyValueChanged OnMyValueChanged;
 
-            private void WhenMyValueChange(MethodLibrary.DataToEvent aa)
+            private void WhenMyValueChange(MethodLibrary.DataToEvent eventData)
             {
                 if (OnMyValueChanged != null)
                 {
-                    OnMyValueChanged(aa);
+                    OnMyValueChanged(eventData);
                 }
             }
 
 
-            public delegate void MyValueChanged(MethodLibrary.DataToEvent aa);
+            public delegate void MyValueChanged(MethodLibrary.DataToEvent eventData);
         }//自定义事件
 
 
