@@ -201,7 +201,7 @@ namespace InverterEdgeV32netcore
 
                     EventPublish.DataToProtocolStruct DatatoMySQL = new EventPublish.DataToProtocolStruct();//存入数据
                     EventPublish.DataToProtocolStruct DatatoMySQLLM = new EventPublish.DataToProtocolStruct();//存入数据
-                    EventPublish.DataToProtocolStruct DatatoMySQLintoLM = new EventPublish.DataToProtocolStruct();//存入数据
+                    EventPublish.DataToProtocolStruct DatatoMySQLMM = new EventPublish.DataToProtocolStruct();//存入数据
 
                     bool Trace1Active = false;
 
@@ -495,11 +495,11 @@ namespace InverterEdgeV32netcore
                                                 DataToMySQLInTerms[24] = "0";
                                             }
 #region realdatabelt表输入
-                                            DatatoMySQLintoLM.DatatoMySQL = DataToMySQLInTerms;
-                                            DatatoMySQLintoLM.SQLname = SQLname;
-                                            DatatoMySQLintoLM.SQLTableName = SQLRealDataSheetName + NOWDateToNameLM;
-                                            DatatoMySQLintoLM.Update = false;
-                                            EventPublish.DataToProtocols(DatatoMySQLintoLM);
+                                            DatatoMySQLMM.DatatoMySQL = DataToMySQLInTerms;
+                                            DatatoMySQLMM.SQLname = SQLname;
+                                            DatatoMySQLMM.SQLTableName = SQLRealDataSheetName + NOWDateToNameLM;
+                                            DatatoMySQLMM.Update = false;
+                                            EventPublish.DataToProtocols(DatatoMySQLMM);
 #endregion
                                             myClasss[j].r2Data.DataToSQL = DataToMySQLInTerms;
                                             myClasss[j].r2Data.r2status = DataToMySQLInTerms[4].ToString();
