@@ -469,9 +469,9 @@ namespace InverterEdgeV32netcore
                                             DataToMySQLInTerms.Add(p.DeviceName);
                                             DataToMySQLInTerms.Add(p.VectorName[j]);
 
-                                            string NOWDatetimeLM = DateTime.Now.ToString("yyyy_MM_dd");
-                                            string NOWDateToNameLM = NOWDatetimeLM.Substring(0, 7);
-                                            DataToMySQLInTerms.Add(NOWDatetimeLM.Replace("_", "/"));
+                                            string NOWDatetimeMM = DateTime.Now.ToString("yyyy_MM_dd");
+                                            string NOWDateToNameMM = NOWDatetimeMM.Substring(0, 7);
+                                            DataToMySQLInTerms.Add(NOWDatetimeMM.Replace("_", "/"));
 #if DEBUG
                                             DataToMySQLInTerms.Add(string.Format("{0:HH:mm:ss}", DateTime.Now) + " " + DateTime.Now.Millisecond.ToString() + "ms");
 #else
@@ -497,7 +497,7 @@ namespace InverterEdgeV32netcore
 #region realdatabelt表输入
                                             DatatoMySQLMM.DatatoMySQL = DataToMySQLInTerms;
                                             DatatoMySQLMM.SQLname = SQLname;
-                                            DatatoMySQLMM.SQLTableName = SQLRealDataSheetName + NOWDateToNameLM;
+                                            DatatoMySQLMM.SQLTableName = SQLRealDataSheetName + NOWDateToNameMM;
                                             DatatoMySQLMM.Update = false;
                                             EventPublish.DataToProtocols(DatatoMySQLMM);
 #endregion
