@@ -207,7 +207,7 @@ namespace InverterEdgeV32netcore
 
                     int trace = p.tracenumber;
 
-                    int connectNo = 3000;
+                    int reconnectDelay = 3000;
                     InverterEdgeV32.Program.MyClass myClass = new InverterEdgeV32.Program.MyClass();
                     myClass.OnMyValueChanged += new InverterEdgeV32.Program.MyClass.MyValueChanged(Program.r2Changed);
                     InverterEdgeV32.Program.MyClass myClassLM = new InverterEdgeV32.Program.MyClass();
@@ -510,7 +510,7 @@ namespace InverterEdgeV32netcore
                                     }
                                     else
                                     {
-                                        MethodLibrary.Delayms(connectNo);
+                                        MethodLibrary.Delayms(reconnectDelay);
                                         p.opcUaClient.Disconnect();
                                         p.opcUaClient = new OpcUaClient();
                                         DataToThread[Array.FindIndex(DataToThread, d => d.DeviceName == p.DeviceName)].opcUaClient = p.opcUaClient;//辅助线程也用新的client
