@@ -764,7 +764,7 @@ namespace InverterEdgeV32netcore
                                     {
                                         nodeIdCUList.Add(new NodeId($"ns=2;s={Simotion[i].UAaddress}{Simotion[i].CUName}.Params.107[{j.ToString()}]"));//对象类型
                                     }
-                                    List<DataValue> CUobjtype1 = Simotion[i].opcUaClient.ReadNodes(nodeIdCUList.ToArray());
+                                    List<DataValue> CUObjectTypes = Simotion[i].opcUaClient.ReadNodes(nodeIdCUList.ToArray());
 
 
                                     List<NodeId> nodeIdCUList2 = new List<NodeId>();
@@ -772,16 +772,16 @@ namespace InverterEdgeV32netcore
                                     {
                                         nodeIdCUList2.Add(new NodeId($"ns=2;s={Simotion[i].UAaddress}{Simotion[i].CUName}.Params.101[{j.ToString()}]"));//对象编号
                                     }
-                                    List<DataValue> CUobjtype1_1 = Simotion[i].opcUaClient.ReadNodes(nodeIdCUList2.ToArray());
+                                    List<DataValue> CUObjectNumbers = Simotion[i].opcUaClient.ReadNodes(nodeIdCUList2.ToArray());
 
                                     Simotion[i].ObjectNumber = new List<int>();
                                     Simotion[i].ObjectType = new List<string>();
                                     for (int j = 0; j < 24; j++)
                                     {
-                                        if (CUobjtype1[j].ToString() == "10" || CUobjtype1[j].ToString() == "20" || CUobjtype1[j].ToString() == "30" || CUobjtype1[j].ToString() == "11" || CUobjtype1[j].ToString() == "12")
+                                        if (CUObjectTypes[j].ToString() == "10" || CUObjectTypes[j].ToString() == "20" || CUObjectTypes[j].ToString() == "30" || CUObjectTypes[j].ToString() == "11" || CUObjectTypes[j].ToString() == "12")
                                         {
-                                            Simotion[i].ObjectNumber.Add((int)Convert.ToInt16(CUobjtype1_1[j].ToString()));
-                                            switch (CUobjtype1[j].ToString())
+                                            Simotion[i].ObjectNumber.Add((int)Convert.ToInt16(CUObjectNumbers[j].ToString()));
+                                            switch (CUObjectTypes[j].ToString())
                                             {
                                                 case "10":
                                                     Simotion[i].LMType = "ALM";
