@@ -749,12 +749,12 @@ namespace InverterEdgeV32netcore
 
                                 if (Simotion[i].opcUaClient.Connected)
                                 {
-                                    ReferenceDescription[] R = Simotion[i].opcUaClient.BrowseNodeReference("ns=2;s=drv/");
-                                    for (int j = 0; j < R.Count(); j++)
+                                    ReferenceDescription[] drvReferences = Simotion[i].opcUaClient.BrowseNodeReference("ns=2;s=drv/");
+                                    for (int j = 0; j < drvReferences.Count(); j++)
                                     {
-                                        if (R[j].ToString().Contains("SINAMICS_I"))
+                                        if (drvReferences[j].ToString().Contains("SINAMICS_I"))
                                         {
-                                            Simotion[i].UAaddress = R[j].ToString();
+                                            Simotion[i].UAaddress = drvReferences[j].ToString();
                                             break;
                                         }
                                     }
