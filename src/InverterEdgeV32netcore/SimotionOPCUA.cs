@@ -931,7 +931,7 @@ namespace InverterEdgeV32netcore
                         }
 
                         ArrayList MMnumber = new ArrayList();//电机对象编号列表
-                        ArrayList ObjectNumber = new ArrayList();
+                        ArrayList MMType = new ArrayList();
                         string LMNum = "";
 
                         for (int j = 0; j < 24; j++)
@@ -942,13 +942,13 @@ namespace InverterEdgeV32netcore
                                 {
                                     case "11":
                                     case "12":
-                                        ObjectNumber.Add("S120MM");
+                                        MMType.Add("S120MM");
                                         break;
                                     case "13":
-                                        ObjectNumber.Add("MV");
+                                        MMType.Add("MV");
                                         break;
                                     default:
-                                        ObjectNumber.Add("无法识别类型：" + myV2DataValueList[j].ToString());
+                                        MMType.Add("无法识别类型：" + myV2DataValueList[j].ToString());
                                         break;
                                 }
                                 MMnumber.Add(myV2DataValueList[j + 24]);
@@ -1076,7 +1076,7 @@ namespace InverterEdgeV32netcore
                         for (int j = 0; j < AssetData[i].VectorName.Count(); j++)
                         {
                             AssetDataStatus[1] = AssetData[i].VectorName[j];
-                            AssetDataStatus[6] = ObjectNumber[j].ToString();
+                            AssetDataStatus[6] = MMType[j].ToString();
                             AssetDataStatus[11] = "Simotion";//iP
                             AssetDataStatus[12] = DataStoreInTerms[j][0];//订货号
                             AssetDataStatus[13] = DataStoreInTerms[j][1];//SN
