@@ -1059,13 +1059,13 @@ namespace InverterEdgeV32netcore
                             {
                                 AssetDataStatus[14 + k] = "-";
                             }
-                            ArrayList str4 = new ArrayList();
+                            ArrayList LMRow = new ArrayList();
                             for (int j = 0; j < AssetDataStatus.Count(); j++)
                             {
-                                str4.Add(AssetDataStatus[j]);
+                                LMRow.Add(AssetDataStatus[j]);
                             }
 
-                            DatatoMySQLLM.DatatoMySQL = str4;
+                            DatatoMySQLLM.DatatoMySQL = LMRow;
                             DatatoMySQLLM.SQLname = SQLname;
                             DatatoMySQLLM.SQLTableName = SQLAsset;
                             DatatoMySQLLM.DeviceName = AssetData[i].DeviceName;
@@ -1092,13 +1092,13 @@ namespace InverterEdgeV32netcore
                             DatatoMySQLInTerms[j].SQLname = SQLname;
                             DatatoMySQLInTerms[j].SQLTableName = SQLAsset;
 
-                            ArrayList str3 = new ArrayList();
+                            ArrayList MMRow = new ArrayList();
                             for (int k = 0; k < AssetDataStatus.Count(); k++)
                             {
-                                str3.Add(AssetDataStatus[k]);
+                                MMRow.Add(AssetDataStatus[k]);
                             }
 
-                            DatatoMySQLInTerms[j].DatatoMySQL = str3;
+                            DatatoMySQLInTerms[j].DatatoMySQL = MMRow;
                             DatatoMySQLInTerms[j].DeviceName = AssetData[i].DeviceName;
                             DatatoMySQLInTerms[j].InverterName = AssetData[i].VectorName[j];
 
@@ -1115,15 +1115,15 @@ namespace InverterEdgeV32netcore
                         AssetDataStatus[16] = "-";
                         AssetDataStatus[17] = "-";
 
-                        ArrayList str2 = new ArrayList();
+                        ArrayList CURow = new ArrayList();
                         for (int j = 0; j < AssetDataStatus.Count(); j++)
                         {
-                            str2.Add(AssetDataStatus[j]);
+                            CURow.Add(AssetDataStatus[j]);
                         }
 
                         DatatoMySQL.SQLname = SQLname;
                         DatatoMySQL.SQLTableName = SQLAsset;
-                        DatatoMySQL.DatatoMySQL = str2;
+                        DatatoMySQL.DatatoMySQL = CURow;
                         DatatoMySQL.DeviceName = AssetData[i].DeviceName;
                         DatatoMySQL.InverterName = AssetData[i].CUName;
                         EventPublish.DataToProtocols(DatatoMySQL);
