@@ -1146,19 +1146,19 @@ namespace InverterEdgeV32netcore
             public static string[] GetSNAndOrderNumber(OpcUaClient opc, string CUName, string DiagAddress, string ObjectNumber)
             {/*;获取订货号与SN */
                 string[] SN = new string[2];
-                string[] sn1 = new string[2];
-                object[] num = new object[2];
+                string[] nodeIDWrite = new string[2];
+                object[] WriteValue = new object[2];
 
                 List<NodeId> nodeIdList = new List<NodeId>();
                 try
                 {
                     if (opc.Connected)
                     {
-                        sn1[0] = $"ns=2;s={DiagAddress}{CUName}.Params.9206[1]";
-                        sn1[1] = $"ns=2;s={DiagAddress}{CUName}.Params.9206[2]";
-                        num[0] = Convert.ToUInt32(ObjectNumber);
-                        num[1] = 23u;
-                        opc.WriteNodes(sn1, num);//写入获取订货号
+                        nodeIDWrite[0] = $"ns=2;s={DiagAddress}{CUName}.Params.9206[1]";
+                        nodeIDWrite[1] = $"ns=2;s={DiagAddress}{CUName}.Params.9206[2]";
+                        WriteValue[0] = Convert.ToUInt32(ObjectNumber);
+                        WriteValue[1] = 23u;
+                        opc.WriteNodes(nodeIDWrite, WriteValue);//写入获取订货号
 
                         for (int i = 0; i < 50; i++)
                         {
@@ -1178,11 +1178,11 @@ namespace InverterEdgeV32netcore
                         }
 
                         nodeIdList = new List<NodeId>();
-                        sn1[0] = $"ns=2;s={DiagAddress}{CUName}.Params.9206[1]";
-                        sn1[1] = $"ns=2;s={DiagAddress}{CUName}.Params.9206[2]";
-                        num[0] = Convert.ToUInt32(ObjectNumber);
-                        num[1] = 24u;
-                        opc.WriteNodes(sn1, num);//写入获取SN
+                        nodeIDWrite[0] = $"ns=2;s={DiagAddress}{CUName}.Params.9206[1]";
+                        nodeIDWrite[1] = $"ns=2;s={DiagAddress}{CUName}.Params.9206[2]";
+                        WriteValue[0] = Convert.ToUInt32(ObjectNumber);
+                        WriteValue[1] = 24u;
+                        opc.WriteNodes(nodeIDWrite, WriteValue);//写入获取SN
 
                         for (int i = 0; i < 50; i++)
                         {
