@@ -1254,23 +1254,23 @@ namespace InverterEdgeV32netcore
                 char sn = ' ';
                 try
                 {
-                    ArrayList sn2 = new System.Collections.ArrayList();//创建查物表列表
+                    ArrayList SNChars = new System.Collections.ArrayList();//创建查物表列表
 
                     for (int i = 0; i < SN.Count(); i++)
                     {
                         sn = ((char)Convert.ToInt32(SN[i].ToString()));
-                        sn2.Add(sn.ToString());
+                        SNChars.Add(sn.ToString());
                     }
-                    SNnumber = String.Join(",", (string[])sn2.ToArray(typeof(string))).Replace(",", "").Replace("\0", "");//把查物表参数列表清单整理为字符串
+                    SNnumber = String.Join(",", (string[])SNChars.ToArray(typeof(string))).Replace(",", "").Replace("\0", "");//把查物表参数列表清单整理为字符串
                 }
                 catch (Exception e)
                 {
-                    string data0 = "";
+                    string SNValues = "";
                     for (int i = 0; i < SN.Count; i++)
                     {
-                        data0 = data0 + SN[i].ToString() + ",";
+                        SNValues = SNValues + SN[i].ToString() + ",";
                     }
-                    MethodLibrary.WriteLog(LogPath, "函数SNnumber：" + data0 + "," + e);
+                    MethodLibrary.WriteLog(LogPath, "函数SNnumber：" + SNValues + "," + e);
                 }
                 return SNnumber;
             }
