@@ -1288,10 +1288,10 @@ namespace InverterEdgeV32netcore
                 //次要线程1
 
                 ParameterizedThreadStart[] pts = new ParameterizedThreadStart[]{p.AuxThreadOPC};
-                ThreadAuxSetOPC Data2 = new ThreadAuxSetOPC();
-                Data2.DataToAux = ThreadData;
-                Thread thread101 = new Thread(pts[0]);
-                thread101.Start(Data2);
+                ThreadAuxSetOPC AuxData = new ThreadAuxSetOPC();
+                AuxData.DataToAux = ThreadData;
+                Thread auxThread = new Thread(pts[0]);
+                auxThread.Start(AuxData);
             }
 
             public static void EventOPCAux(SimotionThreadStruct[] AuxEvent)
