@@ -1299,8 +1299,8 @@ namespace InverterEdgeV32netcore
                 ArrayList datatype = new ArrayList();
                 EventPublish.DataToProtocolStruct DatatoMySQL = new EventPublish.DataToProtocolStruct();
 
-                string data = DateTime.Now.ToString("yyyy/MM/dd");
-                string dateToSQL = data.Substring(0, 7).Replace("/", "_");
+                string date = DateTime.Now.ToString("yyyy/MM/dd");
+                string dateToSQL = date.Substring(0, 7).Replace("/", "_");
 
                 DatatoMySQL.SQLname = SQLname;
                 DatatoMySQL.SQLTableName = SQLEventDataSheetName + dateToSQL;
@@ -1334,7 +1334,7 @@ namespace InverterEdgeV32netcore
 
                             datatype.Add(AuxEvent[i].DeviceName);
                             datatype.Add(AuxEvent[i].LMName);
-                            datatype.Add(data);
+                            datatype.Add(date);
 #if DEBUG
                             datatype.Add(string.Format("{0:HH:mm:ss}", DateTime.Now) + " " + DateTime.Now.Millisecond.ToString() + "ms");
 #else
@@ -1402,7 +1402,7 @@ namespace InverterEdgeV32netcore
 
                                 datatype.Add(AuxEvent[i].DeviceName);
                                 datatype.Add(AuxEvent[i].VectorName[j]);
-                                datatype.Add(data);
+                                datatype.Add(date);
 #if DEBUG
                                 datatype.Add(string.Format("{0:HH:mm:ss}", DateTime.Now) + " " + DateTime.Now.Millisecond.ToString() + "ms");
 #else
