@@ -1517,7 +1517,7 @@ namespace InverterEdgeV32netcore
                             for (int j = 0; j < FaultData[i].VectorName.Count(); j++)
                             {
                                 InverterFaultStruct[j] = new FaultStruct();
-                                DataRow[] InfeedDtLast = dt.Select("设备名称 = '" + FaultData[i].DeviceName + " ' and 变频器名称 = '" + FaultData[i].VectorName[j] + "'");//查询需要满足条件的行数
+                                DataRow[] InverterDtLast = dt.Select("设备名称 = '" + FaultData[i].DeviceName + " ' and 变频器名称 = '" + FaultData[i].VectorName[j] + "'");//查询需要满足条件的行数
 
                                 for (int jj = 0; jj < faultParameterNo.Length; jj++)
                                 {
@@ -1539,7 +1539,7 @@ namespace InverterEdgeV32netcore
                                 }
 
 
-                                InverterFaultStruct[j] = FaultRecord(InverterFault, InverterAlarm, InfeedDtLast, FaultData[i].opcUaClient, FaultData[i].UAaddress, FaultData[i].CUName, FaultData[i].DeviceName, FaultData[i].VectorName[j]);
+                                InverterFaultStruct[j] = FaultRecord(InverterFault, InverterAlarm, InverterDtLast, FaultData[i].opcUaClient, FaultData[i].UAaddress, FaultData[i].CUName, FaultData[i].DeviceName, FaultData[i].VectorName[j]);
 
 
                             }
