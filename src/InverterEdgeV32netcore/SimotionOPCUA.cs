@@ -1606,8 +1606,8 @@ namespace InverterEdgeV32netcore
                 string[] FaultInfo = new string[3];
                 int FCount = 0;
                 int ACount = 0;
-                bool FCount1 = false;
-                bool FCount2 = false;
+                bool FaultChanged = false;
+                bool AlarmChanged = false;
 
                 lastFaultStruct.LastFaultRecord.Add(DeviceName);
                 lastFaultStruct.LastFaultRecord.Add(InverterName);
@@ -1637,26 +1637,26 @@ namespace InverterEdgeV32netcore
                             ACount = 8 - i;
                             if ((LastAlarm == AlarmList[0][ACount].ToString()) && (LastArnu == AlarmList[6][ACount].ToString()) && (LastAlarm2131 == AlarmList[2][ACount].ToString()))
                             {
-                                FCount2 = false;
+                                AlarmChanged = false;
                             }
                             else
                             {
-                                FCount2 = true;
+                                AlarmChanged = true;
                             }
                         }
                     }
 
                     if (FCount == 8)
                     {
-                        FCount1 = false;
+                        FaultChanged = false;
                     }
                     else
                     {
-                        FCount1 = true;
+                        FaultChanged = true;
                     }
 
 
-                    if ((FCount2 == true) || (FCount1 == true))
+                    if ((AlarmChanged == true) || (FaultChanged == true))
                     {
                         lastFaultStruct.LastFaultRecord.Add(FaultList[0][8].ToString());
                         lastFaultStruct.LastFaultRecord.Add(FaultList[6][8].ToString());
