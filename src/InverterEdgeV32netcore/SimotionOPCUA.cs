@@ -1755,7 +1755,7 @@ namespace InverterEdgeV32netcore
 
             public static string[] FaultTimeOPC(OpcUaClient cu, string OPCUAaddress, string CUName, string cometimeday, string gotimeday, string comtimems, string gotimems)
             {//带电时间，输入的分别故障时间天数，故障时间毫秒数，故障消除时间天数和毫秒数
-                string[] GetMMData = new string[3];
+                string[] faulttime = new string[3];
                 try
                 {
 
@@ -1790,7 +1790,7 @@ namespace InverterEdgeV32netcore
                     date = date.AddMinutes(-minutes);   //减去分钟数 
                     date = date.AddSeconds(-seconds);    //减去秒数
 
-                    GetMMData[0] = date.ToString();
+                    faulttime[0] = date.ToString();
                     //故障消除时间
                     timesum = (Convert.ToInt64(TimeData[1]) - Convert.ToInt64(gotimeday)) * 1000 * 60 * 60 * 24 + Convert.ToInt64(TimeData[0]) - Convert.ToInt64(gotimems);
                     days = timesum / 1000 / 60 / 60 / 24;
@@ -1804,17 +1804,17 @@ namespace InverterEdgeV32netcore
                     date = date.AddHours(-hours);    //减去小时数 
                     date = date.AddMinutes(-minutes);   //减去分钟数 
                     date = date.AddSeconds(-seconds);    //减去秒数
-                    GetMMData[1] = date.ToString();
+                    faulttime[1] = date.ToString();
 
                     timesum = (Convert.ToInt64(gotimeday) - Convert.ToInt64(cometimeday)) * 1000 * 60 * 60 * 24 + Convert.ToInt64(gotimems) - Convert.ToInt64(comtimems);
-                    GetMMData[2] = (Convert.ToDouble(timesum) / 60 / 1000).ToString("0.##");
+                    faulttime[2] = (Convert.ToDouble(timesum) / 60 / 1000).ToString("0.##");
                 }
                 catch (Exception e)
                 {
                     MethodLibrary.WriteLog(LogPath, e + "FaultTime");
                 }
 
-                return GetMMData;
+                return faulttime;
             }
 
 
