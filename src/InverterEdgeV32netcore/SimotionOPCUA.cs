@@ -478,7 +478,7 @@ namespace InverterEdgeV32netcore
                                            DataToMySQLInTerms.Add(string.Format("{0:HH:mm:ss}", DateTime.Now));
 #endif
 
-                                            int count = (int)myV2DataValueList.Count / p.VectorName.Count();
+                                            int count = myV2DataValueList.Count / p.VectorName.Count();
                                             for (int k = count * j; k < count * (j + 1); k++)
                                             {
                                                 DataToMySQLInTerms.Add(Convert.ToSingle(myV2DataValueList[k].ToString()).ToString("0.##"));
