@@ -565,7 +565,6 @@ namespace InverterEdgeV32netcore
                     //辅助线程中定时器的设置
                     MyTimer aTimer = new MyTimer(1);
                     aTimer.Tag = sender;
-                    ThreadAuxSetOPC AuxData = (ThreadAuxSetOPC)sender;
                     aTimer.Enabled = true;//开启定时器
                     aTimer.Interval = Program.OPCAuxtime;
                     aTimer.Start();
@@ -581,7 +580,6 @@ namespace InverterEdgeV32netcore
                     enventOPC.Reset();
 
                     MethodLibrary.Delayms(1000);
-                    SimotionThreadStruct p = (SimotionThreadStruct)m.DataToAux[0];
                     MethodLibrary.WriteLog(LogPath, "OPC辅助线程1开始");
 
                     try
