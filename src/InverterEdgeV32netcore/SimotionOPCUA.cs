@@ -201,13 +201,13 @@ namespace InverterEdgeV32netcore
 
                     EventPublish.DataToProtocolStruct DatatoMySQL = new EventPublish.DataToProtocolStruct();//存入数据
                     EventPublish.DataToProtocolStruct DatatoMySQLLM = new EventPublish.DataToProtocolStruct();//存入数据
-                    EventPublish.DataToProtocolStruct DatatoMySQLintoLM = new EventPublish.DataToProtocolStruct();//存入数据
+                    EventPublish.DataToProtocolStruct DatatoMySQLMM = new EventPublish.DataToProtocolStruct();//存入数据
 
                     bool Trace1Active = false;
 
                     int trace = p.tracenumber;
 
-                    int connectNo = 3000;
+                    int reconnectDelay = 3000;
                     InverterEdgeV32.Program.MyClass myClass = new InverterEdgeV32.Program.MyClass();
                     myClass.OnMyValueChanged += new InverterEdgeV32.Program.MyClass.MyValueChanged(Program.r2Changed);
                     InverterEdgeV32.Program.MyClass myClassLM = new InverterEdgeV32.Program.MyClass();
@@ -469,16 +469,16 @@ namespace InverterEdgeV32netcore
                                             DataToMySQLInTerms.Add(p.DeviceName);
                                             DataToMySQLInTerms.Add(p.VectorName[j]);
 
-                                            string NOWDatetimeLM = DateTime.Now.ToString("yyyy_MM_dd");
-                                            string NOWDateToNameLM = NOWDatetimeLM.Substring(0, 7);
-                                            DataToMySQLInTerms.Add(NOWDatetimeLM.Replace("_", "/"));
+                                            string NOWDatetimeMM = DateTime.Now.ToString("yyyy_MM_dd");
+                                            string NOWDateToNameMM = NOWDatetimeMM.Substring(0, 7);
+                                            DataToMySQLInTerms.Add(NOWDatetimeMM.Replace("_", "/"));
 #if DEBUG
                                             DataToMySQLInTerms.Add(string.Format("{0:HH:mm:ss}", DateTime.Now) + " " + DateTime.Now.Millisecond.ToString() + "ms");
 #else
                                            DataToMySQLInTerms.Add(string.Format("{0:HH:mm:ss}", DateTime.Now));
 #endif
 
-                                            int count = (int)myV2DataValueList.Count / p.VectorName.Count();
+                                            int count = myV2DataValueList.Count / p.VectorName.Count();
                                             for (int k = count * j; k < count * (j + 1); k++)
                                             {
                                                 DataToMySQLInTerms.Add(Convert.ToSingle(myV2DataValueList[k].ToString()).ToString("0.##"));
@@ -495,11 +495,11 @@ namespace InverterEdgeV32netcore
                                                 DataToMySQLInTerms[24] = "0";
                                             }
 #region realdatabelt表输入
-                                            DatatoMySQLintoLM.DatatoMySQL = DataToMySQLInTerms;
-                                            DatatoMySQLintoLM.SQLname = SQLname;
-                                            DatatoMySQLintoLM.SQLTableName = SQLRealDataSheetName + NOWDateToNameLM;
-                                            DatatoMySQLintoLM.Update = false;
-                                            EventPublish.DataToProtocols(DatatoMySQLintoLM);
+                                            DatatoMySQLMM.DatatoMySQL = DataToMySQLInTerms;
+                                            DatatoMySQLMM.SQLname = SQLname;
+                                            DatatoMySQLMM.SQLTableName = SQLRealDataSheetName + NOWDateToNameMM;
+                                            DatatoMySQLMM.Update = false;
+                                            EventPublish.DataToProtocols(DatatoMySQLMM);
 #endregion
                                             myClasss[j].r2Data.DataToSQL = DataToMySQLInTerms;
                                             myClasss[j].r2Data.r2status = DataToMySQLInTerms[4].ToString();
@@ -510,7 +510,7 @@ namespace InverterEdgeV32netcore
                                     }
                                     else
                                     {
-                                        MethodLibrary.Delayms(connectNo);
+                                        MethodLibrary.Delayms(reconnectDelay);
                                         p.opcUaClient.Disconnect();
                                         p.opcUaClient = new OpcUaClient();
                                         DataToThread[Array.FindIndex(DataToThread, d => d.DeviceName == p.DeviceName)].opcUaClient = p.opcUaClient;//辅助线程也用新的client
@@ -565,7 +565,6 @@ namespace InverterEdgeV32netcore
                     //辅助线程中定时器的设置
                     MyTimer aTimer = new MyTimer(1);
                     aTimer.Tag = sender;
-                    ThreadAuxSetOPC AuxData = (ThreadAuxSetOPC)sender;
                     aTimer.Enabled = true;//开启定时器
                     aTimer.Interval = Program.OPCAuxtime;
                     aTimer.Start();
@@ -581,7 +580,6 @@ namespace InverterEdgeV32netcore
                     enventOPC.Reset();
 
                     MethodLibrary.Delayms(1000);
-                    SimotionThreadStruct p = (SimotionThreadStruct)m.DataToAux[0];
                     MethodLibrary.WriteLog(LogPath, "OPC辅助线程1开始");
 
                     try
@@ -749,12 +747,12 @@ namespace InverterEdgeV32netcore
 
                                 if (Simotion[i].opcUaClient.Connected)
                                 {
-                                    ReferenceDescription[] R = Simotion[i].opcUaClient.BrowseNodeReference("ns=2;s=drv/");
-                                    for (int j = 0; j < R.Count(); j++)
+                                    ReferenceDescription[] drvReferences = Simotion[i].opcUaClient.BrowseNodeReference("ns=2;s=drv/");
+                                    for (int j = 0; j < drvReferences.Count(); j++)
                                     {
-                                        if (R[j].ToString().Contains("SINAMICS_I"))
+                                        if (drvReferences[j].ToString().Contains("SINAMICS_I"))
                                         {
-                                            Simotion[i].UAaddress = R[j].ToString();
+                                            Simotion[i].UAaddress = drvReferences[j].ToString();
                                             break;
                                         }
                                     }
@@ -764,7 +762,7 @@ namespace InverterEdgeV32netcore
                                     {
                                         nodeIdCUList.Add(new NodeId($"ns=2;s={Simotion[i].UAaddress}{Simotion[i].CUName}.Params.107[{j.ToString()}]"));//对象类型
                                     }
-                                    List<DataValue> CUobjtype1 = Simotion[i].opcUaClient.ReadNodes(nodeIdCUList.ToArray());
+                                    List<DataValue> CUObjectTypes = Simotion[i].opcUaClient.ReadNodes(nodeIdCUList.ToArray());
 
 
                                     List<NodeId> nodeIdCUList2 = new List<NodeId>();
@@ -772,16 +770,16 @@ namespace InverterEdgeV32netcore
                                     {
                                         nodeIdCUList2.Add(new NodeId($"ns=2;s={Simotion[i].UAaddress}{Simotion[i].CUName}.Params.101[{j.ToString()}]"));//对象编号
                                     }
-                                    List<DataValue> CUobjtype1_1 = Simotion[i].opcUaClient.ReadNodes(nodeIdCUList2.ToArray());
+                                    List<DataValue> CUObjectNumbers = Simotion[i].opcUaClient.ReadNodes(nodeIdCUList2.ToArray());
 
                                     Simotion[i].ObjectNumber = new List<int>();
                                     Simotion[i].ObjectType = new List<string>();
                                     for (int j = 0; j < 24; j++)
                                     {
-                                        if (CUobjtype1[j].ToString() == "10" || CUobjtype1[j].ToString() == "20" || CUobjtype1[j].ToString() == "30" || CUobjtype1[j].ToString() == "11" || CUobjtype1[j].ToString() == "12")
+                                        if (CUObjectTypes[j].ToString() == "10" || CUObjectTypes[j].ToString() == "20" || CUObjectTypes[j].ToString() == "30" || CUObjectTypes[j].ToString() == "11" || CUObjectTypes[j].ToString() == "12")
                                         {
-                                            Simotion[i].ObjectNumber.Add((int)Convert.ToInt16(CUobjtype1_1[j].ToString()));
-                                            switch (CUobjtype1[j].ToString())
+                                            Simotion[i].ObjectNumber.Add((int)Convert.ToInt16(CUObjectNumbers[j].ToString()));
+                                            switch (CUObjectTypes[j].ToString())
                                             {
                                                 case "10":
                                                     Simotion[i].LMType = "ALM";
@@ -931,7 +929,7 @@ namespace InverterEdgeV32netcore
                         }
 
                         ArrayList MMnumber = new ArrayList();//电机对象编号列表
-                        ArrayList ObjectNumber = new ArrayList();
+                        ArrayList MMType = new ArrayList();
                         string LMNum = "";
 
                         for (int j = 0; j < 24; j++)
@@ -942,13 +940,13 @@ namespace InverterEdgeV32netcore
                                 {
                                     case "11":
                                     case "12":
-                                        ObjectNumber.Add("S120MM");
+                                        MMType.Add("S120MM");
                                         break;
                                     case "13":
-                                        ObjectNumber.Add("MV");
+                                        MMType.Add("MV");
                                         break;
                                     default:
-                                        ObjectNumber.Add("无法识别类型：" + myV2DataValueList[j].ToString());
+                                        MMType.Add("无法识别类型：" + myV2DataValueList[j].ToString());
                                         break;
                                 }
                                 MMnumber.Add(myV2DataValueList[j + 24]);
@@ -1059,13 +1057,13 @@ namespace InverterEdgeV32netcore
                             {
                                 AssetDataStatus[14 + k] = "-";
                             }
-                            ArrayList str4 = new ArrayList();
+                            ArrayList LMRow = new ArrayList();
                             for (int j = 0; j < AssetDataStatus.Count(); j++)
                             {
-                                str4.Add(AssetDataStatus[j]);
+                                LMRow.Add(AssetDataStatus[j]);
                             }
 
-                            DatatoMySQLLM.DatatoMySQL = str4;
+                            DatatoMySQLLM.DatatoMySQL = LMRow;
                             DatatoMySQLLM.SQLname = SQLname;
                             DatatoMySQLLM.SQLTableName = SQLAsset;
                             DatatoMySQLLM.DeviceName = AssetData[i].DeviceName;
@@ -1076,7 +1074,7 @@ namespace InverterEdgeV32netcore
                         for (int j = 0; j < AssetData[i].VectorName.Count(); j++)
                         {
                             AssetDataStatus[1] = AssetData[i].VectorName[j];
-                            AssetDataStatus[6] = ObjectNumber[j].ToString();
+                            AssetDataStatus[6] = MMType[j].ToString();
                             AssetDataStatus[11] = "Simotion";//iP
                             AssetDataStatus[12] = DataStoreInTerms[j][0];//订货号
                             AssetDataStatus[13] = DataStoreInTerms[j][1];//SN
@@ -1092,13 +1090,13 @@ namespace InverterEdgeV32netcore
                             DatatoMySQLInTerms[j].SQLname = SQLname;
                             DatatoMySQLInTerms[j].SQLTableName = SQLAsset;
 
-                            ArrayList str3 = new ArrayList();
+                            ArrayList MMRow = new ArrayList();
                             for (int k = 0; k < AssetDataStatus.Count(); k++)
                             {
-                                str3.Add(AssetDataStatus[k]);
+                                MMRow.Add(AssetDataStatus[k]);
                             }
 
-                            DatatoMySQLInTerms[j].DatatoMySQL = str3;
+                            DatatoMySQLInTerms[j].DatatoMySQL = MMRow;
                             DatatoMySQLInTerms[j].DeviceName = AssetData[i].DeviceName;
                             DatatoMySQLInTerms[j].InverterName = AssetData[i].VectorName[j];
 
@@ -1115,15 +1113,15 @@ namespace InverterEdgeV32netcore
                         AssetDataStatus[16] = "-";
                         AssetDataStatus[17] = "-";
 
-                        ArrayList str2 = new ArrayList();
+                        ArrayList CURow = new ArrayList();
                         for (int j = 0; j < AssetDataStatus.Count(); j++)
                         {
-                            str2.Add(AssetDataStatus[j]);
+                            CURow.Add(AssetDataStatus[j]);
                         }
 
                         DatatoMySQL.SQLname = SQLname;
                         DatatoMySQL.SQLTableName = SQLAsset;
-                        DatatoMySQL.DatatoMySQL = str2;
+                        DatatoMySQL.DatatoMySQL = CURow;
                         DatatoMySQL.DeviceName = AssetData[i].DeviceName;
                         DatatoMySQL.InverterName = AssetData[i].CUName;
                         EventPublish.DataToProtocols(DatatoMySQL);
@@ -1146,19 +1144,19 @@ namespace InverterEdgeV32netcore
             public static string[] GetSNAndOrderNumber(OpcUaClient opc, string CUName, string DiagAddress, string ObjectNumber)
             {/*;获取订货号与SN */
                 string[] SN = new string[2];
-                string[] sn1 = new string[2];
-                object[] num = new object[2];
+                string[] nodeIDWrite = new string[2];
+                object[] WriteValue = new object[2];
 
                 List<NodeId> nodeIdList = new List<NodeId>();
                 try
                 {
                     if (opc.Connected)
                     {
-                        sn1[0] = $"ns=2;s={DiagAddress}{CUName}.Params.9206[1]";
-                        sn1[1] = $"ns=2;s={DiagAddress}{CUName}.Params.9206[2]";
-                        num[0] = Convert.ToUInt32(ObjectNumber);
-                        num[1] = 23u;
-                        opc.WriteNodes(sn1, num);//写入获取订货号
+                        nodeIDWrite[0] = $"ns=2;s={DiagAddress}{CUName}.Params.9206[1]";
+                        nodeIDWrite[1] = $"ns=2;s={DiagAddress}{CUName}.Params.9206[2]";
+                        WriteValue[0] = Convert.ToUInt32(ObjectNumber);
+                        WriteValue[1] = 23u;
+                        opc.WriteNodes(nodeIDWrite, WriteValue);//写入获取订货号
 
                         for (int i = 0; i < 50; i++)
                         {
@@ -1178,11 +1176,11 @@ namespace InverterEdgeV32netcore
                         }
 
                         nodeIdList = new List<NodeId>();
-                        sn1[0] = $"ns=2;s={DiagAddress}{CUName}.Params.9206[1]";
-                        sn1[1] = $"ns=2;s={DiagAddress}{CUName}.Params.9206[2]";
-                        num[0] = Convert.ToUInt32(ObjectNumber);
-                        num[1] = 24u;
-                        opc.WriteNodes(sn1, num);//写入获取SN
+                        nodeIDWrite[0] = $"ns=2;s={DiagAddress}{CUName}.Params.9206[1]";
+                        nodeIDWrite[1] = $"ns=2;s={DiagAddress}{CUName}.Params.9206[2]";
+                        WriteValue[0] = Convert.ToUInt32(ObjectNumber);
+                        WriteValue[1] = 24u;
+                        opc.WriteNodes(nodeIDWrite, WriteValue);//写入获取SN
 
                         for (int i = 0; i < 50; i++)
                         {
@@ -1254,23 +1252,23 @@ namespace InverterEdgeV32netcore
                 char sn = ' ';
                 try
                 {
-                    ArrayList sn2 = new System.Collections.ArrayList();//创建查物表列表
+                    ArrayList SNChars = new System.Collections.ArrayList();//创建查物表列表
 
                     for (int i = 0; i < SN.Count(); i++)
                     {
                         sn = ((char)Convert.ToInt32(SN[i].ToString()));
-                        sn2.Add(sn.ToString());
+                        SNChars.Add(sn.ToString());
                     }
-                    SNnumber = String.Join(",", (string[])sn2.ToArray(typeof(string))).Replace(",", "").Replace("\0", "");//把查物表参数列表清单整理为字符串
+                    SNnumber = String.Join(",", (string[])SNChars.ToArray(typeof(string))).Replace(",", "").Replace("\0", "");//把查物表参数列表清单整理为字符串
                 }
                 catch (Exception e)
                 {
-                    string data0 = "";
+                    string SNValues = "";
                     for (int i = 0; i < SN.Count; i++)
                     {
-                        data0 = data0 + SN[i].ToString() + ",";
+                        SNValues = SNValues + SN[i].ToString() + ",";
                     }
-                    MethodLibrary.WriteLog(LogPath, "函数SNnumber：" + data0 + "," + e);
+                    MethodLibrary.WriteLog(LogPath, "函数SNnumber：" + SNValues + "," + e);
                 }
                 return SNnumber;
             }
@@ -1288,10 +1286,10 @@ namespace InverterEdgeV32netcore
                 //次要线程1
 
                 ParameterizedThreadStart[] pts = new ParameterizedThreadStart[]{p.AuxThreadOPC};
-                ThreadAuxSetOPC Data2 = new ThreadAuxSetOPC();
-                Data2.DataToAux = ThreadData;
-                Thread thread101 = new Thread(pts[0]);
-                thread101.Start(Data2);
+                ThreadAuxSetOPC AuxData = new ThreadAuxSetOPC();
+                AuxData.DataToAux = ThreadData;
+                Thread auxThread = new Thread(pts[0]);
+                auxThread.Start(AuxData);
             }
 
             public static void EventOPCAux(SimotionThreadStruct[] AuxEvent)
@@ -1299,8 +1297,8 @@ namespace InverterEdgeV32netcore
                 ArrayList datatype = new ArrayList();
                 EventPublish.DataToProtocolStruct DatatoMySQL = new EventPublish.DataToProtocolStruct();
 
-                string data = DateTime.Now.ToString("yyyy/MM/dd");
-                string dateToSQL = data.Substring(0, 7).Replace("/", "_");
+                string date = DateTime.Now.ToString("yyyy/MM/dd");
+                string dateToSQL = date.Substring(0, 7).Replace("/", "_");
 
                 DatatoMySQL.SQLname = SQLname;
                 DatatoMySQL.SQLTableName = SQLEventDataSheetName + dateToSQL;
@@ -1334,7 +1332,7 @@ namespace InverterEdgeV32netcore
 
                             datatype.Add(AuxEvent[i].DeviceName);
                             datatype.Add(AuxEvent[i].LMName);
-                            datatype.Add(data);
+                            datatype.Add(date);
 #if DEBUG
                             datatype.Add(string.Format("{0:HH:mm:ss}", DateTime.Now) + " " + DateTime.Now.Millisecond.ToString() + "ms");
 #else
@@ -1402,7 +1400,7 @@ namespace InverterEdgeV32netcore
 
                                 datatype.Add(AuxEvent[i].DeviceName);
                                 datatype.Add(AuxEvent[i].VectorName[j]);
-                                datatype.Add(data);
+                                datatype.Add(date);
 #if DEBUG
                                 datatype.Add(string.Format("{0:HH:mm:ss}", DateTime.Now) + " " + DateTime.Now.Millisecond.ToString() + "ms");
 #else
@@ -1517,7 +1515,7 @@ namespace InverterEdgeV32netcore
                             for (int j = 0; j < FaultData[i].VectorName.Count(); j++)
                             {
                                 InverterFaultStruct[j] = new FaultStruct();
-                                DataRow[] InfeedDtLast = dt.Select("设备名称 = '" + FaultData[i].DeviceName + " ' and 变频器名称 = '" + FaultData[i].VectorName[j] + "'");//查询需要满足条件的行数
+                                DataRow[] InverterDtLast = dt.Select("设备名称 = '" + FaultData[i].DeviceName + " ' and 变频器名称 = '" + FaultData[i].VectorName[j] + "'");//查询需要满足条件的行数
 
                                 for (int jj = 0; jj < faultParameterNo.Length; jj++)
                                 {
@@ -1539,7 +1537,7 @@ namespace InverterEdgeV32netcore
                                 }
 
 
-                                InverterFaultStruct[j] = FaultRecord(InverterFault, InverterAlarm, InfeedDtLast, FaultData[i].opcUaClient, FaultData[i].UAaddress, FaultData[i].CUName, FaultData[i].DeviceName, FaultData[i].VectorName[j]);
+                                InverterFaultStruct[j] = FaultRecord(InverterFault, InverterAlarm, InverterDtLast, FaultData[i].opcUaClient, FaultData[i].UAaddress, FaultData[i].CUName, FaultData[i].DeviceName, FaultData[i].VectorName[j]);
 
 
                             }
@@ -1606,8 +1604,8 @@ namespace InverterEdgeV32netcore
                 string[] FaultInfo = new string[3];
                 int FCount = 0;
                 int ACount = 0;
-                bool FCount1 = false;
-                bool FCount2 = false;
+                bool FaultChanged = false;
+                bool AlarmChanged = false;
 
                 lastFaultStruct.LastFaultRecord.Add(DeviceName);
                 lastFaultStruct.LastFaultRecord.Add(InverterName);
@@ -1637,26 +1635,26 @@ namespace InverterEdgeV32netcore
                             ACount = 8 - i;
                             if ((LastAlarm == AlarmList[0][ACount].ToString()) && (LastArnu == AlarmList[6][ACount].ToString()) && (LastAlarm2131 == AlarmList[2][ACount].ToString()))
                             {
-                                FCount2 = false;
+                                AlarmChanged = false;
                             }
                             else
                             {
-                                FCount2 = true;
+                                AlarmChanged = true;
                             }
                         }
                     }
 
                     if (FCount == 8)
                     {
-                        FCount1 = false;
+                        FaultChanged = false;
                     }
                     else
                     {
-                        FCount1 = true;
+                        FaultChanged = true;
                     }
 
 
-                    if ((FCount2 == true) || (FCount1 == true))
+                    if ((AlarmChanged == true) || (FaultChanged == true))
                     {
                         lastFaultStruct.LastFaultRecord.Add(FaultList[0][8].ToString());
                         lastFaultStruct.LastFaultRecord.Add(FaultList[6][8].ToString());
@@ -1755,7 +1753,7 @@ namespace InverterEdgeV32netcore
 
             public static string[] FaultTimeOPC(OpcUaClient cu, string OPCUAaddress, string CUName, string cometimeday, string gotimeday, string comtimems, string gotimems)
             {//带电时间，输入的分别故障时间天数，故障时间毫秒数，故障消除时间天数和毫秒数
-                string[] GetMMData = new string[3];
+                string[] faulttime = new string[3];
                 try
                 {
 
@@ -1790,7 +1788,7 @@ namespace InverterEdgeV32netcore
                     date = date.AddMinutes(-minutes);   //减去分钟数 
                     date = date.AddSeconds(-seconds);    //减去秒数
 
-                    GetMMData[0] = date.ToString();
+                    faulttime[0] = date.ToString();
                     //故障消除时间
                     timesum = (Convert.ToInt64(TimeData[1]) - Convert.ToInt64(gotimeday)) * 1000 * 60 * 60 * 24 + Convert.ToInt64(TimeData[0]) - Convert.ToInt64(gotimems);
                     days = timesum / 1000 / 60 / 60 / 24;
@@ -1804,17 +1802,17 @@ namespace InverterEdgeV32netcore
                     date = date.AddHours(-hours);    //减去小时数 
                     date = date.AddMinutes(-minutes);   //减去分钟数 
                     date = date.AddSeconds(-seconds);    //减去秒数
-                    GetMMData[1] = date.ToString();
+                    faulttime[1] = date.ToString();
 
                     timesum = (Convert.ToInt64(gotimeday) - Convert.ToInt64(cometimeday)) * 1000 * 60 * 60 * 24 + Convert.ToInt64(gotimems) - Convert.ToInt64(comtimems);
-                    GetMMData[2] = (Convert.ToDouble(timesum) / 60 / 1000).ToString("0.##");
+                    faulttime[2] = (Convert.ToDouble(timesum) / 60 / 1000).ToString("0.##");
                 }
                 catch (Exception e)
                 {
                     MethodLibrary.WriteLog(LogPath, e + "FaultTime");
                 }
 
-                return GetMMData;
+                return faulttime;
             }
 
 
