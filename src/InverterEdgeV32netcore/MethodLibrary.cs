@@ -1582,16 +1582,16 @@ namespace InverterEdgeV32netcore
                 process.Start();
                 process.StandardInput.WriteLine(command + "&exit");
                 process.StandardInput.AutoFlush = true;
-                string tempExt1 = process.StandardOutput.ReadToEnd();
-                string tempExt2 = process.StandardError.ReadToEnd();
-                WriteLog(MethodLibLogpath, tempExt2);
+                string standardOutput = process.StandardOutput.ReadToEnd();
+                string standardError = process.StandardError.ReadToEnd();
+                WriteLog(MethodLibLogpath, standardError);
                 process.WaitForExit();
                 int exitCode = process.ExitCode;
                 process.Close();
 
                 if (command == "ipconfig")
                 {
-                    Console.WriteLine(tempExt1);
+                    Console.WriteLine(standardOutput);
                 }
                 if (exitCode == 0)
                 {
