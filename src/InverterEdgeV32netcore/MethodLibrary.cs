@@ -1632,19 +1632,19 @@ namespace InverterEdgeV32netcore
             // 过滤行数据
             foreach (DataRow row in dataTable.Rows)
             {
-                bool hasEmptyValue = false;
+                bool hasValue = false;
 
                 for (int i = 4; i < 10; i++)
                 {
                     if (row[i] != DBNull.Value)
                     {
-                        hasEmptyValue = true;
+                        hasValue = true;
                         break;
                     }
                 }
 
                 // 如果第5到10列存在非空值，则添加到新的DataTable
-                if (hasEmptyValue)
+                if (hasValue)
                 {
                     filteredDataTable.Rows.Add( row.ItemArray);
                 }
