@@ -66,13 +66,13 @@ namespace InverterEdgeV32netcore
             }
             if (arr_StrList.Count > LogValidity)
             {
-                string[] arr_testStr = new string[arr_StrList.Count];
+                string[] arr_DateStr = new string[arr_StrList.Count];
                 for (int i = 0; i < arr_StrList.Count; i++)
                 {
 
-                    arr_testStr[i] = arr_StrList[i].ToString().Substring(5, 8);
+                    arr_DateStr[i] = arr_StrList[i].ToString().Substring(5, 8);
                 }
-                string[] result = arr_testStr.OrderByDescending(x => x).ToArray();
+                string[] result = arr_DateStr.OrderByDescending(x => x).ToArray();
                 string[] OldFile = new string[result.Count()-LogValidity];
                 if (result.Count() >= LogValidity)
                 {
