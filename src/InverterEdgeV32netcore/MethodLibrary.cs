@@ -926,14 +926,14 @@ namespace InverterEdgeV32netcore
             return Parameter;
         }
 
-        public string[] RemoveArray(string[] array, string stringindex)
+        public string[] RemoveArray(string[] array, string item)
         {
             List<string> list = new List<string>();
             for (int i = 0; i < array.Length; i++)
             {
                 list.Add(array[i].ToString());
             }
-            list.Remove(stringindex);
+            list.Remove(item);
             return list.ToArray();
 
         }
