@@ -61,7 +61,6 @@ namespace InverterEdgeV32netcore
             foreach (FileInfo fileinfo in dirinfo.GetFiles())
             {
                 string name = fileinfo.Name;
-                string path1 = fileinfo.FullName;
                 arr_StrList.Add(name);
             }
             if (arr_StrList.Count > LogValidity)
@@ -427,12 +426,10 @@ namespace InverterEdgeV32netcore
             string[] Readlistdatas = new string[indexnumber];
             bool success;
             byte[] DB35201 = new byte[indexnumber * 4];
-            string[][] Readdatas = new string[Paramters.Count()][];
             try
             {
                 for (int i = 0; i < Paramters.Count(); i++)
                 {
-                    Readdatas[i] = new string[indexnumber];
                     Readlistdatas = new string[indexnumber];
                     int s7result = ClientName.client.ReadDrvArea(1, Convert.ToInt32(Paramters[i].ParameterNo), 0, indexnumber, 8, DB35201);
                     if (s7result == 0)
@@ -480,7 +477,6 @@ namespace InverterEdgeV32netcore
                                 Readlistdatas[j] = floatvalue.ToString("0.00");
                             }
                         }
-                        Readdatas[i] = Readlistdatas;
                         ReaddataResult[i].Readresult = Readlistdatas;
                         ReaddataResult[i].success = success;
                         ReaddataResult[i].result = result;
@@ -509,9 +505,7 @@ namespace InverterEdgeV32netcore
         }
         public static ReadWriteResult ReadInverterParameterMaxbyS7Single(S7Struct ClientName, ParameterStruct Paramters,int StartIndex, int indexnumber)
         {
-            ArrayList paramlist = new ArrayList();
             ReadWriteResult ReaddataResult = new ReadWriteResult();
-            string log = "读参数" + ClientName.ToString();
             int result;
             bool success;
             byte[] DB35201 = new byte[indexnumber * 4];
@@ -570,7 +564,6 @@ namespace InverterEdgeV32netcore
                 else
                 {
                     success  = false;
-                    log = ClientName.client?.ToString() + "," + Paramters.ParameterNo + "," + Paramters.InverterNo.ToString() + "参数读写错误,函数ReadInverterParameterwithIndexbyS7";
                     result = 1;
                     WriteLog(MethodLibLogpath, "批量读取参数失败，result值是："+s7result.ToString()+ ClientName.client.ErrorText(s7result)+"对象号："+Paramters.InverterNo.ToString()+"参数号："+Convert.ToInt32(Paramters.ParameterNo).ToString()+"数量，"+indexnumber.ToString());
 
@@ -668,7 +661,7 @@ namespace InverterEdgeV32netcore
                     ClientName.s7multivar.Add(0x84, 0x02, parameterno, Paramters[j].InverterNo * 1024 + Paramters[j].ParameterIndex, 4, ref DB35201[j]);
 
                 }
-                int s7Result = ClientName.s7multivar.Write();
+                ClientName.s7multivar.Write();
                 int errorcode = ClientName.s7multivar.Results.FirstOrDefault(r => r != 0);
                 string status = ClientName.client.ErrorText(errorcode);
                 if (status == "OK" && errorcode == 0)
@@ -1043,7 +1036,7 @@ namespace InverterEdgeV32netcore
             Stop[0].ParameterNo = "4705";
             Stop[0].ParameterDataType = "i16";
             Stop[0].ParameterIndex = 0;
-            ReadWriteResult statusresult = ReadInverterParameterwithIndexbyS7(TraceS7client, Stop);//读状态字 
+            ReadInverterParameterwithIndexbyS7(TraceS7client, Stop);//读状态字 
 
             ParameterStruct[] TestResult = new ParameterStruct[1];
             TestResult[0].InverterNo = 1;
@@ -1051,7 +1044,7 @@ namespace InverterEdgeV32netcore
             TestResult[0].ParameterDataType = "float";
             TestResult[0].ParameterIndex = 0;
 
-            ReadWriteResult Testresult = ReadInverterParameterwithIndexbyS7(TraceS7client, TestResult);//读采样时间
+            ReadInverterParameterwithIndexbyS7(TraceS7client, TestResult);//读采样时间
             try
             {
                 ParameterStruct[] Stop1 = new ParameterStruct[1];
@@ -1089,7 +1082,7 @@ namespace InverterEdgeV32netcore
 
                 WriteInverterParameterwithIndexbyS7(TraceS7client, TraceTest);//写trace信号
 
-                ReadWriteResult TestResult0 = ReadInverterParameterwithIndexbyS7(TraceS7client, TraceTest);//读trace信号
+                ReadInverterParameterwithIndexbyS7(TraceS7client, TraceTest);//读trace信号
 
                 if (Traceparamters.TraceSignal.Count() > 4)
                 {
@@ -1304,7 +1297,7 @@ namespace InverterEdgeV32netcore
             Stop[0].ParameterNo = "4705";
             Stop[0].ParameterDataType = "i16";
             Stop[0].ParameterIndex = 1;
-            ReadWriteResult statusresult = ReadInverterParameterwithIndexbyS7(TraceS7client, Stop);//读状态字 
+            ReadInverterParameterwithIndexbyS7(TraceS7client, Stop);//读状态字 
 
             ParameterStruct[] TestResult = new ParameterStruct[3];
 
@@ -1321,7 +1314,7 @@ namespace InverterEdgeV32netcore
             }
             TestResult[1].ParameterNo = "4715";
             TestResult[2].ParameterNo = "4716";
-            ReadWriteResult TestresultUU = ReadInverterParameterwithIndexbyS7(TraceS7client, TestResult);//读trigger,
+            ReadInverterParameterwithIndexbyS7(TraceS7client, TestResult);//读trigger,
 
             ParameterStruct[] Stop1 = new ParameterStruct[1];
 
