@@ -60,8 +60,7 @@ namespace InverterEdgeV32netcore
 
             foreach (FileInfo fileinfo in dirinfo.GetFiles())
             {
-                string name = fileinfo.Name;
-                arr_StrList.Add(name);
+                arr_StrList.Add(fileinfo.Name);
             }
             if (arr_StrList.Count > LogValidity)
             {
@@ -909,14 +908,13 @@ namespace InverterEdgeV32netcore
         /// <returns></returns>
         public static ParameterStruct WriteParametersStruct(int VectorNo,string ParameterNo, string DataType,int index)
         {
-            ParameterStruct Parameter = new ParameterStruct()
+            return new ParameterStruct()
             {
                 InverterNo = VectorNo,
                 ParameterNo = ParameterNo,
                 ParameterDataType = DataType,
                 ParameterIndex = index
             };
-            return Parameter;
         }
 
         public string[] RemoveArray(string[] array, string item)
