@@ -23,8 +23,8 @@ namespace InverterEdgeV32netcore
 
             public DataToMQTT()
             {
-                DataTable cdl = MySQL.ReadDataFromSQL(InverterEdgeV32.Program.SQLname, SQLprotocolSet);
-                string address = cdl.Rows[1][4].ToString();
+                DataTable protocolOptions = MySQL.ReadDataFromSQL(InverterEdgeV32.Program.SQLname, SQLprotocolSet);
+                string address = protocolOptions.Rows[1][4].ToString();
                 address = address.Substring(address.IndexOf("://") < 0 ? 0 : address.IndexOf("://") + 3);
                 Host = address.Split(':')[0];
                 if (address.Contains(":"))

@@ -124,19 +124,19 @@ namespace InverterEdgeV32netcore
                 string SQLprotocolSet = "protocoloptions";
                 try
                 {
-                    DataTable cdl = MySQL.ReadDataFromSQL(InverterEdgeV32.Program.SQLname, SQLprotocolSet);
+                    DataTable protocolOptions = MySQL.ReadDataFromSQL(InverterEdgeV32.Program.SQLname, SQLprotocolSet);
                     int index = 10;
 
                     DataInterface.DataTomodule DSM = new DataInterface.DataTomodule();
-                    if (cdl.Rows.Count > 0)
+                    if (protocolOptions.Rows.Count > 0)
                     {
-                        for (int i = 0; i < cdl.Rows.Count; i++)
+                        for (int i = 0; i < protocolOptions.Rows.Count; i++)
                         {
                             // Column 2 marks the active protocol with "1"; its row position picks
                             // the transport: row 0 is HTTP POST, row 1 is MQTT. When no row is
                             // active, index stays 10 and nothing is sent, but the delay still
                             // applies.
-                            if (cdl.Rows[i][2].ToString() == "1")
+                            if (protocolOptions.Rows[i][2].ToString() == "1")
                             {
                                 index = i;
                                 break;
@@ -144,9 +144,9 @@ namespace InverterEdgeV32netcore
                         }
                         if (index == 0)
                         {
-                            if (cdl.Rows[0][4] != null)
+                            if (protocolOptions.Rows[0][4] != null)
                             {
-                                msg.URL = cdl.Rows[0][4].ToString();
+                                msg.URL = protocolOptions.Rows[0][4].ToString();
                             }
                             else
                             {
@@ -377,7 +377,7 @@ namespace InverterEdgeV32netcore
             try
             {
                 string deviceid;
-                DataTable cdl = MySQL.ReadDataFromSQL(InverterEdgeV32.Program.SQLname, DataInterface.SQLprotocolSet);
+                DataTable protocolOptions = MySQL.ReadDataFromSQL(InverterEdgeV32.Program.SQLname, DataInterface.SQLprotocolSet);
                 DataTable cul = MySQL.ReadDataFromSQL(InverterEdgeV32.Program.SQLname, DataInterface.SQLprotocolVariable);
                 cucol = cul.Rows.Count;
 
@@ -409,7 +409,7 @@ namespace InverterEdgeV32netcore
                 }
 
                 // Column 5 of the first protocol-options row is the device id sent as eqpId.
-                deviceid = cdl.Rows[0][5].ToString();
+                deviceid = protocolOptions.Rows[0][5].ToString();
                 // parameter starts as a copy of every posted value; the columns of disabled
                 // variables are then removed by position.
                 for (int i = 0; i < data.Datatopost.Count<string>(); i++)
