@@ -371,35 +371,35 @@ namespace InverterEdgeV32netcore
             ArrayList nesservice = new ArrayList();
             ArrayList deletepost = new ArrayList();
             int mulu1 = 0; int mulu2 = 0; int mulu3 = 0; int mulu4 = 0;
-            int cucol = 0;
+            int variableCount = 0;
 
             Dictionary<string, string> dic = new Dictionary<string, string>();
             try
             {
                 string deviceid;
                 DataTable protocolOptions = MySQL.ReadDataFromSQL(InverterEdgeV32.Program.SQLname, DataInterface.SQLprotocolSet);
-                DataTable cul = MySQL.ReadDataFromSQL(InverterEdgeV32.Program.SQLname, DataInterface.SQLprotocolVariable);
-                cucol = cul.Rows.Count;
+                DataTable protocolVariables = MySQL.ReadDataFromSQL(InverterEdgeV32.Program.SQLname, DataInterface.SQLprotocolVariable);
+                variableCount = protocolVariables.Rows.Count;
 
-                for (int c = 0; c < cucol; c++)
+                for (int c = 0; c < variableCount; c++)
                 {
                     // Column 4 is the group tag of the variable and column 5 is "1" when the
                     // variable is sent.
-                    if (cul.Rows[c][4].ToString() != null)
+                    if (protocolVariables.Rows[c][4].ToString() != null)
                     {
-                        if (cul.Rows[c][4].ToString() == "KPI")
+                        if (protocolVariables.Rows[c][4].ToString() == "KPI")
                         {
                             mulu1++;
                         }
-                        if (cul.Rows[c][4].ToString() == "MOMO")
+                        if (protocolVariables.Rows[c][4].ToString() == "MOMO")
                         {
                             mulu2++;
                         }
-                        if (cul.Rows[c][4].ToString() == "ALM")
+                        if (protocolVariables.Rows[c][4].ToString() == "ALM")
                         {
                             mulu3++;
                         }
-                        if (cul.Rows[c][4].ToString() == "SLM")
+                        if (protocolVariables.Rows[c][4].ToString() == "SLM")
                         {
                             mulu4++;
 
@@ -432,13 +432,13 @@ namespace InverterEdgeV32netcore
                     }
 
 
-                    for (int ct = 0; ct < cul.Rows.Count; ct++)
+                    for (int ct = 0; ct < protocolVariables.Rows.Count; ct++)
                     {
-                        if (cul.Rows[ct][4].ToString() == "MOMO")
+                        if (protocolVariables.Rows[ct][4].ToString() == "MOMO")
                         {
-                            if (cul.Rows[ct][5].ToString() == "1")
+                            if (protocolVariables.Rows[ct][5].ToString() == "1")
                             {
-                                nesservice.Add(data.DeviceName + "_" + data.InverterName + cul.Rows[ct][3].ToString());
+                                nesservice.Add(data.DeviceName + "_" + data.InverterName + protocolVariables.Rows[ct][3].ToString());
                             }
                             else
                             {
@@ -471,13 +471,13 @@ namespace InverterEdgeV32netcore
                         }
 
 
-                        for (int ct = 0; ct < cul.Rows.Count; ct++)
+                        for (int ct = 0; ct < protocolVariables.Rows.Count; ct++)
                         {
-                            if (cul.Rows[ct][4].ToString() == "ALM")
+                            if (protocolVariables.Rows[ct][4].ToString() == "ALM")
                             {
-                                if (cul.Rows[ct][5].ToString() == "1")
+                                if (protocolVariables.Rows[ct][5].ToString() == "1")
                                 {
-                                    nesservice.Add(data.DeviceName + "_" + data.InverterName + cul.Rows[ct][3].ToString());
+                                    nesservice.Add(data.DeviceName + "_" + data.InverterName + protocolVariables.Rows[ct][3].ToString());
                                 }
                                 else
                                 {
@@ -505,13 +505,13 @@ namespace InverterEdgeV32netcore
                         }
 
 
-                        for (int ct = 0; ct < cul.Rows.Count; ct++)
+                        for (int ct = 0; ct < protocolVariables.Rows.Count; ct++)
                         {
-                            if (cul.Rows[ct][4].ToString() == "BLM")
+                            if (protocolVariables.Rows[ct][4].ToString() == "BLM")
                             {
-                                if (cul.Rows[ct][5].ToString() == "1")
+                                if (protocolVariables.Rows[ct][5].ToString() == "1")
                                 {
-                                    nesservice.Add(data.DeviceName + "_" + data.InverterName + cul.Rows[ct][3].ToString());
+                                    nesservice.Add(data.DeviceName + "_" + data.InverterName + protocolVariables.Rows[ct][3].ToString());
                                 }
                                 else
                                 {
@@ -537,13 +537,13 @@ namespace InverterEdgeV32netcore
                         }
 
 
-                        for (int ct = 0; ct < cul.Rows.Count; ct++)
+                        for (int ct = 0; ct < protocolVariables.Rows.Count; ct++)
                         {
-                            if (cul.Rows[ct][4].ToString() == "SLM")
+                            if (protocolVariables.Rows[ct][4].ToString() == "SLM")
                             {
-                                if (cul.Rows[ct][5].ToString() == "1")
+                                if (protocolVariables.Rows[ct][5].ToString() == "1")
                                 {
-                                    nesservice.Add(data.DeviceName + "_" + data.InverterName + cul.Rows[ct][3].ToString());
+                                    nesservice.Add(data.DeviceName + "_" + data.InverterName + protocolVariables.Rows[ct][3].ToString());
                                 }
                                 else
                                 {
@@ -572,13 +572,13 @@ namespace InverterEdgeV32netcore
                         }
 
 
-                        for (int ct = 0; ct < cul.Rows.Count; ct++)
+                        for (int ct = 0; ct < protocolVariables.Rows.Count; ct++)
                         {
-                            if (cul.Rows[ct][4].ToString() == "KPI")
+                            if (protocolVariables.Rows[ct][4].ToString() == "KPI")
                             {
-                                if (cul.Rows[ct][5].ToString() == "1")
+                                if (protocolVariables.Rows[ct][5].ToString() == "1")
                                 {
-                                    nesservice.Add(data.DeviceName + "_" + data.InverterName + cul.Rows[ct][3].ToString());
+                                    nesservice.Add(data.DeviceName + "_" + data.InverterName + protocolVariables.Rows[ct][3].ToString());
                                 }
                                 else
                                 {
