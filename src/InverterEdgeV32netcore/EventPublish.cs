@@ -426,23 +426,23 @@ namespace InverterEdgeV32netcore
                 {
                     // The first four columns of a realdata row are dropped, so parameter lines up
                     // with the MOMO variables by position.
-                    for (int cl = 0; cl < 4; cl++)
+                    for (int column = 0; column < 4; column++)
                     {
                         parameter.RemoveAt(0);
                     }
 
 
-                    for (int ct = 0; ct < protocolVariables.Rows.Count; ct++)
+                    for (int row = 0; row < protocolVariables.Rows.Count; row++)
                     {
-                        if (protocolVariables.Rows[ct][4].ToString() == "MOMO")
+                        if (protocolVariables.Rows[row][4].ToString() == "MOMO")
                         {
-                            if (protocolVariables.Rows[ct][5].ToString() == "1")
+                            if (protocolVariables.Rows[row][5].ToString() == "1")
                             {
-                                nesservice.Add(data.DeviceName + "_" + data.InverterName + protocolVariables.Rows[ct][3].ToString());
+                                nesservice.Add(data.DeviceName + "_" + data.InverterName + protocolVariables.Rows[row][3].ToString());
                             }
                             else
                             {
-                                deletepost.Add(ct);
+                                deletepost.Add(row);
                             }
                         }
                     }
@@ -465,23 +465,23 @@ namespace InverterEdgeV32netcore
 
                     if (rawsqltable.Contains("realdata_alm"))
                     {
-                        for (int cl = 0; cl < 4; cl++)
+                        for (int column = 0; column < 4; column++)
                         {
                             parameter.RemoveAt(0);
                         }
 
 
-                        for (int ct = 0; ct < protocolVariables.Rows.Count; ct++)
+                        for (int row = 0; row < protocolVariables.Rows.Count; row++)
                         {
-                            if (protocolVariables.Rows[ct][4].ToString() == "ALM")
+                            if (protocolVariables.Rows[row][4].ToString() == "ALM")
                             {
-                                if (protocolVariables.Rows[ct][5].ToString() == "1")
+                                if (protocolVariables.Rows[row][5].ToString() == "1")
                                 {
-                                    nesservice.Add(data.DeviceName + "_" + data.InverterName + protocolVariables.Rows[ct][3].ToString());
+                                    nesservice.Add(data.DeviceName + "_" + data.InverterName + protocolVariables.Rows[row][3].ToString());
                                 }
                                 else
                                 {
-                                    deletepost.Add(ct);
+                                    deletepost.Add(row);
                                 }
                             }
                         }
@@ -499,23 +499,23 @@ namespace InverterEdgeV32netcore
 
                     else if (rawsqltable.Contains("realdata_blm"))
                     {
-                        for (int cl = 0; cl < 4; cl++)
+                        for (int column = 0; column < 4; column++)
                         {
                             parameter.RemoveAt(0);
                         }
 
 
-                        for (int ct = 0; ct < protocolVariables.Rows.Count; ct++)
+                        for (int row = 0; row < protocolVariables.Rows.Count; row++)
                         {
-                            if (protocolVariables.Rows[ct][4].ToString() == "BLM")
+                            if (protocolVariables.Rows[row][4].ToString() == "BLM")
                             {
-                                if (protocolVariables.Rows[ct][5].ToString() == "1")
+                                if (protocolVariables.Rows[row][5].ToString() == "1")
                                 {
-                                    nesservice.Add(data.DeviceName + "_" + data.InverterName + protocolVariables.Rows[ct][3].ToString());
+                                    nesservice.Add(data.DeviceName + "_" + data.InverterName + protocolVariables.Rows[row][3].ToString());
                                 }
                                 else
                                 {
-                                    deletepost.Add(ct);
+                                    deletepost.Add(row);
                                 }
                             }
                         }
@@ -531,23 +531,23 @@ namespace InverterEdgeV32netcore
 
                     else if (rawsqltable.Contains("realdata_slm"))
                     {
-                        for (int cl = 0; cl < 4; cl++)
+                        for (int column = 0; column < 4; column++)
                         {
                             parameter.RemoveAt(0);
                         }
 
 
-                        for (int ct = 0; ct < protocolVariables.Rows.Count; ct++)
+                        for (int row = 0; row < protocolVariables.Rows.Count; row++)
                         {
-                            if (protocolVariables.Rows[ct][4].ToString() == "SLM")
+                            if (protocolVariables.Rows[row][4].ToString() == "SLM")
                             {
-                                if (protocolVariables.Rows[ct][5].ToString() == "1")
+                                if (protocolVariables.Rows[row][5].ToString() == "1")
                                 {
-                                    nesservice.Add(data.DeviceName + "_" + data.InverterName + protocolVariables.Rows[ct][3].ToString());
+                                    nesservice.Add(data.DeviceName + "_" + data.InverterName + protocolVariables.Rows[row][3].ToString());
                                 }
                                 else
                                 {
-                                    deletepost.Add(ct);
+                                    deletepost.Add(row);
                                 }
                             }
                         }
@@ -566,23 +566,23 @@ namespace InverterEdgeV32netcore
                     {
                         // datarecord rows carry two leading columns instead of four before the KPI
                         // values.
-                        for (int cl = 0; cl < 2; cl++)
+                        for (int column = 0; column < 2; column++)
                         {
                             parameter.RemoveAt(0);
                         }
 
 
-                        for (int ct = 0; ct < protocolVariables.Rows.Count; ct++)
+                        for (int row = 0; row < protocolVariables.Rows.Count; row++)
                         {
-                            if (protocolVariables.Rows[ct][4].ToString() == "KPI")
+                            if (protocolVariables.Rows[row][4].ToString() == "KPI")
                             {
-                                if (protocolVariables.Rows[ct][5].ToString() == "1")
+                                if (protocolVariables.Rows[row][5].ToString() == "1")
                                 {
-                                    nesservice.Add(data.DeviceName + "_" + data.InverterName + protocolVariables.Rows[ct][3].ToString());
+                                    nesservice.Add(data.DeviceName + "_" + data.InverterName + protocolVariables.Rows[row][3].ToString());
                                 }
                                 else
                                 {
-                                    deletepost.Add(ct);
+                                    deletepost.Add(row);
                                 }
                             }
                         }
