@@ -127,7 +127,7 @@ namespace InverterEdgeV32netcore
                     DataTable protocolOptions = MySQL.ReadDataFromSQL(InverterEdgeV32.Program.SQLname, SQLprotocolSet);
                     int index = 10;
 
-                    DataInterface.DataTomodule DSM = new DataInterface.DataTomodule();
+                    DataInterface.DataTomodule dataToModule = new DataInterface.DataTomodule();
                     if (protocolOptions.Rows.Count > 0)
                     {
                         for (int i = 0; i < protocolOptions.Rows.Count; i++)
@@ -158,7 +158,7 @@ namespace InverterEdgeV32netcore
                         if (index == 1)
                         {
                             DataInterface.DataToMQTT mqtt = new DataInterface.DataToMQTT();
-                            DSM.WriteToInterface(mqtt, msg);
+                            dataToModule.WriteToInterface(mqtt, msg);
                         }
                         string sendinterval = MySQL.ReadDataFromSQL(InverterEdgeV32.Program.SQLname, DataInterface.SQLprotocolSet).Rows[0][3].ToString();
                         string timeinterval = "";
