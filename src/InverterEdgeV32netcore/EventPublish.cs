@@ -95,7 +95,7 @@ namespace InverterEdgeV32netcore
 
                 try
                 {
-                    await DoSomething(msg);
+                    await GetBackFromProtocolAsync(msg);
                     MQTTstart = false;
                 }
                 catch (Exception e)
@@ -109,7 +109,7 @@ namespace InverterEdgeV32netcore
                 }
             }
 
-            static Task<string> DoSomething(DataToProtocol msg)
+            static Task<string> GetBackFromProtocolAsync(DataToProtocol msg)
             {
                 return Task.Run(() =>
                 {
@@ -207,12 +207,12 @@ namespace InverterEdgeV32netcore
                 // GetBack while this one runs.
                 OfflineExist = true;
 
-                await DoSomethingOffline(msg);
+                await GetBackFromProtocolOfflineAsync(msg);
 
                 OfflineExist = false;
             }
 
-            static Task<string> DoSomethingOffline(DataToProtocol msg)
+            static Task<string> GetBackFromProtocolOfflineAsync(DataToProtocol msg)
             {
                 return Task.Run(() =>
                 {
