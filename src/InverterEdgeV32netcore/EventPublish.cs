@@ -47,11 +47,11 @@ namespace InverterEdgeV32netcore
 
             public event DataToPublish publishevent;
 
-            public void OnMsgComming(DataToProtocol devicename)
+            public void OnMsgComming(DataToProtocol msg)
             {
-                if (devicename != null)
+                if (msg != null)
                 {
-                    publishevent(devicename);
+                    publishevent(msg);
                 }
             }
         }
@@ -272,19 +272,19 @@ namespace InverterEdgeV32netcore
 
 
         public static event myDelegate myEvent;
-        public static void OnMsgComming(DataToProtocol devicename)
+        public static void OnMsgComming(DataToProtocol msg)
         {
-            if (devicename != null)
+            if (msg != null)
             {
                 // myEvent must have a subscriber, or a non-null message throws.
-                myEvent(devicename);
+                myEvent(msg);
 
             }
         }
 
 
 
-        public delegate Task myDelegate(DataToProtocol str);
+        public delegate Task myDelegate(DataToProtocol msg);
 
 
         public static bool MQTTstart = false;
