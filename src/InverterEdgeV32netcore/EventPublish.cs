@@ -310,21 +310,21 @@ namespace InverterEdgeV32netcore
         /// </summary>
         public static void DataToProtocols(DataToProtocolStruct Data)
         {
-            DataToProtocol DataInterface = new DataToProtocol();
-            DataInterface.Data = new ArrayList();
-            DataInterface.SQLname = Data.SQLname;
-            DataInterface.SQLTabelname = Data.SQLTableName;
-            DataInterface.Data = Data.DatatoMySQL;
-            DataInterface.UpData = Data.Update;
-            DataInterface.DeviceName = Data.DeviceName;
-            DataInterface.InverterName = Data.InverterName;
-            DataInterface.MQTTtopic = Data.MQTTtopic;
+            DataToProtocol msg = new DataToProtocol();
+            msg.Data = new ArrayList();
+            msg.SQLname = Data.SQLname;
+            msg.SQLTabelname = Data.SQLTableName;
+            msg.Data = Data.DatatoMySQL;
+            msg.UpData = Data.Update;
+            msg.DeviceName = Data.DeviceName;
+            msg.InverterName = Data.InverterName;
+            msg.MQTTtopic = Data.MQTTtopic;
             DataRecive Datamsg = new DataRecive();
             if (Data.DatatoMySQL.Count > 0)
             {
                 // Every item in DatatoMySQL must be a string, or this cast throws.
-                DataInterface.Datatopost = (string[])Data.DatatoMySQL.ToArray(typeof(string));
-                DataRecive.GetBack(DataInterface);
+                msg.Datatopost = (string[])Data.DatatoMySQL.ToArray(typeof(string));
+                DataRecive.GetBack(msg);
             }
         }
         /// <summary>
