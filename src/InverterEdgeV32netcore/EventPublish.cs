@@ -229,21 +229,21 @@ namespace InverterEdgeV32netcore
                 {
                     // The count is taken once, so items added during this pass are left for the
                     // next pass.
-                    int ssum = offlinedata.Count;
-                    MySQL.WriteLogMySQL(MySQL.Logpath, ssum.ToString());
-                    string rponse = "";
+                    int queuedCount = offlinedata.Count;
+                    MySQL.WriteLogMySQL(MySQL.Logpath, queuedCount.ToString());
+                    string response = "";
                     try
                     {
-                        MySQL.WriteLogMySQL(MySQL.Logpath, "写入offline," + msg.SQLTabelname + "," + string.Join(",", (string[])msg.Data.ToArray(typeof(string))) + ssum);
+                        MySQL.WriteLogMySQL(MySQL.Logpath, "写入offline," + msg.SQLTabelname + "," + string.Join(",", (string[])msg.Data.ToArray(typeof(string))) + queuedCount);
                         msg.URL = msg.URL ?? MySQL.ReadDataFromSQL(InverterEdgeV32.Program.SQLname, DataInterface.SQLprotocolSet).Rows[0][4].ToString();
-                        for (int i = 0; i < ssum; i++)
+                        for (int i = 0; i < queuedCount; i++)
                         {
                             // Always posts the head of the queue and removes it afterwards, so a
                             // throw leaves the unsent item queued. Post queues a copy again on a
                             // WebException and does not throw, so that item is removed anyway
                             // while its copy stays at the tail.
-                            rponse = Post(msg.URL, (Dictionary<string, string>)offlinedata[0]);
-                            MySQL.WriteLogMySQL(MySQL.Logpath, rponse);
+                            response = Post(msg.URL, (Dictionary<string, string>)offlinedata[0]);
+                            MySQL.WriteLogMySQL(MySQL.Logpath, response);
                            
                                 offlinedata.RemoveAt(0);
                         }
