@@ -766,23 +766,23 @@ namespace InverterEdgeV32netcore
             try
             {
                 string jsondata = "";
-                string ax = "\"";
-                string deviceID = ax + DeviceID + ax;
-                ArrayList postdatas1 = new ArrayList();
+                string quote = "\"";
+                string deviceID = quote + DeviceID + quote;
+                ArrayList quotedNames = new ArrayList();
                 if (devicename != null)
                 {
                     for (int i = 0; i < postdata.Count; i++)
                     {
-                        postdatas1.Add(ax + postdata[i].ToString() + ax);
+                        quotedNames.Add(quote + postdata[i].ToString() + quote);
                         // Values are quoted in place, so the caller's parameter list is changed.
                         // postdata and value are paired by position, and value must have at least
                         // as many items as postdata.
-                        value[i] = ax + value[i].ToString() + ax;
+                        value[i] = quote + value[i].ToString() + quote;
 
                     }
                     for (int i = 0; i < postdata.Count; i++)
                     {
-                        jsondata = jsondata + postdatas1[i].ToString() + ":" + value[i]?.ToString() + ",";
+                        jsondata = jsondata + quotedNames[i].ToString() + ":" + value[i]?.ToString() + ",";
                     }
 
                     // Removes the trailing comma. With no enabled variables jsondata is empty,
