@@ -187,7 +187,6 @@ namespace InverterEdgeV32netcore
                 }
                 catch (Exception ex)
                 {
-                    string msgstr = string.Join(",", msg.Data.ToArray()) + msg.SQLTabelname;
                  
                         MySQL.WriteLogMySQL(MySQL.Logpath, "异步写入服务器有误，" + ex.ToString());
                 
@@ -319,7 +318,6 @@ namespace InverterEdgeV32netcore
             msg.DeviceName = Data.DeviceName;
             msg.InverterName = Data.InverterName;
             msg.MQTTtopic = Data.MQTTtopic;
-            DataRecive Datamsg = new DataRecive();
             if (Data.DatatoMySQL.Count > 0)
             {
                 // Every item in DatatoMySQL must be a string, or this cast throws.
@@ -675,7 +673,6 @@ namespace InverterEdgeV32netcore
                 sw.Stop();
                 Console.WriteLine(sw.ElapsedMilliseconds);
                 sw.Reset();
-                TimeSpan ts2 = sw.Elapsed;
                 Stream stream2 = response.GetResponseStream();
                 StreamReader reader = new StreamReader(stream2, Encoding.GetEncoding("utf-8"));
                 string content = reader.ReadToEnd();
@@ -687,7 +684,6 @@ namespace InverterEdgeV32netcore
             catch (Exception e)
             {
                 sw.Stop();
-                TimeSpan ts2 = sw.Elapsed;
                 MethodLibrary.WriteLog(MySQL.Logpath, e.ToString());
                 return "";
             }
