@@ -605,12 +605,11 @@ namespace InverterEdgeV32netcore
                     if (parameter != null)
                     {
                         jsonSnd = RealDataPost(deviceid, nesservice, parameter, data.DeviceName, data.InverterName);
-                        Dictionary<string, string> d = new Dictionary<string, string>()
+                        dic = new Dictionary<string, string>()
                             {
                                 {"timestamp",DateTime.Now.ToLocalTime().ToString("yyyy-MM-dd HH:mm:ss")},
                                 {"plc",jsonSnd }
                             };
-                        dic = d;
                         Post(data.URL, dic);
                     }
                 }
@@ -621,12 +620,11 @@ namespace InverterEdgeV32netcore
                     if (parameter != null && parameter[0].ToString() == "0")
                     {
                         jsonSnd = RealDataPost(deviceid, nesservice, parameter, data.DeviceName, data.InverterName);
-                        Dictionary<string, string> d = new Dictionary<string, string>()
+                        dic = new Dictionary<string, string>()
                             {
                                 {"timestamp",DateTime.Now.ToLocalTime().ToString("yyyy-MM-dd HH:mm:ss")},
                                 {"plc",jsonSnd }
                             };
-                        dic = d;
                         Post(data.URL, dic);
                     }
                 }
@@ -694,7 +692,6 @@ namespace InverterEdgeV32netcore
         {
             string result = "";
 
-            Dictionary<string, string> re = new Dictionary<string, string>();
             try
             {
                 GC.Collect();
@@ -743,8 +740,7 @@ namespace InverterEdgeV32netcore
                     Online = false;
                     // Queues the same dictionary instance for a later resend; the caller keeps no
                     // other use of it.
-                    re = dic;
-                    offlinedata.Add(re);
+                    offlinedata.Add(dic);
                     MySQL.WriteLogMySQL(MySQL.Logpath, "getresponse,离线数据数量" + offlinedata.Count.ToString() + "," + E.ToString());
                 }
 
