@@ -121,10 +121,9 @@ namespace InverterEdgeV32netcore
             static void GetBackFromProtocol(DataToProtocol msg)
             {
 
-                string SQLprotocolSet = "protocoloptions";
                 try
                 {
-                    DataTable protocolOptions = MySQL.ReadDataFromSQL(InverterEdgeV32.Program.SQLname, SQLprotocolSet);
+                    DataTable protocolOptions = MySQL.ReadDataFromSQL(InverterEdgeV32.Program.SQLname, DataInterface.SQLprotocolSet);
                     int index = 10;
 
                     DataInterface.DataTomodule dataToModule = new DataInterface.DataTomodule();
