@@ -47,11 +47,11 @@ namespace InverterEdgeV32netcore
 
             public event DataToPublish publishevent;
 
-            public void OnMsgComming(DataToProtocol devicename)
+            public void OnMsgComming(DataToProtocol msg)
             {
-                if (devicename != null)
+                if (msg != null)
                 {
-                    publishevent(devicename);
+                    publishevent(msg);
                 }
             }
         }
@@ -95,7 +95,7 @@ namespace InverterEdgeV32netcore
 
                 try
                 {
-                    await DoSomething(msg);
+                    await GetBackFromProtocolAsync(msg);
                     MQTTstart = false;
                 }
                 catch (Exception e)
@@ -109,7 +109,7 @@ namespace InverterEdgeV32netcore
                 }
             }
 
-            static Task<string> DoSomething(DataToProtocol msg)
+            static Task<string> GetBackFromProtocolAsync(DataToProtocol msg)
             {
                 return Task.Run(() =>
                 {
@@ -121,22 +121,21 @@ namespace InverterEdgeV32netcore
             static void GetBackFromProtocol(DataToProtocol msg)
             {
 
-                string SQLprotocolSet = "protocoloptions";
                 try
                 {
-                    DataTable cdl = MySQL.ReadDataFromSQL(InverterEdgeV32.Program.SQLname, SQLprotocolSet);
+                    DataTable protocolOptions = MySQL.ReadDataFromSQL(InverterEdgeV32.Program.SQLname, DataInterface.SQLprotocolSet);
                     int index = 10;
 
-                    DataInterface.DataTomodule DSM = new DataInterface.DataTomodule();
-                    if (cdl.Rows.Count > 0)
+                    DataInterface.DataTomodule dataToModule = new DataInterface.DataTomodule();
+                    if (protocolOptions.Rows.Count > 0)
                     {
-                        for (int i = 0; i < cdl.Rows.Count; i++)
+                        for (int i = 0; i < protocolOptions.Rows.Count; i++)
                         {
                             // Column 2 marks the active protocol with "1"; its row position picks
                             // the transport: row 0 is HTTP POST, row 1 is MQTT. When no row is
                             // active, index stays 10 and nothing is sent, but the delay still
                             // applies.
-                            if (cdl.Rows[i][2].ToString() == "1")
+                            if (protocolOptions.Rows[i][2].ToString() == "1")
                             {
                                 index = i;
                                 break;
@@ -144,9 +143,9 @@ namespace InverterEdgeV32netcore
                         }
                         if (index == 0)
                         {
-                            if (cdl.Rows[0][4] != null)
+                            if (protocolOptions.Rows[0][4] != null)
                             {
-                                msg.URL = cdl.Rows[0][4].ToString();
+                                msg.URL = protocolOptions.Rows[0][4].ToString();
                             }
                             else
                             {
@@ -158,7 +157,7 @@ namespace InverterEdgeV32netcore
                         if (index == 1)
                         {
                             DataInterface.DataToMQTT mqtt = new DataInterface.DataToMQTT();
-                            DSM.WriteToInterface(mqtt, msg);
+                            dataToModule.WriteToInterface(mqtt, msg);
                         }
                         string sendinterval = MySQL.ReadDataFromSQL(InverterEdgeV32.Program.SQLname, DataInterface.SQLprotocolSet).Rows[0][3].ToString();
                         string timeinterval = "";
@@ -187,7 +186,6 @@ namespace InverterEdgeV32netcore
                 }
                 catch (Exception ex)
                 {
-                    string msgstr = string.Join(",", msg.Data.ToArray()) + msg.SQLTabelname;
                  
                         MySQL.WriteLogMySQL(MySQL.Logpath, "异步写入服务器有误，" + ex.ToString());
                 
@@ -207,12 +205,12 @@ namespace InverterEdgeV32netcore
                 // GetBack while this one runs.
                 OfflineExist = true;
 
-                await DoSomethingOffline(msg);
+                await GetBackFromProtocolOfflineAsync(msg);
 
                 OfflineExist = false;
             }
 
-            static Task<string> DoSomethingOffline(DataToProtocol msg)
+            static Task<string> GetBackFromProtocolOfflineAsync(DataToProtocol msg)
             {
                 return Task.Run(() =>
                 {
@@ -229,21 +227,21 @@ namespace InverterEdgeV32netcore
                 {
                     // The count is taken once, so items added during this pass are left for the
                     // next pass.
-                    int ssum = offlinedata.Count;
-                    MySQL.WriteLogMySQL(MySQL.Logpath, ssum.ToString());
-                    string rponse = "";
+                    int queuedCount = offlinedata.Count;
+                    MySQL.WriteLogMySQL(MySQL.Logpath, queuedCount.ToString());
+                    string response = "";
                     try
                     {
-                        MySQL.WriteLogMySQL(MySQL.Logpath, "写入offline," + msg.SQLTabelname + "," + string.Join(",", (string[])msg.Data.ToArray(typeof(string))) + ssum);
+                        MySQL.WriteLogMySQL(MySQL.Logpath, "写入offline," + msg.SQLTabelname + "," + string.Join(",", (string[])msg.Data.ToArray(typeof(string))) + queuedCount);
                         msg.URL = msg.URL ?? MySQL.ReadDataFromSQL(InverterEdgeV32.Program.SQLname, DataInterface.SQLprotocolSet).Rows[0][4].ToString();
-                        for (int i = 0; i < ssum; i++)
+                        for (int i = 0; i < queuedCount; i++)
                         {
                             // Always posts the head of the queue and removes it afterwards, so a
                             // throw leaves the unsent item queued. Post queues a copy again on a
                             // WebException and does not throw, so that item is removed anyway
                             // while its copy stays at the tail.
-                            rponse = Post(msg.URL, (Dictionary<string, string>)offlinedata[0]);
-                            MySQL.WriteLogMySQL(MySQL.Logpath, rponse);
+                            response = Post(msg.URL, (Dictionary<string, string>)offlinedata[0]);
+                            MySQL.WriteLogMySQL(MySQL.Logpath, response);
                            
                                 offlinedata.RemoveAt(0);
                         }
@@ -272,19 +270,19 @@ namespace InverterEdgeV32netcore
 
 
         public static event myDelegate myEvent;
-        public static void OnMsgComming(DataToProtocol devicename)
+        public static void OnMsgComming(DataToProtocol msg)
         {
-            if (devicename != null)
+            if (msg != null)
             {
                 // myEvent must have a subscriber, or a non-null message throws.
-                myEvent(devicename);
+                myEvent(msg);
 
             }
         }
 
 
 
-        public delegate Task myDelegate(DataToProtocol str);
+        public delegate Task myDelegate(DataToProtocol msg);
 
 
         public static bool MQTTstart = false;
@@ -310,21 +308,20 @@ namespace InverterEdgeV32netcore
         /// </summary>
         public static void DataToProtocols(DataToProtocolStruct Data)
         {
-            DataToProtocol DataInterface = new DataToProtocol();
-            DataInterface.Data = new ArrayList();
-            DataInterface.SQLname = Data.SQLname;
-            DataInterface.SQLTabelname = Data.SQLTableName;
-            DataInterface.Data = Data.DatatoMySQL;
-            DataInterface.UpData = Data.Update;
-            DataInterface.DeviceName = Data.DeviceName;
-            DataInterface.InverterName = Data.InverterName;
-            DataInterface.MQTTtopic = Data.MQTTtopic;
-            DataRecive Datamsg = new DataRecive();
+            DataToProtocol msg = new DataToProtocol();
+            msg.Data = new ArrayList();
+            msg.SQLname = Data.SQLname;
+            msg.SQLTabelname = Data.SQLTableName;
+            msg.Data = Data.DatatoMySQL;
+            msg.UpData = Data.Update;
+            msg.DeviceName = Data.DeviceName;
+            msg.InverterName = Data.InverterName;
+            msg.MQTTtopic = Data.MQTTtopic;
             if (Data.DatatoMySQL.Count > 0)
             {
                 // Every item in DatatoMySQL must be a string, or this cast throws.
-                DataInterface.Datatopost = (string[])Data.DatatoMySQL.ToArray(typeof(string));
-                DataRecive.GetBack(DataInterface);
+                msg.Datatopost = (string[])Data.DatatoMySQL.ToArray(typeof(string));
+                DataRecive.GetBack(msg);
             }
         }
         /// <summary>
@@ -371,35 +368,35 @@ namespace InverterEdgeV32netcore
             ArrayList nesservice = new ArrayList();
             ArrayList deletepost = new ArrayList();
             int mulu1 = 0; int mulu2 = 0; int mulu3 = 0; int mulu4 = 0;
-            int cucol = 0;
+            int variableCount = 0;
 
             Dictionary<string, string> dic = new Dictionary<string, string>();
             try
             {
                 string deviceid;
-                DataTable cdl = MySQL.ReadDataFromSQL(InverterEdgeV32.Program.SQLname, DataInterface.SQLprotocolSet);
-                DataTable cul = MySQL.ReadDataFromSQL(InverterEdgeV32.Program.SQLname, DataInterface.SQLprotocolVariable);
-                cucol = cul.Rows.Count;
+                DataTable protocolOptions = MySQL.ReadDataFromSQL(InverterEdgeV32.Program.SQLname, DataInterface.SQLprotocolSet);
+                DataTable protocolVariables = MySQL.ReadDataFromSQL(InverterEdgeV32.Program.SQLname, DataInterface.SQLprotocolVariable);
+                variableCount = protocolVariables.Rows.Count;
 
-                for (int c = 0; c < cucol; c++)
+                for (int c = 0; c < variableCount; c++)
                 {
                     // Column 4 is the group tag of the variable and column 5 is "1" when the
                     // variable is sent.
-                    if (cul.Rows[c][4].ToString() != null)
+                    if (protocolVariables.Rows[c][4].ToString() != null)
                     {
-                        if (cul.Rows[c][4].ToString() == "KPI")
+                        if (protocolVariables.Rows[c][4].ToString() == "KPI")
                         {
                             mulu1++;
                         }
-                        if (cul.Rows[c][4].ToString() == "MOMO")
+                        if (protocolVariables.Rows[c][4].ToString() == "MOMO")
                         {
                             mulu2++;
                         }
-                        if (cul.Rows[c][4].ToString() == "ALM")
+                        if (protocolVariables.Rows[c][4].ToString() == "ALM")
                         {
                             mulu3++;
                         }
-                        if (cul.Rows[c][4].ToString() == "SLM")
+                        if (protocolVariables.Rows[c][4].ToString() == "SLM")
                         {
                             mulu4++;
 
@@ -409,7 +406,7 @@ namespace InverterEdgeV32netcore
                 }
 
                 // Column 5 of the first protocol-options row is the device id sent as eqpId.
-                deviceid = cdl.Rows[0][5].ToString();
+                deviceid = protocolOptions.Rows[0][5].ToString();
                 // parameter starts as a copy of every posted value; the columns of disabled
                 // variables are then removed by position.
                 for (int i = 0; i < data.Datatopost.Count<string>(); i++)
@@ -426,23 +423,23 @@ namespace InverterEdgeV32netcore
                 {
                     // The first four columns of a realdata row are dropped, so parameter lines up
                     // with the MOMO variables by position.
-                    for (int cl = 0; cl < 4; cl++)
+                    for (int column = 0; column < 4; column++)
                     {
                         parameter.RemoveAt(0);
                     }
 
 
-                    for (int ct = 0; ct < cul.Rows.Count; ct++)
+                    for (int row = 0; row < protocolVariables.Rows.Count; row++)
                     {
-                        if (cul.Rows[ct][4].ToString() == "MOMO")
+                        if (protocolVariables.Rows[row][4].ToString() == "MOMO")
                         {
-                            if (cul.Rows[ct][5].ToString() == "1")
+                            if (protocolVariables.Rows[row][5].ToString() == "1")
                             {
-                                nesservice.Add(data.DeviceName + "_" + data.InverterName + cul.Rows[ct][3].ToString());
+                                nesservice.Add(data.DeviceName + "_" + data.InverterName + protocolVariables.Rows[row][3].ToString());
                             }
                             else
                             {
-                                deletepost.Add(ct);
+                                deletepost.Add(row);
                             }
                         }
                     }
@@ -465,23 +462,23 @@ namespace InverterEdgeV32netcore
 
                     if (rawsqltable.Contains("realdata_alm"))
                     {
-                        for (int cl = 0; cl < 4; cl++)
+                        for (int column = 0; column < 4; column++)
                         {
                             parameter.RemoveAt(0);
                         }
 
 
-                        for (int ct = 0; ct < cul.Rows.Count; ct++)
+                        for (int row = 0; row < protocolVariables.Rows.Count; row++)
                         {
-                            if (cul.Rows[ct][4].ToString() == "ALM")
+                            if (protocolVariables.Rows[row][4].ToString() == "ALM")
                             {
-                                if (cul.Rows[ct][5].ToString() == "1")
+                                if (protocolVariables.Rows[row][5].ToString() == "1")
                                 {
-                                    nesservice.Add(data.DeviceName + "_" + data.InverterName + cul.Rows[ct][3].ToString());
+                                    nesservice.Add(data.DeviceName + "_" + data.InverterName + protocolVariables.Rows[row][3].ToString());
                                 }
                                 else
                                 {
-                                    deletepost.Add(ct);
+                                    deletepost.Add(row);
                                 }
                             }
                         }
@@ -499,23 +496,23 @@ namespace InverterEdgeV32netcore
 
                     else if (rawsqltable.Contains("realdata_blm"))
                     {
-                        for (int cl = 0; cl < 4; cl++)
+                        for (int column = 0; column < 4; column++)
                         {
                             parameter.RemoveAt(0);
                         }
 
 
-                        for (int ct = 0; ct < cul.Rows.Count; ct++)
+                        for (int row = 0; row < protocolVariables.Rows.Count; row++)
                         {
-                            if (cul.Rows[ct][4].ToString() == "BLM")
+                            if (protocolVariables.Rows[row][4].ToString() == "BLM")
                             {
-                                if (cul.Rows[ct][5].ToString() == "1")
+                                if (protocolVariables.Rows[row][5].ToString() == "1")
                                 {
-                                    nesservice.Add(data.DeviceName + "_" + data.InverterName + cul.Rows[ct][3].ToString());
+                                    nesservice.Add(data.DeviceName + "_" + data.InverterName + protocolVariables.Rows[row][3].ToString());
                                 }
                                 else
                                 {
-                                    deletepost.Add(ct);
+                                    deletepost.Add(row);
                                 }
                             }
                         }
@@ -531,23 +528,23 @@ namespace InverterEdgeV32netcore
 
                     else if (rawsqltable.Contains("realdata_slm"))
                     {
-                        for (int cl = 0; cl < 4; cl++)
+                        for (int column = 0; column < 4; column++)
                         {
                             parameter.RemoveAt(0);
                         }
 
 
-                        for (int ct = 0; ct < cul.Rows.Count; ct++)
+                        for (int row = 0; row < protocolVariables.Rows.Count; row++)
                         {
-                            if (cul.Rows[ct][4].ToString() == "SLM")
+                            if (protocolVariables.Rows[row][4].ToString() == "SLM")
                             {
-                                if (cul.Rows[ct][5].ToString() == "1")
+                                if (protocolVariables.Rows[row][5].ToString() == "1")
                                 {
-                                    nesservice.Add(data.DeviceName + "_" + data.InverterName + cul.Rows[ct][3].ToString());
+                                    nesservice.Add(data.DeviceName + "_" + data.InverterName + protocolVariables.Rows[row][3].ToString());
                                 }
                                 else
                                 {
-                                    deletepost.Add(ct);
+                                    deletepost.Add(row);
                                 }
                             }
                         }
@@ -566,23 +563,23 @@ namespace InverterEdgeV32netcore
                     {
                         // datarecord rows carry two leading columns instead of four before the KPI
                         // values.
-                        for (int cl = 0; cl < 2; cl++)
+                        for (int column = 0; column < 2; column++)
                         {
                             parameter.RemoveAt(0);
                         }
 
 
-                        for (int ct = 0; ct < cul.Rows.Count; ct++)
+                        for (int row = 0; row < protocolVariables.Rows.Count; row++)
                         {
-                            if (cul.Rows[ct][4].ToString() == "KPI")
+                            if (protocolVariables.Rows[row][4].ToString() == "KPI")
                             {
-                                if (cul.Rows[ct][5].ToString() == "1")
+                                if (protocolVariables.Rows[row][5].ToString() == "1")
                                 {
-                                    nesservice.Add(data.DeviceName + "_" + data.InverterName + cul.Rows[ct][3].ToString());
+                                    nesservice.Add(data.DeviceName + "_" + data.InverterName + protocolVariables.Rows[row][3].ToString());
                                 }
                                 else
                                 {
-                                    deletepost.Add(ct);
+                                    deletepost.Add(row);
                                 }
                             }
                         }
@@ -607,12 +604,11 @@ namespace InverterEdgeV32netcore
                     if (parameter != null)
                     {
                         jsonSnd = RealDataPost(deviceid, nesservice, parameter, data.DeviceName, data.InverterName);
-                        Dictionary<string, string> d = new Dictionary<string, string>()
+                        dic = new Dictionary<string, string>()
                             {
                                 {"timestamp",DateTime.Now.ToLocalTime().ToString("yyyy-MM-dd HH:mm:ss")},
                                 {"plc",jsonSnd }
                             };
-                        dic = d;
                         Post(data.URL, dic);
                     }
                 }
@@ -623,12 +619,11 @@ namespace InverterEdgeV32netcore
                     if (parameter != null && parameter[0].ToString() == "0")
                     {
                         jsonSnd = RealDataPost(deviceid, nesservice, parameter, data.DeviceName, data.InverterName);
-                        Dictionary<string, string> d = new Dictionary<string, string>()
+                        dic = new Dictionary<string, string>()
                             {
                                 {"timestamp",DateTime.Now.ToLocalTime().ToString("yyyy-MM-dd HH:mm:ss")},
                                 {"plc",jsonSnd }
                             };
-                        dic = d;
                         Post(data.URL, dic);
                     }
                 }
@@ -675,7 +670,6 @@ namespace InverterEdgeV32netcore
                 sw.Stop();
                 Console.WriteLine(sw.ElapsedMilliseconds);
                 sw.Reset();
-                TimeSpan ts2 = sw.Elapsed;
                 Stream stream2 = response.GetResponseStream();
                 StreamReader reader = new StreamReader(stream2, Encoding.GetEncoding("utf-8"));
                 string content = reader.ReadToEnd();
@@ -687,7 +681,6 @@ namespace InverterEdgeV32netcore
             catch (Exception e)
             {
                 sw.Stop();
-                TimeSpan ts2 = sw.Elapsed;
                 MethodLibrary.WriteLog(MySQL.Logpath, e.ToString());
                 return "";
             }
@@ -698,7 +691,6 @@ namespace InverterEdgeV32netcore
         {
             string result = "";
 
-            Dictionary<string, string> re = new Dictionary<string, string>();
             try
             {
                 GC.Collect();
@@ -747,8 +739,7 @@ namespace InverterEdgeV32netcore
                     Online = false;
                     // Queues the same dictionary instance for a later resend; the caller keeps no
                     // other use of it.
-                    re = dic;
-                    offlinedata.Add(re);
+                    offlinedata.Add(dic);
                     MySQL.WriteLogMySQL(MySQL.Logpath, "getresponse,离线数据数量" + offlinedata.Count.ToString() + "," + E.ToString());
                 }
 
@@ -766,23 +757,23 @@ namespace InverterEdgeV32netcore
             try
             {
                 string jsondata = "";
-                string ax = "\"";
-                string deviceID = ax + DeviceID + ax;
-                ArrayList postdatas1 = new ArrayList();
+                string quote = "\"";
+                string deviceID = quote + DeviceID + quote;
+                ArrayList quotedNames = new ArrayList();
                 if (devicename != null)
                 {
                     for (int i = 0; i < postdata.Count; i++)
                     {
-                        postdatas1.Add(ax + postdata[i].ToString() + ax);
+                        quotedNames.Add(quote + postdata[i].ToString() + quote);
                         // Values are quoted in place, so the caller's parameter list is changed.
                         // postdata and value are paired by position, and value must have at least
                         // as many items as postdata.
-                        value[i] = ax + value[i].ToString() + ax;
+                        value[i] = quote + value[i].ToString() + quote;
 
                     }
                     for (int i = 0; i < postdata.Count; i++)
                     {
-                        jsondata = jsondata + postdatas1[i].ToString() + ":" + value[i]?.ToString() + ",";
+                        jsondata = jsondata + quotedNames[i].ToString() + ":" + value[i]?.ToString() + ",";
                     }
 
                     // Removes the trailing comma. With no enabled variables jsondata is empty,
