@@ -142,7 +142,7 @@ namespace InverterEdgeV32netcore
                                 // Clone copies only the schema, so the split tables start empty
                                 // with the same columns as the configuration.
                                 DataTable USSdt = dt.Clone();
-                                DataTable OPCUAdt = dt.Clone();
+                                DataTable S7dt = dt.Clone();
                                 for (int i = 0; i < dt.Rows.Count; i++)
                                 {
                                     // Column 1 holds the device type; the first Simotion row hands
@@ -165,7 +165,7 @@ namespace InverterEdgeV32netcore
                                         }
                                         if (!dt.Rows[i][2].ToString().Contains(":"))
                                         {
-                                            OPCUAdt.Rows.Add(dt.Rows[i].ItemArray);
+                                            S7dt.Rows.Add(dt.Rows[i].ItemArray);
                                         }
                                     }
                                 }
@@ -176,7 +176,7 @@ namespace InverterEdgeV32netcore
                                     InverterEdgeNetCore.USS.USSMain(USSdt);
                                 }
                                 bool haveS7 = false;
-                                if (OPCUAdt.Rows.Count != 0)
+                                if (S7dt.Rows.Count != 0)
                                 {
                                     haveS7 = true;
                                 }
