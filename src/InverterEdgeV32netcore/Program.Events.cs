@@ -52,13 +52,13 @@ namespace InverterEdgeV32netcore
                     }
                 }
 
-                private void WhenMyValueChange(DataToEvent aa)
+                private void WhenMyValueChange(DataToEvent eventData)
                 {
                     // With no subscribers the new value is stored without any notification.
                     if (OnMyValueChanged != null)
-                        OnMyValueChanged(aa); //监听到了改变需要发出变动通知
+                        OnMyValueChanged(eventData); //监听到了改变需要发出变动通知
                 }
-                public delegate void MyValueChanged(DataToEvent aa);//定义一个带参数的委托
+                public delegate void MyValueChanged(DataToEvent eventData);//定义一个带参数的委托
             }
             public class FaultClass // 事件 comment
             {
@@ -80,12 +80,12 @@ namespace InverterEdgeV32netcore
                     }
                 }
 
-                private void WhenMyValueChange(ThreadParameterStruct[][] aa)
+                private void WhenMyValueChange(ThreadParameterStruct[][] faultData)
                 {
                     if (OnMyValueChanged != null)
-                        OnMyValueChanged(aa); //监听到了改变需要发出变动通知
+                        OnMyValueChanged(faultData); //监听到了改变需要发出变动通知
                 }
-                public delegate void MyValueChanged(ThreadParameterStruct[][] aa);//定义一个带参数的委托
+                public delegate void MyValueChanged(ThreadParameterStruct[][] faultData);//定义一个带参数的委托
             };
 
             public class Cmd
