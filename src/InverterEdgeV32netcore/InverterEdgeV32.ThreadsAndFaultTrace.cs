@@ -38,11 +38,11 @@ namespace InverterEdgeV32netcore
                 threadAuxSet.hour = hour;
                 threadAuxSet.minute = minute;
                 threadAuxSet.second = second;
-                // Indexed by group, so T1[k] stays null for any empty group.
-                Thread[] T1 = new Thread[DataToThread.Count()];//设备前缀轮询
+                // Indexed by group, so readerThreads[k] stays null for any empty group.
+                Thread[] readerThreads = new Thread[DataToThread.Count()];//设备前缀轮询
                 ThreadStruct threadStruct = new ThreadStruct();
                 ParameterizedThreadStart[] ParStart = new ParameterizedThreadStart[6];
-                Thread[] aaa = new Thread[6]; //设备应答线程
+                Thread[] helperThreads = new Thread[6]; //设备应答线程
                 try
                 {
                     for (int k = 0; k < DataToThread.Count(); k++)
@@ -53,26 +53,26 @@ namespace InverterEdgeV32netcore
                         // to read.
                         if (DataToThread[k].Count() != 0)
                         {
-                            ThreadParameterStruct[] MaxThreadRun = new ThreadParameterStruct[DataToThread[k].Count()];
+                            ThreadParameterStruct[] groupEntries = new ThreadParameterStruct[DataToThread[k].Count()];
 
                             for (int m = 0; m < DataToThread[k].Count(); m++)
                             {
 
                                 // Each entry is stamped with its group index before the copy. The
-                                // copy in MaxThreadRun therefore carries the same ThreadNumber as
+                                // copy in groupEntries therefore carries the same ThreadNumber as
                                 // the group.
                                 DataToThread[k][m].ThreadNumber = k;
-                                MaxThreadRun[m] = DataToThread[k][m];
+                                groupEntries[m] = DataToThread[k][m];
 
                             }
                             // This is assigned inside the loop, but the value is the same every
                             // time. It only ends up set if at least one group is non-empty.
                             threadAuxSet.DataToAux = DataToThread;
-                            T1[k] = new Thread(new ParameterizedThreadStart(threadStruct.ThreadReadRealData));
-                            T1[k].Priority = ThreadPriority.BelowNormal;
+                            readerThreads[k] = new Thread(new ParameterizedThreadStart(threadStruct.ThreadReadRealData));
+                            readerThreads[k].Priority = ThreadPriority.BelowNormal;
                             // The thread is given its own array of the group's entries rather than
                             // the shared list.
-                            T1[k].Start(MaxThreadRun);
+                            readerThreads[k].Start(groupEntries);
                             WriteLog(LogPath, "线程" + k);
                         }
                     }
@@ -80,25 +80,25 @@ namespace InverterEdgeV32netcore
                     // customer-defined, 4 is capacitor. Slot 5 is created here but is not started
                     // in this method.
                     ParStart[0] = new ParameterizedThreadStart(threadStruct.AuxThread);
-                    aaa[0] = new Thread(ParStart[0]);
-                    aaa[0].Start(threadAuxSet);
+                    helperThreads[0] = new Thread(ParStart[0]);
+                    helperThreads[0].Start(threadAuxSet);
                     ParStart[1] = new ParameterizedThreadStart(threadStruct.AuxThread2);
-                    aaa[1] = new Thread(ParStart[1]);
-                    aaa[1].Start(threadAuxSet);
+                    helperThreads[1] = new Thread(ParStart[1]);
+                    helperThreads[1].Start(threadAuxSet);
                     ParStart[2] = new ParameterizedThreadStart(threadStruct.AuxThread3);
-                    aaa[2] = new Thread(ParStart[2]);
-                    aaa[2].Start(threadAuxSet);
+                    helperThreads[2] = new Thread(ParStart[2]);
+                    helperThreads[2].Start(threadAuxSet);
                     //custome defined
                     ParStart[3] = new ParameterizedThreadStart(threadStruct.ThreadCustomerDefined);
-                    aaa[3] = new Thread(ParStart[3]);
-                    aaa[3].Start(threadAuxSet);
+                    helperThreads[3] = new Thread(ParStart[3]);
+                    helperThreads[3].Start(threadAuxSet);
                     //capacitor
                     ParStart[4] = new ParameterizedThreadStart(threadStruct.AuxThreadCapacitor);
-                    aaa[4] = new Thread(ParStart[4]);
-                    aaa[4].Start(threadAuxSet);
+                    helperThreads[4] = new Thread(ParStart[4]);
+                    helperThreads[4].Start(threadAuxSet);
 
                     ParStart[5] = new ParameterizedThreadStart(threadStruct.AuxThread4);
-                    aaa[5] = new Thread(ParStart[5]);
+                    helperThreads[5] = new Thread(ParStart[5]);
 
                     if (trylicense)
                     {
@@ -106,15 +106,15 @@ namespace InverterEdgeV32netcore
                     }
 
 
-                    // k11 counts loop passes. The configuration row is only queried after 100
+                    // passCount counts loop passes. The configuration row is only queried after 100
                     // passes, so the first passes after startup never trigger a restart.
-                    int k11 = 0;
+                    int passCount = 0;
                     while (true)
                     {
                         // Column 15 of the first configuration row is the "configuration changed"
                         // flag. An empty configuration table would throw here and end the loop
                         // through the catch below.
-                        if (k11 > 100 &&
+                        if (passCount > 100 &&
                             MySQL.ReadDataFromSQL(SQLname, SQLInverterConfig).Rows[0][15].ToString() == "1")
                         {
 
@@ -168,7 +168,7 @@ namespace InverterEdgeV32netcore
 
 
                         }
-                        k11++;
+                        passCount++;
                     }
                 }
                 catch (Exception ex)
