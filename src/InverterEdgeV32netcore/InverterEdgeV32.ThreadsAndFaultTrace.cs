@@ -268,13 +268,13 @@ namespace InverterEdgeV32netcore
                     ParameterReadAndWriteS11Write[0].ParameterNo = "4711";
                     ParameterReadAndWriteS11Write[0].ParameterIndex = 0;
                     ParameterReadAndWriteS11Write[0].ParameterDataType = "u32";
-                    string num12bit1 = Convert.ToString(Convert.ToInt32("2139"), 2);
-                    string num6bit1 = Convert.ToString(inverterNO, 2).PadLeft(6, '0');
+                    string triggerNum12bit = Convert.ToString(Convert.ToInt32("2139"), 2);
+                    string triggerNum6bit = Convert.ToString(inverterNO, 2).PadLeft(6, '0');
                     // The same packing as the triggers, but with 3 in the 10-bit field instead of
                     // 0.
-                    string num10bit1 = Convert.ToString(3, 2).PadLeft(10, '0');
-                    string WriteValue1 = num12bit1 + num6bit1 + num10bit1;
-                    ParameterReadAndWriteS11Write[0].ParameterValue = Convert.ToInt32(WriteValue1, 2).ToString();
+                    string triggerNum10bit = Convert.ToString(3, 2).PadLeft(10, '0');
+                    string triggerWriteValue = triggerNum12bit + triggerNum6bit + triggerNum10bit;
+                    ParameterReadAndWriteS11Write[0].ParameterValue = Convert.ToInt32(triggerWriteValue, 2).ToString();
                     ReadWriteResult ReadWriteResult7 = WriteInverterParameterwithIndexbyS7(TraceS7client, ParameterReadAndWriteS11Write);
                     WriteLog(LogPath, "MMtrace,11" + ReadWriteResult7.success);
 
@@ -344,13 +344,13 @@ namespace InverterEdgeV32netcore
                         ParameterReadAndWriteS13Write[k].ParameterValue = inverterTrace1SettingParameterValue[k];
                     }
 
-                    string num12bit1 = Convert.ToString(Convert.ToInt32("2139"), 2);
-                    string num6bit1 = Convert.ToString(inverterNO, 2).PadLeft(6, '0');
-                    string num10bit1 = Convert.ToString(3, 2).PadLeft(10, '0');
-                    string WriteValue1 = num12bit1 + num6bit1 + num10bit1;
+                    string triggerNum12bit = Convert.ToString(Convert.ToInt32("2139"), 2);
+                    string triggerNum6bit = Convert.ToString(inverterNO, 2).PadLeft(6, '0');
+                    string triggerNum10bit = Convert.ToString(3, 2).PadLeft(10, '0');
+                    string triggerWriteValue = triggerNum12bit + triggerNum6bit + triggerNum10bit;
                     // The last setting row is overwritten with the packed value (2139, inverterNO,
                     // field 3). The value table's last entry is therefore never written for ALM.
-                    ParameterReadAndWriteS13Write[inverterTrace1SettingParameterNo.Length / 3 - 1].ParameterValue = Convert.ToInt32(WriteValue1, 2).ToString();
+                    ParameterReadAndWriteS13Write[inverterTrace1SettingParameterNo.Length / 3 - 1].ParameterValue = Convert.ToInt32(triggerWriteValue, 2).ToString();
 
                     // For ALM all settings go in one batched write, unlike the MM path, which
                     // writes them one at a time.
@@ -435,12 +435,12 @@ namespace InverterEdgeV32netcore
                         ParameterReadAndWriteS13Write[k].ParameterValue = inverterTrace1SettingParameterValue[k];
                     }
 
-                    string num12bit1 = Convert.ToString(Convert.ToInt32("2139"), 2);
-                    string num6bit1 = Convert.ToString(inverterNO, 2).PadLeft(6, '0');
+                    string triggerNum12bit = Convert.ToString(Convert.ToInt32("2139"), 2);
+                    string triggerNum6bit = Convert.ToString(inverterNO, 2).PadLeft(6, '0');
                     // Unlike MM and ALM, SLM packs 0 into the 10-bit field of the last setting.
-                    string num10bit1 = Convert.ToString(0, 2).PadLeft(10, '0');
-                    string WriteValue1 = num12bit1 + num6bit1 + num10bit1;
-                    ParameterReadAndWriteS13Write[inverterTrace1SettingParameterNo.Length / 3 - 1].ParameterValue = Convert.ToInt32(WriteValue1, 2).ToString();
+                    string triggerNum10bit = Convert.ToString(0, 2).PadLeft(10, '0');
+                    string triggerWriteValue = triggerNum12bit + triggerNum6bit + triggerNum10bit;
+                    ParameterReadAndWriteS13Write[inverterTrace1SettingParameterNo.Length / 3 - 1].ParameterValue = Convert.ToInt32(triggerWriteValue, 2).ToString();
 
                     ReadWriteResult ReadWriteResult8Write = WriteInverterParameterwithIndexbyS7(TraceS7client, ParameterReadAndWriteS13Write);
                     WriteLog(LogPath, "LMp4710," + ReadWriteResult8Write.success);
