@@ -54,7 +54,7 @@ namespace InverterEdgeV32netcore  //InverterEdge V3.0
                 SQLData[] sqldata = new SQLData[CUnumber];
                 S7Struct[] S7client = new S7Struct[CUnumber];
                 ParameterStruct[][] parameterInititial = new ParameterStruct[100][];
-                ThreadParameterStruct[][] temp1 = new ThreadParameterStruct[CUnumber][];
+                ThreadParameterStruct[][] driveObjects = new ThreadParameterStruct[CUnumber][];
                 int[] invalid = new int[CUnumber];
                 int finnum = CUnumber;
                 ArrayList System_Offline = new ArrayList();
@@ -62,7 +62,7 @@ namespace InverterEdgeV32netcore  //InverterEdge V3.0
                 {
                     // Column 17 of the first row switches data collection for all controllers, and
                     // the text is compared case-sensitively. When it is "false", no controller is
-                    // connected and temp1 is returned as allocated.
+                    // connected and driveObjects is returned as allocated.
                     if (dt1.Rows[0][17].ToString() == "false")
                     {
                         dataon = false;
@@ -525,7 +525,7 @@ namespace InverterEdgeV32netcore  //InverterEdge V3.0
                                 for (int q = 0; q < pptemp.Count; q++)
                                 {
                                     // dt1 rows are removed the same way, so that row q of dt1
-                                    // stays aligned with output[q], invalid[q] and temp1[q] from
+                                    // stays aligned with output[q], invalid[q] and driveObjects[q] from
                                     // here on.
                                     dt1.Rows.RemoveAt((Convert.ToInt16(pptemp[q]) - eN));
                                     eN++;
@@ -544,33 +544,33 @@ namespace InverterEdgeV32netcore  //InverterEdge V3.0
                             // this indexing throws into the catch below.
                             output[0][0].OfflineNO = System_Offline;  //这个避免了CU报错错误
 
-                            temp1 = new ThreadParameterStruct[CUnumber][];
+                            driveObjects = new ThreadParameterStruct[CUnumber][];
                             for (int q = 0; q < CUnumber; q++)
                             {
                                 if(output[q][0].VectorType == "G120" || output[q][0].VectorType == "g120")
                                 {
-                                    temp1[q] = new ThreadParameterStruct[1];
-                                    // temp1[q] refers to the same array as output[q], so the array
+                                    driveObjects[q] = new ThreadParameterStruct[1];
+                                    // driveObjects[q] refers to the same array as output[q], so the array
                                     // allocated on the previous line is discarded. Changes through
-                                    // temp1[q] also show in output[q].
-                                    temp1[q]= output[q];
-                                    temp1[q][0].DeviceName = output[q][0].DeviceName;
+                                    // driveObjects[q] also show in output[q].
+                                    driveObjects[q]= output[q];
+                                    driveObjects[q][0].DeviceName = output[q][0].DeviceName;
 
                                 }
                                 else
                                 {
-                                    temp1[q] = new ThreadParameterStruct[invalid[q]];
+                                    driveObjects[q] = new ThreadParameterStruct[invalid[q]];
                                     for (int qq = 0; qq < invalid[q]; qq++)
                                     {
                                         // Position qq in the compacted array takes the entry at
                                         // the qq-th recognised slot. Slots 0, 1, 3 become
                                         // positions 0, 1, 2.
-                                        temp1[q][qq] = output[q][(Convert.ToInt16(output[q][0].invaidNO[qq]))];
+                                        driveObjects[q][qq] = output[q][(Convert.ToInt16(output[q][0].invaidNO[qq]))];
                                         // This copies the name from the slot at position qq rather
                                         // than from the chosen slot. Every filled slot of a
                                         // controller holds the same device name, so the value is
                                         // the same.
-                                        temp1[q][qq].DeviceName = output[q][qq].DeviceName;
+                                        driveObjects[q][qq].DeviceName = output[q][qq].DeviceName;
                                     }
 
                                 }
@@ -585,11 +585,11 @@ namespace InverterEdgeV32netcore  //InverterEdge V3.0
                             // rows it left unfilled become empty, so the later steps and the
                             // callers pass over those controllers.
                             WriteLog(LogPath, ex.ToString()+ex.StackTrace + "初始化");
-                            for (int q = 0; q < temp1.Length; q++)
+                            for (int q = 0; q < driveObjects.Length; q++)
                             {
-                                if (temp1[q] == null)
+                                if (driveObjects[q] == null)
                                 {
-                                    temp1[q] = new ThreadParameterStruct[0];
+                                    driveObjects[q] = new ThreadParameterStruct[0];
                                 }
                             }
                         }
@@ -599,18 +599,18 @@ namespace InverterEdgeV32netcore  //InverterEdge V3.0
                         {
                             for (int i = 0; i < CUnumber; i++)
                             {
-                                for (int j = 0; j < temp1[i].Count(); j++)
+                                for (int j = 0; j < driveObjects[i].Count(); j++)
                                 {
                                     // Column 16 is compared as text, so any value other than
                                     // "false" turns the trace on for all modules of that
                                     // controller.
                                     if(dt1.Rows[i][16].ToString() == "false")
                                     {
-                                        temp1[i][j].traceon = false;
+                                        driveObjects[i][j].traceon = false;
                                     }
                                     else
                                     {
-                                        temp1[i][j].traceon = true;
+                                        driveObjects[i][j].traceon = true;
                                     }
                                     
                                 }
@@ -627,16 +627,16 @@ namespace InverterEdgeV32netcore  //InverterEdge V3.0
                                 // the selections made below.
                                 Auxnumber = new int[CUnumber];
                                 Auxnumber2 = new int[CUnumber];
-                                for (int k = 0; k < temp1[i].Count(); k++)
+                                for (int k = 0; k < driveObjects[i].Count(); k++)
                                 {
-                                    temp1[i][k].trace1 = new TraceStruct();
-                                    temp1[i][k].trace1.TraceInverterNo = new ArrayList();
-                                    temp1[i][k].trace1.VectorName = new ArrayList();
-                                    temp1[i][k].trace1.VectorType = new ArrayList();
-                                    temp1[i][k].trace2 = new TraceStruct();
-                                    temp1[i][k].trace2.TraceInverterNo = new ArrayList();
-                                    temp1[i][k].trace2.VectorName = new ArrayList();
-                                    temp1[i][k].trace2.VectorType = new ArrayList();
+                                    driveObjects[i][k].trace1 = new TraceStruct();
+                                    driveObjects[i][k].trace1.TraceInverterNo = new ArrayList();
+                                    driveObjects[i][k].trace1.VectorName = new ArrayList();
+                                    driveObjects[i][k].trace1.VectorType = new ArrayList();
+                                    driveObjects[i][k].trace2 = new TraceStruct();
+                                    driveObjects[i][k].trace2.TraceInverterNo = new ArrayList();
+                                    driveObjects[i][k].trace2.VectorName = new ArrayList();
+                                    driveObjects[i][k].trace2.VectorType = new ArrayList();
 
                                 }
                                 temp10[i].VectorType = new ArrayList();
@@ -645,56 +645,56 @@ namespace InverterEdgeV32netcore  //InverterEdge V3.0
                                 temp11[i].VectorType = new ArrayList();
                                 temp11[i].VectorName = new ArrayList();
                                 temp11[i].TraceInverterNo = new ArrayList();
-                                if (temp1[i].Count() != 0)
+                                if (driveObjects[i].Count() != 0)
                                 {
-                                    for (int k = 0; k < temp1[i].Count(); k++)
+                                    for (int k = 0; k < driveObjects[i].Count(); k++)
                                     {
                                         // Only these five module types take part in tracing. Each
                                         // one is appended to both trace lists, so the two lists
                                         // always have the same length and order.
-                                        if (temp1[i][k].VectorType == "S120MM" || temp1[i][k].VectorType == "SLM" || temp1[i][k].VectorType == "ALM" || temp1[i][k].VectorType == "G130MM" || temp1[i][k].VectorType == "G150MM")
+                                        if (driveObjects[i][k].VectorType == "S120MM" || driveObjects[i][k].VectorType == "SLM" || driveObjects[i][k].VectorType == "ALM" || driveObjects[i][k].VectorType == "G130MM" || driveObjects[i][k].VectorType == "G150MM")
                                         {
-                                            temp10[i].VectorType.Add((temp1[i][k].VectorType));
-                                            temp10[i].DeviceName = temp1[i][0].DeviceName;
-                                            temp10[i].TraceS7Client = temp1[i][0].Client;
-                                            temp10[i].TraceInverterNo.Add((temp1[i][k].parameters[0].InverterNo));
-                                            temp10[i].VectorName.Add((temp1[i][k].VectorName));
-                                            temp11[i].VectorType.Add((temp1[i][k].VectorType));
-                                            temp11[i].DeviceName = temp1[i][0].DeviceName;
-                                            temp11[i].TraceS7Client = temp1[i][0].Client;
-                                            temp11[i].TraceInverterNo.Add(temp1[i][k].parameters[0].InverterNo);
-                                            temp11[i].VectorName.Add((temp1[i][k].VectorName));
+                                            temp10[i].VectorType.Add((driveObjects[i][k].VectorType));
+                                            temp10[i].DeviceName = driveObjects[i][0].DeviceName;
+                                            temp10[i].TraceS7Client = driveObjects[i][0].Client;
+                                            temp10[i].TraceInverterNo.Add((driveObjects[i][k].parameters[0].InverterNo));
+                                            temp10[i].VectorName.Add((driveObjects[i][k].VectorName));
+                                            temp11[i].VectorType.Add((driveObjects[i][k].VectorType));
+                                            temp11[i].DeviceName = driveObjects[i][0].DeviceName;
+                                            temp11[i].TraceS7Client = driveObjects[i][0].Client;
+                                            temp11[i].TraceInverterNo.Add(driveObjects[i][k].parameters[0].InverterNo);
+                                            temp11[i].VectorName.Add((driveObjects[i][k].VectorName));
 
                                             // The DC voltage is taken from the sixth entry of the
                                             // module's parameter set. This needs each of the five
                                             // parameter tables to have at least six rows. The
                                             // index is never set and stays 0.
-                                            wordout[0].InverterNo = temp1[i][k].parameters[5].InverterNo;
-                                            wordout[0].ParameterNo = temp1[i][k].parameters[5].ParameterNo;
-                                            wordout[0].ParameterDataType = temp1[i][k].parameters[5].ParameterDataType;
-                                            temp20 = ReadInverterParameterwithIndexbyS7(temp1[i][k].Client, wordout);
-                                            temp1[i][k].DCVoltage = temp20.Readresult[0];
+                                            wordout[0].InverterNo = driveObjects[i][k].parameters[5].InverterNo;
+                                            wordout[0].ParameterNo = driveObjects[i][k].parameters[5].ParameterNo;
+                                            wordout[0].ParameterDataType = driveObjects[i][k].parameters[5].ParameterDataType;
+                                            temp20 = ReadInverterParameterwithIndexbyS7(driveObjects[i][k].Client, wordout);
+                                            driveObjects[i][k].DCVoltage = temp20.Readresult[0];
                                         }
                                         // Every entry, including control units and G120, reads the
                                         // first parameter of its own set at index 0 into r2.
-                                        wordout1[0].InverterNo = temp1[i][k].parameters[0].InverterNo;
-                                        wordout1[0].ParameterNo = temp1[i][k].parameters[0].ParameterNo;
-                                        wordout1[0].ParameterDataType = temp1[i][k].parameters[0].ParameterDataType;
-                                        temp1[i][k].r2 = ReadInverterParameterwithIndexbyS7(temp1[i][k].Client, wordout1).Readresult[0];
+                                        wordout1[0].InverterNo = driveObjects[i][k].parameters[0].InverterNo;
+                                        wordout1[0].ParameterNo = driveObjects[i][k].parameters[0].ParameterNo;
+                                        wordout1[0].ParameterDataType = driveObjects[i][k].parameters[0].ParameterDataType;
+                                        driveObjects[i][k].r2 = ReadInverterParameterwithIndexbyS7(driveObjects[i][k].Client, wordout1).Readresult[0];
                                     }
                                 }
                                 // The trace lists are stored on entry 0 only. The per-entry lists
                                 // created above remain on the other entries.
-                                temp1[i][0].trace1 = temp10[i];
-                                temp1[i][0].trace2 = temp11[i];
-                                WriteLog(LogPath, temp1[i][0].trace1.VectorName.Count.ToString() );
+                                driveObjects[i][0].trace1 = temp10[i];
+                                driveObjects[i][0].trace2 = temp11[i];
+                                WriteLog(LogPath, driveObjects[i][0].trace1.VectorName.Count.ToString() );
                             }
 
 
                             //WRITE trace
                             if (dt1.Rows.Count > 0)
                             {
-                                // temp1 is indexed by dt1 row here. This holds while dt1 has no
+                                // driveObjects is indexed by dt1 row here. This holds while dt1 has no
                                 // more rows than CUnumber, because only offline rows were removed
                                 // from dt1.
                                 string[] temp30 = new string[dt1.Rows.Count];
@@ -707,78 +707,78 @@ namespace InverterEdgeV32netcore  //InverterEdge V3.0
                                     temp30[i] = dt1.Rows[i][12].ToString();
                                     temp31[i] = dt1.Rows[i][13].ToString();
                                     // Column 14 holds the speed setting that is passed to trace 2.
-                                    temp1[i][0].trace2.speed = dt1.Rows[i][14].ToString();
-                                    for (int k = 0; k < temp1[i][0].trace1.VectorName.Count; k++)
+                                    driveObjects[i][0].trace2.speed = dt1.Rows[i][14].ToString();
+                                    for (int k = 0; k < driveObjects[i][0].trace1.VectorName.Count; k++)
                                     {
                                         // Column 12 names the module the customer chose for trace
                                         // 1. If no module matches, the selection falls back to
                                         // position 0, the first trace-capable module.
-                                        if (temp1[i][0].trace1.VectorName[k].ToString() == temp30[i])
+                                        if (driveObjects[i][0].trace1.VectorName[k].ToString() == temp30[i])
                                         {
-                                            temp1[i][0].trace1.TraceByCustomer = k;
+                                            driveObjects[i][0].trace1.TraceByCustomer = k;
                                             Auxnumber[i] = k;
                                             break;
                                         }
                                         else
                                         {
-                                            temp1[i][0].trace1.TraceByCustomer = 0;
+                                            driveObjects[i][0].trace1.TraceByCustomer = 0;
                                             Auxnumber[i] = 0;
                                         }
                                     }
                                     // The bound comes from trace1 but trace2 is indexed. This
                                     // works because both lists are filled together above and have
                                     // the same length.
-                                    for (int k = 0; k < temp1[i][0].trace1.VectorName.Count; k++)
+                                    for (int k = 0; k < driveObjects[i][0].trace1.VectorName.Count; k++)
                                     {
-                                        if (temp1[i][0].trace2.VectorName[k].ToString() == temp31[i])
+                                        if (driveObjects[i][0].trace2.VectorName[k].ToString() == temp31[i])
                                         {
-                                            temp1[i][0].trace2.TraceByCustomer = k;
+                                            driveObjects[i][0].trace2.TraceByCustomer = k;
                                             Auxnumber2[i] = k;
                                             break;
                                         }
                                         else
                                         {
-                                            temp1[i][0].trace2.TraceByCustomer = 0;
+                                            driveObjects[i][0].trace2.TraceByCustomer = 0;
                                             Auxnumber2[i] = 0;
                                         }
                                     }
                                    
                                         // A controller without trace-capable modules has empty
                                         // trace lists and starts neither trace.
-                                        if (temp1[i][0].trace2.VectorType.Count != 0)
+                                        if (driveObjects[i][0].trace2.VectorType.Count != 0)
                                         {
                                             // Trace 2 is started only when the chosen module is a
                                             // motor module of these three types. A selected line
                                             // module starts nothing.
-                                            if (temp1[i][0].trace2.VectorType[(temp1[i][0].trace2.TraceByCustomer)].ToString() == "S120MM" || temp1[i][0].trace2.VectorType[(temp1[i][0].trace2.TraceByCustomer)].ToString() == "G130MM" || temp1[i][0].trace2.VectorType[(temp1[i][0].trace2.TraceByCustomer)].ToString() == "G150MM")
+                                            if (driveObjects[i][0].trace2.VectorType[(driveObjects[i][0].trace2.TraceByCustomer)].ToString() == "S120MM" || driveObjects[i][0].trace2.VectorType[(driveObjects[i][0].trace2.TraceByCustomer)].ToString() == "G130MM" || driveObjects[i][0].trace2.VectorType[(driveObjects[i][0].trace2.TraceByCustomer)].ToString() == "G150MM")
                                             {
-                                                if (temp1[i][0].traceon == true)
+                                                if (driveObjects[i][0].traceon == true)
                                                 {
                                                     // The drive object number is stored boxed in an
                                                     // ArrayList, so it is converted back to a 16-bit
                                                     // value before the call.
-                                                    Trace2Active(temp1[i][0].trace2.TraceS7Client, System.Convert.ToInt16(temp1[i][0].trace2.TraceInverterNo[temp1[i][0].trace2.TraceByCustomer]), temp1[i][0].trace2.VectorType[(temp1[i][0].trace2.TraceByCustomer)].ToString(), temp1[i][0].trace2.speed);
+                                                    Trace2Active(driveObjects[i][0].trace2.TraceS7Client, System.Convert.ToInt16(driveObjects[i][0].trace2.TraceInverterNo[driveObjects[i][0].trace2.TraceByCustomer]), driveObjects[i][0].trace2.VectorType[(driveObjects[i][0].trace2.TraceByCustomer)].ToString(), driveObjects[i][0].trace2.speed);
                                                 }
                                             }
                                         }
                                     
-                                    for (int k = 0; k < temp1[i].Count(); k++)
+                                    for (int k = 0; k < driveObjects[i].Count(); k++)
                                     {
-                                        if (temp1[i][k].VectorType == "S120MM" || temp1[i][k].VectorType == "SLM" || temp1[i][k].VectorType == "ALM" || temp1[i][k].VectorType == "G130MM" || temp1[i][k].VectorType == "G150MM")
+                                        if (driveObjects[i][k].VectorType == "S120MM" || driveObjects[i][k].VectorType == "SLM" || driveObjects[i][k].VectorType == "ALM" || driveObjects[i][k].VectorType == "G130MM" || driveObjects[i][k].VectorType == "G150MM")
                                         {
-                                            if (temp1[i][0].traceon == true)
+                                            if (driveObjects[i][0].traceon == true)
                                             {
                                                 // DCVoltage is the text read from the drive and is
                                                 // parsed with the current culture. Text that does
                                                 // not parse throws and ends trace setup for all
                                                 // later controllers.
-                                                if (System.Convert.ToSingle(temp1[i][k].DCVoltage) > 500)
+                                                if (System.Convert.ToSingle(driveObjects[i][k].DCVoltage) > 500)
                                                 {
                                                     // Trace 1 always records the customer-selected
                                                     // module, not module k. Module k only has to show
                                                     // more than 500 on its DC voltage. The break limits
                                                     // the start to one call per controller.
-                                                    Trace1Active(temp1[i][0].trace1.TraceS7Client, System.Convert.ToInt16(temp1[i][0].trace1.TraceInverterNo[temp1[i][0].trace1.TraceByCustomer]), temp1[i][0].trace1.VectorType[(temp1[i][0].trace1.TraceByCustomer)].ToString(), temp1[i][0].trace1.VectorName[(temp1[i][0].trace1.TraceByCustomer)].ToString());
+                                                    Trace1Active(driveObjects[i][0].trace1.TraceS7Client, System.Convert.ToInt16(driveObjects[i][0].trace1.TraceInverterNo[driveObjects[i][0].trace1.TraceByCustomer]), driveObjects[i][0].trace1.VectorType[(driveObjects[i][0].trace1.TraceByCustomer)].ToString(), driveObjects[i][0].trace1.VectorName[(driveObjects[i][0].trace1.TraceByCustomer)].ToString());
                                                     break;
                                                 }
                                             }
@@ -837,7 +837,7 @@ namespace InverterEdgeV32netcore  //InverterEdge V3.0
                                     string temp74 = null;
                                     string temp7 = null;
                                     string[] all = new string[20];
-                                    temp21 = ReadInverterParameterwithIndexbyS7(temp1[i][0].Client, wordout1);
+                                    temp21 = ReadInverterParameterwithIndexbyS7(driveObjects[i][0].Client, wordout1);
                                     // When the first p7758 read fails, only the run time is read
                                     // and the serial number is left empty.
                                     if (!temp21.success)
@@ -847,18 +847,18 @@ namespace InverterEdgeV32netcore  //InverterEdge V3.0
                                         wordout2114[0].ParameterIndex = 1;
                                         wordout2114[0].InverterNo = 1;
                                         wordout2114[0].ParameterNo = "2114";
-                                        temp20 = ReadInverterParameterwithIndexbyS7(temp1[i][0].Client, wordout2114);
+                                        temp20 = ReadInverterParameterwithIndexbyS7(driveObjects[i][0].Client, wordout2114);
                                         // In the fallback the run time is the only item read, so
                                         // it is at position 0. In the combined read below it
                                         // follows the four serial words, at position 4.
-                                        temp1[i][0].CUOperateTime = temp20.Readresult[0];
-                                        temp1[i][0].SNnumber = "";
+                                        driveObjects[i][0].CUOperateTime = temp20.Readresult[0];
+                                        driveObjects[i][0].SNnumber = "";
                                     }
                                     else
                                     {
                                         // p2114 index 1 was read with the control unit as drive
                                         // object 1.
-                                        temp20 = ReadInverterParameterwithIndexbyS7(temp1[i][0].Client, wordout);
+                                        temp20 = ReadInverterParameterwithIndexbyS7(driveObjects[i][0].Client, wordout);
                                         for (int t = 0; t < num7758; t++)//WRITE serial data
                                         {
                                             all[t] = temp21.Readresult[t];
@@ -878,8 +878,8 @@ namespace InverterEdgeV32netcore  //InverterEdge V3.0
                                         // Unused words read as 0 and become '\0', so removing them
                                         // trims the padding. Words 65, 66, 0, 0 … give "AB".
                                         temp7 = temp74.Replace("\0", "");
-                                        temp1[i][0].SNnumber = temp7;
-                                        temp1[i][0].CUOperateTime = temp20.Readresult[4];
+                                        driveObjects[i][0].SNnumber = temp7;
+                                        driveObjects[i][0].CUOperateTime = temp20.Readresult[4];
 
                                     }
                                 }
@@ -923,12 +923,12 @@ namespace InverterEdgeV32netcore  //InverterEdge V3.0
                                     temp14 = "";
                                     // Unlike p7758, no success check is made here. A failed read
                                     // surfaces only if it throws on indexing or conversion.
-                                    temp30 = ReadInverterParameterwithIndexbyS7(temp1[i][0].Client, wordout12);
+                                    temp30 = ReadInverterParameterwithIndexbyS7(driveObjects[i][0].Client, wordout12);
                                     for (int t = 0; t < 16; t++)//WRITE serial data
                                     {
                                         all7843[t] = temp30.Readresult[t];
                                     }
-                                    temp31 = ReadInverterParameterwithIndexbyS7(temp1[i][0].Client, wordout13);
+                                    temp31 = ReadInverterParameterwithIndexbyS7(driveObjects[i][0].Client, wordout13);
                                     for (int t = 0; t < 4; t++)//WRITE serial data
                                     {
                                         all7843[t + 16] = temp31.Readresult[t];
@@ -938,7 +938,7 @@ namespace InverterEdgeV32netcore  //InverterEdge V3.0
                                         temp14 = temp14 + ((char)(Convert.ToInt16(all7843[t]))).ToString();
                                     }
                                     temp77 = temp14.Replace("\0", "");
-                                    temp1[i][0].r7843SNnumber = temp77;
+                                    driveObjects[i][0].r7843SNnumber = temp77;
 
                                 }
                             }
@@ -958,9 +958,9 @@ namespace InverterEdgeV32netcore  //InverterEdge V3.0
 
                         try
                         {
-                            // Asset records are written from temp1 as compacted, so offline
+                            // Asset records are written from driveObjects as compacted, so offline
                             // controllers are not included.
-                            AessettoMySQL(temp1);  //连接数据库并创建资产库
+                            AessettoMySQL(driveObjects);  //连接数据库并创建资产库
                         }
                         catch(Exception ex)
                         {
@@ -970,26 +970,26 @@ namespace InverterEdgeV32netcore  //InverterEdge V3.0
                     //////////只在初始化时读取的参数，不需要每1h实时读取
                     for (int i = 0; i < CUnumber; i++)
                     {
-                        for (int n = 0; n < temp1[i].Count(); n++)
+                        for (int n = 0; n < driveObjects[i].Count(); n++)
                         {
                             // Control units are skipped because all their type names contain "CU".
                             // G120 does not, so it is read here with drive object 1.
-                            if (temp1[i][n].VectorType.Contains("CU") == false)
+                            if (driveObjects[i][n].VectorType.Contains("CU") == false)
                             {
                                 ParameterStruct[] P505 = new ParameterStruct[1];
                                 P505[0].ParameterDataType = "i16";
                                 P505[0].ParameterIndex = 0;
                                 P505[0].ParameterNo = "505";
-                                P505[0].InverterNo = temp1[i][n].parameters[0].InverterNo;
+                                P505[0].InverterNo = driveObjects[i][n].parameters[0].InverterNo;
                                 
-                                    ReadWriteResult temp30 = ReadInverterParameterwithIndexbyS7(temp1[i][n].Client, P505);
-                                    temp1[i][n].P505 = temp30.Readresult[0];
+                                    ReadWriteResult temp30 = ReadInverterParameterwithIndexbyS7(driveObjects[i][n].Client, P505);
+                                    driveObjects[i][n].P505 = temp30.Readresult[0];
 
 
                                         // The line module types ALM, SLM, BLM and BLM_MV contain
                                         // "LM" and take the six-parameter branch. All other
                                         // modules read p2000 to p2006.
-                                        if (temp1[i][n].VectorType.Contains("LM") == false)
+                                        if (driveObjects[i][n].VectorType.Contains("LM") == false)
                                         {
                                             ParameterStruct[] P2000 = new ParameterStruct[7];
                                             for (int ii = 0; ii < 7; ii++)
@@ -997,12 +997,12 @@ namespace InverterEdgeV32netcore  //InverterEdge V3.0
                                                 P2000[ii].ParameterDataType = "float";
                                                 P2000[ii].ParameterNo = (2000 + ii).ToString();
                                                 P2000[ii].ParameterIndex = 0;
-                                                P2000[ii].InverterNo = temp1[i][n].parameters[0].InverterNo;
+                                                P2000[ii].InverterNo = driveObjects[i][n].parameters[0].InverterNo;
                                             }
 
-                                            ReadWriteResult temp11 = ReadInverterParameterwithIndexbyS7(temp1[i][n].Client, P2000);
+                                            ReadWriteResult temp11 = ReadInverterParameterwithIndexbyS7(driveObjects[i][n].Client, P2000);
                                             // P2000 holds all seven results in order, p2000 first.
-                                            temp1[i][n].P2000 = temp11.Readresult;
+                                            driveObjects[i][n].P2000 = temp11.Readresult;
 
                                         }
                                         else
@@ -1016,7 +1016,7 @@ namespace InverterEdgeV32netcore  //InverterEdge V3.0
                                                     P2000[ii].ParameterDataType = "float";
                                                     P2000[ii].ParameterNo = (2000 + ii).ToString();
                                                     P2000[ii].ParameterIndex = 0;
-                                                    P2000[ii].InverterNo = temp1[i][n].parameters[0].InverterNo;
+                                                    P2000[ii].InverterNo = driveObjects[i][n].parameters[0].InverterNo;
                                                 }
                                                 else
                                                 {
@@ -1026,12 +1026,12 @@ namespace InverterEdgeV32netcore  //InverterEdge V3.0
                                                     // p2004 and ii = 5 reads p2006.
                                                     P2000[ii].ParameterNo = (2000 + ii+1).ToString();
                                                     P2000[ii].ParameterIndex = 0;
-                                                    P2000[ii].InverterNo = temp1[i][n].parameters[0].InverterNo;
+                                                    P2000[ii].InverterNo = driveObjects[i][n].parameters[0].InverterNo;
                                                 }
                                             }
 
-                                            ReadWriteResult temp11 = ReadInverterParameterwithIndexbyS7(temp1[i][n].Client, P2000);
-                                            temp1[i][n].P2000 = temp11.Readresult;
+                                            ReadWriteResult temp11 = ReadInverterParameterwithIndexbyS7(driveObjects[i][n].Client, P2000);
+                                            driveObjects[i][n].P2000 = temp11.Readresult;
                                         }
                                     
                             }
@@ -1045,18 +1045,18 @@ namespace InverterEdgeV32netcore  //InverterEdge V3.0
                 }
                 else
                 {
-                    temp1 = new ThreadParameterStruct[1][] { new ThreadParameterStruct[1] };
-                    temp1[0][0].NoAxis = true;
+                    driveObjects = new ThreadParameterStruct[1][] { new ThreadParameterStruct[1] };
+                    driveObjects[0][0].NoAxis = true;
                                         
                     WriteLog(MySQL.Logpath, "非simoition没有对象");
                 }
                 if (CUnumber == 0)
                 {
                     // No controller is left, so one entry carries NoAxis for the callers.
-                    temp1 = new ThreadParameterStruct[1][] { new ThreadParameterStruct[1] };
-                    temp1[0][0].NoAxis = true;
+                    driveObjects = new ThreadParameterStruct[1][] { new ThreadParameterStruct[1] };
+                    driveObjects[0][0].NoAxis = true;
                 }
-                return temp1;
+                return driveObjects;
             }         
         }
     }
