@@ -615,11 +615,11 @@ namespace InverterEdgeV32netcore  //InverterEdge V3.0
                                     
                                 }
                             }
-                            TraceStruct[] temp10 = new TraceStruct[CUnumber];
-                            TraceStruct[] temp11 = new TraceStruct[CUnumber];
+                            TraceStruct[] trace1Lists = new TraceStruct[CUnumber];
+                            TraceStruct[] trace2Lists = new TraceStruct[CUnumber];
                             ParameterStruct[] wordout = new ParameterStruct[1];
                             ParameterStruct[] wordout1 = new ParameterStruct[1];
-                            ReadWriteResult temp20 = new ReadWriteResult();
+                            ReadWriteResult dcVoltageResult = new ReadWriteResult();
                             for (int i = 0; i < CUnumber; i++)
                             {
                                 // These static arrays are replaced on every pass, but nothing is
@@ -639,12 +639,12 @@ namespace InverterEdgeV32netcore  //InverterEdge V3.0
                                     driveObjects[i][k].trace2.VectorType = new ArrayList();
 
                                 }
-                                temp10[i].VectorType = new ArrayList();
-                                temp10[i].VectorName = new ArrayList();
-                                temp10[i].TraceInverterNo = new ArrayList();
-                                temp11[i].VectorType = new ArrayList();
-                                temp11[i].VectorName = new ArrayList();
-                                temp11[i].TraceInverterNo = new ArrayList();
+                                trace1Lists[i].VectorType = new ArrayList();
+                                trace1Lists[i].VectorName = new ArrayList();
+                                trace1Lists[i].TraceInverterNo = new ArrayList();
+                                trace2Lists[i].VectorType = new ArrayList();
+                                trace2Lists[i].VectorName = new ArrayList();
+                                trace2Lists[i].TraceInverterNo = new ArrayList();
                                 if (driveObjects[i].Count() != 0)
                                 {
                                     for (int k = 0; k < driveObjects[i].Count(); k++)
@@ -654,16 +654,16 @@ namespace InverterEdgeV32netcore  //InverterEdge V3.0
                                         // always have the same length and order.
                                         if (driveObjects[i][k].VectorType == "S120MM" || driveObjects[i][k].VectorType == "SLM" || driveObjects[i][k].VectorType == "ALM" || driveObjects[i][k].VectorType == "G130MM" || driveObjects[i][k].VectorType == "G150MM")
                                         {
-                                            temp10[i].VectorType.Add((driveObjects[i][k].VectorType));
-                                            temp10[i].DeviceName = driveObjects[i][0].DeviceName;
-                                            temp10[i].TraceS7Client = driveObjects[i][0].Client;
-                                            temp10[i].TraceInverterNo.Add((driveObjects[i][k].parameters[0].InverterNo));
-                                            temp10[i].VectorName.Add((driveObjects[i][k].VectorName));
-                                            temp11[i].VectorType.Add((driveObjects[i][k].VectorType));
-                                            temp11[i].DeviceName = driveObjects[i][0].DeviceName;
-                                            temp11[i].TraceS7Client = driveObjects[i][0].Client;
-                                            temp11[i].TraceInverterNo.Add(driveObjects[i][k].parameters[0].InverterNo);
-                                            temp11[i].VectorName.Add((driveObjects[i][k].VectorName));
+                                            trace1Lists[i].VectorType.Add((driveObjects[i][k].VectorType));
+                                            trace1Lists[i].DeviceName = driveObjects[i][0].DeviceName;
+                                            trace1Lists[i].TraceS7Client = driveObjects[i][0].Client;
+                                            trace1Lists[i].TraceInverterNo.Add((driveObjects[i][k].parameters[0].InverterNo));
+                                            trace1Lists[i].VectorName.Add((driveObjects[i][k].VectorName));
+                                            trace2Lists[i].VectorType.Add((driveObjects[i][k].VectorType));
+                                            trace2Lists[i].DeviceName = driveObjects[i][0].DeviceName;
+                                            trace2Lists[i].TraceS7Client = driveObjects[i][0].Client;
+                                            trace2Lists[i].TraceInverterNo.Add(driveObjects[i][k].parameters[0].InverterNo);
+                                            trace2Lists[i].VectorName.Add((driveObjects[i][k].VectorName));
 
                                             // The DC voltage is taken from the sixth entry of the
                                             // module's parameter set. This needs each of the five
@@ -672,8 +672,8 @@ namespace InverterEdgeV32netcore  //InverterEdge V3.0
                                             wordout[0].InverterNo = driveObjects[i][k].parameters[5].InverterNo;
                                             wordout[0].ParameterNo = driveObjects[i][k].parameters[5].ParameterNo;
                                             wordout[0].ParameterDataType = driveObjects[i][k].parameters[5].ParameterDataType;
-                                            temp20 = ReadInverterParameterwithIndexbyS7(driveObjects[i][k].Client, wordout);
-                                            driveObjects[i][k].DCVoltage = temp20.Readresult[0];
+                                            dcVoltageResult = ReadInverterParameterwithIndexbyS7(driveObjects[i][k].Client, wordout);
+                                            driveObjects[i][k].DCVoltage = dcVoltageResult.Readresult[0];
                                         }
                                         // Every entry, including control units and G120, reads the
                                         // first parameter of its own set at index 0 into r2.
@@ -685,8 +685,8 @@ namespace InverterEdgeV32netcore  //InverterEdge V3.0
                                 }
                                 // The trace lists are stored on entry 0 only. The per-entry lists
                                 // created above remain on the other entries.
-                                driveObjects[i][0].trace1 = temp10[i];
-                                driveObjects[i][0].trace2 = temp11[i];
+                                driveObjects[i][0].trace1 = trace1Lists[i];
+                                driveObjects[i][0].trace2 = trace2Lists[i];
                                 WriteLog(LogPath, driveObjects[i][0].trace1.VectorName.Count.ToString() );
                             }
 
@@ -697,15 +697,15 @@ namespace InverterEdgeV32netcore  //InverterEdge V3.0
                                 // driveObjects is indexed by dt1 row here. This holds while dt1 has no
                                 // more rows than CUnumber, because only offline rows were removed
                                 // from dt1.
-                                string[] temp30 = new string[dt1.Rows.Count];
-                                string[] temp31 = new string[dt1.Rows.Count];
+                                string[] trace1Chosen = new string[dt1.Rows.Count];
+                                string[] trace2Chosen = new string[dt1.Rows.Count];
                                 string[] temp32 = new string[dt1.Rows.Count];
 
 
                                 for (int i = 0; i < dt1.Rows.Count; i++)
                                 {
-                                    temp30[i] = dt1.Rows[i][12].ToString();
-                                    temp31[i] = dt1.Rows[i][13].ToString();
+                                    trace1Chosen[i] = dt1.Rows[i][12].ToString();
+                                    trace2Chosen[i] = dt1.Rows[i][13].ToString();
                                     // Column 14 holds the speed setting that is passed to trace 2.
                                     driveObjects[i][0].trace2.speed = dt1.Rows[i][14].ToString();
                                     for (int k = 0; k < driveObjects[i][0].trace1.VectorName.Count; k++)
@@ -713,7 +713,7 @@ namespace InverterEdgeV32netcore  //InverterEdge V3.0
                                         // Column 12 names the module the customer chose for trace
                                         // 1. If no module matches, the selection falls back to
                                         // position 0, the first trace-capable module.
-                                        if (driveObjects[i][0].trace1.VectorName[k].ToString() == temp30[i])
+                                        if (driveObjects[i][0].trace1.VectorName[k].ToString() == trace1Chosen[i])
                                         {
                                             driveObjects[i][0].trace1.TraceByCustomer = k;
                                             Auxnumber[i] = k;
@@ -730,7 +730,7 @@ namespace InverterEdgeV32netcore  //InverterEdge V3.0
                                     // the same length.
                                     for (int k = 0; k < driveObjects[i][0].trace1.VectorName.Count; k++)
                                     {
-                                        if (driveObjects[i][0].trace2.VectorName[k].ToString() == temp31[i])
+                                        if (driveObjects[i][0].trace2.VectorName[k].ToString() == trace2Chosen[i])
                                         {
                                             driveObjects[i][0].trace2.TraceByCustomer = k;
                                             Auxnumber2[i] = k;
