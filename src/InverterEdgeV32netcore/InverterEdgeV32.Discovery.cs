@@ -806,8 +806,8 @@ namespace InverterEdgeV32netcore  //InverterEdge V3.0
                                 // first, then 16 to 19 together with p2114.
                                 int num7758 = 16;
                                 ParameterStruct[] wordout = new ParameterStruct[5];//设置7758
-                                ReadWriteResult temp20;
-                                temp20 = new ReadWriteResult();
+                                ReadWriteResult runTimeResult;
+                                runTimeResult = new ReadWriteResult();
                                 wordout[4].ParameterDataType = "u32";
                                 wordout[4].ParameterIndex = 1;
                                 wordout[4].InverterNo = 1;
@@ -823,8 +823,8 @@ namespace InverterEdgeV32netcore  //InverterEdge V3.0
                                     wordout[i - num7758].InverterNo = 1;
                                 }
                                 ParameterStruct[] wordout1 = new ParameterStruct[num7758];//设置7758
-                                ReadWriteResult temp21;
-                                temp21 = new ReadWriteResult();
+                                ReadWriteResult serialResult;
+                                serialResult = new ReadWriteResult();
                                 for (int i = 0; i < num7758; i++)
                                 {
                                     wordout1[i].ParameterDataType = "u16";
@@ -834,38 +834,38 @@ namespace InverterEdgeV32netcore  //InverterEdge V3.0
                                 }
                                 for (int i = 0; i < CUnumber; i++)
                                 {
-                                    string temp74 = null;
+                                    string serialText = null;
                                     string temp7 = null;
-                                    string[] all = new string[20];
-                                    temp21 = ReadInverterParameterwithIndexbyS7(driveObjects[i][0].Client, wordout1);
+                                    string[] serialWords = new string[20];
+                                    serialResult = ReadInverterParameterwithIndexbyS7(driveObjects[i][0].Client, wordout1);
                                     // When the first p7758 read fails, only the run time is read
                                     // and the serial number is left empty.
-                                    if (!temp21.success)
+                                    if (!serialResult.success)
                                     {
                                         ParameterStruct[] wordout2114 = new ParameterStruct[1];
                                         wordout2114[0].ParameterDataType = "u32";
                                         wordout2114[0].ParameterIndex = 1;
                                         wordout2114[0].InverterNo = 1;
                                         wordout2114[0].ParameterNo = "2114";
-                                        temp20 = ReadInverterParameterwithIndexbyS7(driveObjects[i][0].Client, wordout2114);
+                                        runTimeResult = ReadInverterParameterwithIndexbyS7(driveObjects[i][0].Client, wordout2114);
                                         // In the fallback the run time is the only item read, so
                                         // it is at position 0. In the combined read below it
                                         // follows the four serial words, at position 4.
-                                        driveObjects[i][0].CUOperateTime = temp20.Readresult[0];
+                                        driveObjects[i][0].CUOperateTime = runTimeResult.Readresult[0];
                                         driveObjects[i][0].SNnumber = "";
                                     }
                                     else
                                     {
                                         // p2114 index 1 was read with the control unit as drive
                                         // object 1.
-                                        temp20 = ReadInverterParameterwithIndexbyS7(driveObjects[i][0].Client, wordout);
+                                        runTimeResult = ReadInverterParameterwithIndexbyS7(driveObjects[i][0].Client, wordout);
                                         for (int t = 0; t < num7758; t++)//WRITE serial data
                                         {
-                                            all[t] = temp21.Readresult[t];
+                                            serialWords[t] = serialResult.Readresult[t];
                                         }
                                         for (int t = 0; t < 20 - num7758; t++)
                                         {
-                                            all[t + num7758] = temp20.Readresult[t];
+                                            serialWords[t + num7758] = runTimeResult.Readresult[t];
                                         }
                                         for (int t = 0; t < 20; t++)
                                         {
@@ -873,13 +873,13 @@ namespace InverterEdgeV32netcore  //InverterEdge V3.0
                                             // 32767 overflows Convert.ToInt16 and throws, and the
                                             // serial numbers of the remaining controllers are then
                                             // not read.
-                                            temp74 = temp74 + ((char)(Convert.ToInt16(all[t]))).ToString();
+                                            serialText = serialText + ((char)(Convert.ToInt16(serialWords[t]))).ToString();
                                         }
                                         // Unused words read as 0 and become '\0', so removing them
                                         // trims the padding. Words 65, 66, 0, 0 … give "AB".
-                                        temp7 = temp74.Replace("\0", "");
+                                        temp7 = serialText.Replace("\0", "");
                                         driveObjects[i][0].SNnumber = temp7;
-                                        driveObjects[i][0].CUOperateTime = temp20.Readresult[4];
+                                        driveObjects[i][0].CUOperateTime = runTimeResult.Readresult[4];
 
                                     }
                                 }
