@@ -982,8 +982,8 @@ namespace InverterEdgeV32netcore  //InverterEdge V3.0
                                 P505[0].ParameterNo = "505";
                                 P505[0].InverterNo = driveObjects[i][n].parameters[0].InverterNo;
                                 
-                                    ReadWriteResult temp30 = ReadInverterParameterwithIndexbyS7(driveObjects[i][n].Client, P505);
-                                    driveObjects[i][n].P505 = temp30.Readresult[0];
+                                    ReadWriteResult p505Result = ReadInverterParameterwithIndexbyS7(driveObjects[i][n].Client, P505);
+                                    driveObjects[i][n].P505 = p505Result.Readresult[0];
 
 
                                         // The line module types ALM, SLM, BLM and BLM_MV contain
@@ -1000,9 +1000,9 @@ namespace InverterEdgeV32netcore  //InverterEdge V3.0
                                                 P2000[ii].InverterNo = driveObjects[i][n].parameters[0].InverterNo;
                                             }
 
-                                            ReadWriteResult temp11 = ReadInverterParameterwithIndexbyS7(driveObjects[i][n].Client, P2000);
+                                            ReadWriteResult p2000Result = ReadInverterParameterwithIndexbyS7(driveObjects[i][n].Client, P2000);
                                             // P2000 holds all seven results in order, p2000 first.
-                                            driveObjects[i][n].P2000 = temp11.Readresult;
+                                            driveObjects[i][n].P2000 = p2000Result.Readresult;
 
                                         }
                                         else
@@ -1030,8 +1030,8 @@ namespace InverterEdgeV32netcore  //InverterEdge V3.0
                                                 }
                                             }
 
-                                            ReadWriteResult temp11 = ReadInverterParameterwithIndexbyS7(driveObjects[i][n].Client, P2000);
-                                            driveObjects[i][n].P2000 = temp11.Readresult;
+                                            ReadWriteResult p2000Result = ReadInverterParameterwithIndexbyS7(driveObjects[i][n].Client, P2000);
+                                            driveObjects[i][n].P2000 = p2000Result.Readresult;
                                         }
                                     
                             }
