@@ -49,8 +49,8 @@ namespace InverterEdgeV32netcore  //InverterEdge V3.0
                 ThreadParameterStruct[][] output = new ThreadParameterStruct[CUnumber][];
                 // P107 has two columns per row (number, type), so Length / 2 is its row count. The
                 // tables read with Length / 3 have a third column for the index.
-                ParameterStruct[][] parameterInitial = new ParameterStruct[(P107.Length / 2)][];
-                ReadWriteResult[] temResults = new ReadWriteResult[num];
+                ParameterStruct[][] p107Parameters = new ParameterStruct[(P107.Length / 2)][];
+                ReadWriteResult[] p107Results = new ReadWriteResult[num];
                 SQLData[] sqldata = new SQLData[CUnumber];
                 S7Struct[] S7client = new S7Struct[CUnumber];
                 ParameterStruct[][] parameterInititial = new ParameterStruct[100][];
@@ -121,13 +121,13 @@ namespace InverterEdgeV32netcore  //InverterEdge V3.0
                                     {
                                         for (int j1 = 0; j1 < (P107.Length / 2); j1++)
                                         {
-                                            parameterInitial[j1] = new ParameterStruct[num];
+                                            p107Parameters[j1] = new ParameterStruct[num];
                                             for (int k = 0; k < num; k++)
                                             {
-                                                parameterInitial[j1][k].InverterNo = 1;
-                                                parameterInitial[j1][k].ParameterNo = P107[j1, 0];
-                                                parameterInitial[j1][k].ParameterDataType = P107[j1, 1];
-                                                parameterInitial[j1][k].ParameterIndex = k;
+                                                p107Parameters[j1][k].InverterNo = 1;
+                                                p107Parameters[j1][k].ParameterNo = P107[j1, 0];
+                                                p107Parameters[j1][k].ParameterDataType = P107[j1, 1];
+                                                p107Parameters[j1][k].ParameterIndex = k;
                                             }
                                         }
                                         // Only the first two P107 rows are read. Row 0 gives a
@@ -136,25 +136,25 @@ namespace InverterEdgeV32netcore  //InverterEdge V3.0
                                         // InverterNo for every parameter of that slot.
                                         for (int k = 0; k < 2; k++)
                                         {
-                                            temResults[k] = new ReadWriteResult();
-                                            temResults[k] = MethodLibrary.ReadInverterParameterwithIndexbyS7(S7client[i1], parameterInitial[k]);
+                                            p107Results[k] = new ReadWriteResult();
+                                            p107Results[k] = MethodLibrary.ReadInverterParameterwithIndexbyS7(S7client[i1], p107Parameters[k]);
                                         }
-                                        ParameterStruct[] parameter7 = new ParameterStruct[7];
+                                        ParameterStruct[] p964Parameters = new ParameterStruct[7];
                                         for (int i = 0; i < 7; i++)
                                         {
-                                            parameter7[i].ParameterNo = "964";
-                                            parameter7[i].ParameterDataType = "u16";
-                                            parameter7[i].ParameterIndex = i;
-                                            parameter7[i].InverterNo = 1;
+                                            p964Parameters[i].ParameterNo = "964";
+                                            p964Parameters[i].ParameterDataType = "u16";
+                                            p964Parameters[i].ParameterIndex = i;
+                                            p964Parameters[i].InverterNo = 1;
                                         }
                                         // Seven indices of p964 are read, but only index 1 is
                                         // used, to tell G150 from G130.
-                                        ReadWriteResult temResults1 = MethodLibrary.ReadInverterParameterwithIndexbyS7(
-                                            S7client[i1], parameter7);
+                                        ReadWriteResult p964Result = MethodLibrary.ReadInverterParameterwithIndexbyS7(
+                                            S7client[i1], p964Parameters);
                                         for (int i = 0; i < num; i++)
                                         {
                                             //asm no
-                                            if (temResults[0].Readresult[i] == "1")  //asm no
+                                            if (p107Results[0].Readresult[i] == "1")  //asm no
                                             {
 
                                                 parameterInititial[i] = new ParameterStruct[CUParamters.Length / 3];
@@ -163,7 +163,7 @@ namespace InverterEdgeV32netcore  //InverterEdge V3.0
                                                     // Convert.ToInt32 throws if the drive object number
                                                     // was not read as a number, which ends detection in
                                                     // the catch below.
-                                                    parameterInititial[i][j].InverterNo = Convert.ToInt32(temResults[1].Readresult[i]);
+                                                    parameterInititial[i][j].InverterNo = Convert.ToInt32(p107Results[1].Readresult[i]);
                                                     parameterInititial[i][j].ParameterNo = CUParamters[j, 0];
                                                     parameterInititial[i][j].ParameterDataType = CUParamters[j, 1];
                                                     parameterInititial[i][j].ParameterIndex = Convert.ToInt32(CUParamters[j, 2]);
@@ -188,13 +188,13 @@ namespace InverterEdgeV32netcore  //InverterEdge V3.0
                                     }
 
                                             //ASM NO
-                                            if (temResults[0].Readresult[i] == "102")  //asm no
+                                            if (p107Results[0].Readresult[i] == "102")  //asm no
                                             {
 
                                                 parameterInititial[i] = new ParameterStruct[CUParamters.Length / 3];
                                                 for (int j = 0; j < (CUParamters.Length / 3); j++)
                                                 {
-                                                    parameterInititial[i][j].InverterNo = Convert.ToInt32(temResults[1].Readresult[i]);
+                                                    parameterInititial[i][j].InverterNo = Convert.ToInt32(p107Results[1].Readresult[i]);
                                                     parameterInititial[i][j].ParameterNo = CUParamters[j, 0];
                                                     parameterInititial[i][j].ParameterDataType = CUParamters[j, 1];
                                                     parameterInititial[i][j].ParameterIndex = Convert.ToInt32(CUParamters[j, 2]);
@@ -213,7 +213,7 @@ namespace InverterEdgeV32netcore  //InverterEdge V3.0
                                                 // left unset.
                                                 for (int n = 0; n < num; n++)
                                                 {
-                                                    switch (temResults[0].Readresult[n]) //使用switch来优化
+                                                    switch (p107Results[0].Readresult[n]) //使用switch来优化
                                                     {
                                                         case "16":
                                     output[i1][i].VectorType = "SL150CU";
@@ -229,12 +229,12 @@ namespace InverterEdgeV32netcore  //InverterEdge V3.0
                                                 valid_temp.Add(i);
                             }
                                             //G150
-                                            if (temResults[0].Readresult[i] == "2")
+                                            if (p107Results[0].Readresult[i] == "2")
                                 {
                                     parameterInititial[i] = new ParameterStruct[CUParamters.Length / 3];
                                     for (int j = 0; j < (CUParamters.Length / 3); j++)
                                     {
-                                        parameterInititial[i][j].InverterNo = Convert.ToInt32(temResults[1].Readresult[i]);
+                                        parameterInititial[i][j].InverterNo = Convert.ToInt32(p107Results[1].Readresult[i]);
                                         parameterInititial[i][j].ParameterNo = CUParamters[j, 0];
                                         parameterInititial[i][j].ParameterDataType = CUParamters[j, 1];
                                         parameterInititial[i][j].ParameterIndex = Convert.ToInt32(CUParamters[j, 2]);
@@ -249,7 +249,7 @@ namespace InverterEdgeV32netcore  //InverterEdge V3.0
                                     output[i1][i].VectorName = dt1.Rows[i1][3].ToString().Trim();
                                     // Index 1 of the p964 read separates G150 from G130 here. The
                                     // motor module branch below uses the same four values.
-                                    if (temResults1.Readresult[1] == "5200" || temResults1.Readresult[1] == "5201")
+                                    if (p964Result.Readresult[1] == "5200" || p964Result.Readresult[1] == "5201")
                                     {
                                         output[i1][i].VectorType = "G150CU";
                                     }
@@ -259,7 +259,7 @@ namespace InverterEdgeV32netcore  //InverterEdge V3.0
                                     }                                    
                                     valid_temp.Add(i);
                                 }
-                                            if (temResults[0].Readresult[i] == "10")//ALM
+                                            if (p107Results[0].Readresult[i] == "10")//ALM
                                 {
                                     // ALM, SLM and BLM branches do not create the OfflineNO and
                                     // invaidNO lists, so only control unit entries and entry 0
@@ -267,7 +267,7 @@ namespace InverterEdgeV32netcore  //InverterEdge V3.0
                                     parameterInititial[i] = new ParameterStruct[ALMParamters.Length / 3];
                                     for (int j = 0; j < (ALMParamters.Length / 3); j++)
                                     {
-                                        parameterInititial[i][j].InverterNo = Convert.ToInt32(temResults[1].Readresult[i]);
+                                        parameterInititial[i][j].InverterNo = Convert.ToInt32(p107Results[1].Readresult[i]);
                                         parameterInititial[i][j].ParameterNo = ALMParamters[j, 0];
                                         parameterInititial[i][j].ParameterDataType = ALMParamters[j, 1];
                                         parameterInititial[i][j].ParameterIndex = Convert.ToInt32(ALMParamters[j, 2]);
@@ -280,12 +280,12 @@ namespace InverterEdgeV32netcore  //InverterEdge V3.0
                                     output[i1][i].VectorType = "ALM";
                                     valid_temp.Add(i);
                                 }
-                                if (temResults[0].Readresult[i] == "20")//SLM
+                                if (p107Results[0].Readresult[i] == "20")//SLM
                                 {
                                     parameterInititial[i] = new ParameterStruct[SLMParamters.Length / 3];
                                     for (int j = 0; j < (SLMParamters.Length / 3); j++)
                                     {
-                                        parameterInititial[i][j].InverterNo = Convert.ToInt32(temResults[1].Readresult[i]);
+                                        parameterInititial[i][j].InverterNo = Convert.ToInt32(p107Results[1].Readresult[i]);
                                         parameterInititial[i][j].ParameterNo = SLMParamters[j, 0];
                                         parameterInititial[i][j].ParameterDataType = SLMParamters[j, 1];
                                         parameterInititial[i][j].ParameterIndex = Convert.ToInt32(SLMParamters[j, 2]);
@@ -302,12 +302,12 @@ namespace InverterEdgeV32netcore  //InverterEdge V3.0
 
                                 // BLM and BLM_MV share one parameter table and differ only in type
                                 // name.
-                                if (temResults[0].Readresult[i] == "30")////BLM
+                                if (p107Results[0].Readresult[i] == "30")////BLM
                                 {
                                     parameterInititial[i] = new ParameterStruct[BLMParamters.Length / 3];
                                     for (int j = 0; j < (BLMParamters.Length / 3); j++)
                                     {
-                                        parameterInititial[i][j].InverterNo = Convert.ToInt32(temResults[1].Readresult[i]);
+                                        parameterInititial[i][j].InverterNo = Convert.ToInt32(p107Results[1].Readresult[i]);
                                         parameterInititial[i][j].ParameterNo = BLMParamters[j, 0];
                                         parameterInititial[i][j].ParameterDataType = BLMParamters[j, 1];
                                         parameterInititial[i][j].ParameterIndex = Convert.ToInt32(BLMParamters[j, 2]);
@@ -321,12 +321,12 @@ namespace InverterEdgeV32netcore  //InverterEdge V3.0
                                     output[i1][i].VectorType = "BLM";
                                     valid_temp.Add(i);
                                 }
-                                if (temResults[0].Readresult[i] == "41")////BLM MV 
+                                if (p107Results[0].Readresult[i] == "41")////BLM MV 
                                 {
                                     parameterInititial[i] = new ParameterStruct[BLMParamters.Length / 3];
                                     for (int j = 0; j < (BLMParamters.Length / 3); j++)
                                     {
-                                        parameterInititial[i][j].InverterNo = Convert.ToInt32(temResults[1].Readresult[i]);
+                                        parameterInititial[i][j].InverterNo = Convert.ToInt32(p107Results[1].Readresult[i]);
                                         parameterInititial[i][j].ParameterNo = BLMParamters[j, 0];
                                         parameterInititial[i][j].ParameterDataType = BLMParamters[j, 1];
                                         parameterInititial[i][j].ParameterIndex = Convert.ToInt32(BLMParamters[j, 2]);
@@ -339,12 +339,12 @@ namespace InverterEdgeV32netcore  //InverterEdge V3.0
                                     output[i1][i].VectorType = "BLM_MV";
                                     valid_temp.Add(i);
                                 }
-                                if (temResults[0].Readresult[i] == "12" || temResults[0].Readresult[i] == "11")
+                                if (p107Results[0].Readresult[i] == "12" || p107Results[0].Readresult[i] == "11")
                                 {
                                     parameterInititial[i] = new ParameterStruct[S120MMParamters.Length / 3];
                                     for (int j = 0; j < (S120MMParamters.Length / 3); j++)
                                     {
-                                        parameterInititial[i][j].InverterNo = Convert.ToInt32(temResults[1].Readresult[i]);
+                                        parameterInititial[i][j].InverterNo = Convert.ToInt32(p107Results[1].Readresult[i]);
                                         parameterInititial[i][j].ParameterNo = S120MMParamters[j, 0];
                                         parameterInititial[i][j].ParameterDataType = S120MMParamters[j, 1];
                                         parameterInititial[i][j].ParameterIndex = Convert.ToInt32(S120MMParamters[j, 2]);
@@ -359,7 +359,7 @@ namespace InverterEdgeV32netcore  //InverterEdge V3.0
                                     // line module name and column 3 the control unit name.
                                     output[i1][i].VectorName = dt1.Rows[i1][4 + num_mulitiM].ToString().Trim();  //修改这里的序号，来保证万一G130G150 S120混合接入，不会造成工况条件判断错误
 
-                                    switch (temResults1.Readresult[1]) //使用switch来优化
+                                    switch (p964Result.Readresult[1]) //使用switch来优化
                                     {
                                         case "5200":
                                             output[i1][i].VectorType = "G150MM";
@@ -383,12 +383,12 @@ namespace InverterEdgeV32netcore  //InverterEdge V3.0
                                 }
                                 // Code 13 is handled here only, so it takes one name column and
                                 // one valid_temp entry.
-                                if (temResults[0].Readresult[i] == "13" || temResults[0].Readresult[i] == "14" || temResults[0].Readresult[i] == "18")
+                                if (p107Results[0].Readresult[i] == "13" || p107Results[0].Readresult[i] == "14" || p107Results[0].Readresult[i] == "18")
                                 {
                                     parameterInititial[i] = new ParameterStruct[S120MMParamters.Length / 3];
                                     for (int j = 0; j < (S120MMParamters.Length / 3); j++)
                                     {
-                                        parameterInititial[i][j].InverterNo = Convert.ToInt32(temResults[1].Readresult[i]);
+                                        parameterInititial[i][j].InverterNo = Convert.ToInt32(p107Results[1].Readresult[i]);
                                         parameterInititial[i][j].ParameterNo = S120MMParamters[j, 0];
                                         parameterInititial[i][j].ParameterDataType = S120MMParamters[j, 1];
                                         parameterInititial[i][j].ParameterIndex = Convert.ToInt32(S120MMParamters[j, 2]);
@@ -400,7 +400,7 @@ namespace InverterEdgeV32netcore  //InverterEdge V3.0
                                     num_mulitiM++;
                                     output[i1][i].VectorName = dt1.Rows[i1][4 + num_mulitiM].ToString().Trim();  //修改这里的序号，来保证万一G130G150 S120混合接入，不会造成工况条件判断错误
 
-                                    switch (temResults[0].Readresult[i]) //使用switch来优化
+                                    switch (p107Results[0].Readresult[i]) //使用switch来优化
                                     {
                                         case "13":
                                             output[i1][i].VectorType = "GM150MM";
@@ -418,12 +418,12 @@ namespace InverterEdgeV32netcore  //InverterEdge V3.0
                                     valid_temp.Add(i);
                                 }
                                 // SL150 motor modules also take a name column from num_mulitiM.
-                                if (temResults[0].Readresult[i] == "16")
+                                if (p107Results[0].Readresult[i] == "16")
                                 {
                                     parameterInititial[i] = new ParameterStruct[SL150MMParamters.Length / 3];
                                     for (int j = 0; j < (SL150MMParamters.Length / 3); j++)
                                     {
-                                        parameterInititial[i][j].InverterNo = Convert.ToInt32(temResults[1].Readresult[i]);
+                                        parameterInititial[i][j].InverterNo = Convert.ToInt32(p107Results[1].Readresult[i]);
                                         parameterInititial[i][j].ParameterNo = SL150MMParamters[j, 0];
                                         parameterInititial[i][j].ParameterDataType = SL150MMParamters[j, 1];
                                         parameterInititial[i][j].ParameterIndex = Convert.ToInt32(SL150MMParamters[j, 2]);
@@ -443,15 +443,15 @@ namespace InverterEdgeV32netcore  //InverterEdge V3.0
                                 // the terminator. Codes 1, 10, 11, 99, 0 give i = 4 and
                                 // invalid_temp = 1, so three modules are kept. If no slot reads 0
                                 // within the 14, the count is taken after the loop.
-                                if (temResults[0].Readresult[i] != "1" && temResults[0].Readresult[i] != "2" && temResults[0].Readresult[i] != "10"
-                                    && temResults[0].Readresult[i] != "20" && temResults[0].Readresult[i] != "30" && temResults[0].Readresult[i] != "12" &&
-                                    temResults[0].Readresult[i] != "11" && temResults[0].Readresult[i] != "0" && temResults[0].Readresult[i] != "13" &&
-                                    temResults[0].Readresult[i] != "41" && temResults[0].Readresult[i] != "102"&& temResults[0].Readresult[i] != "16" && temResults[0].Readresult[i] != "14" && temResults[0].Readresult[i] != "18")
+                                if (p107Results[0].Readresult[i] != "1" && p107Results[0].Readresult[i] != "2" && p107Results[0].Readresult[i] != "10"
+                                    && p107Results[0].Readresult[i] != "20" && p107Results[0].Readresult[i] != "30" && p107Results[0].Readresult[i] != "12" &&
+                                    p107Results[0].Readresult[i] != "11" && p107Results[0].Readresult[i] != "0" && p107Results[0].Readresult[i] != "13" &&
+                                    p107Results[0].Readresult[i] != "41" && p107Results[0].Readresult[i] != "102"&& p107Results[0].Readresult[i] != "16" && p107Results[0].Readresult[i] != "14" && p107Results[0].Readresult[i] != "18")
 
                                 {
                                     invalid_temp++;
                                 }
-                                if (temResults[0].Readresult[i] == "0")   //未接入的模块声明为0，结束
+                                if (p107Results[0].Readresult[i] == "0")   //未接入的模块声明为0，结束
                                 {
                                     // invalid[i1] becomes the number of recognised slots before
                                     // the first 0. The compaction step later uses it as the length
@@ -468,7 +468,7 @@ namespace InverterEdgeV32netcore  //InverterEdge V3.0
                             }
                             // With all 14 slots in use no slot reads the 0 terminator, so the
                             // recognised slots are counted here.
-                            if (!temResults[0].Readresult.Contains("0"))
+                            if (!p107Results[0].Readresult.Contains("0"))
                             {
                                 invalid[i1] = num - invalid_temp;
                             }
