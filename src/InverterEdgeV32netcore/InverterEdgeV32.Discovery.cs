@@ -55,7 +55,7 @@ namespace InverterEdgeV32netcore  //InverterEdge V3.0
                 S7Struct[] S7client = new S7Struct[CUnumber];
                 ParameterStruct[][] parameterInititial = new ParameterStruct[100][];
                 ThreadParameterStruct[][] driveObjects = new ThreadParameterStruct[CUnumber][];
-                int[] invalid = new int[CUnumber];
+                int[] moduleCounts = new int[CUnumber];
                 int finnum = CUnumber;
                 ArrayList System_Offline = new ArrayList();
                 if (CUnumber != 0)
@@ -453,10 +453,10 @@ namespace InverterEdgeV32netcore  //InverterEdge V3.0
                                 }
                                 if (p107Results[0].Readresult[i] == "0")   //未接入的模块声明为0，结束
                                 {
-                                    // invalid[i1] becomes the number of recognised slots before
+                                    // moduleCounts[i1] becomes the number of recognised slots before
                                     // the first 0. The compaction step later uses it as the length
                                     // of this controller's module array.
-                                    invalid[i1] = i - invalid_temp;
+                                    moduleCounts[i1] = i - invalid_temp;
                                     break;
                                 }
                                           // This runs for every slot before the terminator,
@@ -470,7 +470,7 @@ namespace InverterEdgeV32netcore  //InverterEdge V3.0
                             // recognised slots are counted here.
                             if (!p107Results[0].Readresult.Contains("0"))
                             {
-                                invalid[i1] = num - invalid_temp;
+                                moduleCounts[i1] = num - invalid_temp;
                             }
                             // The list of recognised slot positions is stored on entry 0 only. The
                             // compaction step reads it from there to pick the entries to keep.
@@ -496,39 +496,39 @@ namespace InverterEdgeV32netcore  //InverterEdge V3.0
                     }
 
                             //////删除连接失败的对象
-                            ArrayList pptemp = new ArrayList();
-                            List<int> number = new List<int>(invalid);
+                            ArrayList offlinePositions = new ArrayList();
+                            List<int> number = new List<int>(moduleCounts);
                             for (int q = 0; q < output.Length; q++)
                             {
-                                // A null client marks a controller that failed to connect. pptemp
+                                // A null client marks a controller that failed to connect. offlinePositions
                                 // collects their positions in ascending order.
                                 if (output[q][0].Client.client == null)
                                 {
-                                    pptemp.Add(q);
+                                    offlinePositions.Add(q);
                                 }
                             }
-                            if (pptemp.Count > 0)
+                            if (offlinePositions.Count > 0)
                             {
 
-                                int e = 0;
-                                for (int q = 0; q < pptemp.Count; q++)
+                                int removedCount = 0;
+                                for (int q = 0; q < offlinePositions.Count; q++)
                                 {
                                     // Each removal shifts later items left by one, so the position
                                     // is reduced by the number already removed. Offline positions
                                     // 1 and 3 give RemoveAt(1), then RemoveAt(2).
-                                    number.RemoveAt((Convert.ToInt16(pptemp[q]) - e));
-                                    e++;
+                                    number.RemoveAt((Convert.ToInt16(offlinePositions[q]) - removedCount));
+                                    removedCount++;
                                 }
-                                invalid = number.ToArray();
+                                moduleCounts = number.ToArray();
 
-                                int eN = 0;
-                                for (int q = 0; q < pptemp.Count; q++)
+                                int removedRowCount = 0;
+                                for (int q = 0; q < offlinePositions.Count; q++)
                                 {
                                     // dt1 rows are removed the same way, so that row q of dt1
-                                    // stays aligned with output[q], invalid[q] and driveObjects[q] from
+                                    // stays aligned with output[q], moduleCounts[q] and driveObjects[q] from
                                     // here on.
-                                    dt1.Rows.RemoveAt((Convert.ToInt16(pptemp[q]) - eN));
-                                    eN++;
+                                    dt1.Rows.RemoveAt((Convert.ToInt16(offlinePositions[q]) - removedRowCount));
+                                    removedRowCount++;
                                 }
 
 
@@ -559,8 +559,8 @@ namespace InverterEdgeV32netcore  //InverterEdge V3.0
                                 }
                                 else
                                 {
-                                    driveObjects[q] = new ThreadParameterStruct[invalid[q]];
-                                    for (int qq = 0; qq < invalid[q]; qq++)
+                                    driveObjects[q] = new ThreadParameterStruct[moduleCounts[q]];
+                                    for (int qq = 0; qq < moduleCounts[q]; qq++)
                                     {
                                         // Position qq in the compacted array takes the entry at
                                         // the qq-th recognised slot. Slots 0, 1, 3 become
