@@ -26,9 +26,9 @@ namespace InverterEdgeV32netcore  //InverterEdge V3.0
             
             public static ThreadParameterStruct[][] Intialization()
             {
-                // num is the number of module slots read per controller and also the number of
+                // slotCount is the number of module slots read per controller and also the number of
                 // indices read from each P107 parameter.
-                int CUOnnumber = 0, num = 14, num_mulitiM = 0;
+                int CUOnnumber = 0, slotCount = 14, num_mulitiM = 0;
                 DataTable dt;
                 DataTable dt1;
                 dt = MySQL.ReadDataFromSQL(SQLname, SQLInverterConfig);//读取变频器配置
@@ -50,13 +50,13 @@ namespace InverterEdgeV32netcore  //InverterEdge V3.0
                 // P107 has two columns per row (number, type), so Length / 2 is its row count. The
                 // tables read with Length / 3 have a third column for the index.
                 ParameterStruct[][] p107Parameters = new ParameterStruct[(P107.Length / 2)][];
-                ReadWriteResult[] p107Results = new ReadWriteResult[num];
+                ReadWriteResult[] p107Results = new ReadWriteResult[slotCount];
                 SQLData[] sqldata = new SQLData[CUnumber];
                 S7Struct[] S7client = new S7Struct[CUnumber];
                 ParameterStruct[][] parameterInititial = new ParameterStruct[100][];
                 ThreadParameterStruct[][] driveObjects = new ThreadParameterStruct[CUnumber][];
                 int[] moduleCounts = new int[CUnumber];
-                int finnum = CUnumber;
+                int controllerCount = CUnumber;
                 ArrayList System_Offline = new ArrayList();
                 if (CUnumber != 0)
                 {
@@ -73,7 +73,7 @@ namespace InverterEdgeV32netcore  //InverterEdge V3.0
                         dataon = true;
                         try
                         { 
-                            for (int i1 = 0; i1 < finnum; i1++)
+                            for (int i1 = 0; i1 < controllerCount; i1++)
                             {
                                 string VectorType = dt1.Rows[i1][1].ToString();
                                 int invalid_temp = 0;
@@ -121,8 +121,8 @@ namespace InverterEdgeV32netcore  //InverterEdge V3.0
                                     {
                                         for (int j1 = 0; j1 < (P107.Length / 2); j1++)
                                         {
-                                            p107Parameters[j1] = new ParameterStruct[num];
-                                            for (int k = 0; k < num; k++)
+                                            p107Parameters[j1] = new ParameterStruct[slotCount];
+                                            for (int k = 0; k < slotCount; k++)
                                             {
                                                 p107Parameters[j1][k].InverterNo = 1;
                                                 p107Parameters[j1][k].ParameterNo = P107[j1, 0];
@@ -151,7 +151,7 @@ namespace InverterEdgeV32netcore  //InverterEdge V3.0
                                         // used, to tell G150 from G130.
                                         ReadWriteResult p964Result = MethodLibrary.ReadInverterParameterwithIndexbyS7(
                                             S7client[i1], p964Parameters);
-                                        for (int i = 0; i < num; i++)
+                                        for (int i = 0; i < slotCount; i++)
                                         {
                                             //asm no
                                             if (p107Results[0].Readresult[i] == "1")  //asm no
@@ -175,7 +175,7 @@ namespace InverterEdgeV32netcore  //InverterEdge V3.0
                                                 // allocate the row, so a module code seen before any
                                                 // of 1, 102 or 2 leaves output[i1] null and throws
                                                 // into the outer catch.
-                                                output[i1] = new ThreadParameterStruct[num];
+                                                output[i1] = new ThreadParameterStruct[slotCount];
                                                 output[i1][i].OfflineNO = new ArrayList();
                                                 output[i1][i].invaidNO = new ArrayList();
                                                 output[i1][i].Client = S7client[i1];
@@ -199,7 +199,7 @@ namespace InverterEdgeV32netcore  //InverterEdge V3.0
                                                     parameterInititial[i][j].ParameterDataType = CUParamters[j, 1];
                                                     parameterInititial[i][j].ParameterIndex = Convert.ToInt32(CUParamters[j, 2]);
                                                 }
-                                                output[i1] = new ThreadParameterStruct[num];
+                                                output[i1] = new ThreadParameterStruct[slotCount];
                                                 output[i1][i].invaidNO = new ArrayList();
                                                 output[i1][i].OfflineNO = new ArrayList();
                                                 output[i1][i].Client = S7client[i1];
@@ -211,7 +211,7 @@ namespace InverterEdgeV32netcore  //InverterEdge V3.0
                                                 // slot holding 16, 13 or 18 decides the controller
                                                 // type. If none holds one of these, VectorType is
                                                 // left unset.
-                                                for (int n = 0; n < num; n++)
+                                                for (int n = 0; n < slotCount; n++)
                                                 {
                                                     switch (p107Results[0].Readresult[n]) //使用switch来优化
                                                     {
@@ -239,7 +239,7 @@ namespace InverterEdgeV32netcore  //InverterEdge V3.0
                                         parameterInititial[i][j].ParameterDataType = CUParamters[j, 1];
                                         parameterInititial[i][j].ParameterIndex = Convert.ToInt32(CUParamters[j, 2]);
                                     }
-                                    output[i1] = new ThreadParameterStruct[num];
+                                    output[i1] = new ThreadParameterStruct[slotCount];
                                     output[i1][i].OfflineNO = new ArrayList();
                                     output[i1][i].invaidNO = new ArrayList();
                                     output[i1][i].Client = S7client[i1];
@@ -470,7 +470,7 @@ namespace InverterEdgeV32netcore  //InverterEdge V3.0
                             // recognised slots are counted here.
                             if (!p107Results[0].Readresult.Contains("0"))
                             {
-                                moduleCounts[i1] = num - invalid_temp;
+                                moduleCounts[i1] = slotCount - invalid_temp;
                             }
                             // The list of recognised slot positions is stored on entry 0 only. The
                             // compaction step reads it from there to pick the entries to keep.
