@@ -699,7 +699,6 @@ namespace InverterEdgeV32netcore  //InverterEdge V3.0
                                 // from dt1.
                                 string[] trace1Chosen = new string[dt1.Rows.Count];
                                 string[] trace2Chosen = new string[dt1.Rows.Count];
-                                string[] temp32 = new string[dt1.Rows.Count];
 
 
                                 for (int i = 0; i < dt1.Rows.Count; i++)
@@ -835,7 +834,6 @@ namespace InverterEdgeV32netcore  //InverterEdge V3.0
                                 for (int i = 0; i < CUnumber; i++)
                                 {
                                     string serialText = null;
-                                    string temp7 = null;
                                     string[] serialWords = new string[20];
                                     serialResult = ReadInverterParameterwithIndexbyS7(driveObjects[i][0].Client, wordout1);
                                     // When the first p7758 read fails, only the run time is read
@@ -877,8 +875,7 @@ namespace InverterEdgeV32netcore  //InverterEdge V3.0
                                         }
                                         // Unused words read as 0 and become '\0', so removing them
                                         // trims the padding. Words 65, 66, 0, 0 … give "AB".
-                                        temp7 = serialText.Replace("\0", "");
-                                        driveObjects[i][0].SNnumber = temp7;
+                                        driveObjects[i][0].SNnumber = serialText.Replace("\0", "");
                                         driveObjects[i][0].CUOperateTime = runTimeResult.Readresult[4];
 
                                     }
