@@ -281,7 +281,7 @@ namespace InverterEdgeV32netcore
                     // The same single-element request is reused with value 1 to start the trace
                     // after all settings are in place.
                     ParameterReadAndWriteS12[0].ParameterValue = "1";
-                    ReadWriteResult ReadWriteResult8 = WriteInverterParameterwithIndexbyS7(TraceS7client, ParameterReadAndWriteS12);
+                    WriteInverterParameterwithIndexbyS7(TraceS7client, ParameterReadAndWriteS12);
                     // This waits for the drive to change trace state before 4705 is read back.
                     Delayms(1000);
                     ParameterStruct[] ParameterReadAndWriteS14 = new ParameterStruct[1];
@@ -297,7 +297,7 @@ namespace InverterEdgeV32netcore
                     // leaves Readresult null throws out of this method.
                     if (ReadWriteResult9Read.Readresult[0] == "2" || ReadWriteResult9Read.Readresult[0] == "1") openresult = true;
 
-                    // ReadWriteResult8, the start command, is not part of this check.
+                    // The start command is not part of this check.
                     if (ReadWriteResult4.success && ReadWriteResult7.success && ReadWriteResult5.success)
                     {
                         writeresult1 = true;
@@ -357,7 +357,7 @@ namespace InverterEdgeV32netcore
                     ReadWriteResult ReadWriteResult8Write = WriteInverterParameterwithIndexbyS7(TraceS7client, ParameterReadAndWriteS13Write);
                     WriteLog(LogPath, "LMp4710," + ReadWriteResult8Write.success);
                     ParameterReadAndWriteS12[0].ParameterValue = "1";
-                    ReadWriteResult ReadWriteResult8 = WriteInverterParameterwithIndexbyS7(TraceS7client, ParameterReadAndWriteS12);
+                    WriteInverterParameterwithIndexbyS7(TraceS7client, ParameterReadAndWriteS12);
                     //3.6 开始写入
 
 
@@ -445,7 +445,7 @@ namespace InverterEdgeV32netcore
                     ReadWriteResult ReadWriteResult8Write = WriteInverterParameterwithIndexbyS7(TraceS7client, ParameterReadAndWriteS13Write);
                     WriteLog(LogPath, "LMp4710," + ReadWriteResult8Write.success);
                     ParameterReadAndWriteS12[0].ParameterValue = "1";
-                    ReadWriteResult ReadWriteResult8 = WriteInverterParameterwithIndexbyS7(TraceS7client, ParameterReadAndWriteS12);
+                    WriteInverterParameterwithIndexbyS7(TraceS7client, ParameterReadAndWriteS12);
                     //3.6 开始写入
 
 
@@ -568,8 +568,7 @@ namespace InverterEdgeV32netcore
                
                 WriteLog(LogPath, "写入trace数据" + DeviceName + " " + InverterName + " " + InverterType);
                  timer.Stop();
-                // The elapsed time is computed but not logged or returned.
-                string time= timer.ElapsedMilliseconds.ToString();
+                // The elapsed time is not logged or returned.
                 
                  //记录结束时间
 
@@ -583,7 +582,6 @@ namespace InverterEdgeV32netcore
             public static void RecordInverterFaultTriggerTraceDataByAll(S7Struct InverterS7client, string DeviceName, string InverterName, string InverterType)
             {
                 ArrayList arrayList = new ArrayList();
-                EventPublish.DataToProtocolStruct DatatoPublish = new EventPublish.DataToProtocolStruct();
                 // The sample count per channel. It also sizes each S7 read (1024 × 4 bytes).
                 int nubmerTraceafter = 1024;
 
@@ -690,10 +688,7 @@ namespace InverterEdgeV32netcore
             {
 
 
-                ArrayList arrayList = new ArrayList();
-                EventPublish.DataToProtocolStruct DatatoPublish = new EventPublish.DataToProtocolStruct();
                 ReadWriteResult readwriteresult = new ReadWriteResult();
-                string ClientN = "读参数" + ClientName.ToString();
 
                 bool success;
                 int resultReturn;
@@ -763,7 +758,6 @@ namespace InverterEdgeV32netcore
                     else
                     {
                         success = false;
-                        string ee = ClientName.client + "," + Paramters.ParameterNo + "," + Paramters.InverterNo + "参数读写错误,函数ReadInverterParameterwithIndexbyS7";
                         resultReturn = 1;
                         WriteLog(LogPath, "批量读取参数失败，result值是：" + result + ClientName.client.ErrorText(result) + "对象号：" + Paramters.InverterNo + "参数号：" + Convert.ToInt32(Paramters.ParameterNo) + "数量，" + indexnumber);
                     }
