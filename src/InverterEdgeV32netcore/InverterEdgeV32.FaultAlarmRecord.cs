@@ -37,7 +37,7 @@ namespace InverterEdgeV32netcore
                 // parameter and the later rows are the per-entry fields.
                 MethodLibrary.ParameterStruct[][] ReadFaultParameter = new MethodLibrary.ParameterStruct[faultParameterNo.Length / 2][];
                 MethodLibrary.ParameterStruct[] ReadFaultParameter2 = new MethodLibrary.ParameterStruct[20];
-                MethodLibrary.ReadWriteResult x;
+                MethodLibrary.ReadWriteResult blockResult;
                 MethodLibrary.ParameterStruct[][] ReadAlarmParameter = new MethodLibrary.ParameterStruct[alarmParameterNo.Length / 2][];
                 MethodLibrary.ParameterStruct[] ReadAlarmParameter2 = new MethodLibrary.ParameterStruct[20];
                 //储存上一次故障的结果；读的结果；
@@ -323,10 +323,10 @@ namespace InverterEdgeV32netcore
                                                 ReadFaultParameter2[p] = ReadFaultParameter[m][p];
 
                                             }
-                                            x = MethodLibrary.ReadInverterParameterwithIndexbyS7(Fault[j][0].Client, ReadFaultParameter2);
+                                            blockResult = MethodLibrary.ReadInverterParameterwithIndexbyS7(Fault[j][0].Client, ReadFaultParameter2);
                                             for (int y = 0; y < LastFaultDetailCount + 7; y++)
                                             {
-                                                ReadFaultParameter[m][y].ParameterValue = x.Readresult[y];
+                                                ReadFaultParameter[m][y].ParameterValue = blockResult.Readresult[y];
                                             }
                                         }
                                         if (LastFaultDetailCount + 7 < 32 && LastFaultDetailCount + 7 > 16)
@@ -340,16 +340,16 @@ namespace InverterEdgeV32netcore
 
                                             }
 
-                                            x = MethodLibrary.ReadInverterParameterwithIndexbyS7(Fault[j][0].Client, ReadFaultParameter2);
+                                            blockResult = MethodLibrary.ReadInverterParameterwithIndexbyS7(Fault[j][0].Client, ReadFaultParameter2);
 
                                             // The array for the remainder is allocated only after
-                                            // the first block's results are taken from x, because
-                                            // x is overwritten by the next read.
+                                            // the first block's results are taken from blockResult, because
+                                            // blockResult is overwritten by the next read.
                                             ReadFaultParameter2 = new MethodLibrary.ParameterStruct[LastFaultDetailCount + 7 - 16];
 
                                             for (int z = 0; z < 16; z++)
                                             {
-                                                ReadFaultParameter[m][z].ParameterValue = x.Readresult[z];
+                                                ReadFaultParameter[m][z].ParameterValue = blockResult.Readresult[z];
                                             }
 
                                             for (int z = 16; z < LastFaultDetailCount + 7; z++)
@@ -357,11 +357,11 @@ namespace InverterEdgeV32netcore
                                                 ReadFaultParameter2[z - 16] = ReadFaultParameter[m][z];
                                             }
 
-                                            x = MethodLibrary.ReadInverterParameterwithIndexbyS7(Fault[j][0].Client, ReadFaultParameter2);
+                                            blockResult = MethodLibrary.ReadInverterParameterwithIndexbyS7(Fault[j][0].Client, ReadFaultParameter2);
 
                                             for (int z = 16; z < LastFaultDetailCount + 7; z++)
                                             {
-                                                ReadFaultParameter[m][z].ParameterValue = x.Readresult[z - 16];
+                                                ReadFaultParameter[m][z].ParameterValue = blockResult.Readresult[z - 16];
                                             }
                                         }
                                         if (LastFaultDetailCount + 7 < 48 && LastFaultDetailCount + 7 > 32)
@@ -375,20 +375,20 @@ namespace InverterEdgeV32netcore
 
 
                                             }
-                                            x = MethodLibrary.ReadInverterParameterwithIndexbyS7(Fault[j][0].Client, ReadFaultParameter2);
+                                            blockResult = MethodLibrary.ReadInverterParameterwithIndexbyS7(Fault[j][0].Client, ReadFaultParameter2);
 
                                             for (int z = 0; z < 16; z++)
                                             {
-                                                ReadFaultParameter[m][z].ParameterValue = x.Readresult[z];
+                                                ReadFaultParameter[m][z].ParameterValue = blockResult.Readresult[z];
                                             }
                                             for (int z = 16; z < 32; z++)
                                             {
                                                 ReadFaultParameter2[z - 16] = ReadFaultParameter[m][z];
                                             }
-                                            x = MethodLibrary.ReadInverterParameterwithIndexbyS7(Fault[j][0].Client, ReadFaultParameter2);
+                                            blockResult = MethodLibrary.ReadInverterParameterwithIndexbyS7(Fault[j][0].Client, ReadFaultParameter2);
                                             for (int z = 16; z < 32; z++)
                                             {
-                                                ReadFaultParameter[m][z].ParameterValue = x.Readresult[z - 16];
+                                                ReadFaultParameter[m][z].ParameterValue = blockResult.Readresult[z - 16];
                                             }
                                             // For 33 to 47 indices, two full blocks of 16 are
                                             // followed by a remainder array of length − 32.
@@ -399,10 +399,10 @@ namespace InverterEdgeV32netcore
 
 
                                             }
-                                            x = MethodLibrary.ReadInverterParameterwithIndexbyS7(Fault[j][0].Client, ReadFaultParameter2);
+                                            blockResult = MethodLibrary.ReadInverterParameterwithIndexbyS7(Fault[j][0].Client, ReadFaultParameter2);
                                             for (int z = 32; z < LastFaultDetailCount + 7; z++)
                                             {
-                                                ReadFaultParameter[m][z].ParameterValue = x.Readresult[z - 32];
+                                                ReadFaultParameter[m][z].ParameterValue = blockResult.Readresult[z - 32];
                                             }
 
                                         }
@@ -417,36 +417,36 @@ namespace InverterEdgeV32netcore
 
 
                                             }
-                                            x = MethodLibrary.ReadInverterParameterwithIndexbyS7(Fault[j][0].Client, ReadFaultParameter2);
+                                            blockResult = MethodLibrary.ReadInverterParameterwithIndexbyS7(Fault[j][0].Client, ReadFaultParameter2);
 
 
 
                                             for (int z = 0; z < 16; z++)
                                             {
-                                                ReadFaultParameter[m][z].ParameterValue = x.Readresult[z];
+                                                ReadFaultParameter[m][z].ParameterValue = blockResult.Readresult[z];
                                             }
                                             for (int z = 16; z < 32; z++)
                                             {
                                                 ReadFaultParameter2[z - 16] = ReadFaultParameter[m][z];
                                             }
-                                            x = MethodLibrary.ReadInverterParameterwithIndexbyS7(Fault[j][0].Client, ReadFaultParameter2);
+                                            blockResult = MethodLibrary.ReadInverterParameterwithIndexbyS7(Fault[j][0].Client, ReadFaultParameter2);
 
 
                                             for (int z = 16; z < 32; z++)
                                             {
-                                                ReadFaultParameter[m][z].ParameterValue = x.Readresult[z - 16];
+                                                ReadFaultParameter[m][z].ParameterValue = blockResult.Readresult[z - 16];
                                             }
 
                                             for (int z = 32; z < 48; z++)
                                             {
                                                 ReadFaultParameter2[z - 32] = ReadFaultParameter[m][z];
                                             }
-                                            x = MethodLibrary.ReadInverterParameterwithIndexbyS7(Fault[j][0].Client, ReadFaultParameter2);
+                                            blockResult = MethodLibrary.ReadInverterParameterwithIndexbyS7(Fault[j][0].Client, ReadFaultParameter2);
 
 
                                             for (int z = 32; z < 48; z++)
                                             {
-                                                ReadFaultParameter[m][z].ParameterValue = x.Readresult[z - 32];
+                                                ReadFaultParameter[m][z].ParameterValue = blockResult.Readresult[z - 32];
                                             }
 
                                             // Above 48 indices, three full blocks are followed by
@@ -458,10 +458,10 @@ namespace InverterEdgeV32netcore
 
 
                                             }
-                                            x = MethodLibrary.ReadInverterParameterwithIndexbyS7(Fault[j][0].Client, ReadFaultParameter2);
+                                            blockResult = MethodLibrary.ReadInverterParameterwithIndexbyS7(Fault[j][0].Client, ReadFaultParameter2);
                                             for (int z = 48; z < LastFaultDetailCount + 7; z++)
                                             {
-                                                ReadFaultParameter[m][z].ParameterValue = x.Readresult[z - 48];
+                                                ReadFaultParameter[m][z].ParameterValue = blockResult.Readresult[z - 48];
                                             }
 
 
