@@ -734,31 +734,31 @@ namespace InverterEdgeV32netcore
 
                 try
                 {
-                    MethodLibrary.ReadWriteResult r2;
+                    MethodLibrary.ReadWriteResult faultResult;
 
-                    MethodLibrary.ParameterStruct[][] Parameters1 = new MethodLibrary.ParameterStruct[faultParameterNo.Length / 2][];
+                    MethodLibrary.ParameterStruct[][] faultParameters = new MethodLibrary.ParameterStruct[faultParameterNo.Length / 2][];
 
-                    MethodLibrary.ReadWriteResult r1;
-                    MethodLibrary.ParameterStruct[][] Parameters = new MethodLibrary.ParameterStruct[alarmParameterNo.Length / 2][];
+                    MethodLibrary.ReadWriteResult alarmResult;
+                    MethodLibrary.ParameterStruct[][] alarmParameters = new MethodLibrary.ParameterStruct[alarmParameterNo.Length / 2][];
 
-                    Parameters1[0] = new MethodLibrary.ParameterStruct[1];
+                    faultParameters[0] = new MethodLibrary.ParameterStruct[1];
 
-                    Parameters1[0][0].InverterNo = inverterNO;
-                    Parameters1[0][0].ParameterIndex = 0;
-                    Parameters1[0][0].ParameterNo = faultParameterNo[0, 0];
-                    Parameters1[0][0].ParameterDataType = faultParameterNo[0, 1];
+                    faultParameters[0][0].InverterNo = inverterNO;
+                    faultParameters[0][0].ParameterIndex = 0;
+                    faultParameters[0][0].ParameterNo = faultParameterNo[0, 0];
+                    faultParameters[0][0].ParameterDataType = faultParameterNo[0, 1];
                     // This read of the count alone has its result overwritten by the read at the
                     // end of the block.
-                    r2 = MethodLibrary.ReadInverterParameterwithIndexbyS7(client, Parameters1[0]);
+                    faultResult = MethodLibrary.ReadInverterParameterwithIndexbyS7(client, faultParameters[0]);
 
-                    MethodLibrary.ParameterStruct[] Parameters2 = new MethodLibrary.ParameterStruct[1];
-                    Parameters2[0].InverterNo = inverterNO;
-                    Parameters2[0].ParameterDataType = "u16";
-                    Parameters2[0].ParameterIndex = 0;
-                    Parameters2[0].ParameterNo = "945";
+                    MethodLibrary.ParameterStruct[] p945Parameters = new MethodLibrary.ParameterStruct[1];
+                    p945Parameters[0].InverterNo = inverterNO;
+                    p945Parameters[0].ParameterDataType = "u16";
+                    p945Parameters[0].ParameterIndex = 0;
+                    p945Parameters[0].ParameterNo = "945";
                     int LastFaultData;
                     //固定故障从第8个读起；
-                    if (MethodLibrary.ReadInverterParameterwithIndexbyS7(client, Parameters2).Readresult[0] != "0")
+                    if (MethodLibrary.ReadInverterParameterwithIndexbyS7(client, p945Parameters).Readresult[0] != "0")
                     {
                         LastFaultData = 8;
                     }
@@ -766,78 +766,78 @@ namespace InverterEdgeV32netcore
                     {
                         LastFaultData = 8;
                     }
-                    // Slot 0 of the request is the entry-count parameter, so r2.Readresult[0] is
+                    // Slot 0 of the request is the entry-count parameter, so faultResult.Readresult[0] is
                     // the count and Readresult[k] is fault field k.
-                    Parameters1[1] = new MethodLibrary.ParameterStruct[faultParameterNo.Length / 2];
+                    faultParameters[1] = new MethodLibrary.ParameterStruct[faultParameterNo.Length / 2];
                     for (int k = 1; k < faultParameterNo.Length / 2; k++)
                     {
-                        Parameters1[1][0].InverterNo = inverterNO;
-                        Parameters1[1][0].ParameterIndex = 0;
-                        Parameters1[1][0].ParameterNo = faultParameterNo[0, 0];
-                        Parameters1[1][0].ParameterDataType = faultParameterNo[0, 1];
+                        faultParameters[1][0].InverterNo = inverterNO;
+                        faultParameters[1][0].ParameterIndex = 0;
+                        faultParameters[1][0].ParameterNo = faultParameterNo[0, 0];
+                        faultParameters[1][0].ParameterDataType = faultParameterNo[0, 1];
 
-                        Parameters1[1][k].InverterNo = inverterNO;
-                        Parameters1[1][k].ParameterIndex =LastFaultData;
-                        Parameters1[1][k].ParameterNo = faultParameterNo[k, 0];
-                        Parameters1[1][k].ParameterDataType = faultParameterNo[k, 1];
+                        faultParameters[1][k].InverterNo = inverterNO;
+                        faultParameters[1][k].ParameterIndex =LastFaultData;
+                        faultParameters[1][k].ParameterNo = faultParameterNo[k, 0];
+                        faultParameters[1][k].ParameterDataType = faultParameterNo[k, 1];
                     }
-                    r2 = MethodLibrary.ReadInverterParameterwithIndexbyS7(client, Parameters1[1]);
+                    faultResult = MethodLibrary.ReadInverterParameterwithIndexbyS7(client, faultParameters[1]);
 
 
 
-                    Parameters[0] = new MethodLibrary.ParameterStruct[1];
-                    Parameters[0][0].InverterNo = inverterNO;
-                    Parameters[0][0].ParameterIndex = 0;
-                    Parameters[0][0].ParameterNo = alarmParameterNo[0, 0];
-                    Parameters[0][0].ParameterDataType = alarmParameterNo[0, 1];
-                    r1 = MethodLibrary.ReadInverterParameterwithIndexbyS7(client, Parameters[0]);
+                    alarmParameters[0] = new MethodLibrary.ParameterStruct[1];
+                    alarmParameters[0][0].InverterNo = inverterNO;
+                    alarmParameters[0][0].ParameterIndex = 0;
+                    alarmParameters[0][0].ParameterNo = alarmParameterNo[0, 0];
+                    alarmParameters[0][0].ParameterDataType = alarmParameterNo[0, 1];
+                    alarmResult = MethodLibrary.ReadInverterParameterwithIndexbyS7(client, alarmParameters[0]);
 
 
 
 
-                    Parameters[1] = new MethodLibrary.ParameterStruct[alarmParameterNo.Length / 2];
+                    alarmParameters[1] = new MethodLibrary.ParameterStruct[alarmParameterNo.Length / 2];
                     for (int p = 1; p < alarmParameterNo.Length / 2; p++)
                     {
-                        Parameters[1][0].InverterNo = inverterNO;
-                        Parameters[1][0].ParameterIndex = 0;
-                        Parameters[1][0].ParameterNo = alarmParameterNo[0, 0];
-                        Parameters[1][0].ParameterDataType = alarmParameterNo[0, 1];
+                        alarmParameters[1][0].InverterNo = inverterNO;
+                        alarmParameters[1][0].ParameterIndex = 0;
+                        alarmParameters[1][0].ParameterNo = alarmParameterNo[0, 0];
+                        alarmParameters[1][0].ParameterDataType = alarmParameterNo[0, 1];
 
-                        Parameters[1][p].InverterNo = inverterNO;
+                        alarmParameters[1][p].InverterNo = inverterNO;
                         // The newest alarm is read at index count − 1, for example a count of 5
                         // reads index 4. Convert.ToInt32 throws on an empty or non-numeric count,
                         // which is caught and logs the inverter number.
-                        Parameters[1][p].ParameterIndex = Convert.ToInt32(r1.Readresult[0]) - 1;
-                        Parameters[1][p].ParameterNo = alarmParameterNo[p, 0];
-                        Parameters[1][p].ParameterDataType = alarmParameterNo[p, 1];
+                        alarmParameters[1][p].ParameterIndex = Convert.ToInt32(alarmResult.Readresult[0]) - 1;
+                        alarmParameters[1][p].ParameterNo = alarmParameterNo[p, 0];
+                        alarmParameters[1][p].ParameterDataType = alarmParameterNo[p, 1];
                     }
-                    r1 = MethodLibrary.ReadInverterParameterwithIndexbyS7(client, Parameters[1]);
+                    alarmResult = MethodLibrary.ReadInverterParameterwithIndexbyS7(client, alarmParameters[1]);
                     // && binds tighter than ||, so this reads as (fault count not "0") or (alarm
                     // count not "0" and alarm field 4 not "0").
-                    if (r2.Readresult[0] != "0" || r1.Readresult[0] != "0" && r1.Readresult[4] != "0")
+                    if (faultResult.Readresult[0] != "0" || alarmResult.Readresult[0] != "0" && alarmResult.Readresult[4] != "0")
                     {
                         // Empty results become "0" so the string comparisons in FaultAlarmRecord
                         // compare equal values consistently.
                         for (int i = 0; i < faultParameterNo.Length / 2; i++)
                         {
-                            if (r2.Readresult[i] == "")
+                            if (faultResult.Readresult[i] == "")
                             {
-                                r2.Readresult[i] = "0";
+                                faultResult.Readresult[i] = "0";
                             }
-                            if (r1.Readresult[i] == "")
+                            if (alarmResult.Readresult[i] == "")
                             {
-                                r1.Readresult[i] = "0";
+                                alarmResult.Readresult[i] = "0";
                             }
                         }
 
-                        data[0] = r2.Readresult[1];
-                        data[1] = r2.Readresult[3];
-                        data[2] = r2.Readresult[7];
-                        data[3] = r1.Readresult[1];
-                        data[4] = r1.Readresult[3];
-                        data[5] = r1.Readresult[7];
-                        data[6] = r2.Readresult[0];
-                        data[7] = r1.Readresult[0];
+                        data[0] = faultResult.Readresult[1];
+                        data[1] = faultResult.Readresult[3];
+                        data[2] = faultResult.Readresult[7];
+                        data[3] = alarmResult.Readresult[1];
+                        data[4] = alarmResult.Readresult[3];
+                        data[5] = alarmResult.Readresult[7];
+                        data[6] = faultResult.Readresult[0];
+                        data[7] = alarmResult.Readresult[0];
                     }
                 }
                 catch (Exception ex)
