@@ -182,26 +182,26 @@ namespace InverterEdgeV32netcore
                                     version[0].ParameterDataType = "i16";
                                     version[0].ParameterIndex = 0;
                                     MethodLibrary.ReadWriteResult vers = ReadInverterParameterwithIndexbyS7(Fixparameters[i][j].Client, version);
-                                    int readarraynum = 0;
-                                    int readarraynum1 = 0;
-                                    bool readarraynum2 = false;
+                                    int firstReadCount = 0;
+                                    int secondReadStart = 0;
+                                    bool skipsIndex16 = false;
                                     // Parameter 1300 selects the layout. Below 20, only the first
                                     // 13 entries are read and the second read starts at 17.
                                     // Otherwise both reads split at 16 with no gap.
                                     if (Convert.ToInt16(vers.Readresult[0]) < 20)
                                     {
-                                        readarraynum = 13;
-                                        readarraynum1 = 17;
-                                        readarraynum2 = true;
+                                        firstReadCount = 13;
+                                        secondReadStart = 17;
+                                        skipsIndex16 = true;
                                     }
                                     else
                                     {
-                                        readarraynum = 16;
-                                        readarraynum1 = 16;
-                                        readarraynum2 = false;
+                                        firstReadCount = 16;
+                                        secondReadStart = 16;
+                                        skipsIndex16 = false;
                                     }
-                                    MManuallyparameters = new ParameterStruct[readarraynum];                                   
-                                    for (int k = 0; k < readarraynum; k++)
+                                    MManuallyparameters = new ParameterStruct[firstReadCount];                                   
+                                    for (int k = 0; k < firstReadCount; k++)
                                     {
                                         MManuallyparameters[k].InverterNo = Fixparameters[i][j].parameters[0].InverterNo;
                                         MManuallyparameters[k].ParameterNo = MMfixparameters[k, 0];
@@ -210,7 +210,7 @@ namespace InverterEdgeV32netcore
                                     }
                                     MManuallyparametersvalue = ReadInverterParameterwithIndexbyS7(Fixparameters[i][j].Client, MManuallyparameters);
 
-                                    for (int k = 0; k < readarraynum; k++)
+                                    for (int k = 0; k < firstReadCount; k++)
                                     {
                                         MManuallyparametersvalues[k].InverterNo = MManuallyparameters[k].InverterNo;
                                         MManuallyparametersvalues[k].ParameterNo = MManuallyparameters[k].ParameterNo;
@@ -218,38 +218,38 @@ namespace InverterEdgeV32netcore
                                     }
                                     // Entries the first read did not cover, up to 15, get the
                                     // filler "0.1" so every column still has a value.
-                                    if (readarraynum < 16)
+                                    if (firstReadCount < 16)
                                     {
-                                        for (int k = 0; k < 16 - readarraynum; k++)
+                                        for (int k = 0; k < 16 - firstReadCount; k++)
                                         {
-                                            MManuallyparametersvalues[readarraynum + k].ParameterValue = "0.1";
+                                            MManuallyparametersvalues[firstReadCount + k].ParameterValue = "0.1";
                                         }
                                     }
                                     
-                                    // The second read covers from readarraynum1 to the end of
+                                    // The second read covers from secondReadStart to the end of
                                     // MMfixparameters. Its result is mapped back with the offset k
-                                    // - readarraynum1.
-                                    MManuallyparameters = new ParameterStruct[MMfixparameters.Length / 2 - readarraynum1];
+                                    // - secondReadStart.
+                                    MManuallyparameters = new ParameterStruct[MMfixparameters.Length / 2 - secondReadStart];
                                     MManuallyparametersvalue = new ReadWriteResult();
-                                    if (readarraynum2)
+                                    if (skipsIndex16)
                                     {
                                         // Index 16 lies in the gap between 13 and 17 and is read
                                         // in neither pass, so it gets the same filler.
                                         MManuallyparametersvalues[16].ParameterValue = "0.1";
                                     }
-                                    for (int k = readarraynum1; k < MMfixparameters.Length / 2; k++)
+                                    for (int k = secondReadStart; k < MMfixparameters.Length / 2; k++)
                                     {
-                                        MManuallyparameters[k - readarraynum1].InverterNo = Fixparameters[i][j].parameters[0].InverterNo;
-                                        MManuallyparameters[k - readarraynum1].ParameterNo = MMfixparameters[k, 0];
-                                        MManuallyparameters[k - readarraynum1].ParameterDataType = MMfixparameters[k, 1];
-                                        MManuallyparameters[k - readarraynum1].ParameterIndex = 0;                                        
+                                        MManuallyparameters[k - secondReadStart].InverterNo = Fixparameters[i][j].parameters[0].InverterNo;
+                                        MManuallyparameters[k - secondReadStart].ParameterNo = MMfixparameters[k, 0];
+                                        MManuallyparameters[k - secondReadStart].ParameterDataType = MMfixparameters[k, 1];
+                                        MManuallyparameters[k - secondReadStart].ParameterIndex = 0;                                        
                                     }
                                     MManuallyparametersvalue = ReadInverterParameterwithIndexbyS7(Fixparameters[i][j].Client, MManuallyparameters);
-                                    for (int k = readarraynum1; k < MMfixparameters.Length / 2; k++)
+                                    for (int k = secondReadStart; k < MMfixparameters.Length / 2; k++)
                                     {
-                                        MManuallyparametersvalues[k].InverterNo = MManuallyparameters[k - readarraynum1].InverterNo;
-                                        MManuallyparametersvalues[k].ParameterNo = MManuallyparameters[k - readarraynum1].ParameterNo;
-                                        MManuallyparametersvalues[k].ParameterValue = MManuallyparametersvalue.Readresult[k - readarraynum1];
+                                        MManuallyparametersvalues[k].InverterNo = MManuallyparameters[k - secondReadStart].InverterNo;
+                                        MManuallyparametersvalues[k].ParameterNo = MManuallyparameters[k - secondReadStart].ParameterNo;
+                                        MManuallyparametersvalues[k].ParameterValue = MManuallyparametersvalue.Readresult[k - secondReadStart];
                                     }
 
                                     #region 赋值到datatable                                          
