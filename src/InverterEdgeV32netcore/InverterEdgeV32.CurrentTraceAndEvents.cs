@@ -336,12 +336,12 @@ namespace InverterEdgeV32netcore
                             alarmandfaultdata.Add(string.Format("{0:HH:mm:ss}", DateTime.Now.ToLocalTime()) + " " + DateTime.Now.ToLocalTime().Millisecond.ToString() + "ms");
                             MethodLibrary.ParameterStruct[] ReadInverterParameter = new MethodLibrary.ParameterStruct[3];
                             MethodLibrary.ReadWriteResult ReadResults = new MethodLibrary.ReadWriteResult();
-                            string[,] audit = new string[,] { { "2", "i16" }, { "2131", "u16" }, { "2132", "u16" } };
+                            string[,] statusParameterNo = new string[,] { { "2", "i16" }, { "2131", "u16" }, { "2132", "u16" } };
                             for (int i9 = 0; i9 < 3; i9++)//读取测试状态和故障报警码
                             {
-                                ReadInverterParameter[i9].ParameterNo = audit[i9, 0];
+                                ReadInverterParameter[i9].ParameterNo = statusParameterNo[i9, 0];
                                 ReadInverterParameter[i9].ParameterIndex = 0;
-                                ReadInverterParameter[i9].ParameterDataType = audit[i9, 1];
+                                ReadInverterParameter[i9].ParameterDataType = statusParameterNo[i9, 1];
                                 // The inverter number comes from the first entry of parameters, so
                                 // each entry needs at least one.
                                 ReadInverterParameter[i9].InverterNo = EventToSQL[i][j].parameters[0].InverterNo;
