@@ -473,8 +473,7 @@ namespace InverterEdgeV32netcore
                 {
                     // The logged fields are whatever was collected before the failure. The cast
                     // throws again if any element is not a string.
-                    string parameters = string.Join(",", (string[])alarmandfaultdata.ToArray(typeof(string)));
-                    MethodLibrary.WriteLog(LogPath, "r2事件处理有误，" + parameters + "," + ex.ToString());
+                    MethodLibrary.WriteLog(LogPath, "r2事件处理有误，" + string.Join(",", (string[])alarmandfaultdata.ToArray(typeof(string))) + "," + ex.ToString());
                 }
             }
         }

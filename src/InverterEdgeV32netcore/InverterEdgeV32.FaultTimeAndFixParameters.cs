@@ -438,8 +438,7 @@ namespace InverterEdgeV32netcore
                 }
                 catch (System.ComponentModel.Win32Exception ex)
                 {
-                    string s = "系统找不到指定的文件。/r{0}" + ex.ToString();
-                    WriteLog(MethodLibLogpath, s);
+                    WriteLog(MethodLibLogpath, "系统找不到指定的文件。/r{0}" + ex.ToString());
                 }
             }
         }
