@@ -331,7 +331,7 @@ namespace InverterEdgeV32netcore
                             string curDate = DateTime.Now.ToLocalTime().ToString("yyyy/MM/dd");
                             // The table suffix is the year and month. "2024/03/15" becomes
                             // "2024_03", so events go to a monthly table.
-                            string tableName = curDate.ToString().Substring(0, 7).Replace("/", "_");
+                            string tableName = curDate.Substring(0, 7).Replace("/", "_");
                             alarmandfaultdata.Add(curDate);
                             alarmandfaultdata.Add(string.Format("{0:HH:mm:ss}", DateTime.Now.ToLocalTime()) + " " + DateTime.Now.ToLocalTime().Millisecond.ToString() + "ms");
                             MethodLibrary.ParameterStruct[] ReadInverterParameter = new MethodLibrary.ParameterStruct[3];

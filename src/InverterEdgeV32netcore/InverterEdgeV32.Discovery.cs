@@ -103,7 +103,7 @@ namespace InverterEdgeV32netcore  //InverterEdge V3.0
                                         output[i1][0].VectorName = dt1.Rows[i1][5].ToString().Trim();
                                         output[i1][0].VectorType = "G120"; //修改成　Ｇ１２０
                                         output[i1][0].DeviceName = dt1.Rows[i1][0].ToString().Trim();
-                                        output[i1][0].HostIP = Inverter.VectorInfo[i1, 2].ToString();
+                                        output[i1][0].HostIP = Inverter.VectorInfo[i1, 2];
                                         // G120Paramters has three columns per row, so a table of
                                         // 12 rows has Length 36 and gives 12 parameters.
                                         parameterInititial[0] = new ParameterStruct[G120Paramters.Length / 3];
@@ -463,7 +463,7 @@ namespace InverterEdgeV32netcore  //InverterEdge V3.0
                                           // including unrecognised ones. Each filled slot of a
                                           // controller therefore carries the same host and device
                                           // name.
-                                          output[i1][i].HostIP = Inverter.VectorInfo[i1, 2].ToString();
+                                          output[i1][i].HostIP = Inverter.VectorInfo[i1, 2];
                                           output[i1][i].DeviceName = dt1.Rows[i1][0].ToString().Trim();
                             }
                             // With all 14 slots in use no slot reads the 0 terminator, so the
