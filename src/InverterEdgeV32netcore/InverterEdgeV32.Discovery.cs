@@ -30,18 +30,18 @@ namespace InverterEdgeV32netcore  //InverterEdge V3.0
                 // indices read from each P107 parameter.
                 int CUOnnumber = 0, slotCount = 14, num_mulitiM = 0;
                 DataTable dt;
-                DataTable dt1;
+                DataTable S7dt;
                 dt = MySQL.ReadDataFromSQL(SQLname, SQLInverterConfig);//读取变频器配置
-                dt1 = dt.Clone();
+                S7dt = dt.Clone();
                 for (int n = 0; n < dt.Rows.Count; n++)
                 {
                     // The type text must match exactly. Only rows whose type is not "Simotion"
                     // become controllers.
                     if (dt.Rows[n][1].ToString() != "Simotion")
-                        dt1.ImportRow(dt.Rows[n]);
+                        S7dt.ImportRow(dt.Rows[n]);
                 }
-                CUnumber = dt1.Rows.Count;
-                // Rows after MaxCUnumber are never connected, but they stay in dt1.
+                CUnumber = S7dt.Rows.Count;
+                // Rows after MaxCUnumber are never connected, but they stay in S7dt.
                 if (CUnumber > MaxCUnumber)
                 {
                     CUnumber = MaxCUnumber;
@@ -63,7 +63,7 @@ namespace InverterEdgeV32netcore  //InverterEdge V3.0
                     // Column 17 of the first row switches data collection for all controllers, and
                     // the text is compared case-sensitively. When it is "false", no controller is
                     // connected and driveObjects is returned as allocated.
-                    if (dt1.Rows[0][17].ToString() == "false")
+                    if (S7dt.Rows[0][17].ToString() == "false")
                     {
                         dataon = false;
                         WriteLog(MySQL.Logpath, "配置页面中，系统状态设置中未激活数据采集");
@@ -75,13 +75,13 @@ namespace InverterEdgeV32netcore  //InverterEdge V3.0
                         { 
                             for (int i1 = 0; i1 < controllerCount; i1++)
                             {
-                                string VectorType = dt1.Rows[i1][1].ToString();
+                                string VectorType = S7dt.Rows[i1][1].ToString();
                                 int invalid_temp = 0;
                                 sqldata[i1] = new SQLData();
                                 S7client[i1].client = new S7Client();
                                 sqldata[i1].SheetName = SQLRealDataSheetName;
-                                Inverter.VectorInfo[i1, 2] = dt1.Rows[i1][2].ToString().Trim();
-                                WriteLog(MySQL.Logpath, "设备IP地址 ： " + dt1.Rows[i1][2].ToString());
+                                Inverter.VectorInfo[i1, 2] = S7dt.Rows[i1][2].ToString().Trim();
+                                WriteLog(MySQL.Logpath, "设备IP地址 ： " + S7dt.Rows[i1][2].ToString());
                                 // The connection uses rack 0, slot 0. The result of the call is
                                 // not checked; Connected decides below.
                                 S7client[i1].client.ConnectTo(Inverter.VectorInfo[i1, 2], 0, 0);
@@ -100,9 +100,9 @@ namespace InverterEdgeV32netcore  //InverterEdge V3.0
                                         output[i1] = new ThreadParameterStruct[1];
                                         output[i1][0].Client = S7client[i1];
                                         output[i1][0].insertdata = sqldata[i1];
-                                        output[i1][0].VectorName = dt1.Rows[i1][5].ToString().Trim();
+                                        output[i1][0].VectorName = S7dt.Rows[i1][5].ToString().Trim();
                                         output[i1][0].VectorType = "G120"; //修改成　Ｇ１２０
-                                        output[i1][0].DeviceName = dt1.Rows[i1][0].ToString().Trim();
+                                        output[i1][0].DeviceName = S7dt.Rows[i1][0].ToString().Trim();
                                         output[i1][0].HostIP = Inverter.VectorInfo[i1, 2];
                                         // G120Paramters has three columns per row, so a table of
                                         // 12 rows has Length 36 and gives 12 parameters.
@@ -182,7 +182,7 @@ namespace InverterEdgeV32netcore  //InverterEdge V3.0
                                                 output[i1][i].insertdata = sqldata[i1];
                                                 output[i1][i].parameters = parameterInititial[i];
                                                 CUOnnumber++;
-                                                output[i1][i].VectorName = dt1.Rows[i1][3].ToString().Trim();
+                                                output[i1][i].VectorName = S7dt.Rows[i1][3].ToString().Trim();
                                                 output[i1][i].VectorType = "S120CU";
                                                 valid_temp.Add(i);
                                     }
@@ -206,7 +206,7 @@ namespace InverterEdgeV32netcore  //InverterEdge V3.0
                                                 output[i1][i].insertdata = sqldata[i1];
                                                 output[i1][i].parameters = parameterInititial[i];
                                                 CUOnnumber++;
-                                                output[i1][i].VectorName = dt1.Rows[i1][3].ToString().Trim();
+                                                output[i1][i].VectorName = S7dt.Rows[i1][3].ToString().Trim();
                                                 // This scans every slot, not only slot i. The last
                                                 // slot holding 16, 13 or 18 decides the controller
                                                 // type. If none holds one of these, VectorType is
@@ -246,7 +246,7 @@ namespace InverterEdgeV32netcore  //InverterEdge V3.0
                                     output[i1][i].insertdata = sqldata[i1];
                                     output[i1][i].parameters = parameterInititial[i];
                                     CUOnnumber++;
-                                    output[i1][i].VectorName = dt1.Rows[i1][3].ToString().Trim();
+                                    output[i1][i].VectorName = S7dt.Rows[i1][3].ToString().Trim();
                                     // Index 1 of the p964 read separates G150 from G130 here. The
                                     // motor module branch below uses the same four values.
                                     if (p964Result.Readresult[1] == "5200" || p964Result.Readresult[1] == "5201")
@@ -276,7 +276,7 @@ namespace InverterEdgeV32netcore  //InverterEdge V3.0
                                     output[i1][i].insertdata = sqldata[i1];
                                     output[i1][i].parameters = parameterInititial[i];
                                     CUOnnumber++;
-                                    output[i1][i].VectorName = dt1.Rows[i1][4].ToString().Trim();
+                                    output[i1][i].VectorName = S7dt.Rows[i1][4].ToString().Trim();
                                     output[i1][i].VectorType = "ALM";
                                     valid_temp.Add(i);
                                 }
@@ -295,7 +295,7 @@ namespace InverterEdgeV32netcore  //InverterEdge V3.0
                                     output[i1][i].insertdata = sqldata[i1];
                                     output[i1][i].parameters = parameterInititial[i];
                                     CUOnnumber++;
-                                    output[i1][i].VectorName = dt1.Rows[i1][4].ToString().Trim();
+                                    output[i1][i].VectorName = S7dt.Rows[i1][4].ToString().Trim();
                                     output[i1][i].VectorType = "SLM";
                                     valid_temp.Add(i);
                                 }
@@ -317,7 +317,7 @@ namespace InverterEdgeV32netcore  //InverterEdge V3.0
                                     output[i1][i].insertdata = sqldata[i1];
                                     output[i1][i].parameters = parameterInititial[i];
                                     CUOnnumber++;
-                                    output[i1][i].VectorName = dt1.Rows[i1][4].ToString().Trim();
+                                    output[i1][i].VectorName = S7dt.Rows[i1][4].ToString().Trim();
                                     output[i1][i].VectorType = "BLM";
                                     valid_temp.Add(i);
                                 }
@@ -335,7 +335,7 @@ namespace InverterEdgeV32netcore  //InverterEdge V3.0
                                     output[i1][i].insertdata = sqldata[i1];
                                     output[i1][i].parameters = parameterInititial[i];
                                     CUOnnumber++;
-                                    output[i1][i].VectorName = dt1.Rows[i1][4].ToString().Trim();
+                                    output[i1][i].VectorName = S7dt.Rows[i1][4].ToString().Trim();
                                     output[i1][i].VectorType = "BLM_MV";
                                     valid_temp.Add(i);
                                 }
@@ -357,7 +357,7 @@ namespace InverterEdgeV32netcore  //InverterEdge V3.0
                                     // Motor modules take their names from column 5 onward, one
                                     // column per motor module in slot order. Column 4 holds the
                                     // line module name and column 3 the control unit name.
-                                    output[i1][i].VectorName = dt1.Rows[i1][4 + num_mulitiM].ToString().Trim();  //修改这里的序号，来保证万一G130G150 S120混合接入，不会造成工况条件判断错误
+                                    output[i1][i].VectorName = S7dt.Rows[i1][4 + num_mulitiM].ToString().Trim();  //修改这里的序号，来保证万一G130G150 S120混合接入，不会造成工况条件判断错误
 
                                     switch (p964Result.Readresult[1]) //使用switch来优化
                                     {
@@ -398,7 +398,7 @@ namespace InverterEdgeV32netcore  //InverterEdge V3.0
                                     output[i1][i].parameters = parameterInititial[i];
                                     CUOnnumber++;
                                     num_mulitiM++;
-                                    output[i1][i].VectorName = dt1.Rows[i1][4 + num_mulitiM].ToString().Trim();  //修改这里的序号，来保证万一G130G150 S120混合接入，不会造成工况条件判断错误
+                                    output[i1][i].VectorName = S7dt.Rows[i1][4 + num_mulitiM].ToString().Trim();  //修改这里的序号，来保证万一G130G150 S120混合接入，不会造成工况条件判断错误
 
                                     switch (p107Results[0].Readresult[i]) //使用switch来优化
                                     {
@@ -433,7 +433,7 @@ namespace InverterEdgeV32netcore  //InverterEdge V3.0
                                     output[i1][i].parameters = parameterInititial[i];
                                     CUOnnumber++;
                                     num_mulitiM++;
-                                    output[i1][i].VectorName = dt1.Rows[i1][4 + num_mulitiM].ToString().Trim();
+                                    output[i1][i].VectorName = S7dt.Rows[i1][4 + num_mulitiM].ToString().Trim();
                                     output[i1][i].VectorType = "SL150MM";
                                     valid_temp.Add(i);
                                 }
@@ -464,7 +464,7 @@ namespace InverterEdgeV32netcore  //InverterEdge V3.0
                                           // controller therefore carries the same host and device
                                           // name.
                                           output[i1][i].HostIP = Inverter.VectorInfo[i1, 2];
-                                          output[i1][i].DeviceName = dt1.Rows[i1][0].ToString().Trim();
+                                          output[i1][i].DeviceName = S7dt.Rows[i1][0].ToString().Trim();
                             }
                             // With all 14 slots in use no slot reads the 0 terminator, so the
                             // recognised slots are counted here.
@@ -524,10 +524,10 @@ namespace InverterEdgeV32netcore  //InverterEdge V3.0
                                 int removedRowCount = 0;
                                 for (int q = 0; q < offlinePositions.Count; q++)
                                 {
-                                    // dt1 rows are removed the same way, so that row q of dt1
+                                    // S7dt rows are removed the same way, so that row q of S7dt
                                     // stays aligned with output[q], moduleCounts[q] and driveObjects[q] from
                                     // here on.
-                                    dt1.Rows.RemoveAt((Convert.ToInt16(offlinePositions[q]) - removedRowCount));
+                                    S7dt.Rows.RemoveAt((Convert.ToInt16(offlinePositions[q]) - removedRowCount));
                                     removedRowCount++;
                                 }
 
@@ -604,7 +604,7 @@ namespace InverterEdgeV32netcore  //InverterEdge V3.0
                                     // Column 16 is compared as text, so any value other than
                                     // "false" turns the trace on for all modules of that
                                     // controller.
-                                    if(dt1.Rows[i][16].ToString() == "false")
+                                    if(S7dt.Rows[i][16].ToString() == "false")
                                     {
                                         driveObjects[i][j].traceon = false;
                                     }
@@ -692,21 +692,21 @@ namespace InverterEdgeV32netcore  //InverterEdge V3.0
 
 
                             //WRITE trace
-                            if (dt1.Rows.Count > 0)
+                            if (S7dt.Rows.Count > 0)
                             {
-                                // driveObjects is indexed by dt1 row here. This holds while dt1 has no
+                                // driveObjects is indexed by S7dt row here. This holds while S7dt has no
                                 // more rows than CUnumber, because only offline rows were removed
-                                // from dt1.
-                                string[] trace1Chosen = new string[dt1.Rows.Count];
-                                string[] trace2Chosen = new string[dt1.Rows.Count];
+                                // from S7dt.
+                                string[] trace1Chosen = new string[S7dt.Rows.Count];
+                                string[] trace2Chosen = new string[S7dt.Rows.Count];
 
 
-                                for (int i = 0; i < dt1.Rows.Count; i++)
+                                for (int i = 0; i < S7dt.Rows.Count; i++)
                                 {
-                                    trace1Chosen[i] = dt1.Rows[i][12].ToString();
-                                    trace2Chosen[i] = dt1.Rows[i][13].ToString();
+                                    trace1Chosen[i] = S7dt.Rows[i][12].ToString();
+                                    trace2Chosen[i] = S7dt.Rows[i][13].ToString();
                                     // Column 14 holds the speed setting that is passed to trace 2.
-                                    driveObjects[i][0].trace2.speed = dt1.Rows[i][14].ToString();
+                                    driveObjects[i][0].trace2.speed = S7dt.Rows[i][14].ToString();
                                     for (int k = 0; k < driveObjects[i][0].trace1.VectorName.Count; k++)
                                     {
                                         // Column 12 names the module the customer chose for trace
