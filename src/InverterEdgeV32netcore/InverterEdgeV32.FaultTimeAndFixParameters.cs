@@ -25,8 +25,8 @@ namespace InverterEdgeV32netcore
                     string[] readresult = new string[2];
                     ParameterStruct[] parameter = new ParameterStruct[2];
                     MethodLibrary.ReadWriteResult paraValues = new MethodLibrary.ReadWriteResult();
-                    ParameterStruct[] parameter1 = new ParameterStruct[2];
-                    MethodLibrary.ReadWriteResult paraValues1 = new MethodLibrary.ReadWriteResult();
+                    ParameterStruct[] p969Parameters = new ParameterStruct[2];
+                    MethodLibrary.ReadWriteResult p969Values = new MethodLibrary.ReadWriteResult();
                     Int64 totlaservicetimespan; Int64 totlaservicetimespanday; Int64 totlaservicetimespanmsleft;
                     Int64 totlaservicetimespanhour; Int64 totlaservicetimespanminute; Int64 totlaservicetimespansecond;
                     DateTime starttime;
@@ -39,10 +39,10 @@ namespace InverterEdgeV32netcore
                         parameter[i].ParameterNo = "3102";//参数号
                         parameter[i].ParameterDataType = "u32";//数据类型                  
                         parameter[i].ParameterIndex = i;//参数下标
-                        parameter1[i].InverterNo = 1;
-                        parameter1[i].ParameterNo = "969";
-                        parameter1[i].ParameterDataType = "u32";
-                        parameter1[i].ParameterIndex = i;
+                        p969Parameters[i].InverterNo = 1;
+                        p969Parameters[i].ParameterNo = "969";
+                        p969Parameters[i].ParameterDataType = "u32";
+                        p969Parameters[i].ParameterIndex = i;
                     }
                     // G120 gives one u32 millisecond total from parameter 969, so it is split here
                     // into the same ms-plus-days layout the other types return.
@@ -50,13 +50,13 @@ namespace InverterEdgeV32netcore
                     {
                         for (int i = 0; i < 1; i++)
                         {
-                            paraValues1 = ReadInverterParameterwithIndexbyS7(client, parameter1);
-                            readresult[i] = paraValues1.Readresult[i];
+                            p969Values = ReadInverterParameterwithIndexbyS7(client, p969Parameters);
+                            readresult[i] = p969Values.Readresult[i];
                         }
                         // 86,400,000 ms per day. For example, 90,061,000 ms gives 1 day with
                         // 3,661,000 ms left.
-                        UInt32 runtimeday = Convert.ToUInt32(paraValues1.Readresult[0]) / (1000 * 3600 * 24);//运行时间（天）
-                        UInt32 runtimeleft = Convert.ToUInt32(paraValues1.Readresult[0]) % (1000 * 3600 * 24);//运行剩余时间（ms）
+                        UInt32 runtimeday = Convert.ToUInt32(p969Values.Readresult[0]) / (1000 * 3600 * 24);//运行时间（天）
+                        UInt32 runtimeleft = Convert.ToUInt32(p969Values.Readresult[0]) % (1000 * 3600 * 24);//运行剩余时间（ms）
                         readresult[0] = runtimeleft.ToString();
                         readresult[1] = runtimeday.ToString();
                     }
