@@ -331,17 +331,17 @@ namespace InverterEdgeV32netcore
                             string curDate = DateTime.Now.ToLocalTime().ToString("yyyy/MM/dd");
                             // The table suffix is the year and month. "2024/03/15" becomes
                             // "2024_03", so events go to a monthly table.
-                            string tableName = curDate.ToString().Substring(0, 7).Replace("/", "_");
+                            string tableName = curDate.Substring(0, 7).Replace("/", "_");
                             alarmandfaultdata.Add(curDate);
                             alarmandfaultdata.Add(string.Format("{0:HH:mm:ss}", DateTime.Now.ToLocalTime()) + " " + DateTime.Now.ToLocalTime().Millisecond.ToString() + "ms");
                             MethodLibrary.ParameterStruct[] ReadInverterParameter = new MethodLibrary.ParameterStruct[3];
                             MethodLibrary.ReadWriteResult ReadResults = new MethodLibrary.ReadWriteResult();
-                            string[,] audit = new string[,] { { "2", "i16" }, { "2131", "u16" }, { "2132", "u16" } };
+                            string[,] statusParameterNo = new string[,] { { "2", "i16" }, { "2131", "u16" }, { "2132", "u16" } };
                             for (int i9 = 0; i9 < 3; i9++)//读取测试状态和故障报警码
                             {
-                                ReadInverterParameter[i9].ParameterNo = audit[i9, 0];
+                                ReadInverterParameter[i9].ParameterNo = statusParameterNo[i9, 0];
                                 ReadInverterParameter[i9].ParameterIndex = 0;
-                                ReadInverterParameter[i9].ParameterDataType = audit[i9, 1];
+                                ReadInverterParameter[i9].ParameterDataType = statusParameterNo[i9, 1];
                                 // The inverter number comes from the first entry of parameters, so
                                 // each entry needs at least one.
                                 ReadInverterParameter[i9].InverterNo = EventToSQL[i][j].parameters[0].InverterNo;
@@ -473,8 +473,7 @@ namespace InverterEdgeV32netcore
                 {
                     // The logged fields are whatever was collected before the failure. The cast
                     // throws again if any element is not a string.
-                    string parameters = string.Join(",", (string[])alarmandfaultdata.ToArray(typeof(string)));
-                    MethodLibrary.WriteLog(LogPath, "r2事件处理有误，" + parameters + "," + ex.ToString());
+                    MethodLibrary.WriteLog(LogPath, "r2事件处理有误，" + string.Join(",", (string[])alarmandfaultdata.ToArray(typeof(string))) + "," + ex.ToString());
                 }
             }
         }

@@ -25,8 +25,8 @@ namespace InverterEdgeV32netcore
                     string[] readresult = new string[2];
                     ParameterStruct[] parameter = new ParameterStruct[2];
                     MethodLibrary.ReadWriteResult paraValues = new MethodLibrary.ReadWriteResult();
-                    ParameterStruct[] parameter1 = new ParameterStruct[2];
-                    MethodLibrary.ReadWriteResult paraValues1 = new MethodLibrary.ReadWriteResult();
+                    ParameterStruct[] p969Parameters = new ParameterStruct[2];
+                    MethodLibrary.ReadWriteResult p969Values = new MethodLibrary.ReadWriteResult();
                     Int64 totlaservicetimespan; Int64 totlaservicetimespanday; Int64 totlaservicetimespanmsleft;
                     Int64 totlaservicetimespanhour; Int64 totlaservicetimespanminute; Int64 totlaservicetimespansecond;
                     DateTime starttime;
@@ -39,10 +39,10 @@ namespace InverterEdgeV32netcore
                         parameter[i].ParameterNo = "3102";//参数号
                         parameter[i].ParameterDataType = "u32";//数据类型                  
                         parameter[i].ParameterIndex = i;//参数下标
-                        parameter1[i].InverterNo = 1;
-                        parameter1[i].ParameterNo = "969";
-                        parameter1[i].ParameterDataType = "u32";
-                        parameter1[i].ParameterIndex = i;
+                        p969Parameters[i].InverterNo = 1;
+                        p969Parameters[i].ParameterNo = "969";
+                        p969Parameters[i].ParameterDataType = "u32";
+                        p969Parameters[i].ParameterIndex = i;
                     }
                     // G120 gives one u32 millisecond total from parameter 969, so it is split here
                     // into the same ms-plus-days layout the other types return.
@@ -50,13 +50,13 @@ namespace InverterEdgeV32netcore
                     {
                         for (int i = 0; i < 1; i++)
                         {
-                            paraValues1 = ReadInverterParameterwithIndexbyS7(client, parameter1);
-                            readresult[i] = paraValues1.Readresult[i];
+                            p969Values = ReadInverterParameterwithIndexbyS7(client, p969Parameters);
+                            readresult[i] = p969Values.Readresult[i];
                         }
                         // 86,400,000 ms per day. For example, 90,061,000 ms gives 1 day with
                         // 3,661,000 ms left.
-                        UInt32 runtimeday = Convert.ToUInt32(paraValues1.Readresult[0]) / (1000 * 3600 * 24);//运行时间（天）
-                        UInt32 runtimeleft = Convert.ToUInt32(paraValues1.Readresult[0]) % (1000 * 3600 * 24);//运行剩余时间（ms）
+                        UInt32 runtimeday = Convert.ToUInt32(p969Values.Readresult[0]) / (1000 * 3600 * 24);//运行时间（天）
+                        UInt32 runtimeleft = Convert.ToUInt32(p969Values.Readresult[0]) % (1000 * 3600 * 24);//运行剩余时间（ms）
                         readresult[0] = runtimeleft.ToString();
                         readresult[1] = runtimeday.ToString();
                     }
@@ -182,26 +182,26 @@ namespace InverterEdgeV32netcore
                                     version[0].ParameterDataType = "i16";
                                     version[0].ParameterIndex = 0;
                                     MethodLibrary.ReadWriteResult vers = ReadInverterParameterwithIndexbyS7(Fixparameters[i][j].Client, version);
-                                    int readarraynum = 0;
-                                    int readarraynum1 = 0;
-                                    bool readarraynum2 = false;
+                                    int firstReadCount = 0;
+                                    int secondReadStart = 0;
+                                    bool skipsIndex16 = false;
                                     // Parameter 1300 selects the layout. Below 20, only the first
                                     // 13 entries are read and the second read starts at 17.
                                     // Otherwise both reads split at 16 with no gap.
                                     if (Convert.ToInt16(vers.Readresult[0]) < 20)
                                     {
-                                        readarraynum = 13;
-                                        readarraynum1 = 17;
-                                        readarraynum2 = true;
+                                        firstReadCount = 13;
+                                        secondReadStart = 17;
+                                        skipsIndex16 = true;
                                     }
                                     else
                                     {
-                                        readarraynum = 16;
-                                        readarraynum1 = 16;
-                                        readarraynum2 = false;
+                                        firstReadCount = 16;
+                                        secondReadStart = 16;
+                                        skipsIndex16 = false;
                                     }
-                                    MManuallyparameters = new ParameterStruct[readarraynum];                                   
-                                    for (int k = 0; k < readarraynum; k++)
+                                    MManuallyparameters = new ParameterStruct[firstReadCount];                                   
+                                    for (int k = 0; k < firstReadCount; k++)
                                     {
                                         MManuallyparameters[k].InverterNo = Fixparameters[i][j].parameters[0].InverterNo;
                                         MManuallyparameters[k].ParameterNo = MMfixparameters[k, 0];
@@ -210,7 +210,7 @@ namespace InverterEdgeV32netcore
                                     }
                                     MManuallyparametersvalue = ReadInverterParameterwithIndexbyS7(Fixparameters[i][j].Client, MManuallyparameters);
 
-                                    for (int k = 0; k < readarraynum; k++)
+                                    for (int k = 0; k < firstReadCount; k++)
                                     {
                                         MManuallyparametersvalues[k].InverterNo = MManuallyparameters[k].InverterNo;
                                         MManuallyparametersvalues[k].ParameterNo = MManuallyparameters[k].ParameterNo;
@@ -218,38 +218,38 @@ namespace InverterEdgeV32netcore
                                     }
                                     // Entries the first read did not cover, up to 15, get the
                                     // filler "0.1" so every column still has a value.
-                                    if (readarraynum < 16)
+                                    if (firstReadCount < 16)
                                     {
-                                        for (int k = 0; k < 16 - readarraynum; k++)
+                                        for (int k = 0; k < 16 - firstReadCount; k++)
                                         {
-                                            MManuallyparametersvalues[readarraynum + k].ParameterValue = "0.1";
+                                            MManuallyparametersvalues[firstReadCount + k].ParameterValue = "0.1";
                                         }
                                     }
                                     
-                                    // The second read covers from readarraynum1 to the end of
+                                    // The second read covers from secondReadStart to the end of
                                     // MMfixparameters. Its result is mapped back with the offset k
-                                    // - readarraynum1.
-                                    MManuallyparameters = new ParameterStruct[MMfixparameters.Length / 2 - readarraynum1];
+                                    // - secondReadStart.
+                                    MManuallyparameters = new ParameterStruct[MMfixparameters.Length / 2 - secondReadStart];
                                     MManuallyparametersvalue = new ReadWriteResult();
-                                    if (readarraynum2)
+                                    if (skipsIndex16)
                                     {
                                         // Index 16 lies in the gap between 13 and 17 and is read
                                         // in neither pass, so it gets the same filler.
                                         MManuallyparametersvalues[16].ParameterValue = "0.1";
                                     }
-                                    for (int k = readarraynum1; k < MMfixparameters.Length / 2; k++)
+                                    for (int k = secondReadStart; k < MMfixparameters.Length / 2; k++)
                                     {
-                                        MManuallyparameters[k - readarraynum1].InverterNo = Fixparameters[i][j].parameters[0].InverterNo;
-                                        MManuallyparameters[k - readarraynum1].ParameterNo = MMfixparameters[k, 0];
-                                        MManuallyparameters[k - readarraynum1].ParameterDataType = MMfixparameters[k, 1];
-                                        MManuallyparameters[k - readarraynum1].ParameterIndex = 0;                                        
+                                        MManuallyparameters[k - secondReadStart].InverterNo = Fixparameters[i][j].parameters[0].InverterNo;
+                                        MManuallyparameters[k - secondReadStart].ParameterNo = MMfixparameters[k, 0];
+                                        MManuallyparameters[k - secondReadStart].ParameterDataType = MMfixparameters[k, 1];
+                                        MManuallyparameters[k - secondReadStart].ParameterIndex = 0;                                        
                                     }
                                     MManuallyparametersvalue = ReadInverterParameterwithIndexbyS7(Fixparameters[i][j].Client, MManuallyparameters);
-                                    for (int k = readarraynum1; k < MMfixparameters.Length / 2; k++)
+                                    for (int k = secondReadStart; k < MMfixparameters.Length / 2; k++)
                                     {
-                                        MManuallyparametersvalues[k].InverterNo = MManuallyparameters[k - readarraynum1].InverterNo;
-                                        MManuallyparametersvalues[k].ParameterNo = MManuallyparameters[k - readarraynum1].ParameterNo;
-                                        MManuallyparametersvalues[k].ParameterValue = MManuallyparametersvalue.Readresult[k - readarraynum1];
+                                        MManuallyparametersvalues[k].InverterNo = MManuallyparameters[k - secondReadStart].InverterNo;
+                                        MManuallyparametersvalues[k].ParameterNo = MManuallyparameters[k - secondReadStart].ParameterNo;
+                                        MManuallyparametersvalues[k].ParameterValue = MManuallyparametersvalue.Readresult[k - secondReadStart];
                                     }
 
                                     #region 赋值到datatable                                          
@@ -438,8 +438,7 @@ namespace InverterEdgeV32netcore
                 }
                 catch (System.ComponentModel.Win32Exception ex)
                 {
-                    string s = "系统找不到指定的文件。/r{0}" + ex.ToString();
-                    WriteLog(MethodLibLogpath, s);
+                    WriteLog(MethodLibLogpath, "系统找不到指定的文件。/r{0}" + ex.ToString());
                 }
             }
         }

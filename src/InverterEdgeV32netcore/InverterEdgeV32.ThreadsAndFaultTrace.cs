@@ -38,11 +38,11 @@ namespace InverterEdgeV32netcore
                 threadAuxSet.hour = hour;
                 threadAuxSet.minute = minute;
                 threadAuxSet.second = second;
-                // Indexed by group, so T1[k] stays null for any empty group.
-                Thread[] T1 = new Thread[DataToThread.Count()];//设备前缀轮询
+                // Indexed by group, so readerThreads[k] stays null for any empty group.
+                Thread[] readerThreads = new Thread[DataToThread.Count()];//设备前缀轮询
                 ThreadStruct threadStruct = new ThreadStruct();
                 ParameterizedThreadStart[] ParStart = new ParameterizedThreadStart[6];
-                Thread[] aaa = new Thread[6]; //设备应答线程
+                Thread[] helperThreads = new Thread[6]; //设备应答线程
                 try
                 {
                     for (int k = 0; k < DataToThread.Count(); k++)
@@ -53,26 +53,26 @@ namespace InverterEdgeV32netcore
                         // to read.
                         if (DataToThread[k].Count() != 0)
                         {
-                            ThreadParameterStruct[] MaxThreadRun = new ThreadParameterStruct[DataToThread[k].Count()];
+                            ThreadParameterStruct[] groupEntries = new ThreadParameterStruct[DataToThread[k].Count()];
 
                             for (int m = 0; m < DataToThread[k].Count(); m++)
                             {
 
                                 // Each entry is stamped with its group index before the copy. The
-                                // copy in MaxThreadRun therefore carries the same ThreadNumber as
+                                // copy in groupEntries therefore carries the same ThreadNumber as
                                 // the group.
                                 DataToThread[k][m].ThreadNumber = k;
-                                MaxThreadRun[m] = DataToThread[k][m];
+                                groupEntries[m] = DataToThread[k][m];
 
                             }
                             // This is assigned inside the loop, but the value is the same every
                             // time. It only ends up set if at least one group is non-empty.
                             threadAuxSet.DataToAux = DataToThread;
-                            T1[k] = new Thread(new ParameterizedThreadStart(threadStruct.ThreadReadRealData));
-                            T1[k].Priority = ThreadPriority.BelowNormal;
+                            readerThreads[k] = new Thread(new ParameterizedThreadStart(threadStruct.ThreadReadRealData));
+                            readerThreads[k].Priority = ThreadPriority.BelowNormal;
                             // The thread is given its own array of the group's entries rather than
                             // the shared list.
-                            T1[k].Start(MaxThreadRun);
+                            readerThreads[k].Start(groupEntries);
                             WriteLog(LogPath, "线程" + k);
                         }
                     }
@@ -80,25 +80,25 @@ namespace InverterEdgeV32netcore
                     // customer-defined, 4 is capacitor. Slot 5 is created here but is not started
                     // in this method.
                     ParStart[0] = new ParameterizedThreadStart(threadStruct.AuxThread);
-                    aaa[0] = new Thread(ParStart[0]);
-                    aaa[0].Start(threadAuxSet);
+                    helperThreads[0] = new Thread(ParStart[0]);
+                    helperThreads[0].Start(threadAuxSet);
                     ParStart[1] = new ParameterizedThreadStart(threadStruct.AuxThread2);
-                    aaa[1] = new Thread(ParStart[1]);
-                    aaa[1].Start(threadAuxSet);
+                    helperThreads[1] = new Thread(ParStart[1]);
+                    helperThreads[1].Start(threadAuxSet);
                     ParStart[2] = new ParameterizedThreadStart(threadStruct.AuxThread3);
-                    aaa[2] = new Thread(ParStart[2]);
-                    aaa[2].Start(threadAuxSet);
+                    helperThreads[2] = new Thread(ParStart[2]);
+                    helperThreads[2].Start(threadAuxSet);
                     //custome defined
                     ParStart[3] = new ParameterizedThreadStart(threadStruct.ThreadCustomerDefined);
-                    aaa[3] = new Thread(ParStart[3]);
-                    aaa[3].Start(threadAuxSet);
+                    helperThreads[3] = new Thread(ParStart[3]);
+                    helperThreads[3].Start(threadAuxSet);
                     //capacitor
                     ParStart[4] = new ParameterizedThreadStart(threadStruct.AuxThreadCapacitor);
-                    aaa[4] = new Thread(ParStart[4]);
-                    aaa[4].Start(threadAuxSet);
+                    helperThreads[4] = new Thread(ParStart[4]);
+                    helperThreads[4].Start(threadAuxSet);
 
                     ParStart[5] = new ParameterizedThreadStart(threadStruct.AuxThread4);
-                    aaa[5] = new Thread(ParStart[5]);
+                    helperThreads[5] = new Thread(ParStart[5]);
 
                     if (trylicense)
                     {
@@ -106,15 +106,15 @@ namespace InverterEdgeV32netcore
                     }
 
 
-                    // k11 counts loop passes. The configuration row is only queried after 100
+                    // passCount counts loop passes. The configuration row is only queried after 100
                     // passes, so the first passes after startup never trigger a restart.
-                    int k11 = 0;
+                    int passCount = 0;
                     while (true)
                     {
                         // Column 15 of the first configuration row is the "configuration changed"
                         // flag. An empty configuration table would throw here and end the loop
                         // through the catch below.
-                        if (k11 > 100 &&
+                        if (passCount > 100 &&
                             MySQL.ReadDataFromSQL(SQLname, SQLInverterConfig).Rows[0][15].ToString() == "1")
                         {
 
@@ -168,7 +168,7 @@ namespace InverterEdgeV32netcore
 
 
                         }
-                        k11++;
+                        passCount++;
                     }
                 }
                 catch (Exception ex)
@@ -268,20 +268,20 @@ namespace InverterEdgeV32netcore
                     ParameterReadAndWriteS11Write[0].ParameterNo = "4711";
                     ParameterReadAndWriteS11Write[0].ParameterIndex = 0;
                     ParameterReadAndWriteS11Write[0].ParameterDataType = "u32";
-                    string num12bit1 = Convert.ToString(Convert.ToInt32("2139"), 2);
-                    string num6bit1 = Convert.ToString(inverterNO, 2).PadLeft(6, '0');
+                    string triggerNum12bit = Convert.ToString(Convert.ToInt32("2139"), 2);
+                    string triggerNum6bit = Convert.ToString(inverterNO, 2).PadLeft(6, '0');
                     // The same packing as the triggers, but with 3 in the 10-bit field instead of
                     // 0.
-                    string num10bit1 = Convert.ToString(3, 2).PadLeft(10, '0');
-                    string WriteValue1 = num12bit1 + num6bit1 + num10bit1;
-                    ParameterReadAndWriteS11Write[0].ParameterValue = Convert.ToInt32(WriteValue1, 2).ToString();
+                    string triggerNum10bit = Convert.ToString(3, 2).PadLeft(10, '0');
+                    string triggerWriteValue = triggerNum12bit + triggerNum6bit + triggerNum10bit;
+                    ParameterReadAndWriteS11Write[0].ParameterValue = Convert.ToInt32(triggerWriteValue, 2).ToString();
                     ReadWriteResult ReadWriteResult7 = WriteInverterParameterwithIndexbyS7(TraceS7client, ParameterReadAndWriteS11Write);
                     WriteLog(LogPath, "MMtrace,11" + ReadWriteResult7.success);
 
                     // The same single-element request is reused with value 1 to start the trace
                     // after all settings are in place.
                     ParameterReadAndWriteS12[0].ParameterValue = "1";
-                    ReadWriteResult ReadWriteResult8 = WriteInverterParameterwithIndexbyS7(TraceS7client, ParameterReadAndWriteS12);
+                    WriteInverterParameterwithIndexbyS7(TraceS7client, ParameterReadAndWriteS12);
                     // This waits for the drive to change trace state before 4705 is read back.
                     Delayms(1000);
                     ParameterStruct[] ParameterReadAndWriteS14 = new ParameterStruct[1];
@@ -297,7 +297,7 @@ namespace InverterEdgeV32netcore
                     // leaves Readresult null throws out of this method.
                     if (ReadWriteResult9Read.Readresult[0] == "2" || ReadWriteResult9Read.Readresult[0] == "1") openresult = true;
 
-                    // ReadWriteResult8, the start command, is not part of this check.
+                    // The start command is not part of this check.
                     if (ReadWriteResult4.success && ReadWriteResult7.success && ReadWriteResult5.success)
                     {
                         writeresult1 = true;
@@ -344,20 +344,20 @@ namespace InverterEdgeV32netcore
                         ParameterReadAndWriteS13Write[k].ParameterValue = inverterTrace1SettingParameterValue[k];
                     }
 
-                    string num12bit1 = Convert.ToString(Convert.ToInt32("2139"), 2);
-                    string num6bit1 = Convert.ToString(inverterNO, 2).PadLeft(6, '0');
-                    string num10bit1 = Convert.ToString(3, 2).PadLeft(10, '0');
-                    string WriteValue1 = num12bit1 + num6bit1 + num10bit1;
+                    string triggerNum12bit = Convert.ToString(Convert.ToInt32("2139"), 2);
+                    string triggerNum6bit = Convert.ToString(inverterNO, 2).PadLeft(6, '0');
+                    string triggerNum10bit = Convert.ToString(3, 2).PadLeft(10, '0');
+                    string triggerWriteValue = triggerNum12bit + triggerNum6bit + triggerNum10bit;
                     // The last setting row is overwritten with the packed value (2139, inverterNO,
                     // field 3). The value table's last entry is therefore never written for ALM.
-                    ParameterReadAndWriteS13Write[inverterTrace1SettingParameterNo.Length / 3 - 1].ParameterValue = Convert.ToInt32(WriteValue1, 2).ToString();
+                    ParameterReadAndWriteS13Write[inverterTrace1SettingParameterNo.Length / 3 - 1].ParameterValue = Convert.ToInt32(triggerWriteValue, 2).ToString();
 
                     // For ALM all settings go in one batched write, unlike the MM path, which
                     // writes them one at a time.
                     ReadWriteResult ReadWriteResult8Write = WriteInverterParameterwithIndexbyS7(TraceS7client, ParameterReadAndWriteS13Write);
                     WriteLog(LogPath, "LMp4710," + ReadWriteResult8Write.success);
                     ParameterReadAndWriteS12[0].ParameterValue = "1";
-                    ReadWriteResult ReadWriteResult8 = WriteInverterParameterwithIndexbyS7(TraceS7client, ParameterReadAndWriteS12);
+                    WriteInverterParameterwithIndexbyS7(TraceS7client, ParameterReadAndWriteS12);
                     //3.6 开始写入
 
 
@@ -435,17 +435,17 @@ namespace InverterEdgeV32netcore
                         ParameterReadAndWriteS13Write[k].ParameterValue = inverterTrace1SettingParameterValue[k];
                     }
 
-                    string num12bit1 = Convert.ToString(Convert.ToInt32("2139"), 2);
-                    string num6bit1 = Convert.ToString(inverterNO, 2).PadLeft(6, '0');
+                    string triggerNum12bit = Convert.ToString(Convert.ToInt32("2139"), 2);
+                    string triggerNum6bit = Convert.ToString(inverterNO, 2).PadLeft(6, '0');
                     // Unlike MM and ALM, SLM packs 0 into the 10-bit field of the last setting.
-                    string num10bit1 = Convert.ToString(0, 2).PadLeft(10, '0');
-                    string WriteValue1 = num12bit1 + num6bit1 + num10bit1;
-                    ParameterReadAndWriteS13Write[inverterTrace1SettingParameterNo.Length / 3 - 1].ParameterValue = Convert.ToInt32(WriteValue1, 2).ToString();
+                    string triggerNum10bit = Convert.ToString(0, 2).PadLeft(10, '0');
+                    string triggerWriteValue = triggerNum12bit + triggerNum6bit + triggerNum10bit;
+                    ParameterReadAndWriteS13Write[inverterTrace1SettingParameterNo.Length / 3 - 1].ParameterValue = Convert.ToInt32(triggerWriteValue, 2).ToString();
 
                     ReadWriteResult ReadWriteResult8Write = WriteInverterParameterwithIndexbyS7(TraceS7client, ParameterReadAndWriteS13Write);
                     WriteLog(LogPath, "LMp4710," + ReadWriteResult8Write.success);
                     ParameterReadAndWriteS12[0].ParameterValue = "1";
-                    ReadWriteResult ReadWriteResult8 = WriteInverterParameterwithIndexbyS7(TraceS7client, ParameterReadAndWriteS12);
+                    WriteInverterParameterwithIndexbyS7(TraceS7client, ParameterReadAndWriteS12);
                     //3.6 开始写入
 
 
@@ -568,8 +568,7 @@ namespace InverterEdgeV32netcore
                
                 WriteLog(LogPath, "写入trace数据" + DeviceName + " " + InverterName + " " + InverterType);
                  timer.Stop();
-                // The elapsed time is computed but not logged or returned.
-                string time= timer.ElapsedMilliseconds.ToString();
+                // The elapsed time is not logged or returned.
                 
                  //记录结束时间
 
@@ -583,7 +582,6 @@ namespace InverterEdgeV32netcore
             public static void RecordInverterFaultTriggerTraceDataByAll(S7Struct InverterS7client, string DeviceName, string InverterName, string InverterType)
             {
                 ArrayList arrayList = new ArrayList();
-                EventPublish.DataToProtocolStruct DatatoPublish = new EventPublish.DataToProtocolStruct();
                 // The sample count per channel. It also sizes each S7 read (1024 × 4 bytes).
                 int nubmerTraceafter = 1024;
 
@@ -690,10 +688,7 @@ namespace InverterEdgeV32netcore
             {
 
 
-                ArrayList arrayList = new ArrayList();
-                EventPublish.DataToProtocolStruct DatatoPublish = new EventPublish.DataToProtocolStruct();
                 ReadWriteResult readwriteresult = new ReadWriteResult();
-                string ClientN = "读参数" + ClientName.ToString();
 
                 bool success;
                 int resultReturn;
@@ -763,7 +758,6 @@ namespace InverterEdgeV32netcore
                     else
                     {
                         success = false;
-                        string ee = ClientName.client + "," + Paramters.ParameterNo + "," + Paramters.InverterNo + "参数读写错误,函数ReadInverterParameterwithIndexbyS7";
                         resultReturn = 1;
                         WriteLog(LogPath, "批量读取参数失败，result值是：" + result + ClientName.client.ErrorText(result) + "对象号：" + Paramters.InverterNo + "参数号：" + Convert.ToInt32(Paramters.ParameterNo) + "数量，" + indexnumber);
                     }
