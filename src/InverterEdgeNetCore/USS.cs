@@ -50,25 +50,25 @@ namespace InverterEdgeNetCore
         }
         public static USSClientStruct[] Intialization(DataTable dtuss)
         {
-            USSClientStruct[] conninffoo = new USSClientStruct[dtuss.Rows.Count];
+            USSClientStruct[] clients = new USSClientStruct[dtuss.Rows.Count];
             for (int i = 0; i < dtuss.Rows.Count; i++)
             {
-                conninffoo[i] = new USSClientStruct();
+                clients[i] = new USSClientStruct();
                 // Column 2 must have the form "ip:port". A value with no colon throws
                 // IndexOutOfRange, and the caller's catch ends all of USSMain.
-                string[] hostip = dtuss.Rows[i][2].ToString().Split(':');
-                conninffoo[i].HostPort = hostip[1];
-                conninffoo[i].HostIP = hostip[0];
-                conninffoo[i].InverterType = dtuss.Rows[i][1].ToString();
-                conninffoo[i].DeviceName = dtuss.Rows[i][0].ToString();
-                conninffoo[i].InverterName = dtuss.Rows[i][5].ToString();
-                conninffoo[i].CUName = dtuss.Rows[i][3].ToString();
+                string[] addressParts = dtuss.Rows[i][2].ToString().Split(':');
+                clients[i].HostPort = addressParts[1];
+                clients[i].HostIP = addressParts[0];
+                clients[i].InverterType = dtuss.Rows[i][1].ToString();
+                clients[i].DeviceName = dtuss.Rows[i][0].ToString();
+                clients[i].InverterName = dtuss.Rows[i][5].ToString();
+                clients[i].CUName = dtuss.Rows[i][3].ToString();
                 // Each client owns its own PNUSS, built from the inverter type, IP and port.
                 // Threads later use it without locking, so the regrouping must never put one
                 // client into two lists.
-                conninffoo[i].USSpro = new PNUSS(dtuss.Rows[i][1].ToString(), hostip[0], hostip[1]);
+                clients[i].USSpro = new PNUSS(dtuss.Rows[i][1].ToString(), addressParts[0], addressParts[1]);
             }
-            return conninffoo;
+            return clients;
         }
         private static List<USSClientStruct>[] ReorganizeArrayByUSS(USSClientStruct[] test)
         {
