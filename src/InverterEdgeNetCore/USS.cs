@@ -70,18 +70,18 @@ namespace InverterEdgeNetCore
             }
             return clients;
         }
-        private static List<USSClientStruct>[] ReorganizeArrayByUSS(USSClientStruct[] test)
+        private static List<USSClientStruct>[] ReorganizeArrayByUSS(USSClientStruct[] clients)
         {
             Dictionary<string, List<USSClientStruct>> USSDictionary = new Dictionary<string, List<USSClientStruct>>();
-            foreach (USSClientStruct conninffoo in test)
+            foreach (USSClientStruct client in clients)
             {
-                if (USSDictionary.ContainsKey(conninffoo.HostIP))
+                if (USSDictionary.ContainsKey(client.HostIP))
                 {
-                    USSDictionary[conninffoo.HostIP].Add(conninffoo);
+                    USSDictionary[client.HostIP].Add(client);
                 }
                 else
                 {
-                    USSDictionary[conninffoo.HostIP] = new List<USSClientStruct> { conninffoo };
+                    USSDictionary[client.HostIP] = new List<USSClientStruct> { client };
                 }
             }
             // Groups are sorted by client count, largest first. One host with many drives then
@@ -91,7 +91,7 @@ namespace InverterEdgeNetCore
             // With 10 or fewer clients, each client gets its own list and its own thread, whatever
             // host it shares. With more than 10, the clients of one host are kept in the same
             // list, so one thread polls them in turn.
-            if (test.Length > 10)
+            if (clients.Length > 10)
             {
                 ussdata = new List<USSClientStruct>[10];
                 int pageIndex = 0;
@@ -135,10 +135,10 @@ namespace InverterEdgeNetCore
             {
                 // Each entry of the result becomes one polling thread in USSThread. Slots that
                 // stay null get no thread.
-                ussdata= new List<USSClientStruct>[test.Length];
-                for (int i= 0;i<test.Length;i++)
+                ussdata= new List<USSClientStruct>[clients.Length];
+                for (int i= 0;i<clients.Length;i++)
                 {
-                    ussdata[i] = new List<USSClientStruct> { test[i] };
+                    ussdata[i] = new List<USSClientStruct> { clients[i] };
                 }
             }
             return ussdata;
