@@ -181,17 +181,17 @@ namespace InverterEdgeNetCore
             ArrayList MotorDate = new ArrayList();
             if (vectortype == "G120")
             {
-                string[] data6 = new string[2];
+                string[] orderNumberValues = new string[2];
                 // Slices of assetvalue: [0..1] order number, [2..9] motor data, [10..16] type
                 // fields. AssetInfo must return at least 17 entries.
-                Array.Copy(assetvalue, 0, data6, 0, 2);
-                string[] strOrderNumber = OrderNumber(data6);
-                string[] data7 = new string[7];
-                Array.Copy(assetvalue, 10, data7, 0, 7);
-                string[] strAessetType = AessetType(data7);
-                string[] data8 = new string[8];
-                Array.Copy(assetvalue, 2, data8, 0, 8);
-                string[] motordate = MotorData(data8);
+                Array.Copy(assetvalue, 0, orderNumberValues, 0, 2);
+                string[] strOrderNumber = OrderNumber(orderNumberValues);
+                string[] r964 = new string[7];
+                Array.Copy(assetvalue, 10, r964, 0, 7);
+                string[] strAessetType = AessetType(r964);
+                string[] motorValues = new string[8];
+                Array.Copy(assetvalue, 2, motorValues, 0, 8);
+                string[] motordate = MotorData(motorValues);
 
                 // Only the first three type fields are stored. The "1", "-" and "0" values fill
                 // fixed columns of the asset table.

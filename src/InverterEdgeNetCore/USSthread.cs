@@ -194,12 +194,12 @@ namespace InverterEdgeNetCore
                                     // Assumes AssetInfo returns at least 17 entries: 0 to 1 feed
                                     // the order number, 2 to 9 the motor data, and 10 to 16 the
                                     // type name.
-                                    string[] tibao=new string[2];
-                                    Array.Copy(assetinfo, 0, tibao, 0, 2);
-                                    string[] unitname = Program.OrderNumber(tibao);
-                                    string[] ossvalue = new string[7];
-                                    Array.Copy(assetinfo, 10, ossvalue, 0, 7);
-                                    string[] ossname = Program.AessetType(ossvalue);
+                                    string[] orderNumberValues=new string[2];
+                                    Array.Copy(assetinfo, 0, orderNumberValues, 0, 2);
+                                    string[] strOrderNumber = Program.OrderNumber(orderNumberValues);
+                                    string[] r964 = new string[7];
+                                    Array.Copy(assetinfo, 10, r964, 0, 7);
+                                    string[] strAessetType = Program.AessetType(r964);
                                     ArrayList assetdata = new ArrayList();
                                     string[] assetmotor = new string[8];
                                     Array.Copy(assetinfo, 2, assetmotor, 0, 8);
@@ -221,9 +221,9 @@ namespace InverterEdgeNetCore
                                     assetdata.Add(ThreadData[i].InverterType);
                                     // Only the first three type names are stored; the column order
                                     // here must match the asset table.
-                                    assetdata.AddRange(ossname.Take(3).ToList());
+                                    assetdata.AddRange(strAessetType.Take(3).ToList());
                                     assetdata.Add("1");
-                                    assetdata.AddRange(unitname);
+                                    assetdata.AddRange(strOrderNumber);
                                     assetdata.Add("-");
                                     assetdata.AddRange(motordata);
                                     assetdata.Add("0");
