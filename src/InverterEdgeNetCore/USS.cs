@@ -265,7 +265,7 @@ namespace InverterEdgeNetCore
                         DelSQLFiledvalue(SQLname, SQLAsset, "变频器名称", InverNameIsRepeat[i], "功率单元类型");
                     }
                 }
-                bool istrue = false;
+                bool updated = false;
                 // The row is updated if any stored row has the same device and inverter name. It
                 // is inserted only when none matches. This uses the table as it was read before
                 // the deletes above.
@@ -280,10 +280,10 @@ namespace InverterEdgeNetCore
                         assetrecodtoprotocol.DeviceName = assetdata[0].ToString();
                         assetrecodtoprotocol.InverterName = assetdata[1].ToString();
                         DataToProtocols(assetrecodtoprotocol);
-                        istrue = true;
+                        updated = true;
                     }
                 }
-                if (!istrue)
+                if (!updated)
                 {
                     assetrecodtoprotocol.SQLname = SQLname;
                     assetrecodtoprotocol.SQLTableName = SQLAsset;
@@ -372,17 +372,17 @@ namespace InverterEdgeNetCore
                 // "500" goes in before the last three fields. This runs on both branches, because
                 // DatatoMySQL refers to Fixdata.
                 FixRecodtoprotocol.DatatoMySQL.Insert(FixRecodtoprotocol.DatatoMySQL.Count - 3, "500");
-                bool istrue = false;
+                bool updated = false;
                 for (int i = 0; i < fixrecodcheck.Rows.Count; i++)
                 {
                     if (fixrecodcheck.Rows[i][1].ToString() == fixdata[0].ToString() && fixrecodcheck.Rows[i][2].ToString() == fixdata[1].ToString())
                     {
                         FixRecodtoprotocol.Update = true;
                         DataToProtocols(FixRecodtoprotocol);
-                        istrue = true;
+                        updated = true;
                     }
                 }
-                if (!istrue)
+                if (!updated)
                 {
                     FixRecodtoprotocol.Update = false;
                     DataToProtocols(FixRecodtoprotocol);
