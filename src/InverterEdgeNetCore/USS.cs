@@ -302,8 +302,8 @@ namespace InverterEdgeNetCore
             ArrayList fixdata = new ArrayList();
             string DateTimeStr;
             DateTimeStr = DateTime.Now.ToLocalTime().ToString("yyyy_MM_dd");
-            string[] table3=new string[0];
-            string[] table500 = new string[0];
+            string[] fixedValues=new string[0];
+            string[] p500Values = new string[0];
             try
             {
                 for (int id = 0; id < fix.Count(); id++)
@@ -316,10 +316,10 @@ namespace InverterEdgeNetCore
                         // The row is 3 header fields plus the fixed parameters, then the P500
                         // values. FixRecod relies on the first 26 entries being header plus fixed
                         // parameters.
-                        table3 = fix[id].USSpro.FixedParameter(fix[id].InverterType);
-                        table500 = fix[id].USSpro.ParameterP500();
-                        fixdata.AddRange(table3);
-                        fixdata.AddRange(table500);
+                        fixedValues = fix[id].USSpro.FixedParameter(fix[id].InverterType);
+                        p500Values = fix[id].USSpro.ParameterP500();
+                        fixdata.AddRange(fixedValues);
+                        fixdata.AddRange(p500Values);
                         FixRecod(fixdata);
                         fixdata.Clear();
                     }
