@@ -338,9 +338,9 @@ namespace InverterEdgeNetCore
         public static void FixRecod(ArrayList fixdata)
         {
             // Entries 0–25 are the stored columns. Everything from 26 on is the P500 answer, used
-            // only for scaling. Fixdata is a view of fixdata, so P500 is a copy: a second view would
+            // only for scaling. fixedColumns is a view of fixdata, so P500 is a copy: a second view would
             // be invalid once the scaling writes into fixdata.
-            ArrayList Fixdata = fixdata.GetRange(0,26);
+            ArrayList fixedColumns = fixdata.GetRange(0,26);
             ArrayList P500 = new ArrayList(fixdata.GetRange(26,fixdata.Count-26));
             DataToProtocolStruct FixRecodtoprotocol = new DataToProtocolStruct();
             try
@@ -355,22 +355,22 @@ namespace InverterEdgeNetCore
                 // speed limits) use P500[5], the reference speed p2000.
                 if (P500[0].ToString() == "2")
                 {
-                    Fixdata[12] = (Convert.ToSingle(Fixdata[12]) * Convert.ToSingle(P500[2]) / 100).ToString("0.00");
-                    Fixdata[15] = (Convert.ToSingle(Fixdata[15]) * Convert.ToSingle(P500[5]) / 100).ToString("0.00");
-                    Fixdata[16] = (Convert.ToSingle(Fixdata[16]) * Convert.ToSingle(P500[5]) / 100).ToString("0.00");
-                    Fixdata[17] = (Convert.ToSingle(Fixdata[17]) * Convert.ToSingle(P500[4]) / 100).ToString("0.00");
-                    Fixdata[18] = (Convert.ToSingle(Fixdata[18]) * Convert.ToSingle(P500[4]) / 100).ToString("0.00");
-                    Fixdata[19] = (Convert.ToSingle(Fixdata[19]) * Convert.ToSingle(P500[3]) / 100).ToString("0.00");
-                    Fixdata[20] = (Convert.ToSingle(Fixdata[20]) * Convert.ToSingle(P500[3]) / 100).ToString("0.00");
+                    fixedColumns[12] = (Convert.ToSingle(fixedColumns[12]) * Convert.ToSingle(P500[2]) / 100).ToString("0.00");
+                    fixedColumns[15] = (Convert.ToSingle(fixedColumns[15]) * Convert.ToSingle(P500[5]) / 100).ToString("0.00");
+                    fixedColumns[16] = (Convert.ToSingle(fixedColumns[16]) * Convert.ToSingle(P500[5]) / 100).ToString("0.00");
+                    fixedColumns[17] = (Convert.ToSingle(fixedColumns[17]) * Convert.ToSingle(P500[4]) / 100).ToString("0.00");
+                    fixedColumns[18] = (Convert.ToSingle(fixedColumns[18]) * Convert.ToSingle(P500[4]) / 100).ToString("0.00");
+                    fixedColumns[19] = (Convert.ToSingle(fixedColumns[19]) * Convert.ToSingle(P500[3]) / 100).ToString("0.00");
+                    fixedColumns[20] = (Convert.ToSingle(fixedColumns[20]) * Convert.ToSingle(P500[3]) / 100).ToString("0.00");
 
-                    FixRecodtoprotocol.DatatoMySQL = Fixdata;
+                    FixRecodtoprotocol.DatatoMySQL = fixedColumns;
                 }
                 else
                 {
-                    FixRecodtoprotocol.DatatoMySQL = Fixdata;
+                    FixRecodtoprotocol.DatatoMySQL = fixedColumns;
                 }
                 // "500" goes in before the last three fields. This runs on both branches, because
-                // DatatoMySQL refers to Fixdata.
+                // DatatoMySQL refers to fixedColumns.
                 FixRecodtoprotocol.DatatoMySQL.Insert(FixRecodtoprotocol.DatatoMySQL.Count - 3, "500");
                 bool updated = false;
                 for (int i = 0; i < fixrecodcheck.Rows.Count; i++)

@@ -654,10 +654,10 @@ namespace InverterEdgeNetCore
         {
 
             DataToProtocolStruct fixdatatoMysql = new DataToProtocolStruct();
-            ArrayList Min34Data1 = fixdata.GetRange(0, 27);
-            // GetRange returns a view, so the scaled values change fixdata as well; PP5000 is a
+            ArrayList fixedColumns = fixdata.GetRange(0, 27);
+            // GetRange returns a view, so the scaled values change fixdata as well; P500 is a
             // copy, because a second view would be invalid once the scaling writes into fixdata.
-            ArrayList PP5000 = new ArrayList(fixdata.GetRange(27, fixdata.Count - 27));
+            ArrayList P500 = new ArrayList(fixdata.GetRange(27, fixdata.Count - 27));
             try
             {
                 DataTable fixdatasql = MySQL.ReadDataFromSQL(Program.SQLname, Program.SQLInverterParameter);
@@ -666,20 +666,20 @@ namespace InverterEdgeNetCore
                 fixdatatoMysql.SQLTableName = Program.SQLInverterParameter;
                 fixdatatoMysql.DeviceName = fixdata[0].ToString();
                 fixdatatoMysql.InverterName = fixdata[1].ToString();
-                if (PP5000[0].ToString() == "2")
+                if (P500[0].ToString() == "2")
                 {
-                    Min34Data1[12] = (Convert.ToSingle(Min34Data1[12]) * Convert.ToSingle(PP5000[2]) / 100).ToString("0.00");//额定输入电流
-                    Min34Data1[15] = (Convert.ToSingle(Min34Data1[15]) * Convert.ToSingle(PP5000[5]) / 100).ToString("0.00");//额定输入有功功率
-                    Min34Data1[16] = (Convert.ToSingle(Min34Data1[16]) * Convert.ToSingle(PP5000[5]) / 100).ToString("0.00");//额定输入无功功率
-                    Min34Data1[17] = (Convert.ToSingle(Min34Data1[17]) * Convert.ToSingle(PP5000[4]) / 100).ToString("0.00");//额定输出视在功率
-                    Min34Data1[18] = (Convert.ToSingle(Min34Data1[18]) * Convert.ToSingle(PP5000[4]) / 100).ToString("0.00");//额定输出有功功率
-                    Min34Data1[19] = (Convert.ToSingle(Min34Data1[19]) * Convert.ToSingle(PP5000[3]) / 100).ToString("0.00");//额定输出有功功率
-                    Min34Data1[20] = (Convert.ToSingle(Min34Data1[20]) * Convert.ToSingle(PP5000[3]) / 100).ToString("0.00");//额定输出有功功率
-                    fixdatatoMysql.DatatoMySQL = Min34Data1;
+                    fixedColumns[12] = (Convert.ToSingle(fixedColumns[12]) * Convert.ToSingle(P500[2]) / 100).ToString("0.00");//额定输入电流
+                    fixedColumns[15] = (Convert.ToSingle(fixedColumns[15]) * Convert.ToSingle(P500[5]) / 100).ToString("0.00");//额定输入有功功率
+                    fixedColumns[16] = (Convert.ToSingle(fixedColumns[16]) * Convert.ToSingle(P500[5]) / 100).ToString("0.00");//额定输入无功功率
+                    fixedColumns[17] = (Convert.ToSingle(fixedColumns[17]) * Convert.ToSingle(P500[4]) / 100).ToString("0.00");//额定输出视在功率
+                    fixedColumns[18] = (Convert.ToSingle(fixedColumns[18]) * Convert.ToSingle(P500[4]) / 100).ToString("0.00");//额定输出有功功率
+                    fixedColumns[19] = (Convert.ToSingle(fixedColumns[19]) * Convert.ToSingle(P500[3]) / 100).ToString("0.00");//额定输出有功功率
+                    fixedColumns[20] = (Convert.ToSingle(fixedColumns[20]) * Convert.ToSingle(P500[3]) / 100).ToString("0.00");//额定输出有功功率
+                    fixdatatoMysql.DatatoMySQL = fixedColumns;
                 }
                 else
                 {
-                    fixdatatoMysql.DatatoMySQL = Min34Data1;
+                    fixdatatoMysql.DatatoMySQL = fixedColumns;
                 }
                 bool lochangefix = false;
                 for (int i = 0; i < fixdatasql.Rows.Count; i++)
