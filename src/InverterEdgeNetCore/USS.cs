@@ -478,24 +478,24 @@ namespace InverterEdgeNetCore
                     }
                     if (!isupdatefault)
                     {
-                        string[] runvalue = faultdata[id].USSpro.LastFault();
-                        int year = 0;
+                        string[] faultSlots = faultdata[id].USSpro.LastFault();
+                        int length = 0;
                         // This looks for the stored last fault among the drive's 7 fault slots and
                         // reads only the slots up to and including it. Example: a match at slot 2
                         // gives a length of 24. With no match, 63 is used, which reads the whole
                         // buffer.
                         for (int i = 0; i < 7; i++)
                         {
-                            if (runvalue[i] == faultnow && alalarmnow == runvalue[i + 7])
+                            if (faultSlots[i] == faultnow && alalarmnow == faultSlots[i + 7])
                             {
-                                year = i * 8 + 8;
+                                length = i * 8 + 8;
                             }
                         }
-                        if (year == 0)
+                        if (length == 0)
                         {
-                            year = 63;
+                            length = 63;
                         }
-                        string[] faultToRecord = faultdata[id].USSpro.FaultToRecord(year);
+                        string[] faultToRecord = faultdata[id].USSpro.FaultToRecord(length);
                         // Each fault takes 8 fields. A first field of "0" marks an empty slot,
                         // which is skipped.
                         for (int i = 0; i < faultToRecord.Length; i += 8)
