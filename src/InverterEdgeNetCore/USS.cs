@@ -534,15 +534,15 @@ namespace InverterEdgeNetCore
                         {
                             // Convert.ToInt16 throws on a value over 32767. The outer catch then
                             // stops fault handling for all remaining drives.
-                            int runvalueLength = Convert.ToInt16(lastfault[7]);
-                            string[] runvalue1 = faultdata[id].USSpro.LastAlarm(runvalueLength);
-                            // Alarms are laid out in columns, each runvalueLength long: time at i,
+                            int alarmCount = Convert.ToInt16(lastfault[7]);
+                            string[] alarms = faultdata[id].USSpro.LastAlarm(alarmCount);
+                            // Alarms are laid out in columns, each alarmCount long: time at i,
                             // value at 2L+i, day/ms stamps at 2L–5L, and more at 6L and 7L. The
                             // loop stops at the first alarm already stored, so only newer ones are
                             // added.
-                            for (int i = 0; i < runvalue1.Length / 8; i++)
+                            for (int i = 0; i < alarms.Length / 8; i++)
                             {
-                                if (runvalue1[i] == alalarmtimenow && runvalue1[runvalueLength * 2 + i] == alalarmvalue)
+                                if (alarms[i] == alalarmtimenow && alarms[alarmCount * 2 + i] == alalarmvalue)
                                 {
                                     break;
                                 }
@@ -553,14 +553,14 @@ namespace InverterEdgeNetCore
                                 DateTimeStr = DateTime.Now.ToLocalTime().ToString("yyyy_MM_dd");
                                 ForUpdate.Add(DateTimeStr.Replace("_", "/"));
                                 ForUpdate.Add(string.Format("{0:HH:mm:ss}", DateTime.Now.ToLocalTime()) + " " + DateTime.Now.ToLocalTime().Millisecond.ToString() + "ms");
-                                ForUpdate.Add(runvalue1[i]);
-                                ForUpdate.Add(runvalue1[runvalueLength * 2 + i]);
+                                ForUpdate.Add(alarms[i]);
+                                ForUpdate.Add(alarms[alarmCount * 2 + i]);
                                 string[] V20cumstime = faultdata[id].USSpro.CUTime();
-                                string[] faulttimeuss = FaultTimeUSS(faultdata[id].InverterType, runvalue1[runvalueLength * 3 + i], runvalue1[runvalueLength * 5 + i], runvalue1[runvalueLength * 2 + i], runvalue1[runvalueLength * 4 + i], V20cumstime);
+                                string[] faulttimeuss = FaultTimeUSS(faultdata[id].InverterType, alarms[alarmCount * 3 + i], alarms[alarmCount * 5 + i], alarms[alarmCount * 2 + i], alarms[alarmCount * 4 + i], V20cumstime);
                                 ForUpdate.Add(faulttimeuss[0].ToString());
                                 ForUpdate.Add(faulttimeuss[1].ToString());
-                                ForUpdate.Add(runvalue1[runvalueLength * 6 + i]);
-                                ForUpdate.Add(runvalue1[runvalueLength * 7 + i]);
+                                ForUpdate.Add(alarms[alarmCount * 6 + i]);
+                                ForUpdate.Add(alarms[alarmCount * 7 + i]);
                                 ForUpdate.Add(faulttimeuss[2].ToString());
                                 ForUpdate.Add("-");
                                 FaultRecodtoprotocol.DatatoMySQL = ForUpdate;
