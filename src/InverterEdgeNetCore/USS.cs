@@ -411,22 +411,22 @@ namespace InverterEdgeNetCore
                     // it matches only names stored with that trailing space.
                     DataRow[] faultsqlnow = faultrealrecodcheck.Select("设备名称 = '" + faultdata[id].DeviceName + " ' and 变频器名称 = '" + faultdata[id].InverterName + "'");
                     string faultnow;
-                    string alalarmnow;
-                    string alalarmtimenow;
-                    string alalarmvalue;
+                    string faulttimenow;
+                    string alarmnow;
+                    string alarmtimenow;
                     if (faultsqlnow.Count() != 0)
                     {
                         faultnow = faultsqlnow[0].ItemArray[4].ToString();
-                        alalarmnow = faultsqlnow[0].ItemArray[5].ToString();
-                        alalarmtimenow = faultsqlnow[0].ItemArray[7].ToString();
-                        alalarmvalue = faultsqlnow[0].ItemArray[8].ToString();
+                        faulttimenow = faultsqlnow[0].ItemArray[5].ToString();
+                        alarmnow = faultsqlnow[0].ItemArray[7].ToString();
+                        alarmtimenow = faultsqlnow[0].ItemArray[8].ToString();
                     }
                     else
                     {
                         faultnow = "1";
-                        alalarmnow = "0";
-                        alalarmtimenow = "1";
-                        alalarmvalue = "0";
+                        faulttimenow = "0";
+                        alarmnow = "1";
+                        alarmtimenow = "0";
                     }
                     lastfault = LastFaultByUSS(faultdata[id]);
                     // Only when the drive reports a fault (index 0) or an alarm count (index 7).
@@ -486,7 +486,7 @@ namespace InverterEdgeNetCore
                         // buffer.
                         for (int i = 0; i < 7; i++)
                         {
-                            if (faultSlots[i] == faultnow && alalarmnow == faultSlots[i + 7])
+                            if (faultSlots[i] == faultnow && faulttimenow == faultSlots[i + 7])
                             {
                                 length = i * 8 + 8;
                             }
@@ -542,7 +542,7 @@ namespace InverterEdgeNetCore
                             // added.
                             for (int i = 0; i < alarms.Length / 8; i++)
                             {
-                                if (alarms[i] == alalarmtimenow && alarms[alarmCount * 2 + i] == alalarmvalue)
+                                if (alarms[i] == alarmnow && alarms[alarmCount * 2 + i] == alarmtimenow)
                                 {
                                     break;
                                 }
