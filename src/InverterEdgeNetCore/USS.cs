@@ -660,18 +660,18 @@ namespace InverterEdgeNetCore
                 int recodtime = 0;//记录循环次数
                 int recodtimeP = 0;//记录循环次数
                 string[][] P500Type = new string[device.Count()][];
-                MyClass[] FaultRecodMonitor = new MyClass[device.Count()];//实时参数监测类
-                DataToSQLMonitor[] myClass2T1 = new DataToSQLMonitor[device.Count()];
+                MyClass[] r2monitor = new MyClass[device.Count()];//实时参数监测类
+                DataToSQLMonitor[] faultsqlmonitor = new DataToSQLMonitor[device.Count()];
                 DataToSQLMonitor[] myClass2T2 = new DataToSQLMonitor[device.Count()];
                 for (int mn = 0; mn < device.Count(); mn++)
                 {
                     // Each device keeps its own P500 answer, used to scale that device's values.
                     P500Type[mn] = device[mn].USSpro.ParameterP500();
-                    FaultRecodMonitor[mn] = new MyClass();
-                    myClass2T1[mn] = new DataToSQLMonitor();
+                    r2monitor[mn] = new MyClass();
+                    faultsqlmonitor[mn] = new DataToSQLMonitor();
                     myClass2T2[mn] = new DataToSQLMonitor();
-                    FaultRecodMonitor[mn].OnMyValueChanged += new MyClass.MyValueChanged(r2Changed);
-                    myClass2T1[mn].OnMyValueChanged += new DataToSQLMonitor.MyValueChanged(FaultRecord);
+                    r2monitor[mn].OnMyValueChanged += new MyClass.MyValueChanged(r2Changed);
+                    faultsqlmonitor[mn].OnMyValueChanged += new DataToSQLMonitor.MyValueChanged(FaultRecord);
                     myClass2T2[mn].OnMyValueChanged += new DataToSQLMonitor.MyValueChanged(FaultRecord);
                 }
                 enventUSS.Set();
@@ -842,19 +842,19 @@ namespace InverterEdgeNetCore
                                     // "0", the string stays empty.
                                     FaultData[5] = FaultData[5].ToString().TrimEnd(':');
                                 }
-                                FaultRecodMonitor[mm].r2Data.r2status = UpdataNow[4].ToString();
-                                FaultRecodMonitor[mm].r2Data.DataToSQL = FaultData;
-                                FaultRecodMonitor[mm].r2Data.VectorType = device[mm].InverterType;
+                                r2monitor[mm].r2Data.r2status = UpdataNow[4].ToString();
+                                r2monitor[mm].r2Data.DataToSQL = FaultData;
+                                r2monitor[mm].r2Data.VectorType = device[mm].InverterType;
                                 // Setting MyValue may raise the r2 event, so r2Data has to be
                                 // filled first.
-                                FaultRecodMonitor[mm].MyValue = UpdataNow[4].ToString();
+                                r2monitor[mm].MyValue = UpdataNow[4].ToString();
 
-                                myClass2T1[mm].r2Data = device;
-                                myClass2T1[mm].r2Data[mm].DeviceName= device[mm].DeviceName;
-                                myClass2T1[mm].r2Data[mm].InverterName = device[mm].InverterName;
+                                faultsqlmonitor[mm].r2Data = device;
+                                faultsqlmonitor[mm].r2Data[mm].DeviceName= device[mm].DeviceName;
+                                faultsqlmonitor[mm].r2Data[mm].InverterName = device[mm].InverterName;
                                 // FaultRecord runs again only when the fault field falls back to
                                 // "0" from a non-zero value.
-                                myClass2T1[mm].MyValue = UpdataNow[5].ToString();
+                                faultsqlmonitor[mm].MyValue = UpdataNow[5].ToString();
                             }
 
                             string r166 = data3[19];

@@ -142,17 +142,17 @@ namespace InverterEdgeNetCore
             {
                 USSClientStruct[] ThreadData = (USSClientStruct[])data;
                 string[] parameterp500;
-                // The arrays are indexed in parallel with ThreadData, so mc[i], faultsqlmonitor[i]
+                // The arrays are indexed in parallel with ThreadData, so r2monitor[i], faultsqlmonitor[i]
                 // and alarmsqlmonitor[i] always belong to client i.
-                Program.MyClass[] mc = new Program.MyClass[ThreadData.Count()];
+                Program.MyClass[] r2monitor = new Program.MyClass[ThreadData.Count()];
                 DataToSQLMonitor[] faultsqlmonitor = new DataToSQLMonitor[ThreadData.Count()];
                 DataToSQLMonitor[] alarmsqlmonitor = new DataToSQLMonitor[ThreadData.Count()];
                 for (int i = 0; i < ThreadData.Count(); i++)
                 {
-                    mc[i] = new Program.MyClass();
+                    r2monitor[i] = new Program.MyClass();
                     faultsqlmonitor[i] = new DataToSQLMonitor();
                     alarmsqlmonitor[i] = new DataToSQLMonitor();
-                    mc[i].OnMyValueChanged += new Program.MyClass.MyValueChanged(Program.r2Changed);
+                    r2monitor[i].OnMyValueChanged += new Program.MyClass.MyValueChanged(Program.r2Changed);
                     string rstconn = ThreadData[i].USSpro.ConnectToDevice(ThreadData[i].HostIP,ThreadData[i].HostPort);
                     faultsqlmonitor[i].OnMyValueChanged += new DataToSQLMonitor.MyValueChanged(ThreadData[i].USSpro.FaultToLastFaultrecord);
                     alarmsqlmonitor[i].OnMyValueChanged+= new DataToSQLMonitor.MyValueChanged(PNUSS.AlarmToLastFaultrecord);
@@ -368,10 +368,10 @@ namespace InverterEdgeNetCore
                                                 // string stays empty.
                                                 arr4[5] = arr4[5].ToString().TrimEnd(':');
                                             }
-                                            mc[i].r2Data.r2status = arr2[4].ToString();
-                                                mc[i].r2Data.DataToSQL = arr4;
-                                                mc[i].r2Data.VectorType = ThreadData[i].InverterType;
-                                                mc[i].MyValue = arr2[4].ToString();
+                                            r2monitor[i].r2Data.r2status = arr2[4].ToString();
+                                                r2monitor[i].r2Data.DataToSQL = arr4;
+                                                r2monitor[i].r2Data.VectorType = ThreadData[i].InverterType;
+                                                r2monitor[i].MyValue = arr2[4].ToString();
                                                 faultsqlmonitor[i].r2Data.DeviceName = ThreadData[i].DeviceName;
                                                 faultsqlmonitor[i].r2Data.InverterName = ThreadData[i].InverterName;
                                                 // The alarm handler reads the drive through its client
