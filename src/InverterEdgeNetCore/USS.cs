@@ -803,12 +803,12 @@ namespace InverterEdgeNetCore
                             string DateTimeMonth = DateTimeStr.Substring(0, 7);
                             UpdataNow.Add(DateTimeStr.Replace("_", "/"));
                             UpdataNow.Add(string.Format("{0:HH:mm:ss}", DateTime.Now.ToLocalTime()) + " " + DateTime.Now.ToLocalTime().Millisecond.ToString() + "ms");
-                            string[] data3 = device[mm].USSpro.RealTimeData();//table one
-                            // Realtime row: 4 header fields and then 19 values, so data3 value k
-                            // sits at row index k+4. data3[19..23] are used separately below.
+                            string[] realtimedata = device[mm].USSpro.RealTimeData();//table one
+                            // Realtime row: 4 header fields and then 19 values, so realtimedata value k
+                            // sits at row index k+4. realtimedata[19..23] are used separately below.
                             for (int i = 0; i < 19; i++)
                             {
-                                UpdataNow.Add(data3[i].ToString());
+                                UpdataNow.Add(realtimedata[i].ToString());
                             }
                             // Index 7 must be non-zero for the fault monitors to be fed. FaultData
                             // is the same list as UpdataNow, so writing index 5 also changes the
@@ -857,8 +857,8 @@ namespace InverterEdgeNetCore
                                 faultsqlmonitor[mm].MyValue = UpdataNow[5].ToString();
                             }
 
-                            string r166 = data3[19];
-                            string r169 = data3[20];
+                            string r166 = realtimedata[19];
+                            string r169 = realtimedata[20];
                             float efficiencyS = 0;
                             float efficiencyLOSS = 0;
                             if(P500Type[mm][0].ToString()== "2")
@@ -879,9 +879,9 @@ namespace InverterEdgeNetCore
                             }
                             UpdataNow.Add(efficiencyS.ToString("0.00"));
                             UpdataNow.Add(efficiencyLOSS.ToString("0.00"));
-                            UpdataNow.Add(data3[21]);
-                            UpdataNow.Add(data3[22]);
-                            UpdataNow.Add(data3[23]);
+                            UpdataNow.Add(realtimedata[21]);
+                            UpdataNow.Add(realtimedata[22]);
+                            UpdataNow.Add(realtimedata[23]);
                             if (P500Type[mm][0].ToString() == "2")
                             {
                                 UpdataNow[9] = (Convert.ToSingle(UpdataNow[9]) * Convert.ToSingle(P500Type[mm][2]) / 100).ToString("0.00");
