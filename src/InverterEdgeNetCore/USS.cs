@@ -857,10 +857,10 @@ namespace InverterEdgeNetCore
                                 faultsqlmonitor[mm].MyValue = UpdataNow[5].ToString();
                             }
 
-                            string r166 = realtimedata[19];
-                            string r169 = realtimedata[20];
-                            float efficiencyS = 0;
-                            float efficiencyLOSS = 0;
+                            string r207 = realtimedata[19];
+                            string p305 = realtimedata[20];
+                            float r207Ratio = 0;
+                            float p305Ratio = 0;
                             if(P500Type[mm][0].ToString()== "2")
                             {
                                 // Index 12 is scaled before the efficiencies are worked out, so
@@ -869,16 +869,16 @@ namespace InverterEdgeNetCore
                                 UpdataNow[12] = (Convert.ToSingle(UpdataNow[12]) *Convert.ToSingle(P500Type[mm][1])/100).ToString( "0.00");
                             }
                             // A zero divisor leaves the ratio at 0 instead of giving infinity.
-                            if (Convert.ToSingle(r166) != 0)
+                            if (Convert.ToSingle(r207) != 0)
                             {
-                                efficiencyS = Convert.ToSingle(UpdataNow[12]) / Convert.ToSingle(r166);
+                                r207Ratio = Convert.ToSingle(UpdataNow[12]) / Convert.ToSingle(r207);
                             }
-                            if (Convert.ToSingle(r169) != 0)
+                            if (Convert.ToSingle(p305) != 0)
                             {
-                                efficiencyLOSS = Convert.ToSingle(UpdataNow[12]) / Convert.ToSingle(r169);
+                                p305Ratio = Convert.ToSingle(UpdataNow[12]) / Convert.ToSingle(p305);
                             }
-                            UpdataNow.Add(efficiencyS.ToString("0.00"));
-                            UpdataNow.Add(efficiencyLOSS.ToString("0.00"));
+                            UpdataNow.Add(r207Ratio.ToString("0.00"));
+                            UpdataNow.Add(p305Ratio.ToString("0.00"));
                             UpdataNow.Add(realtimedata[21]);
                             UpdataNow.Add(realtimedata[22]);
                             UpdataNow.Add(realtimedata[23]);

@@ -384,32 +384,32 @@ namespace InverterEdgeNetCore
                                                 faultsqlmonitor[i].MyValue = arr2[5].ToString();
                                                 alarmsqlmonitor[i].MyValue = arr2[6].ToString();
                                         }
-                                            string P2028 = realtimedata[19];
-                                            string P2029 = realtimedata[20];
-                                            float time20281 = 0;
-                                            float time20291 = 0;
+                                            string r207 = realtimedata[19];
+                                            string p305 = realtimedata[20];
+                                            float r207Ratio = 0;
+                                            float p305Ratio = 0;
                                             // 增加工作时间
                                             if(parameterp500[0].ToString()=="2")
                                             {
                                             // The working-time base arr2[12] is scaled by P500[1]
-                                            // before the P2028 and P2029 divisions, so both hour
+                                            // before the r207 and p305 divisions, so both hour
                                             // figures use the scaled value.
                                             arr2[12] = (Convert.ToSingle(arr2[12])*Convert.ToSingle(parameterp500[1]) / 100).ToString("0.00");
                                             }
                                             // A zero divisor leaves the figure at 0 instead of
                                             // producing Infinity.
-                                            if (Convert.ToSingle(P2028) != 0)
+                                            if (Convert.ToSingle(r207) != 0)
                                             {
-                                                time20281 = Convert.ToSingle(arr2[12]) / Convert.ToSingle(P2028);
+                                                r207Ratio = Convert.ToSingle(arr2[12]) / Convert.ToSingle(r207);
                                             }
-                                            if (Convert.ToSingle(P2029) != 0)
+                                            if (Convert.ToSingle(p305) != 0)
                                             {
-                                                time20291 = Convert.ToSingle(arr2[12]) / Convert.ToSingle(P2029);
+                                                p305Ratio = Convert.ToSingle(arr2[12]) / Convert.ToSingle(p305);
                                             }
                                             // These five values are appended at arr2 positions 23
                                             // to 27, after the 19 real-time entries.
-                                            arr2.Add(time20281.ToString("0.00"));
-                                            arr2.Add(time20291.ToString("0.00"));
+                                            arr2.Add(r207Ratio.ToString("0.00"));
+                                            arr2.Add(p305Ratio.ToString("0.00"));
                                             arr2.Add(realtimedata[21]);
                                             arr2.Add(realtimedata[22]);
                                             arr2.Add(realtimedata[23]);
