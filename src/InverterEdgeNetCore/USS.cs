@@ -734,7 +734,7 @@ namespace InverterEdgeNetCore
                             ArrayList rowindexp = new ArrayList();
                             ArrayList putparnamep = new ArrayList();
                             ArrayList putparindexp = new ArrayList();
-                            ArrayList putstatep = new ArrayList();
+                            ArrayList putrowindexp = new ArrayList();
                             ArrayList putparvaluep = new ArrayList();
                             for (int nn = 0; nn < defivaluesetp.Rows.Count; nn++)
                             {
@@ -752,7 +752,7 @@ namespace InverterEdgeNetCore
                                 {
                                     putparnamep.Add(defivaluesetp.Rows[nn][5].ToString());
                                     putparindexp.Add(defivaluesetp.Rows[nn][6].ToString());
-                                    putstatep.Add(defivaluesetp.Rows[nn][0].ToString());
+                                    putrowindexp.Add(defivaluesetp.Rows[nn][0].ToString());
                                     putparvaluep.Add(defivaluesetp.Rows[nn][7].ToString());
                                 }
                             }
@@ -777,16 +777,16 @@ namespace InverterEdgeNetCore
                             {
                                 for (int ii = 0; ii < putparnamep.Count; ii++)
                                 {
-                                    string putstatep1 = device[mm].USSpro.WriteParameters(putparnamep[ii].ToString(), putparindexp[ii].ToString(), putparvaluep[ii].ToString());
+                                    string putresult = device[mm].USSpro.WriteParameters(putparnamep[ii].ToString(), putparindexp[ii].ToString(), putparvaluep[ii].ToString());
                                     // Only "1" counts as success. A failure is logged and the flag
                                     // stays set, so the write is retried.
-                                    if (putstatep1 == "1")
+                                    if (putresult == "1")
                                     {
-                                        UpdateLifeDays(SQLname, SQLParameters, "写入 ", putstatep[ii].ToString(), "0");
+                                        UpdateLifeDays(SQLname, SQLParameters, "写入 ", putrowindexp[ii].ToString(), "0");
                                     }
                                     else
                                     {
-                                        WriteLog(LogPath, "写出参数失败，参数信息:" + putstatep1 + "--" + putparnamep[ii].ToString() + "--" + putparindexp[ii].ToString() + "--" + putparvaluep[ii].ToString());
+                                        WriteLog(LogPath, "写出参数失败，参数信息:" + putresult + "--" + putparnamep[ii].ToString() + "--" + putparindexp[ii].ToString() + "--" + putparvaluep[ii].ToString());
                                     }
                                 }
                             }
