@@ -304,51 +304,51 @@ namespace InverterEdgeNetCore
                                 switch (ThreadData[i].InverterType)
                                 {
                                     case string type when type.IndexOf("G120", StringComparison.OrdinalIgnoreCase) >= 0:
-                                        ArrayList arr2 = new ArrayList();
+                                        ArrayList realtimerow = new ArrayList();
                                         DataToProtocolStruct dd = new DataToProtocolStruct();
                                         try
                                         {
-                                            arr2.Add(ThreadData[i].DeviceName);
-                                            arr2.Add(ThreadData[i].InverterName);
+                                            realtimerow.Add(ThreadData[i].DeviceName);
+                                            realtimerow.Add(ThreadData[i].InverterName);
                                             DateTime nowtime = DateTime.Now;
                                             nowtime=nowtime.ToLocalTime();
                                             string dt = nowtime.ToString("yyyy_MM_dd");//更改时间格式时需要修改此处格式
                                             string ym = dt.Substring(0, 7);
-                                            arr2.Add(dt.Replace("_", "/"));
+                                            realtimerow.Add(dt.Replace("_", "/"));
                                             // The time column is written as "HH:mm:ss" plus the
                                             // millisecond count with an "ms" suffix, for example
                                             // "08:15:02 37ms". DateTime.Now is read separately for
                                             // the time and the milliseconds, so the two can come
                                             // from different instants.
-                                            arr2.Add(string.Format("{0:HH:mm:ss}",DateTime.Now.ToLocalTime()) + " " + DateTime.Now.ToLocalTime().Millisecond.ToString()+"ms");
+                                            realtimerow.Add(string.Format("{0:HH:mm:ss}",DateTime.Now.ToLocalTime()) + " " + DateTime.Now.ToLocalTime().Millisecond.ToString()+"ms");
                                             Stopwatch stopwatch = new Stopwatch();
                                             stopwatch.Start(); // 记录开始时间
 
                                             string[] realtimedata = ThreadData[i].USSpro.RealTimeData();
 
                                             stopwatch.Stop(); // 记录结束时间
-                                            // Copies RealTimeData entries 0 to 18 into arr2
+                                            // Copies RealTimeData entries 0 to 18 into realtimerow
                                             // positions 4 to 22, after the four leading columns.
                                             // Entries 19 to 23 are read separately below, so
                                             // RealTimeData must return at least 24 entries.
                                             for (int j = 0; j < 19; j++)
                                             {
-                                                arr2.Add(realtimedata[j].ToString());
+                                                realtimerow.Add(realtimedata[j].ToString());
                                             }
-                                            // arr2[7] is real-time entry 3. Status, fault and
+                                            // realtimerow[7] is real-time entry 3. Status, fault and
                                             // alarm monitors are only updated while it is
                                             // non-zero.
-                                            if (arr2[7].ToString() != "0")
+                                            if (realtimerow[7].ToString() != "0")
                                             {
-                                                ArrayList arr4 = new ArrayList();
-                                                // arr4 is another reference to arr2, not a copy, so
-                                                // writing a fault string into arr4[5] also replaces
-                                                // the value later published from arr2 and tested by
+                                                ArrayList faultrow = new ArrayList();
+                                                // faultrow is another reference to realtimerow, not a copy, so
+                                                // writing a fault string into faultrow[5] also replaces
+                                                // the value later published from realtimerow and tested by
                                                 // the fault monitor.
-                                                arr4 = arr2;
-                                            if(arr2[5].ToString() != "0")
+                                                faultrow = realtimerow;
+                                            if(realtimerow[5].ToString() != "0")
                                             {
-                                                arr4[5] = "";
+                                                faultrow[5] = "";
                                                 string[]faultcu=ThreadData[i].USSpro.FaultCurrent();
                                                 // FaultCurrent lists up to 8 fault numbers in 0 to 7
                                                 // and their values in 8 to 15. A "0" number ends the
@@ -361,28 +361,28 @@ namespace InverterEdgeNetCore
                                                     string decimalValue = faultcu[j + 8];
                                                     string hexValue = Convert.ToString(int.Parse(faultcu[j + 8]), 16).ToUpper();
                                                     string formattedString = $"{faultcu[j]}-{binaryValue}/{decimalValue}/{hexValue}";
-                                                    arr4[5] += formattedString + ":";
+                                                    faultrow[5] += formattedString + ":";
                                                 }
                                                 // Removes the trailing ':'. If the first fault
                                                 // number is already "0" nothing was added, and the
                                                 // string stays empty.
-                                                arr4[5] = arr4[5].ToString().TrimEnd(':');
+                                                faultrow[5] = faultrow[5].ToString().TrimEnd(':');
                                             }
-                                            r2monitor[i].r2Data.r2status = arr2[4].ToString();
-                                                r2monitor[i].r2Data.DataToSQL = arr4;
+                                            r2monitor[i].r2Data.r2status = realtimerow[4].ToString();
+                                                r2monitor[i].r2Data.DataToSQL = faultrow;
                                                 r2monitor[i].r2Data.VectorType = ThreadData[i].InverterType;
-                                                r2monitor[i].MyValue = arr2[4].ToString();
+                                                r2monitor[i].MyValue = realtimerow[4].ToString();
                                                 faultsqlmonitor[i].r2Data.DeviceName = ThreadData[i].DeviceName;
                                                 faultsqlmonitor[i].r2Data.InverterName = ThreadData[i].InverterName;
                                                 // The alarm handler reads the drive through its client
                                                 // and names its row by the drive's names.
                                                 alarmsqlmonitor[i].r2Data = ThreadData[i];
                                                 // The fault monitor fires only on a change to "0"
-                                                // from a value other than "0". Because arr4 aliases
-                                                // arr2, this receives the formatted fault string
+                                                // from a value other than "0". Because faultrow aliases
+                                                // realtimerow, this receives the formatted fault string
                                                 // whenever faults were present.
-                                                faultsqlmonitor[i].MyValue = arr2[5].ToString();
-                                                alarmsqlmonitor[i].MyValue = arr2[6].ToString();
+                                                faultsqlmonitor[i].MyValue = realtimerow[5].ToString();
+                                                alarmsqlmonitor[i].MyValue = realtimerow[6].ToString();
                                         }
                                             string r207 = realtimedata[19];
                                             string p305 = realtimedata[20];
@@ -391,46 +391,46 @@ namespace InverterEdgeNetCore
                                             // 增加工作时间
                                             if(parameterp500[0].ToString()=="2")
                                             {
-                                            // The working-time base arr2[12] is scaled by P500[1]
+                                            // The working-time base realtimerow[12] is scaled by P500[1]
                                             // before the r207 and p305 divisions, so both hour
                                             // figures use the scaled value.
-                                            arr2[12] = (Convert.ToSingle(arr2[12])*Convert.ToSingle(parameterp500[1]) / 100).ToString("0.00");
+                                            realtimerow[12] = (Convert.ToSingle(realtimerow[12])*Convert.ToSingle(parameterp500[1]) / 100).ToString("0.00");
                                             }
                                             // A zero divisor leaves the figure at 0 instead of
                                             // producing Infinity.
                                             if (Convert.ToSingle(r207) != 0)
                                             {
-                                                r207Ratio = Convert.ToSingle(arr2[12]) / Convert.ToSingle(r207);
+                                                r207Ratio = Convert.ToSingle(realtimerow[12]) / Convert.ToSingle(r207);
                                             }
                                             if (Convert.ToSingle(p305) != 0)
                                             {
-                                                p305Ratio = Convert.ToSingle(arr2[12]) / Convert.ToSingle(p305);
+                                                p305Ratio = Convert.ToSingle(realtimerow[12]) / Convert.ToSingle(p305);
                                             }
-                                            // These five values are appended at arr2 positions 23
+                                            // These five values are appended at realtimerow positions 23
                                             // to 27, after the 19 real-time entries.
-                                            arr2.Add(r207Ratio.ToString("0.00"));
-                                            arr2.Add(p305Ratio.ToString("0.00"));
-                                            arr2.Add(realtimedata[21]);
-                                            arr2.Add(realtimedata[22]);
-                                            arr2.Add(realtimedata[23]);
+                                            realtimerow.Add(r207Ratio.ToString("0.00"));
+                                            realtimerow.Add(p305Ratio.ToString("0.00"));
+                                            realtimerow.Add(realtimedata[21]);
+                                            realtimerow.Add(realtimedata[22]);
+                                            realtimerow.Add(realtimedata[23]);
                                             if(parameterp500[0].ToString()=="2") 
                                                 {
                                                 // The scaling columns must stay paired with the P500
                                                 // element for their quantity: 9, 13 and 14 use
                                                 // element 2; 10, 11, 19 and 20 use element 1. Each
                                                 // result is written as a string with two decimals.
-                                                arr2[9] = (Convert.ToSingle(arr2[9]) * Convert.ToSingle(parameterp500[2]) / 100).ToString("0.00");
-                                                arr2[10] = (Convert.ToSingle(arr2[10]) * Convert.ToSingle(parameterp500[1]) / 100).ToString("0.00");
-                                                arr2[11] = (Convert.ToSingle(arr2[11]) * Convert.ToSingle(parameterp500[1]) / 100).ToString("0.00");
-                                                arr2[13] = (Convert.ToSingle(arr2[13]) * Convert.ToSingle(parameterp500[2]) / 100).ToString("0.00");
-                                                arr2[14] = (Convert.ToSingle(arr2[14]) * Convert.ToSingle(parameterp500[2]) / 100).ToString("0.00");
-                                                arr2[19] = (Convert.ToSingle(arr2[19]) * Convert.ToSingle(parameterp500[1]) / 100).ToString("0.00");
-                                                arr2[20] = (Convert.ToSingle(arr2[20]) * Convert.ToSingle(parameterp500[1]) / 100).ToString("0.00");
-                                            dd.DatatoMySQL = arr2;
+                                                realtimerow[9] = (Convert.ToSingle(realtimerow[9]) * Convert.ToSingle(parameterp500[2]) / 100).ToString("0.00");
+                                                realtimerow[10] = (Convert.ToSingle(realtimerow[10]) * Convert.ToSingle(parameterp500[1]) / 100).ToString("0.00");
+                                                realtimerow[11] = (Convert.ToSingle(realtimerow[11]) * Convert.ToSingle(parameterp500[1]) / 100).ToString("0.00");
+                                                realtimerow[13] = (Convert.ToSingle(realtimerow[13]) * Convert.ToSingle(parameterp500[2]) / 100).ToString("0.00");
+                                                realtimerow[14] = (Convert.ToSingle(realtimerow[14]) * Convert.ToSingle(parameterp500[2]) / 100).ToString("0.00");
+                                                realtimerow[19] = (Convert.ToSingle(realtimerow[19]) * Convert.ToSingle(parameterp500[1]) / 100).ToString("0.00");
+                                                realtimerow[20] = (Convert.ToSingle(realtimerow[20]) * Convert.ToSingle(parameterp500[1]) / 100).ToString("0.00");
+                                            dd.DatatoMySQL = realtimerow;
                                             }
                                             else
                                             {
-                                            dd.DatatoMySQL = arr2;
+                                            dd.DatatoMySQL = realtimerow;
                                             }
                                             dd.SQLname = Program.SQLname;
                                             // Rows go to a monthly table whose name ends in the
@@ -438,13 +438,13 @@ namespace InverterEdgeNetCore
                                             // each month.
                                             dd.SQLTableName = Program.SQLRealDataSheetName + ym ;
                                             dd.Update = false;
-                                            dd.DeviceName = arr2[0].ToString();
-                                            dd.InverterName = arr2[1].ToString();
+                                            dd.DeviceName = realtimerow[0].ToString();
+                                            dd.InverterName = realtimerow[1].ToString();
                                             EventPublish.DataToProtocols(dd);
                                             // Cleared after publishing, so the publish path must
                                             // finish with the list before this returns, or it sees
                                             // an empty list.
-                                            arr2.Clear();
+                                            realtimerow.Clear();
                                         }
                                         catch (Exception ex)
                                         {
