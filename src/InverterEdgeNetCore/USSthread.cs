@@ -119,14 +119,14 @@ namespace InverterEdgeNetCore
             Thread[] usssthread = new Thread[ussdata.Count()];
             // One USSThreadStruct instance is shared by all threads; ThreadReadRealData keeps its
             // state only in locals, so the sharing holds no per-thread data.
-            USSThreadStruct uu = new USSThreadStruct();
+            USSThreadStruct USSDataStruct = new USSThreadStruct();
             USSClientStruct[][] clientfordevices = new USSClientStruct[ussdata.Length][];
             for (int i = 0; i < ussdata.Count(); i++)
           {
                 if(ussdata[i]!=null)
                 {
                     clientfordevices[i]=ussdata[i].ToArray();
-                    usssthread[i] = new Thread(uu.ThreadReadRealData);
+                    usssthread[i] = new Thread(USSDataStruct.ThreadReadRealData);
                     usssthread[i].Start(clientfordevices[i]);
                 }
              }
