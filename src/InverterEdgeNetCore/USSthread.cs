@@ -716,7 +716,7 @@ namespace InverterEdgeNetCore
             DataToProtocolStruct lastfaulttoMysql = new DataToProtocolStruct();
             DataToProtocolStruct faulttoMysql = new DataToProtocolStruct();
             ArrayList lastfaultdata = new ArrayList();
-            ArrayList faultdata1 = new ArrayList();
+            ArrayList faultrow = new ArrayList();
             string lchangefaultnum, lchangefaulttimems, lchangefaulttimedayold, lchangealarmnum, lchangealarmtimems, lchangealarmday;
             bool lscontinue = false;
             if (lastfault.Count() != 0)
@@ -808,17 +808,17 @@ namespace InverterEdgeNetCore
                     }
                     for (int i = 0; i < olddatanum; i++)
                     {
-                        faultdata1 = new ArrayList();
-                        faultdata1.Add(faultdata.DeviceName);
-                        faultdata1.Add(faultdata.VectorName);
-                        faultdata1.Add(string.Format("{0:yyyy/MM/dd}", DateTime.Now.ToLocalTime()));
-                        faultdata1.Add(string.Format("{0:HH:mm:ss}", DateTime.Now.ToLocalTime()) + " " + DateTime.Now.ToLocalTime().Millisecond.ToString()+"ms");
-                        faultdata1.Add("F" + faultdata.FaultNumber[i]);
-                        faultdata1.Add(faultdata.FaultValue[i].ToString());
-                        faultdata1.Add("-");
+                        faultrow = new ArrayList();
+                        faultrow.Add(faultdata.DeviceName);
+                        faultrow.Add(faultdata.VectorName);
+                        faultrow.Add(string.Format("{0:yyyy/MM/dd}", DateTime.Now.ToLocalTime()));
+                        faultrow.Add(string.Format("{0:HH:mm:ss}", DateTime.Now.ToLocalTime()) + " " + DateTime.Now.ToLocalTime().Millisecond.ToString()+"ms");
+                        faultrow.Add("F" + faultdata.FaultNumber[i]);
+                        faultrow.Add(faultdata.FaultValue[i].ToString());
+                        faultrow.Add("-");
                         faulttoMysql.SQLname = Program.SQLname;
                         faulttoMysql.SQLTableName = Program.SQLFaultSheetName;
-                        faulttoMysql.DatatoMySQL = faultdata1;
+                        faulttoMysql.DatatoMySQL = faultrow;
                         faulttoMysql.Update = false;
                         EventPublish.DataToProtocols(faulttoMysql);
                     }
