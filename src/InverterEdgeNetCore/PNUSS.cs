@@ -310,34 +310,34 @@ namespace InverterEdgeNetCore
         }
 
         /// <summary>
-        /// Handler for USSthread's fault monitor: writes this drive's LastFaultPro into aa's inforecord row.
+        /// Handler for USSthread's fault monitor: writes this drive's LastFaultPro into ussClient's inforecord row.
         /// </summary>
-        public void FaultToLastFaultrecord(USSClientStruct aa)
+        public void FaultToLastFaultrecord(USSClientStruct ussClient)
         {
-            LastFaultToSQL(aa, LastFaultPro());
+            LastFaultToSQL(ussClient, LastFaultPro());
         }
 
         /// <summary>
-        /// Handler for USSthread's alarm monitor: as FaultToLastFaultrecord, through aa.USSpro; without one there is nothing to read.
+        /// Handler for USSthread's alarm monitor: as FaultToLastFaultrecord, through ussClient.USSpro; without one there is nothing to read.
         /// </summary>
-        public static void AlarmToLastFaultrecord(USSClientStruct aa)
+        public static void AlarmToLastFaultrecord(USSClientStruct ussClient)
         {
-            if (aa.USSpro != null)
+            if (ussClient.USSpro != null)
             {
-                LastFaultToSQL(aa, aa.USSpro.LastFaultPro());
+                LastFaultToSQL(ussClient, ussClient.USSpro.LastFaultPro());
             }
         }
 
-        static void LastFaultToSQL(USSClientStruct aa, string[] lastFault)
+        static void LastFaultToSQL(USSClientStruct ussClient, string[] lastFault)
         {
-            ArrayList row = new ArrayList { aa.DeviceName, aa.InverterName, string.Format("{0:yyyy/MM/dd HH:mm:ss}", DateTime.Now.ToLocalTime()) };
+            ArrayList row = new ArrayList { ussClient.DeviceName, ussClient.InverterName, string.Format("{0:yyyy/MM/dd HH:mm:ss}", DateTime.Now.ToLocalTime()) };
             row.AddRange(lastFault);
             row.Add("0");
             row.Add("0");
             DataTable stored = MySQL.ReadDataFromSQL(Program.SQLname, Program.SQLLastFaultSheetName);
-            if (stored.Rows.Cast<DataRow>().Any(r => r[1].ToString() == aa.DeviceName && r[2].ToString() == aa.InverterName))
+            if (stored.Rows.Cast<DataRow>().Any(r => r[1].ToString() == ussClient.DeviceName && r[2].ToString() == ussClient.InverterName))
             {
-                MySQL.UpdateInverterDataToMysql(Program.SQLname, Program.SQLLastFaultSheetName, row, aa.DeviceName, aa.InverterName);
+                MySQL.UpdateInverterDataToMysql(Program.SQLname, Program.SQLLastFaultSheetName, row, ussClient.DeviceName, ussClient.InverterName);
             }
             else
             {

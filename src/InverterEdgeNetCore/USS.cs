@@ -919,7 +919,7 @@ namespace InverterEdgeNetCore
         public class DataToSQLMonitor
         {
             //定义一个委托名称
-            public delegate void MyValueChanged(USSClientStruct[] aa);
+            public delegate void MyValueChanged(USSClientStruct[] ussClients);
             public USSClientStruct[] r2Data;
             //定义一个事件
 
@@ -940,10 +940,10 @@ namespace InverterEdgeNetCore
                     myValue = value;
                 }
             }
-            private void WhenMyValueChange(USSClientStruct[] aa)
+            private void WhenMyValueChange(USSClientStruct[] ussClients)
             {
                 // This throws NullReferenceException if no handler is attached.
-                OnMyValueChanged(aa);
+                OnMyValueChanged(ussClients);
             }
         }
     }

@@ -521,13 +521,13 @@ namespace InverterEdgeNetCore
         /// </summary>
         public class DataToSQLMonitor
         {
-            public delegate void MyValueChanged(USSClientStruct aa);
+            public delegate void MyValueChanged(USSClientStruct ussClient);
             public USSClientStruct r2Data;
             public event MyValueChanged OnMyValueChanged;
 
-            private void WhenMyValueChange(USSClientStruct aa)
+            private void WhenMyValueChange(USSClientStruct ussClient)
             {
-                OnMyValueChanged(aa);
+                OnMyValueChanged(ussClient);
             }
             private string myValue;
             public string MyValue
