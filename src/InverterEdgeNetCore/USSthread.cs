@@ -487,14 +487,14 @@ namespace InverterEdgeNetCore
             /// Fires its event when MyValue changes to "0" from any other value, including from
             /// null on the first assignment.
             /// </summary>
-            public delegate void MyValueChanged(CurrentFaultDataToSQL aa);
+            public delegate void MyValueChanged(CurrentFaultDataToSQL currentFault);
             public CurrentFaultDataToSQL r2Data;
             public event MyValueChanged OnMyValueChanged;
 
-            private void WhenMyValueChange(CurrentFaultDataToSQL aa)
+            private void WhenMyValueChange(CurrentFaultDataToSQL currentFault)
             {
                 if (OnMyValueChanged != null)
-                    OnMyValueChanged(aa);
+                    OnMyValueChanged(currentFault);
             }
             private string myValue;
             public string MyValue
