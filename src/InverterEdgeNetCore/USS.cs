@@ -586,8 +586,7 @@ namespace InverterEdgeNetCore
         {
             string[] lastfaultresult =new string[8];
             {
-                string[] result = fault.USSpro.LastFaultPro();
-                lastfaultresult = result;
+                lastfaultresult = fault.USSpro.LastFaultPro();
             }
             return lastfaultresult;
         }

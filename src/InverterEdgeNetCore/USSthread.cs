@@ -833,7 +833,6 @@ namespace InverterEdgeNetCore
             DateTime nowtime = DateTime.Now;
             nowtime=nowtime.ToLocalTime();
             string dt = nowtime.ToString("yyyy_MM_dd");//更改时间格式时需要修改此处格式
-            string ym = dt.Substring(0, 7);
             if (currentFault.DataToSQL.Count == 17)
             {
                 DataToProtocolStruct lastfaultDatatomysql = new DataToProtocolStruct();
