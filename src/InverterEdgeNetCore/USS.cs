@@ -147,13 +147,13 @@ namespace InverterEdgeNetCore
         {
             ArrayList assetdata = new ArrayList();
             string DateTimeStr;
-            string[] Asset;
+            string[] assetinfo;
             DateTimeStr = DateTime.Now.ToLocalTime().ToString("yyyy_MM_dd");
             try
             {               
                 for (int id = 0; id < asset.Count(); id++)
                 {
-                    Asset = asset[id].USSpro.AssetInfo();
+                    assetinfo = asset[id].USSpro.AssetInfo();
                     assetdata.Add(asset[id].DeviceName);//设备名称
                     assetdata.Add(asset[id].InverterName);//变频器名称
                     assetdata.Add(DateTimeStr.Replace("_", "/"));
@@ -161,7 +161,7 @@ namespace InverterEdgeNetCore
                     assetdata.Add(asset[id].CUName);//功率单元名称
                     assetdata.Add("--");
                     assetdata.Add(asset[id].InverterType);
-                    assetdata.AddRange(AssetData(Asset, asset[id].InverterType));
+                    assetdata.AddRange(AssetData(assetinfo, asset[id].InverterType));
                     AssetRecod(assetdata);
                     assetdata.Clear();
                 }
