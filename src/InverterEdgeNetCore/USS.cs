@@ -235,22 +235,22 @@ namespace InverterEdgeNetCore
                     }
                 }
                 DataTable assetsql = ReadDataFromSQL(SQLname, SQLAsset);
-                List<string> Deviename1 = new List<string>();
-                List<string> InverName1 = new List<string>();
+                List<string> nowassetdevicename = new List<string>();
+                List<string> nowassetinvername = new List<string>();
                 if (assetsql.Rows.Count > 0)
                 {
                     for (int i = 0; i < assetsql.Rows.Count; i++)
                     {
-                        Deviename1.Add(assetsql.Rows[i][1].ToString());
-                        InverName1.Add(assetsql.Rows[i][2].ToString());
+                        nowassetdevicename.Add(assetsql.Rows[i][1].ToString());
+                        nowassetinvername.Add(assetsql.Rows[i][2].ToString());
                     }
-                    Deviename1 = Deviename1.Distinct().ToList();
+                    nowassetdevicename = nowassetdevicename.Distinct().ToList();
                 }
                 // Assetisrepeat is given the configured names and the stored names. Each name in
                 // its result is deleted from the asset table, by device and by inverter, before
                 // the insert or update.
-                List<string> DeviceNameIsRepeat = Assetisrepeat(Deviename, Deviename1);
-                List<string> InverNameIsRepeat = Assetisrepeat(InverName, InverName1);
+                List<string> DeviceNameIsRepeat = Assetisrepeat(Deviename, nowassetdevicename);
+                List<string> InverNameIsRepeat = Assetisrepeat(InverName, nowassetinvername);
                 if (DeviceNameIsRepeat.Count > 0)
                 {
                     for (int i = 0; i < DeviceNameIsRepeat.Count; i++)
