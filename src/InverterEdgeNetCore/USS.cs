@@ -50,38 +50,38 @@ namespace InverterEdgeNetCore
         }
         public static USSClientStruct[] Intialization(DataTable dtuss)
         {
-            USSClientStruct[] conninffoo = new USSClientStruct[dtuss.Rows.Count];
+            USSClientStruct[] clients = new USSClientStruct[dtuss.Rows.Count];
             for (int i = 0; i < dtuss.Rows.Count; i++)
             {
-                conninffoo[i] = new USSClientStruct();
+                clients[i] = new USSClientStruct();
                 // Column 2 must have the form "ip:port". A value with no colon throws
                 // IndexOutOfRange, and the caller's catch ends all of USSMain.
-                string[] hostip = dtuss.Rows[i][2].ToString().Split(':');
-                conninffoo[i].HostPort = hostip[1];
-                conninffoo[i].HostIP = hostip[0];
-                conninffoo[i].InverterType = dtuss.Rows[i][1].ToString();
-                conninffoo[i].DeviceName = dtuss.Rows[i][0].ToString();
-                conninffoo[i].InverterName = dtuss.Rows[i][5].ToString();
-                conninffoo[i].CUName = dtuss.Rows[i][3].ToString();
+                string[] addressParts = dtuss.Rows[i][2].ToString().Split(':');
+                clients[i].HostPort = addressParts[1];
+                clients[i].HostIP = addressParts[0];
+                clients[i].InverterType = dtuss.Rows[i][1].ToString();
+                clients[i].DeviceName = dtuss.Rows[i][0].ToString();
+                clients[i].InverterName = dtuss.Rows[i][5].ToString();
+                clients[i].CUName = dtuss.Rows[i][3].ToString();
                 // Each client owns its own PNUSS, built from the inverter type, IP and port.
                 // Threads later use it without locking, so the regrouping must never put one
                 // client into two lists.
-                conninffoo[i].USSpro = new PNUSS(dtuss.Rows[i][1].ToString(), hostip[0], hostip[1]);
+                clients[i].USSpro = new PNUSS(dtuss.Rows[i][1].ToString(), addressParts[0], addressParts[1]);
             }
-            return conninffoo;
+            return clients;
         }
-        private static List<USSClientStruct>[] ReorganizeArrayByUSS(USSClientStruct[] test)
+        private static List<USSClientStruct>[] ReorganizeArrayByUSS(USSClientStruct[] clients)
         {
             Dictionary<string, List<USSClientStruct>> USSDictionary = new Dictionary<string, List<USSClientStruct>>();
-            foreach (USSClientStruct conninffoo in test)
+            foreach (USSClientStruct client in clients)
             {
-                if (USSDictionary.ContainsKey(conninffoo.HostIP))
+                if (USSDictionary.ContainsKey(client.HostIP))
                 {
-                    USSDictionary[conninffoo.HostIP].Add(conninffoo);
+                    USSDictionary[client.HostIP].Add(client);
                 }
                 else
                 {
-                    USSDictionary[conninffoo.HostIP] = new List<USSClientStruct> { conninffoo };
+                    USSDictionary[client.HostIP] = new List<USSClientStruct> { client };
                 }
             }
             // Groups are sorted by client count, largest first. One host with many drives then
@@ -91,7 +91,7 @@ namespace InverterEdgeNetCore
             // With 10 or fewer clients, each client gets its own list and its own thread, whatever
             // host it shares. With more than 10, the clients of one host are kept in the same
             // list, so one thread polls them in turn.
-            if (test.Length > 10)
+            if (clients.Length > 10)
             {
                 ussdata = new List<USSClientStruct>[10];
                 int pageIndex = 0;
@@ -135,10 +135,10 @@ namespace InverterEdgeNetCore
             {
                 // Each entry of the result becomes one polling thread in USSThread. Slots that
                 // stay null get no thread.
-                ussdata= new List<USSClientStruct>[test.Length];
-                for (int i= 0;i<test.Length;i++)
+                ussdata= new List<USSClientStruct>[clients.Length];
+                for (int i= 0;i<clients.Length;i++)
                 {
-                    ussdata[i] = new List<USSClientStruct> { test[i] };
+                    ussdata[i] = new List<USSClientStruct> { clients[i] };
                 }
             }
             return ussdata;
@@ -147,13 +147,13 @@ namespace InverterEdgeNetCore
         {
             ArrayList assetdata = new ArrayList();
             string DateTimeStr;
-            string[] Asset;
+            string[] assetinfo;
             DateTimeStr = DateTime.Now.ToLocalTime().ToString("yyyy_MM_dd");
             try
             {               
                 for (int id = 0; id < asset.Count(); id++)
                 {
-                    Asset = asset[id].USSpro.AssetInfo();
+                    assetinfo = asset[id].USSpro.AssetInfo();
                     assetdata.Add(asset[id].DeviceName);//设备名称
                     assetdata.Add(asset[id].InverterName);//变频器名称
                     assetdata.Add(DateTimeStr.Replace("_", "/"));
@@ -161,7 +161,7 @@ namespace InverterEdgeNetCore
                     assetdata.Add(asset[id].CUName);//功率单元名称
                     assetdata.Add("--");
                     assetdata.Add(asset[id].InverterType);
-                    assetdata.AddRange(AssetData(Asset, asset[id].InverterType));
+                    assetdata.AddRange(AssetData(assetinfo, asset[id].InverterType));
                     AssetRecod(assetdata);
                     assetdata.Clear();
                 }
@@ -181,17 +181,17 @@ namespace InverterEdgeNetCore
             ArrayList MotorDate = new ArrayList();
             if (vectortype == "G120")
             {
-                string[] data6 = new string[2];
+                string[] orderNumberValues = new string[2];
                 // Slices of assetvalue: [0..1] order number, [2..9] motor data, [10..16] type
                 // fields. AssetInfo must return at least 17 entries.
-                Array.Copy(assetvalue, 0, data6, 0, 2);
-                string[] strOrderNumber = OrderNumber(data6);
-                string[] data7 = new string[7];
-                Array.Copy(assetvalue, 10, data7, 0, 7);
-                string[] strAessetType = AessetType(data7);
-                string[] data8 = new string[8];
-                Array.Copy(assetvalue, 2, data8, 0, 8);
-                string[] motordate = MotorData(data8);
+                Array.Copy(assetvalue, 0, orderNumberValues, 0, 2);
+                string[] strOrderNumber = OrderNumber(orderNumberValues);
+                string[] r964 = new string[7];
+                Array.Copy(assetvalue, 10, r964, 0, 7);
+                string[] strAessetType = AessetType(r964);
+                string[] motorValues = new string[8];
+                Array.Copy(assetvalue, 2, motorValues, 0, 8);
+                string[] motordate = MotorData(motorValues);
 
                 // Only the first three type fields are stored. The "1", "-" and "0" values fill
                 // fixed columns of the asset table.
@@ -235,22 +235,22 @@ namespace InverterEdgeNetCore
                     }
                 }
                 DataTable assetsql = ReadDataFromSQL(SQLname, SQLAsset);
-                List<string> Deviename1 = new List<string>();
-                List<string> InverName1 = new List<string>();
+                List<string> nowassetdevicename = new List<string>();
+                List<string> nowassetinvername = new List<string>();
                 if (assetsql.Rows.Count > 0)
                 {
                     for (int i = 0; i < assetsql.Rows.Count; i++)
                     {
-                        Deviename1.Add(assetsql.Rows[i][1].ToString());
-                        InverName1.Add(assetsql.Rows[i][2].ToString());
+                        nowassetdevicename.Add(assetsql.Rows[i][1].ToString());
+                        nowassetinvername.Add(assetsql.Rows[i][2].ToString());
                     }
-                    Deviename1 = Deviename1.Distinct().ToList();
+                    nowassetdevicename = nowassetdevicename.Distinct().ToList();
                 }
                 // Assetisrepeat is given the configured names and the stored names. Each name in
                 // its result is deleted from the asset table, by device and by inverter, before
                 // the insert or update.
-                List<string> DeviceNameIsRepeat = Assetisrepeat(Deviename, Deviename1);
-                List<string> InverNameIsRepeat = Assetisrepeat(InverName, InverName1);
+                List<string> DeviceNameIsRepeat = Assetisrepeat(Deviename, nowassetdevicename);
+                List<string> InverNameIsRepeat = Assetisrepeat(InverName, nowassetinvername);
                 if (DeviceNameIsRepeat.Count > 0)
                 {
                     for (int i = 0; i < DeviceNameIsRepeat.Count; i++)
@@ -265,7 +265,7 @@ namespace InverterEdgeNetCore
                         DelSQLFiledvalue(SQLname, SQLAsset, "变频器名称", InverNameIsRepeat[i], "功率单元类型");
                     }
                 }
-                bool istrue = false;
+                bool updated = false;
                 // The row is updated if any stored row has the same device and inverter name. It
                 // is inserted only when none matches. This uses the table as it was read before
                 // the deletes above.
@@ -280,10 +280,10 @@ namespace InverterEdgeNetCore
                         assetrecodtoprotocol.DeviceName = assetdata[0].ToString();
                         assetrecodtoprotocol.InverterName = assetdata[1].ToString();
                         DataToProtocols(assetrecodtoprotocol);
-                        istrue = true;
+                        updated = true;
                     }
                 }
-                if (!istrue)
+                if (!updated)
                 {
                     assetrecodtoprotocol.SQLname = SQLname;
                     assetrecodtoprotocol.SQLTableName = SQLAsset;
@@ -302,8 +302,8 @@ namespace InverterEdgeNetCore
             ArrayList fixdata = new ArrayList();
             string DateTimeStr;
             DateTimeStr = DateTime.Now.ToLocalTime().ToString("yyyy_MM_dd");
-            string[] table3=new string[0];
-            string[] table500 = new string[0];
+            string[] fixedValues=new string[0];
+            string[] p500Values = new string[0];
             try
             {
                 for (int id = 0; id < fix.Count(); id++)
@@ -316,10 +316,10 @@ namespace InverterEdgeNetCore
                         // The row is 3 header fields plus the fixed parameters, then the P500
                         // values. FixRecod relies on the first 26 entries being header plus fixed
                         // parameters.
-                        table3 = fix[id].USSpro.FixedParameter(fix[id].InverterType);
-                        table500 = fix[id].USSpro.ParameterP500();
-                        fixdata.AddRange(table3);
-                        fixdata.AddRange(table500);
+                        fixedValues = fix[id].USSpro.FixedParameter(fix[id].InverterType);
+                        p500Values = fix[id].USSpro.ParameterP500();
+                        fixdata.AddRange(fixedValues);
+                        fixdata.AddRange(p500Values);
                         FixRecod(fixdata);
                         fixdata.Clear();
                     }
@@ -338,9 +338,9 @@ namespace InverterEdgeNetCore
         public static void FixRecod(ArrayList fixdata)
         {
             // Entries 0–25 are the stored columns. Everything from 26 on is the P500 answer, used
-            // only for scaling. Fixdata is a view of fixdata, so P500 is a copy: a second view would
+            // only for scaling. fixedColumns is a view of fixdata, so P500 is a copy: a second view would
             // be invalid once the scaling writes into fixdata.
-            ArrayList Fixdata = fixdata.GetRange(0,26);
+            ArrayList fixedColumns = fixdata.GetRange(0,26);
             ArrayList P500 = new ArrayList(fixdata.GetRange(26,fixdata.Count-26));
             DataToProtocolStruct FixRecodtoprotocol = new DataToProtocolStruct();
             try
@@ -355,34 +355,34 @@ namespace InverterEdgeNetCore
                 // speed limits) use P500[5], the reference speed p2000.
                 if (P500[0].ToString() == "2")
                 {
-                    Fixdata[12] = (Convert.ToSingle(Fixdata[12]) * Convert.ToSingle(P500[2]) / 100).ToString("0.00");
-                    Fixdata[15] = (Convert.ToSingle(Fixdata[15]) * Convert.ToSingle(P500[5]) / 100).ToString("0.00");
-                    Fixdata[16] = (Convert.ToSingle(Fixdata[16]) * Convert.ToSingle(P500[5]) / 100).ToString("0.00");
-                    Fixdata[17] = (Convert.ToSingle(Fixdata[17]) * Convert.ToSingle(P500[4]) / 100).ToString("0.00");
-                    Fixdata[18] = (Convert.ToSingle(Fixdata[18]) * Convert.ToSingle(P500[4]) / 100).ToString("0.00");
-                    Fixdata[19] = (Convert.ToSingle(Fixdata[19]) * Convert.ToSingle(P500[3]) / 100).ToString("0.00");
-                    Fixdata[20] = (Convert.ToSingle(Fixdata[20]) * Convert.ToSingle(P500[3]) / 100).ToString("0.00");
+                    fixedColumns[12] = (Convert.ToSingle(fixedColumns[12]) * Convert.ToSingle(P500[2]) / 100).ToString("0.00");
+                    fixedColumns[15] = (Convert.ToSingle(fixedColumns[15]) * Convert.ToSingle(P500[5]) / 100).ToString("0.00");
+                    fixedColumns[16] = (Convert.ToSingle(fixedColumns[16]) * Convert.ToSingle(P500[5]) / 100).ToString("0.00");
+                    fixedColumns[17] = (Convert.ToSingle(fixedColumns[17]) * Convert.ToSingle(P500[4]) / 100).ToString("0.00");
+                    fixedColumns[18] = (Convert.ToSingle(fixedColumns[18]) * Convert.ToSingle(P500[4]) / 100).ToString("0.00");
+                    fixedColumns[19] = (Convert.ToSingle(fixedColumns[19]) * Convert.ToSingle(P500[3]) / 100).ToString("0.00");
+                    fixedColumns[20] = (Convert.ToSingle(fixedColumns[20]) * Convert.ToSingle(P500[3]) / 100).ToString("0.00");
 
-                    FixRecodtoprotocol.DatatoMySQL = Fixdata;
+                    FixRecodtoprotocol.DatatoMySQL = fixedColumns;
                 }
                 else
                 {
-                    FixRecodtoprotocol.DatatoMySQL = Fixdata;
+                    FixRecodtoprotocol.DatatoMySQL = fixedColumns;
                 }
                 // "500" goes in before the last three fields. This runs on both branches, because
-                // DatatoMySQL refers to Fixdata.
+                // DatatoMySQL refers to fixedColumns.
                 FixRecodtoprotocol.DatatoMySQL.Insert(FixRecodtoprotocol.DatatoMySQL.Count - 3, "500");
-                bool istrue = false;
+                bool updated = false;
                 for (int i = 0; i < fixrecodcheck.Rows.Count; i++)
                 {
                     if (fixrecodcheck.Rows[i][1].ToString() == fixdata[0].ToString() && fixrecodcheck.Rows[i][2].ToString() == fixdata[1].ToString())
                     {
                         FixRecodtoprotocol.Update = true;
                         DataToProtocols(FixRecodtoprotocol);
-                        istrue = true;
+                        updated = true;
                     }
                 }
-                if (!istrue)
+                if (!updated)
                 {
                     FixRecodtoprotocol.Update = false;
                     DataToProtocols(FixRecodtoprotocol);
@@ -411,22 +411,22 @@ namespace InverterEdgeNetCore
                     // it matches only names stored with that trailing space.
                     DataRow[] faultsqlnow = faultrealrecodcheck.Select("设备名称 = '" + faultdata[id].DeviceName + " ' and 变频器名称 = '" + faultdata[id].InverterName + "'");
                     string faultnow;
-                    string alalarmnow;
-                    string alalarmtimenow;
-                    string alalarmvalue;
+                    string faulttimenow;
+                    string alarmnow;
+                    string alarmtimenow;
                     if (faultsqlnow.Count() != 0)
                     {
                         faultnow = faultsqlnow[0].ItemArray[4].ToString();
-                        alalarmnow = faultsqlnow[0].ItemArray[5].ToString();
-                        alalarmtimenow = faultsqlnow[0].ItemArray[7].ToString();
-                        alalarmvalue = faultsqlnow[0].ItemArray[8].ToString();
+                        faulttimenow = faultsqlnow[0].ItemArray[5].ToString();
+                        alarmnow = faultsqlnow[0].ItemArray[7].ToString();
+                        alarmtimenow = faultsqlnow[0].ItemArray[8].ToString();
                     }
                     else
                     {
                         faultnow = "1";
-                        alalarmnow = "0";
-                        alalarmtimenow = "1";
-                        alalarmvalue = "0";
+                        faulttimenow = "0";
+                        alarmnow = "1";
+                        alarmtimenow = "0";
                     }
                     lastfault = LastFaultByUSS(faultdata[id]);
                     // Only when the drive reports a fault (index 0) or an alarm count (index 7).
@@ -478,24 +478,24 @@ namespace InverterEdgeNetCore
                     }
                     if (!isupdatefault)
                     {
-                        string[] runvalue = faultdata[id].USSpro.LastFault();
-                        int year = 0;
+                        string[] faultSlots = faultdata[id].USSpro.LastFault();
+                        int length = 0;
                         // This looks for the stored last fault among the drive's 7 fault slots and
                         // reads only the slots up to and including it. Example: a match at slot 2
                         // gives a length of 24. With no match, 63 is used, which reads the whole
                         // buffer.
                         for (int i = 0; i < 7; i++)
                         {
-                            if (runvalue[i] == faultnow && alalarmnow == runvalue[i + 7])
+                            if (faultSlots[i] == faultnow && faulttimenow == faultSlots[i + 7])
                             {
-                                year = i * 8 + 8;
+                                length = i * 8 + 8;
                             }
                         }
-                        if (year == 0)
+                        if (length == 0)
                         {
-                            year = 63;
+                            length = 63;
                         }
-                        string[] faultToRecord = faultdata[id].USSpro.FaultToRecord(year);
+                        string[] faultToRecord = faultdata[id].USSpro.FaultToRecord(length);
                         // Each fault takes 8 fields. A first field of "0" marks an empty slot,
                         // which is skipped.
                         for (int i = 0; i < faultToRecord.Length; i += 8)
@@ -534,15 +534,15 @@ namespace InverterEdgeNetCore
                         {
                             // Convert.ToInt16 throws on a value over 32767. The outer catch then
                             // stops fault handling for all remaining drives.
-                            int runvalueLength = Convert.ToInt16(lastfault[7]);
-                            string[] runvalue1 = faultdata[id].USSpro.LastAlarm(runvalueLength);
-                            // Alarms are laid out in columns, each runvalueLength long: time at i,
+                            int alarmCount = Convert.ToInt16(lastfault[7]);
+                            string[] alarms = faultdata[id].USSpro.LastAlarm(alarmCount);
+                            // Alarms are laid out in columns, each alarmCount long: time at i,
                             // value at 2L+i, day/ms stamps at 2L–5L, and more at 6L and 7L. The
                             // loop stops at the first alarm already stored, so only newer ones are
                             // added.
-                            for (int i = 0; i < runvalue1.Length / 8; i++)
+                            for (int i = 0; i < alarms.Length / 8; i++)
                             {
-                                if (runvalue1[i] == alalarmtimenow && runvalue1[runvalueLength * 2 + i] == alalarmvalue)
+                                if (alarms[i] == alarmnow && alarms[alarmCount * 2 + i] == alarmtimenow)
                                 {
                                     break;
                                 }
@@ -553,14 +553,14 @@ namespace InverterEdgeNetCore
                                 DateTimeStr = DateTime.Now.ToLocalTime().ToString("yyyy_MM_dd");
                                 ForUpdate.Add(DateTimeStr.Replace("_", "/"));
                                 ForUpdate.Add(string.Format("{0:HH:mm:ss}", DateTime.Now.ToLocalTime()) + " " + DateTime.Now.ToLocalTime().Millisecond.ToString() + "ms");
-                                ForUpdate.Add(runvalue1[i]);
-                                ForUpdate.Add(runvalue1[runvalueLength * 2 + i]);
+                                ForUpdate.Add(alarms[i]);
+                                ForUpdate.Add(alarms[alarmCount * 2 + i]);
                                 string[] V20cumstime = faultdata[id].USSpro.CUTime();
-                                string[] faulttimeuss = FaultTimeUSS(faultdata[id].InverterType, runvalue1[runvalueLength * 3 + i], runvalue1[runvalueLength * 5 + i], runvalue1[runvalueLength * 2 + i], runvalue1[runvalueLength * 4 + i], V20cumstime);
+                                string[] faulttimeuss = FaultTimeUSS(faultdata[id].InverterType, alarms[alarmCount * 3 + i], alarms[alarmCount * 5 + i], alarms[alarmCount * 2 + i], alarms[alarmCount * 4 + i], V20cumstime);
                                 ForUpdate.Add(faulttimeuss[0].ToString());
                                 ForUpdate.Add(faulttimeuss[1].ToString());
-                                ForUpdate.Add(runvalue1[runvalueLength * 6 + i]);
-                                ForUpdate.Add(runvalue1[runvalueLength * 7 + i]);
+                                ForUpdate.Add(alarms[alarmCount * 6 + i]);
+                                ForUpdate.Add(alarms[alarmCount * 7 + i]);
                                 ForUpdate.Add(faulttimeuss[2].ToString());
                                 ForUpdate.Add("-");
                                 FaultRecodtoprotocol.DatatoMySQL = ForUpdate;
@@ -586,8 +586,7 @@ namespace InverterEdgeNetCore
         {
             string[] lastfaultresult =new string[8];
             {
-                string[] result = fault.USSpro.LastFaultPro();
-                lastfaultresult = result;
+                lastfaultresult = fault.USSpro.LastFaultPro();
             }
             return lastfaultresult;
         }
@@ -660,18 +659,18 @@ namespace InverterEdgeNetCore
                 int recodtime = 0;//记录循环次数
                 int recodtimeP = 0;//记录循环次数
                 string[][] P500Type = new string[device.Count()][];
-                MyClass[] FaultRecodMonitor = new MyClass[device.Count()];//实时参数监测类
-                DataToSQLMonitor[] myClass2T1 = new DataToSQLMonitor[device.Count()];
+                MyClass[] r2monitor = new MyClass[device.Count()];//实时参数监测类
+                DataToSQLMonitor[] faultsqlmonitor = new DataToSQLMonitor[device.Count()];
                 DataToSQLMonitor[] myClass2T2 = new DataToSQLMonitor[device.Count()];
                 for (int mn = 0; mn < device.Count(); mn++)
                 {
                     // Each device keeps its own P500 answer, used to scale that device's values.
                     P500Type[mn] = device[mn].USSpro.ParameterP500();
-                    FaultRecodMonitor[mn] = new MyClass();
-                    myClass2T1[mn] = new DataToSQLMonitor();
+                    r2monitor[mn] = new MyClass();
+                    faultsqlmonitor[mn] = new DataToSQLMonitor();
                     myClass2T2[mn] = new DataToSQLMonitor();
-                    FaultRecodMonitor[mn].OnMyValueChanged += new MyClass.MyValueChanged(r2Changed);
-                    myClass2T1[mn].OnMyValueChanged += new DataToSQLMonitor.MyValueChanged(FaultRecord);
+                    r2monitor[mn].OnMyValueChanged += new MyClass.MyValueChanged(r2Changed);
+                    faultsqlmonitor[mn].OnMyValueChanged += new DataToSQLMonitor.MyValueChanged(FaultRecord);
                     myClass2T2[mn].OnMyValueChanged += new DataToSQLMonitor.MyValueChanged(FaultRecord);
                 }
                 enventUSS.Set();
@@ -734,7 +733,7 @@ namespace InverterEdgeNetCore
                             ArrayList rowindexp = new ArrayList();
                             ArrayList putparnamep = new ArrayList();
                             ArrayList putparindexp = new ArrayList();
-                            ArrayList putstatep = new ArrayList();
+                            ArrayList putrowindexp = new ArrayList();
                             ArrayList putparvaluep = new ArrayList();
                             for (int nn = 0; nn < defivaluesetp.Rows.Count; nn++)
                             {
@@ -752,7 +751,7 @@ namespace InverterEdgeNetCore
                                 {
                                     putparnamep.Add(defivaluesetp.Rows[nn][5].ToString());
                                     putparindexp.Add(defivaluesetp.Rows[nn][6].ToString());
-                                    putstatep.Add(defivaluesetp.Rows[nn][0].ToString());
+                                    putrowindexp.Add(defivaluesetp.Rows[nn][0].ToString());
                                     putparvaluep.Add(defivaluesetp.Rows[nn][7].ToString());
                                 }
                             }
@@ -777,16 +776,16 @@ namespace InverterEdgeNetCore
                             {
                                 for (int ii = 0; ii < putparnamep.Count; ii++)
                                 {
-                                    string putstatep1 = device[mm].USSpro.WriteParameters(putparnamep[ii].ToString(), putparindexp[ii].ToString(), putparvaluep[ii].ToString());
+                                    string putresult = device[mm].USSpro.WriteParameters(putparnamep[ii].ToString(), putparindexp[ii].ToString(), putparvaluep[ii].ToString());
                                     // Only "1" counts as success. A failure is logged and the flag
                                     // stays set, so the write is retried.
-                                    if (putstatep1 == "1")
+                                    if (putresult == "1")
                                     {
-                                        UpdateLifeDays(SQLname, SQLParameters, "写入 ", putstatep[ii].ToString(), "0");
+                                        UpdateLifeDays(SQLname, SQLParameters, "写入 ", putrowindexp[ii].ToString(), "0");
                                     }
                                     else
                                     {
-                                        WriteLog(LogPath, "写出参数失败，参数信息:" + putstatep1 + "--" + putparnamep[ii].ToString() + "--" + putparindexp[ii].ToString() + "--" + putparvaluep[ii].ToString());
+                                        WriteLog(LogPath, "写出参数失败，参数信息:" + putresult + "--" + putparnamep[ii].ToString() + "--" + putparindexp[ii].ToString() + "--" + putparvaluep[ii].ToString());
                                     }
                                 }
                             }
@@ -803,12 +802,12 @@ namespace InverterEdgeNetCore
                             string DateTimeMonth = DateTimeStr.Substring(0, 7);
                             UpdataNow.Add(DateTimeStr.Replace("_", "/"));
                             UpdataNow.Add(string.Format("{0:HH:mm:ss}", DateTime.Now.ToLocalTime()) + " " + DateTime.Now.ToLocalTime().Millisecond.ToString() + "ms");
-                            string[] data3 = device[mm].USSpro.RealTimeData();//table one
-                            // Realtime row: 4 header fields and then 19 values, so data3 value k
-                            // sits at row index k+4. data3[19..23] are used separately below.
+                            string[] realtimedata = device[mm].USSpro.RealTimeData();//table one
+                            // Realtime row: 4 header fields and then 19 values, so realtimedata value k
+                            // sits at row index k+4. realtimedata[19..23] are used separately below.
                             for (int i = 0; i < 19; i++)
                             {
-                                UpdataNow.Add(data3[i].ToString());
+                                UpdataNow.Add(realtimedata[i].ToString());
                             }
                             // Index 7 must be non-zero for the fault monitors to be fed. FaultData
                             // is the same list as UpdataNow, so writing index 5 also changes the
@@ -842,25 +841,25 @@ namespace InverterEdgeNetCore
                                     // "0", the string stays empty.
                                     FaultData[5] = FaultData[5].ToString().TrimEnd(':');
                                 }
-                                FaultRecodMonitor[mm].r2Data.r2status = UpdataNow[4].ToString();
-                                FaultRecodMonitor[mm].r2Data.DataToSQL = FaultData;
-                                FaultRecodMonitor[mm].r2Data.VectorType = device[mm].InverterType;
+                                r2monitor[mm].r2Data.r2status = UpdataNow[4].ToString();
+                                r2monitor[mm].r2Data.DataToSQL = FaultData;
+                                r2monitor[mm].r2Data.VectorType = device[mm].InverterType;
                                 // Setting MyValue may raise the r2 event, so r2Data has to be
                                 // filled first.
-                                FaultRecodMonitor[mm].MyValue = UpdataNow[4].ToString();
+                                r2monitor[mm].MyValue = UpdataNow[4].ToString();
 
-                                myClass2T1[mm].r2Data = device;
-                                myClass2T1[mm].r2Data[mm].DeviceName= device[mm].DeviceName;
-                                myClass2T1[mm].r2Data[mm].InverterName = device[mm].InverterName;
+                                faultsqlmonitor[mm].r2Data = device;
+                                faultsqlmonitor[mm].r2Data[mm].DeviceName= device[mm].DeviceName;
+                                faultsqlmonitor[mm].r2Data[mm].InverterName = device[mm].InverterName;
                                 // FaultRecord runs again only when the fault field falls back to
                                 // "0" from a non-zero value.
-                                myClass2T1[mm].MyValue = UpdataNow[5].ToString();
+                                faultsqlmonitor[mm].MyValue = UpdataNow[5].ToString();
                             }
 
-                            string r166 = data3[19];
-                            string r169 = data3[20];
-                            float efficiencyS = 0;
-                            float efficiencyLOSS = 0;
+                            string r207 = realtimedata[19];
+                            string p305 = realtimedata[20];
+                            float r207Ratio = 0;
+                            float p305Ratio = 0;
                             if(P500Type[mm][0].ToString()== "2")
                             {
                                 // Index 12 is scaled before the efficiencies are worked out, so
@@ -869,19 +868,19 @@ namespace InverterEdgeNetCore
                                 UpdataNow[12] = (Convert.ToSingle(UpdataNow[12]) *Convert.ToSingle(P500Type[mm][1])/100).ToString( "0.00");
                             }
                             // A zero divisor leaves the ratio at 0 instead of giving infinity.
-                            if (Convert.ToSingle(r166) != 0)
+                            if (Convert.ToSingle(r207) != 0)
                             {
-                                efficiencyS = Convert.ToSingle(UpdataNow[12]) / Convert.ToSingle(r166);
+                                r207Ratio = Convert.ToSingle(UpdataNow[12]) / Convert.ToSingle(r207);
                             }
-                            if (Convert.ToSingle(r169) != 0)
+                            if (Convert.ToSingle(p305) != 0)
                             {
-                                efficiencyLOSS = Convert.ToSingle(UpdataNow[12]) / Convert.ToSingle(r169);
+                                p305Ratio = Convert.ToSingle(UpdataNow[12]) / Convert.ToSingle(p305);
                             }
-                            UpdataNow.Add(efficiencyS.ToString("0.00"));
-                            UpdataNow.Add(efficiencyLOSS.ToString("0.00"));
-                            UpdataNow.Add(data3[21]);
-                            UpdataNow.Add(data3[22]);
-                            UpdataNow.Add(data3[23]);
+                            UpdataNow.Add(r207Ratio.ToString("0.00"));
+                            UpdataNow.Add(p305Ratio.ToString("0.00"));
+                            UpdataNow.Add(realtimedata[21]);
+                            UpdataNow.Add(realtimedata[22]);
+                            UpdataNow.Add(realtimedata[23]);
                             if (P500Type[mm][0].ToString() == "2")
                             {
                                 UpdataNow[9] = (Convert.ToSingle(UpdataNow[9]) * Convert.ToSingle(P500Type[mm][2]) / 100).ToString("0.00");
@@ -919,7 +918,7 @@ namespace InverterEdgeNetCore
         public class DataToSQLMonitor
         {
             //定义一个委托名称
-            public delegate void MyValueChanged(USSClientStruct[] aa);
+            public delegate void MyValueChanged(USSClientStruct[] ussClients);
             public USSClientStruct[] r2Data;
             //定义一个事件
 
@@ -940,10 +939,10 @@ namespace InverterEdgeNetCore
                     myValue = value;
                 }
             }
-            private void WhenMyValueChange(USSClientStruct[] aa)
+            private void WhenMyValueChange(USSClientStruct[] ussClients)
             {
                 // This throws NullReferenceException if no handler is attached.
-                OnMyValueChanged(aa);
+                OnMyValueChanged(ussClients);
             }
         }
     }

@@ -119,14 +119,14 @@ namespace InverterEdgeNetCore
             Thread[] usssthread = new Thread[ussdata.Count()];
             // One USSThreadStruct instance is shared by all threads; ThreadReadRealData keeps its
             // state only in locals, so the sharing holds no per-thread data.
-            USSThreadStruct uu = new USSThreadStruct();
+            USSThreadStruct USSDataStruct = new USSThreadStruct();
             USSClientStruct[][] clientfordevices = new USSClientStruct[ussdata.Length][];
             for (int i = 0; i < ussdata.Count(); i++)
           {
                 if(ussdata[i]!=null)
                 {
                     clientfordevices[i]=ussdata[i].ToArray();
-                    usssthread[i] = new Thread(uu.ThreadReadRealData);
+                    usssthread[i] = new Thread(USSDataStruct.ThreadReadRealData);
                     usssthread[i].Start(clientfordevices[i]);
                 }
              }
@@ -142,17 +142,17 @@ namespace InverterEdgeNetCore
             {
                 USSClientStruct[] ThreadData = (USSClientStruct[])data;
                 string[] parameterp500;
-                // The arrays are indexed in parallel with ThreadData, so mc[i], faultsqlmonitor[i]
+                // The arrays are indexed in parallel with ThreadData, so r2monitor[i], faultsqlmonitor[i]
                 // and alarmsqlmonitor[i] always belong to client i.
-                Program.MyClass[] mc = new Program.MyClass[ThreadData.Count()];
+                Program.MyClass[] r2monitor = new Program.MyClass[ThreadData.Count()];
                 DataToSQLMonitor[] faultsqlmonitor = new DataToSQLMonitor[ThreadData.Count()];
                 DataToSQLMonitor[] alarmsqlmonitor = new DataToSQLMonitor[ThreadData.Count()];
                 for (int i = 0; i < ThreadData.Count(); i++)
                 {
-                    mc[i] = new Program.MyClass();
+                    r2monitor[i] = new Program.MyClass();
                     faultsqlmonitor[i] = new DataToSQLMonitor();
                     alarmsqlmonitor[i] = new DataToSQLMonitor();
-                    mc[i].OnMyValueChanged += new Program.MyClass.MyValueChanged(Program.r2Changed);
+                    r2monitor[i].OnMyValueChanged += new Program.MyClass.MyValueChanged(Program.r2Changed);
                     string rstconn = ThreadData[i].USSpro.ConnectToDevice(ThreadData[i].HostIP,ThreadData[i].HostPort);
                     faultsqlmonitor[i].OnMyValueChanged += new DataToSQLMonitor.MyValueChanged(ThreadData[i].USSpro.FaultToLastFaultrecord);
                     alarmsqlmonitor[i].OnMyValueChanged+= new DataToSQLMonitor.MyValueChanged(PNUSS.AlarmToLastFaultrecord);
@@ -194,12 +194,12 @@ namespace InverterEdgeNetCore
                                     // Assumes AssetInfo returns at least 17 entries: 0 to 1 feed
                                     // the order number, 2 to 9 the motor data, and 10 to 16 the
                                     // type name.
-                                    string[] tibao=new string[2];
-                                    Array.Copy(assetinfo, 0, tibao, 0, 2);
-                                    string[] unitname = Program.OrderNumber(tibao);
-                                    string[] ossvalue = new string[7];
-                                    Array.Copy(assetinfo, 10, ossvalue, 0, 7);
-                                    string[] ossname = Program.AessetType(ossvalue);
+                                    string[] orderNumberValues=new string[2];
+                                    Array.Copy(assetinfo, 0, orderNumberValues, 0, 2);
+                                    string[] strOrderNumber = Program.OrderNumber(orderNumberValues);
+                                    string[] r964 = new string[7];
+                                    Array.Copy(assetinfo, 10, r964, 0, 7);
+                                    string[] strAessetType = Program.AessetType(r964);
                                     ArrayList assetdata = new ArrayList();
                                     string[] assetmotor = new string[8];
                                     Array.Copy(assetinfo, 2, assetmotor, 0, 8);
@@ -221,9 +221,9 @@ namespace InverterEdgeNetCore
                                     assetdata.Add(ThreadData[i].InverterType);
                                     // Only the first three type names are stored; the column order
                                     // here must match the asset table.
-                                    assetdata.AddRange(ossname.Take(3).ToList());
+                                    assetdata.AddRange(strAessetType.Take(3).ToList());
                                     assetdata.Add("1");
-                                    assetdata.AddRange(unitname);
+                                    assetdata.AddRange(strOrderNumber);
                                     assetdata.Add("-");
                                     assetdata.AddRange(motordata);
                                     assetdata.Add("0");
@@ -304,51 +304,51 @@ namespace InverterEdgeNetCore
                                 switch (ThreadData[i].InverterType)
                                 {
                                     case string type when type.IndexOf("G120", StringComparison.OrdinalIgnoreCase) >= 0:
-                                        ArrayList arr2 = new ArrayList();
+                                        ArrayList realtimerow = new ArrayList();
                                         DataToProtocolStruct dd = new DataToProtocolStruct();
                                         try
                                         {
-                                            arr2.Add(ThreadData[i].DeviceName);
-                                            arr2.Add(ThreadData[i].InverterName);
+                                            realtimerow.Add(ThreadData[i].DeviceName);
+                                            realtimerow.Add(ThreadData[i].InverterName);
                                             DateTime nowtime = DateTime.Now;
                                             nowtime=nowtime.ToLocalTime();
                                             string dt = nowtime.ToString("yyyy_MM_dd");//更改时间格式时需要修改此处格式
                                             string ym = dt.Substring(0, 7);
-                                            arr2.Add(dt.Replace("_", "/"));
+                                            realtimerow.Add(dt.Replace("_", "/"));
                                             // The time column is written as "HH:mm:ss" plus the
                                             // millisecond count with an "ms" suffix, for example
                                             // "08:15:02 37ms". DateTime.Now is read separately for
                                             // the time and the milliseconds, so the two can come
                                             // from different instants.
-                                            arr2.Add(string.Format("{0:HH:mm:ss}",DateTime.Now.ToLocalTime()) + " " + DateTime.Now.ToLocalTime().Millisecond.ToString()+"ms");
+                                            realtimerow.Add(string.Format("{0:HH:mm:ss}",DateTime.Now.ToLocalTime()) + " " + DateTime.Now.ToLocalTime().Millisecond.ToString()+"ms");
                                             Stopwatch stopwatch = new Stopwatch();
                                             stopwatch.Start(); // 记录开始时间
 
                                             string[] realtimedata = ThreadData[i].USSpro.RealTimeData();
 
                                             stopwatch.Stop(); // 记录结束时间
-                                            // Copies RealTimeData entries 0 to 18 into arr2
+                                            // Copies RealTimeData entries 0 to 18 into realtimerow
                                             // positions 4 to 22, after the four leading columns.
                                             // Entries 19 to 23 are read separately below, so
                                             // RealTimeData must return at least 24 entries.
                                             for (int j = 0; j < 19; j++)
                                             {
-                                                arr2.Add(realtimedata[j].ToString());
+                                                realtimerow.Add(realtimedata[j].ToString());
                                             }
-                                            // arr2[7] is real-time entry 3. Status, fault and
+                                            // realtimerow[7] is real-time entry 3. Status, fault and
                                             // alarm monitors are only updated while it is
                                             // non-zero.
-                                            if (arr2[7].ToString() != "0")
+                                            if (realtimerow[7].ToString() != "0")
                                             {
-                                                ArrayList arr4 = new ArrayList();
-                                                // arr4 is another reference to arr2, not a copy, so
-                                                // writing a fault string into arr4[5] also replaces
-                                                // the value later published from arr2 and tested by
+                                                ArrayList faultrow = new ArrayList();
+                                                // faultrow is another reference to realtimerow, not a copy, so
+                                                // writing a fault string into faultrow[5] also replaces
+                                                // the value later published from realtimerow and tested by
                                                 // the fault monitor.
-                                                arr4 = arr2;
-                                            if(arr2[5].ToString() != "0")
+                                                faultrow = realtimerow;
+                                            if(realtimerow[5].ToString() != "0")
                                             {
-                                                arr4[5] = "";
+                                                faultrow[5] = "";
                                                 string[]faultcu=ThreadData[i].USSpro.FaultCurrent();
                                                 // FaultCurrent lists up to 8 fault numbers in 0 to 7
                                                 // and their values in 8 to 15. A "0" number ends the
@@ -361,76 +361,76 @@ namespace InverterEdgeNetCore
                                                     string decimalValue = faultcu[j + 8];
                                                     string hexValue = Convert.ToString(int.Parse(faultcu[j + 8]), 16).ToUpper();
                                                     string formattedString = $"{faultcu[j]}-{binaryValue}/{decimalValue}/{hexValue}";
-                                                    arr4[5] += formattedString + ":";
+                                                    faultrow[5] += formattedString + ":";
                                                 }
                                                 // Removes the trailing ':'. If the first fault
                                                 // number is already "0" nothing was added, and the
                                                 // string stays empty.
-                                                arr4[5] = arr4[5].ToString().TrimEnd(':');
+                                                faultrow[5] = faultrow[5].ToString().TrimEnd(':');
                                             }
-                                            mc[i].r2Data.r2status = arr2[4].ToString();
-                                                mc[i].r2Data.DataToSQL = arr4;
-                                                mc[i].r2Data.VectorType = ThreadData[i].InverterType;
-                                                mc[i].MyValue = arr2[4].ToString();
+                                            r2monitor[i].r2Data.r2status = realtimerow[4].ToString();
+                                                r2monitor[i].r2Data.DataToSQL = faultrow;
+                                                r2monitor[i].r2Data.VectorType = ThreadData[i].InverterType;
+                                                r2monitor[i].MyValue = realtimerow[4].ToString();
                                                 faultsqlmonitor[i].r2Data.DeviceName = ThreadData[i].DeviceName;
                                                 faultsqlmonitor[i].r2Data.InverterName = ThreadData[i].InverterName;
                                                 // The alarm handler reads the drive through its client
                                                 // and names its row by the drive's names.
                                                 alarmsqlmonitor[i].r2Data = ThreadData[i];
                                                 // The fault monitor fires only on a change to "0"
-                                                // from a value other than "0". Because arr4 aliases
-                                                // arr2, this receives the formatted fault string
+                                                // from a value other than "0". Because faultrow aliases
+                                                // realtimerow, this receives the formatted fault string
                                                 // whenever faults were present.
-                                                faultsqlmonitor[i].MyValue = arr2[5].ToString();
-                                                alarmsqlmonitor[i].MyValue = arr2[6].ToString();
+                                                faultsqlmonitor[i].MyValue = realtimerow[5].ToString();
+                                                alarmsqlmonitor[i].MyValue = realtimerow[6].ToString();
                                         }
-                                            string P2028 = realtimedata[19];
-                                            string P2029 = realtimedata[20];
-                                            float time20281 = 0;
-                                            float time20291 = 0;
+                                            string r207 = realtimedata[19];
+                                            string p305 = realtimedata[20];
+                                            float r207Ratio = 0;
+                                            float p305Ratio = 0;
                                             // 增加工作时间
                                             if(parameterp500[0].ToString()=="2")
                                             {
-                                            // The working-time base arr2[12] is scaled by P500[1]
-                                            // before the P2028 and P2029 divisions, so both hour
+                                            // The working-time base realtimerow[12] is scaled by P500[1]
+                                            // before the r207 and p305 divisions, so both hour
                                             // figures use the scaled value.
-                                            arr2[12] = (Convert.ToSingle(arr2[12])*Convert.ToSingle(parameterp500[1]) / 100).ToString("0.00");
+                                            realtimerow[12] = (Convert.ToSingle(realtimerow[12])*Convert.ToSingle(parameterp500[1]) / 100).ToString("0.00");
                                             }
                                             // A zero divisor leaves the figure at 0 instead of
                                             // producing Infinity.
-                                            if (Convert.ToSingle(P2028) != 0)
+                                            if (Convert.ToSingle(r207) != 0)
                                             {
-                                                time20281 = Convert.ToSingle(arr2[12]) / Convert.ToSingle(P2028);
+                                                r207Ratio = Convert.ToSingle(realtimerow[12]) / Convert.ToSingle(r207);
                                             }
-                                            if (Convert.ToSingle(P2029) != 0)
+                                            if (Convert.ToSingle(p305) != 0)
                                             {
-                                                time20291 = Convert.ToSingle(arr2[12]) / Convert.ToSingle(P2029);
+                                                p305Ratio = Convert.ToSingle(realtimerow[12]) / Convert.ToSingle(p305);
                                             }
-                                            // These five values are appended at arr2 positions 23
+                                            // These five values are appended at realtimerow positions 23
                                             // to 27, after the 19 real-time entries.
-                                            arr2.Add(time20281.ToString("0.00"));
-                                            arr2.Add(time20291.ToString("0.00"));
-                                            arr2.Add(realtimedata[21]);
-                                            arr2.Add(realtimedata[22]);
-                                            arr2.Add(realtimedata[23]);
+                                            realtimerow.Add(r207Ratio.ToString("0.00"));
+                                            realtimerow.Add(p305Ratio.ToString("0.00"));
+                                            realtimerow.Add(realtimedata[21]);
+                                            realtimerow.Add(realtimedata[22]);
+                                            realtimerow.Add(realtimedata[23]);
                                             if(parameterp500[0].ToString()=="2") 
                                                 {
                                                 // The scaling columns must stay paired with the P500
                                                 // element for their quantity: 9, 13 and 14 use
                                                 // element 2; 10, 11, 19 and 20 use element 1. Each
                                                 // result is written as a string with two decimals.
-                                                arr2[9] = (Convert.ToSingle(arr2[9]) * Convert.ToSingle(parameterp500[2]) / 100).ToString("0.00");
-                                                arr2[10] = (Convert.ToSingle(arr2[10]) * Convert.ToSingle(parameterp500[1]) / 100).ToString("0.00");
-                                                arr2[11] = (Convert.ToSingle(arr2[11]) * Convert.ToSingle(parameterp500[1]) / 100).ToString("0.00");
-                                                arr2[13] = (Convert.ToSingle(arr2[13]) * Convert.ToSingle(parameterp500[2]) / 100).ToString("0.00");
-                                                arr2[14] = (Convert.ToSingle(arr2[14]) * Convert.ToSingle(parameterp500[2]) / 100).ToString("0.00");
-                                                arr2[19] = (Convert.ToSingle(arr2[19]) * Convert.ToSingle(parameterp500[1]) / 100).ToString("0.00");
-                                                arr2[20] = (Convert.ToSingle(arr2[20]) * Convert.ToSingle(parameterp500[1]) / 100).ToString("0.00");
-                                            dd.DatatoMySQL = arr2;
+                                                realtimerow[9] = (Convert.ToSingle(realtimerow[9]) * Convert.ToSingle(parameterp500[2]) / 100).ToString("0.00");
+                                                realtimerow[10] = (Convert.ToSingle(realtimerow[10]) * Convert.ToSingle(parameterp500[1]) / 100).ToString("0.00");
+                                                realtimerow[11] = (Convert.ToSingle(realtimerow[11]) * Convert.ToSingle(parameterp500[1]) / 100).ToString("0.00");
+                                                realtimerow[13] = (Convert.ToSingle(realtimerow[13]) * Convert.ToSingle(parameterp500[2]) / 100).ToString("0.00");
+                                                realtimerow[14] = (Convert.ToSingle(realtimerow[14]) * Convert.ToSingle(parameterp500[2]) / 100).ToString("0.00");
+                                                realtimerow[19] = (Convert.ToSingle(realtimerow[19]) * Convert.ToSingle(parameterp500[1]) / 100).ToString("0.00");
+                                                realtimerow[20] = (Convert.ToSingle(realtimerow[20]) * Convert.ToSingle(parameterp500[1]) / 100).ToString("0.00");
+                                            dd.DatatoMySQL = realtimerow;
                                             }
                                             else
                                             {
-                                            dd.DatatoMySQL = arr2;
+                                            dd.DatatoMySQL = realtimerow;
                                             }
                                             dd.SQLname = Program.SQLname;
                                             // Rows go to a monthly table whose name ends in the
@@ -438,13 +438,13 @@ namespace InverterEdgeNetCore
                                             // each month.
                                             dd.SQLTableName = Program.SQLRealDataSheetName + ym ;
                                             dd.Update = false;
-                                            dd.DeviceName = arr2[0].ToString();
-                                            dd.InverterName = arr2[1].ToString();
+                                            dd.DeviceName = realtimerow[0].ToString();
+                                            dd.InverterName = realtimerow[1].ToString();
                                             EventPublish.DataToProtocols(dd);
                                             // Cleared after publishing, so the publish path must
                                             // finish with the list before this returns, or it sees
                                             // an empty list.
-                                            arr2.Clear();
+                                            realtimerow.Clear();
                                         }
                                         catch (Exception ex)
                                         {
@@ -487,14 +487,14 @@ namespace InverterEdgeNetCore
             /// Fires its event when MyValue changes to "0" from any other value, including from
             /// null on the first assignment.
             /// </summary>
-            public delegate void MyValueChanged(CurrentFaultDataToSQL aa);
+            public delegate void MyValueChanged(CurrentFaultDataToSQL currentFault);
             public CurrentFaultDataToSQL r2Data;
             public event MyValueChanged OnMyValueChanged;
 
-            private void WhenMyValueChange(CurrentFaultDataToSQL aa)
+            private void WhenMyValueChange(CurrentFaultDataToSQL currentFault)
             {
                 if (OnMyValueChanged != null)
-                    OnMyValueChanged(aa);
+                    OnMyValueChanged(currentFault);
             }
             private string myValue;
             public string MyValue
@@ -521,13 +521,13 @@ namespace InverterEdgeNetCore
         /// </summary>
         public class DataToSQLMonitor
         {
-            public delegate void MyValueChanged(USSClientStruct aa);
+            public delegate void MyValueChanged(USSClientStruct ussClient);
             public USSClientStruct r2Data;
             public event MyValueChanged OnMyValueChanged;
 
-            private void WhenMyValueChange(USSClientStruct aa)
+            private void WhenMyValueChange(USSClientStruct ussClient)
             {
-                OnMyValueChanged(aa);
+                OnMyValueChanged(ussClient);
             }
             private string myValue;
             public string MyValue
@@ -654,10 +654,10 @@ namespace InverterEdgeNetCore
         {
 
             DataToProtocolStruct fixdatatoMysql = new DataToProtocolStruct();
-            ArrayList Min34Data1 = fixdata.GetRange(0, 27);
-            // GetRange returns a view, so the scaled values change fixdata as well; PP5000 is a
+            ArrayList fixedColumns = fixdata.GetRange(0, 27);
+            // GetRange returns a view, so the scaled values change fixdata as well; P500 is a
             // copy, because a second view would be invalid once the scaling writes into fixdata.
-            ArrayList PP5000 = new ArrayList(fixdata.GetRange(27, fixdata.Count - 27));
+            ArrayList P500 = new ArrayList(fixdata.GetRange(27, fixdata.Count - 27));
             try
             {
                 DataTable fixdatasql = MySQL.ReadDataFromSQL(Program.SQLname, Program.SQLInverterParameter);
@@ -666,20 +666,20 @@ namespace InverterEdgeNetCore
                 fixdatatoMysql.SQLTableName = Program.SQLInverterParameter;
                 fixdatatoMysql.DeviceName = fixdata[0].ToString();
                 fixdatatoMysql.InverterName = fixdata[1].ToString();
-                if (PP5000[0].ToString() == "2")
+                if (P500[0].ToString() == "2")
                 {
-                    Min34Data1[12] = (Convert.ToSingle(Min34Data1[12]) * Convert.ToSingle(PP5000[2]) / 100).ToString("0.00");//额定输入电流
-                    Min34Data1[15] = (Convert.ToSingle(Min34Data1[15]) * Convert.ToSingle(PP5000[5]) / 100).ToString("0.00");//额定输入有功功率
-                    Min34Data1[16] = (Convert.ToSingle(Min34Data1[16]) * Convert.ToSingle(PP5000[5]) / 100).ToString("0.00");//额定输入无功功率
-                    Min34Data1[17] = (Convert.ToSingle(Min34Data1[17]) * Convert.ToSingle(PP5000[4]) / 100).ToString("0.00");//额定输出视在功率
-                    Min34Data1[18] = (Convert.ToSingle(Min34Data1[18]) * Convert.ToSingle(PP5000[4]) / 100).ToString("0.00");//额定输出有功功率
-                    Min34Data1[19] = (Convert.ToSingle(Min34Data1[19]) * Convert.ToSingle(PP5000[3]) / 100).ToString("0.00");//额定输出有功功率
-                    Min34Data1[20] = (Convert.ToSingle(Min34Data1[20]) * Convert.ToSingle(PP5000[3]) / 100).ToString("0.00");//额定输出有功功率
-                    fixdatatoMysql.DatatoMySQL = Min34Data1;
+                    fixedColumns[12] = (Convert.ToSingle(fixedColumns[12]) * Convert.ToSingle(P500[2]) / 100).ToString("0.00");//额定输入电流
+                    fixedColumns[15] = (Convert.ToSingle(fixedColumns[15]) * Convert.ToSingle(P500[5]) / 100).ToString("0.00");//额定输入有功功率
+                    fixedColumns[16] = (Convert.ToSingle(fixedColumns[16]) * Convert.ToSingle(P500[5]) / 100).ToString("0.00");//额定输入无功功率
+                    fixedColumns[17] = (Convert.ToSingle(fixedColumns[17]) * Convert.ToSingle(P500[4]) / 100).ToString("0.00");//额定输出视在功率
+                    fixedColumns[18] = (Convert.ToSingle(fixedColumns[18]) * Convert.ToSingle(P500[4]) / 100).ToString("0.00");//额定输出有功功率
+                    fixedColumns[19] = (Convert.ToSingle(fixedColumns[19]) * Convert.ToSingle(P500[3]) / 100).ToString("0.00");//额定输出有功功率
+                    fixedColumns[20] = (Convert.ToSingle(fixedColumns[20]) * Convert.ToSingle(P500[3]) / 100).ToString("0.00");//额定输出有功功率
+                    fixdatatoMysql.DatatoMySQL = fixedColumns;
                 }
                 else
                 {
-                    fixdatatoMysql.DatatoMySQL = Min34Data1;
+                    fixdatatoMysql.DatatoMySQL = fixedColumns;
                 }
                 bool lochangefix = false;
                 for (int i = 0; i < fixdatasql.Rows.Count; i++)
@@ -716,7 +716,7 @@ namespace InverterEdgeNetCore
             DataToProtocolStruct lastfaulttoMysql = new DataToProtocolStruct();
             DataToProtocolStruct faulttoMysql = new DataToProtocolStruct();
             ArrayList lastfaultdata = new ArrayList();
-            ArrayList faultdata1 = new ArrayList();
+            ArrayList faultrow = new ArrayList();
             string lchangefaultnum, lchangefaulttimems, lchangefaulttimedayold, lchangealarmnum, lchangealarmtimems, lchangealarmday;
             bool lscontinue = false;
             if (lastfault.Count() != 0)
@@ -808,17 +808,17 @@ namespace InverterEdgeNetCore
                     }
                     for (int i = 0; i < olddatanum; i++)
                     {
-                        faultdata1 = new ArrayList();
-                        faultdata1.Add(faultdata.DeviceName);
-                        faultdata1.Add(faultdata.VectorName);
-                        faultdata1.Add(string.Format("{0:yyyy/MM/dd}", DateTime.Now.ToLocalTime()));
-                        faultdata1.Add(string.Format("{0:HH:mm:ss}", DateTime.Now.ToLocalTime()) + " " + DateTime.Now.ToLocalTime().Millisecond.ToString()+"ms");
-                        faultdata1.Add("F" + faultdata.FaultNumber[i]);
-                        faultdata1.Add(faultdata.FaultValue[i].ToString());
-                        faultdata1.Add("-");
+                        faultrow = new ArrayList();
+                        faultrow.Add(faultdata.DeviceName);
+                        faultrow.Add(faultdata.VectorName);
+                        faultrow.Add(string.Format("{0:yyyy/MM/dd}", DateTime.Now.ToLocalTime()));
+                        faultrow.Add(string.Format("{0:HH:mm:ss}", DateTime.Now.ToLocalTime()) + " " + DateTime.Now.ToLocalTime().Millisecond.ToString()+"ms");
+                        faultrow.Add("F" + faultdata.FaultNumber[i]);
+                        faultrow.Add(faultdata.FaultValue[i].ToString());
+                        faultrow.Add("-");
                         faulttoMysql.SQLname = Program.SQLname;
                         faulttoMysql.SQLTableName = Program.SQLFaultSheetName;
-                        faulttoMysql.DatatoMySQL = faultdata1;
+                        faulttoMysql.DatatoMySQL = faultrow;
                         faulttoMysql.Update = false;
                         EventPublish.DataToProtocols(faulttoMysql);
                     }
@@ -833,7 +833,6 @@ namespace InverterEdgeNetCore
             DateTime nowtime = DateTime.Now;
             nowtime=nowtime.ToLocalTime();
             string dt = nowtime.ToString("yyyy_MM_dd");//更改时间格式时需要修改此处格式
-            string ym = dt.Substring(0, 7);
             if (currentFault.DataToSQL.Count == 17)
             {
                 DataToProtocolStruct lastfaultDatatomysql = new DataToProtocolStruct();
