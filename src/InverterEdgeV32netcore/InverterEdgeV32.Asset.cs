@@ -126,13 +126,13 @@ namespace InverterEdgeV32netcore
                         // Row i of the configuration is paired with Deviceinfo[i]. After the
                         // offline rows are removed, the table must still have at least
                         // Deviceinfo.Length rows.
-                        string S1 = ReadInverterconfig.Rows[i][1].ToString().Trim();
+                        string DeviceType = ReadInverterconfig.Rows[i][1].ToString().Trim();
 
                         // Only an exact "G120" or "g120" after trimming takes this branch; any
                         // other casing goes to the multi-inverter branch. In both branches the
                         // date uses "/" inside a custom format, which .NET replaces with the
                         // current culture's date separator.
-                        if (S1 == "G120" || S1 == "g120")
+                        if (DeviceType == "G120" || DeviceType == "g120")
                         {
                             //MySQL data[0] ==========设备名称 
                             Readlist.Add(ReadInverterconfig.Rows[i][0].ToString().Trim());
