@@ -849,14 +849,14 @@ namespace InverterEdgeV32netcore
 
                     }
                     //版本号修正
-                    string aa = r964[6].Remove((r964[6].Length - 2), 2);
-                    Aesset[1] = "V" + r964[2].Substring(0, 1) + "." + r964[2].Substring(1) + "." + aa + "." + r964[6].Substring(r964[6].Length - 2, 2);
+                    string patchHigh = r964[6].Remove((r964[6].Length - 2), 2);
+                    Aesset[1] = "V" + r964[2].Substring(0, 1) + "." + r964[2].Substring(1) + "." + patchHigh + "." + r964[6].Substring(r964[6].Length - 2, 2);
                     //固件发布日期
-                    string bb = r964[4].Remove((r964[4].Length - 2), 2);
+                    string releaseMonth = r964[4].Remove((r964[4].Length - 2), 2);
                     // Worked example: r964[3]="2015" and r964[4]="1231" give "2015-12-31". A
                     // three-digit value such as "101" gives "2015-1-01", because only the last two
                     // digits are split off.
-                    Aesset[2] = r964[3] + "-" + bb + "-" + r964[4].Substring(r964[4].Length - 2, 2);
+                    Aesset[2] = r964[3] + "-" + releaseMonth + "-" + r964[4].Substring(r964[4].Length - 2, 2);
                     //PROFIBUS ADDERESS / PROFINET NAME
                     Aesset[3] = r964[5];
 
