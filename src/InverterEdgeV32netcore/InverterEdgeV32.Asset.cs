@@ -876,14 +876,14 @@ namespace InverterEdgeV32netcore
             /// <returns></returns>
             public static string SNnumber(string[] SN)
             {
-                char hus = new char();
+                char snChar = new char();
                 ArrayList SNlist = new ArrayList();
                 for (int i = 0; i < SN.Count(); i++)
                 {
                     // Each entry must be an integer string, otherwise Convert.ToInt32 throws.
                     // Nothing here catches that, so the exception reaches the caller's catch.
-                    hus = (char)Convert.ToInt32(SN[i]);
-                    SNlist.Add(hus.ToString());
+                    snChar = (char)Convert.ToInt32(SN[i]);
+                    SNlist.Add(snChar.ToString());
                 }
                 // The characters are joined with commas and the commas are then removed, so the
                 // result is the plain concatenation with every comma and NUL removed. For example,
