@@ -603,7 +603,6 @@ namespace InverterEdgeV32netcore
                                     stringsurface[6] = Deviceinfo[i][j].VectorType;
                                     // For branch three the name comes from column p + 5, while
                                     // branch one uses column 3 and branch two uses column 4.
-                                    string vaTable = ReadInverterconfig.Rows[i][4].ToString().Trim();
                                     //MySQL data[1]
                                     stringsurface[1] = ReadInverterconfig.Rows[i][p + 5].ToString().Trim();
                                     // p counts only the channels handled in this branch. The n-th
