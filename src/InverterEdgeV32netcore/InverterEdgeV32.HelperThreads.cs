@@ -29,11 +29,11 @@ namespace InverterEdgeV32netcore
                 /// <param name="sender"></param>
                 public void AuxThread1(object sender, ElapsedEventArgs e)
                 {
-                    MyTimer hg = (MyTimer)sender;
-                    object cl  = hg.Tag;
+                    MyTimer timer = (MyTimer)sender;
+                    object cl  = timer.Tag;
                     // These casts run before Reset, so a timer whose Tag is not a ThreadAuxSet
                     // throws here without pausing the readers.
-                    ThreadAuxSet cf = (ThreadAuxSet)hg.Tag;
+                    ThreadAuxSet cf = (ThreadAuxSet)timer.Tag;
                     int h = e.SignalTime.Hour;
                     int m = e.SignalTime.Minute;
                     int s = e.SignalTime.Second;
