@@ -30,13 +30,9 @@ namespace InverterEdgeV32netcore
                 public void AuxThread1(object sender, ElapsedEventArgs e)
                 {
                     MyTimer timer = (MyTimer)sender;
-                    object cl  = timer.Tag;
                     // These casts run before Reset, so a timer whose Tag is not a ThreadAuxSet
                     // throws here without pausing the readers.
                     ThreadAuxSet cf = (ThreadAuxSet)timer.Tag;
-                    int h = e.SignalTime.Hour;
-                    int m = e.SignalTime.Minute;
-                    int s = e.SignalTime.Second;
                     // Pauses the user-defined reader threads. Each ThreadDefined pass waits on
                     // envent, so no new read pass starts until Set is called below, while this
                     // method writes events and switches trace channels. Every way out of this
@@ -714,11 +710,9 @@ namespace InverterEdgeV32netcore
             public void ThreadCustomerDefinedBackup(object sender, ElapsedEventArgs e)
             {
                 MyTimer timer = (MyTimer)sender;
-                object cl = timer.Tag;
 
                 int h = e.SignalTime.Hour;
                 int m = e.SignalTime.Minute;
-                int s = e.SignalTime.Second;
 
                 if (h == 0 && m==0)
                 {
