@@ -293,17 +293,14 @@ namespace InverterEdgeV32netcore
                 public void AuxThread2(object sender, ElapsedEventArgs e)
                 {
                     MethodLibrary.WriteLog(LogPath, "进入辅助线程2");
-                    Stopwatch sw2 = System.Diagnostics.Stopwatch.StartNew();
                     try
                     {
-                        string s5;
                         string datenowforSheet;
                         int datenowforSheetnext;
                         DateTime ds2 = DateTime.Now;
 
                         ds2 = ds2.ToLocalTime();
-                        s5 = ds2.ToString("yyyy_MM_dd");
-                        datenowforSheet = s5;
+                        datenowforSheet = ds2.ToString("yyyy_MM_dd");
 
                         // Works out next month as two digits from the "yyyy_MM_dd" string. Month
                         // 03 gives "yyyy_04". Month 12 gives 13, which goes to the else branch and
