@@ -297,10 +297,10 @@ namespace InverterEdgeV32netcore
                     {
                         string datenowforSheet;
                         int datenowforSheetnext;
-                        DateTime ds2 = DateTime.Now;
+                        DateTime now = DateTime.Now;
 
-                        ds2 = ds2.ToLocalTime();
-                        datenowforSheet = ds2.ToString("yyyy_MM_dd");
+                        now = now.ToLocalTime();
+                        datenowforSheet = now.ToString("yyyy_MM_dd");
 
                         // Works out next month as two digits from the "yyyy_MM_dd" string. Month
                         // 03 gives "yyyy_04". Month 12 gives 13, which goes to the else branch and
@@ -313,7 +313,7 @@ namespace InverterEdgeV32netcore
                         }
                         else
                         {
-                            datenowforSheetnext2 = (ds2.Year + 1).ToString() + "_01";
+                            datenowforSheetnext2 = (now.Year + 1).ToString() + "_01";
                         }
 
                         // Only next month's real-data table is checked. When it is missing, all
