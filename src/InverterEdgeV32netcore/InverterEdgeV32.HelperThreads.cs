@@ -427,11 +427,6 @@ namespace InverterEdgeV32netcore
                             }
                         }
                     }
-                List<string> DeviceName = new List<string>();
-                List<string> VectorName = new List<string>();
-                ArrayList Con1 = new ArrayList();
-
-                EventPublish.DataToProtocolStruct DataToMysql = new();
 
                 // With no user-defined rows, no reader thread is started.
                 if (dt1.Rows.Count != 0)
@@ -442,7 +437,6 @@ namespace InverterEdgeV32netcore
                         // and later one reader thread.
                         DataTable dt = dv.ToTable(true, "设备名称", "变频器名称");
                         UserDefinedStruct[] UserDefinedData = new UserDefinedStruct[dt.Rows.Count];
-                        ReadWriteResult[][] UserDefinedResult = new ReadWriteResult[dt.Rows.Count][];
                         for (int i = 0; i < dt.Rows.Count; i++)
                         {
                             List<string> UserCUName = new List<string>();
@@ -461,7 +455,6 @@ namespace InverterEdgeV32netcore
                             UserCUName = UserCUName.Distinct().ToList();
                         UserDefinedData[i].UserCU = new UserParameters[UserCUName.Count];
 
-                        int[] UserDefinedDataIndex = new int[UserCUName.Count];
                         for (int l = 0; l < UserCUName.Count; l++)
                         {
                             UserDefinedData[i].UserCU[l].UserS7Client.client = new Sharp7.S7Client();
