@@ -411,16 +411,16 @@ namespace InverterEdgeV32netcore
 
                 // data must be a ThreadAuxSet. User and drive configuration are read once here, so
                 // later changes to either table are picked up only when this method runs again.
-                ThreadParameterStruct[][] md = ((ThreadAuxSet)data).DataToAux;
+                ThreadParameterStruct[][] deviceInfo = ((ThreadAuxSet)data).DataToAux;
          
                 DataTable dt1 = MySQL.ReadDataFromSQL(SQLname, SQLUserConfig);
                 DataView dv = new DataView(dt1);
                 DataTable dx = MySQL.ReadDataFromSQL(SQLname, SQLInverterConfig);
-                if (md[0][0].OfflineNO.Count != 0)
+                if (deviceInfo[0][0].OfflineNO.Count != 0)
                     {
-                        for (int i = md[0][0].OfflineNO.Count - 1; i >= 0; i--)
+                        for (int i = deviceInfo[0][0].OfflineNO.Count - 1; i >= 0; i--)
                         {
-                            int index = (int)md[0][0].OfflineNO[i];
+                            int index = (int)deviceInfo[0][0].OfflineNO[i];
                             if (index >= 0 && index < dx.Rows.Count)
                             {
                                 dx.Rows.RemoveAt(index);
