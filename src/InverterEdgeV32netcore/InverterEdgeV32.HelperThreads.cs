@@ -413,23 +413,23 @@ namespace InverterEdgeV32netcore
                 // later changes to either table are picked up only when this method runs again.
                 ThreadParameterStruct[][] deviceInfo = ((ThreadAuxSet)data).DataToAux;
          
-                DataTable dt1 = MySQL.ReadDataFromSQL(SQLname, SQLUserConfig);
-                DataView dv = new DataView(dt1);
-                DataTable dx = MySQL.ReadDataFromSQL(SQLname, SQLInverterConfig);
+                DataTable userConfig = MySQL.ReadDataFromSQL(SQLname, SQLUserConfig);
+                DataView dv = new DataView(userConfig);
+                DataTable inverterConfig = MySQL.ReadDataFromSQL(SQLname, SQLInverterConfig);
                 if (deviceInfo[0][0].OfflineNO.Count != 0)
                     {
                         for (int i = deviceInfo[0][0].OfflineNO.Count - 1; i >= 0; i--)
                         {
                             int index = (int)deviceInfo[0][0].OfflineNO[i];
-                            if (index >= 0 && index < dx.Rows.Count)
+                            if (index >= 0 && index < inverterConfig.Rows.Count)
                             {
-                                dx.Rows.RemoveAt(index);
+                                inverterConfig.Rows.RemoveAt(index);
                             }
                         }
                     }
 
                 // With no user-defined rows, no reader thread is started.
-                if (dt1.Rows.Count != 0)
+                if (userConfig.Rows.Count != 0)
                 {
                     try
                     {
@@ -442,11 +442,11 @@ namespace InverterEdgeV32netcore
                             List<string> UserCUName = new List<string>();
                             UserDefinedData[i].DeviceName = dt.Rows[i][0].ToString();
                             UserDefinedData[i].VectorName = dt.Rows[i][1].ToString();
-                            for (int j = 0; j < dt1.Rows.Count; j++)
+                            for (int j = 0; j < userConfig.Rows.Count; j++)
                             {
-                                if (UserDefinedData[i].DeviceName == dt1.Rows[j][1].ToString() && UserDefinedData[i].VectorName == dt1.Rows[j][2].ToString())
+                                if (UserDefinedData[i].DeviceName == userConfig.Rows[j][1].ToString() && UserDefinedData[i].VectorName == userConfig.Rows[j][2].ToString())
                                 {
-                                    UserCUName.Add(dt1.Rows[j][5].ToString());
+                                    UserCUName.Add(userConfig.Rows[j][5].ToString());
                                 }
                             }
 
@@ -464,11 +464,11 @@ namespace InverterEdgeV32netcore
                             // IP is taken from column 2 (rack 0, slot 0). If several rows match,
                             // each one connects and the last IP is kept. If none matches, the
                             // client is never connected.
-                            for (int k = 0; k < dx.Rows.Count; k++)
+                            for (int k = 0; k < inverterConfig.Rows.Count; k++)
                             {
-                                if (UserCUName[l] == dx.Rows[k][3].ToString())
+                                if (UserCUName[l] == inverterConfig.Rows[k][3].ToString())
                                 {
-                                    UserDefinedData[i].UserCU[l].CUIP = dx.Rows[k][2].ToString();
+                                    UserDefinedData[i].UserCU[l].CUIP = inverterConfig.Rows[k][2].ToString();
                                     UserDefinedData[i].UserCU[l].UserS7Client.client.ConnectTo(UserDefinedData[i].UserCU[l].CUIP, 0, 0);
 
                                 }
@@ -483,22 +483,22 @@ namespace InverterEdgeV32netcore
                             tc.IsBool = new List<bool>();
                             tc.BoolBit = new List<int>();
 
-                            for (int j = 0; j < dt1.Rows.Count; j++)
+                            for (int j = 0; j < userConfig.Rows.Count; j++)
                             {
-                                if (UserDefinedData[i].VectorName == dt1.Rows[j][2].ToString() && UserDefinedData[i].DeviceName == dt1.Rows[j][1].ToString() && UserDefinedData[i].UserCU[l].CUName == dt1.Rows[j][5].ToString())
+                                if (UserDefinedData[i].VectorName == userConfig.Rows[j][2].ToString() && UserDefinedData[i].DeviceName == userConfig.Rows[j][1].ToString() && UserDefinedData[i].UserCU[l].CUName == userConfig.Rows[j][5].ToString())
                                 {
-                                    tc.parameterNo.Add(dt1.Rows[j][7].ToString());
+                                    tc.parameterNo.Add(userConfig.Rows[j][7].ToString());
                                     // Convert.ToInt16 throws for values outside -32768..32767 or
                                     // for non-numeric text. The outer catch then logs, and no
                                     // reader thread starts for any pair, because threads are
                                     // started only after the whole loop finishes.
-                                    tc.InverterNO.Add(Convert.ToInt16(dt1.Rows[j][6]));
-                                    tc.parameterIndex.Add(Convert.ToInt16(dt1.Rows[j][8]));
+                                    tc.InverterNO.Add(Convert.ToInt16(userConfig.Rows[j][6]));
+                                    tc.parameterIndex.Add(Convert.ToInt16(userConfig.Rows[j][8]));
 
                                     // 8-bit types are read widened to 16 bits. Bool reads a 16-bit
                                     // word and keeps the bit number from column 11. Unknown type
                                     // names fall back to u16 and are logged.
-                                    switch (dt1.Rows[j][9].ToString())
+                                    switch (userConfig.Rows[j][9].ToString())
                                     {
                                         case "Float":
                                             tc.parameterDataType.Add("float");
@@ -538,13 +538,13 @@ namespace InverterEdgeV32netcore
                                         case "Bool":
                                             tc.parameterDataType.Add("u16");
                                             tc.IsBool.Add(true);
-                                            tc.BoolBit.Add(Convert.ToInt32(dt1.Rows[j][11]));
+                                            tc.BoolBit.Add(Convert.ToInt32(userConfig.Rows[j][11]));
                                             break;
                                         default:
                                             tc.parameterDataType.Add("u16");
                                             tc.IsBool.Add(false);
                                             tc.BoolBit.Add(0);
-                                            MethodLibrary.WriteLog(LogPath, "数据类型不对:" + dt1.Rows[j][9].ToString());
+                                            MethodLibrary.WriteLog(LogPath, "数据类型不对:" + userConfig.Rows[j][9].ToString());
                                             break;
                                     }
                                 }
