@@ -474,26 +474,26 @@ namespace InverterEdgeV32netcore
                                 }
                             }
                             //读取参数，首先判断有几个参数，和参数host号
-                            MethodLibrary.UserDefindParameters tc = new MethodLibrary.UserDefindParameters();
-                            tc.parameterNo = new List<string>();
-                            tc.InverterNO = new List<int>();
-                            tc.parameterIndex = new List<int>();
-                            tc.parameterDataType = new List<string>();
+                            MethodLibrary.UserDefindParameters cuParameters = new MethodLibrary.UserDefindParameters();
+                            cuParameters.parameterNo = new List<string>();
+                            cuParameters.InverterNO = new List<int>();
+                            cuParameters.parameterIndex = new List<int>();
+                            cuParameters.parameterDataType = new List<string>();
 
-                            tc.IsBool = new List<bool>();
-                            tc.BoolBit = new List<int>();
+                            cuParameters.IsBool = new List<bool>();
+                            cuParameters.BoolBit = new List<int>();
 
                             for (int j = 0; j < userConfig.Rows.Count; j++)
                             {
                                 if (UserDefinedData[i].VectorName == userConfig.Rows[j][2].ToString() && UserDefinedData[i].DeviceName == userConfig.Rows[j][1].ToString() && UserDefinedData[i].UserCU[l].CUName == userConfig.Rows[j][5].ToString())
                                 {
-                                    tc.parameterNo.Add(userConfig.Rows[j][7].ToString());
+                                    cuParameters.parameterNo.Add(userConfig.Rows[j][7].ToString());
                                     // Convert.ToInt16 throws for values outside -32768..32767 or
                                     // for non-numeric text. The outer catch then logs, and no
                                     // reader thread starts for any pair, because threads are
                                     // started only after the whole loop finishes.
-                                    tc.InverterNO.Add(Convert.ToInt16(userConfig.Rows[j][6]));
-                                    tc.parameterIndex.Add(Convert.ToInt16(userConfig.Rows[j][8]));
+                                    cuParameters.InverterNO.Add(Convert.ToInt16(userConfig.Rows[j][6]));
+                                    cuParameters.parameterIndex.Add(Convert.ToInt16(userConfig.Rows[j][8]));
 
                                     // 8-bit types are read widened to 16 bits. Bool reads a 16-bit
                                     // word and keeps the bit number from column 11. Unknown type
@@ -501,65 +501,65 @@ namespace InverterEdgeV32netcore
                                     switch (userConfig.Rows[j][9].ToString())
                                     {
                                         case "Float":
-                                            tc.parameterDataType.Add("float");
-                                            tc.IsBool.Add(false);
-                                            tc.BoolBit.Add(0);
+                                            cuParameters.parameterDataType.Add("float");
+                                            cuParameters.IsBool.Add(false);
+                                            cuParameters.BoolBit.Add(0);
                                             break;
                                         case "Int8":
-                                            tc.parameterDataType.Add("i16");
-                                            tc.IsBool.Add(false);
-                                            tc.BoolBit.Add(0);
+                                            cuParameters.parameterDataType.Add("i16");
+                                            cuParameters.IsBool.Add(false);
+                                            cuParameters.BoolBit.Add(0);
                                             break;
                                         case "Int16":
-                                            tc.parameterDataType.Add("i16");
-                                            tc.IsBool.Add(false);
-                                            tc.BoolBit.Add(0);
+                                            cuParameters.parameterDataType.Add("i16");
+                                            cuParameters.IsBool.Add(false);
+                                            cuParameters.BoolBit.Add(0);
                                             break;
                                         case "Int32":
-                                            tc.parameterDataType.Add("i32");
-                                            tc.IsBool.Add(false);
-                                            tc.BoolBit.Add(0);
+                                            cuParameters.parameterDataType.Add("i32");
+                                            cuParameters.IsBool.Add(false);
+                                            cuParameters.BoolBit.Add(0);
                                             break;
                                         case "Uint8":
-                                            tc.parameterDataType.Add("u16");
-                                            tc.IsBool.Add(false);
-                                            tc.BoolBit.Add(0);
+                                            cuParameters.parameterDataType.Add("u16");
+                                            cuParameters.IsBool.Add(false);
+                                            cuParameters.BoolBit.Add(0);
                                             break;
                                         case "Uint16":
-                                            tc.parameterDataType.Add("u16");
-                                            tc.IsBool.Add(false);
-                                            tc.BoolBit.Add(0);
+                                            cuParameters.parameterDataType.Add("u16");
+                                            cuParameters.IsBool.Add(false);
+                                            cuParameters.BoolBit.Add(0);
                                             break;
                                         case "Uint32":
-                                            tc.parameterDataType.Add("u32");
-                                            tc.IsBool.Add(false);
-                                            tc.BoolBit.Add(0);
+                                            cuParameters.parameterDataType.Add("u32");
+                                            cuParameters.IsBool.Add(false);
+                                            cuParameters.BoolBit.Add(0);
                                             break;
                                         case "Bool":
-                                            tc.parameterDataType.Add("u16");
-                                            tc.IsBool.Add(true);
-                                            tc.BoolBit.Add(Convert.ToInt32(userConfig.Rows[j][11]));
+                                            cuParameters.parameterDataType.Add("u16");
+                                            cuParameters.IsBool.Add(true);
+                                            cuParameters.BoolBit.Add(Convert.ToInt32(userConfig.Rows[j][11]));
                                             break;
                                         default:
-                                            tc.parameterDataType.Add("u16");
-                                            tc.IsBool.Add(false);
-                                            tc.BoolBit.Add(0);
+                                            cuParameters.parameterDataType.Add("u16");
+                                            cuParameters.IsBool.Add(false);
+                                            cuParameters.BoolBit.Add(0);
                                             MethodLibrary.WriteLog(LogPath, "数据类型不对:" + userConfig.Rows[j][9].ToString());
                                             break;
                                     }
                                 }
                             }
-                            UserDefinedData[i].UserCU[l].parameters = new MethodLibrary.ParameterStruct[tc.parameterNo.Count];
-                            for (int k = 0; k < tc.parameterNo.Count; k++)
+                            UserDefinedData[i].UserCU[l].parameters = new MethodLibrary.ParameterStruct[cuParameters.parameterNo.Count];
+                            for (int k = 0; k < cuParameters.parameterNo.Count; k++)
                             {
-                                UserDefinedData[i].UserCU[l].parameters[k].ParameterNo = tc.parameterNo[k];
-                                UserDefinedData[i].UserCU[l].parameters[k].ParameterIndex = tc.parameterIndex[k];
-                                UserDefinedData[i].UserCU[l].parameters[k].InverterNo = tc.InverterNO[k];
-                                UserDefinedData[i].UserCU[l].parameters[k].ParameterDataType = tc.parameterDataType[k];
-                                if (tc.IsBool[k])
+                                UserDefinedData[i].UserCU[l].parameters[k].ParameterNo = cuParameters.parameterNo[k];
+                                UserDefinedData[i].UserCU[l].parameters[k].ParameterIndex = cuParameters.parameterIndex[k];
+                                UserDefinedData[i].UserCU[l].parameters[k].InverterNo = cuParameters.InverterNO[k];
+                                UserDefinedData[i].UserCU[l].parameters[k].ParameterDataType = cuParameters.parameterDataType[k];
+                                if (cuParameters.IsBool[k])
                                 {
                                     UserDefinedData[i].UserCU[l].parameters[k].IsBool = true;
-                                    UserDefinedData[i].UserCU[l].parameters[k].BitBool = tc.BoolBit[k];
+                                    UserDefinedData[i].UserCU[l].parameters[k].BitBool = cuParameters.BoolBit[k];
                                 }
                             }
                         }
