@@ -651,8 +651,8 @@ namespace InverterEdgeV32netcore
                     // With 3 values the list holds 7 entries and gets 5 zeros. A negative
                     // difference adds nothing, so more than eight numeric values push the bool
                     // entries past index 11.
-                    int PP = (12 - DatatoUserDefinedSQL.Count);
-                    for (int j = 0; j < PP; j++)
+                    int numericPadding = (12 - DatatoUserDefinedSQL.Count);
+                    for (int j = 0; j < numericPadding; j++)
                     {
                         DatatoUserDefinedSQL.Add("0");
                     }
@@ -672,8 +672,8 @@ namespace InverterEdgeV32netcore
 
                     // Pads the row to 20 entries in total. For example, 12 entries after the first
                     // padding plus 2 bool entries make 14, so 6 zeros are added.
-                    int PP2 = (20 - DatatoUserDefinedSQL.Count);
-                    for (int j = 0; j < PP2; j++)
+                    int rowPadding = (20 - DatatoUserDefinedSQL.Count);
+                    for (int j = 0; j < rowPadding; j++)
                     {
                         DatatoUserDefinedSQL.Add("0");
                     }
