@@ -664,8 +664,8 @@ namespace InverterEdgeV32netcore
                         {
                             if (UserDefinedData.UserCU[j].parameters[i].IsBool)
                             {    
-                                int u = GetbitValue(Convert.ToInt32(UserDefinedResult[j].Readresult[i]), UserDefinedData.UserCU[j].parameters[i].BitBool);
-                                DatatoUserDefinedSQL.Add(u.ToString());
+                                int bitValue = GetbitValue(Convert.ToInt32(UserDefinedResult[j].Readresult[i]), UserDefinedData.UserCU[j].parameters[i].BitBool);
+                                DatatoUserDefinedSQL.Add(bitValue.ToString());
                             }
                         }
                     }
