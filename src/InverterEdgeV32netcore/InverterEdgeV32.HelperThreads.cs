@@ -716,10 +716,10 @@ namespace InverterEdgeV32netcore
                 DateTime ds = DateTime.Now;
 
                 ds = ds.ToLocalTime();
-                string s1 = ds.ToString("yyyy-MM-dd").Substring(0, 7).Replace("-", "/");
+                string currentMonth = ds.ToString("yyyy-MM-dd").Substring(0, 7).Replace("-", "/");
                 timeStamp = MySQL.GetDateForSendRealdatarecord(SQLname, SQLUserDefined);
 
-                if (s1 != timeStamp)
+                if (currentMonth != timeStamp)
                 {
                 }
             }
