@@ -142,7 +142,7 @@ namespace InverterEdgeV32netcore
                                     // The first seven characters are year and month, e.g.
                                     // "yyyy_MM". They are used as the table-name suffix, so each
                                     // month goes to its own table.
-                                    String time1 = time.Substring(0, 7);
+                                    String monthSuffix = time.Substring(0, 7);
 
                                     DatatoMySQL.Add(time.Replace("_", "/"));
                                     // The millisecond part is not padded: 7 ms gives "7ms" and 123
@@ -190,7 +190,7 @@ namespace InverterEdgeV32netcore
                                             r2go.MyValue = DatatoMySQL[4].ToString();
 
                                             DataToProtocol.SQLname = Program.SQLname;
-                                            DataToProtocol.SQLTableName = Program.SQLRealData_CUSheetName + time1;
+                                            DataToProtocol.SQLTableName = Program.SQLRealData_CUSheetName + monthSuffix;
                                             DataToProtocol.DatatoMySQL = DatatoMySQL;
                                             DataToProtocol.Update = false;
                                             EventPublish.DataToProtocols(DataToProtocol);
@@ -380,7 +380,7 @@ namespace InverterEdgeV32netcore
                                             r2gql.MyValue = DatatoMySQL[4].ToString();
 
                                             DataToProtocol.SQLname = Program.SQLname;
-                                            DataToProtocol.SQLTableName = Program.SQLRealData_CUSheetName + time1;
+                                            DataToProtocol.SQLTableName = Program.SQLRealData_CUSheetName + monthSuffix;
                                             DataToProtocol.DatatoMySQL = DatatoMySQL;
                                             DataToProtocol.Update = false;
                                             EventPublish.DataToProtocols(DataToProtocol);
@@ -523,7 +523,7 @@ namespace InverterEdgeV32netcore
 
 
                                         DataToProtocol.SQLname = Program.SQLname;
-                                        DataToProtocol.SQLTableName = Program.SQLRealData_BLMSheetName + time1;
+                                        DataToProtocol.SQLTableName = Program.SQLRealData_BLMSheetName + monthSuffix;
 
                                         if (DispathInfo[inumber].P505 == "2")
                                         {
@@ -644,7 +644,7 @@ namespace InverterEdgeV32netcore
 
 
                                         DataToProtocol.SQLname = Program.SQLname;
-                                        DataToProtocol.SQLTableName = Program.SQLRealData_SLMSheetName + time1;
+                                        DataToProtocol.SQLTableName = Program.SQLRealData_SLMSheetName + monthSuffix;
 
                                         if (DispathInfo[inumber].P505 == "2")
                                         {
@@ -771,7 +771,7 @@ namespace InverterEdgeV32netcore
 
 
                                             DataToProtocol.SQLname = Program.SQLname;
-                                            DataToProtocol.SQLTableName = Program.SQLRealData_ALMSheetName + time1;
+                                            DataToProtocol.SQLTableName = Program.SQLRealData_ALMSheetName + monthSuffix;
 
                                             if (DispathInfo[inumber].P505 == "2")
                                             {
@@ -1032,7 +1032,7 @@ namespace InverterEdgeV32netcore
 
 
                                         DataToProtocol.SQLname = Program.SQLname;
-                                        DataToProtocol.SQLTableName = Program.SQLRealDataSheetName + time1;
+                                        DataToProtocol.SQLTableName = Program.SQLRealDataSheetName + monthSuffix;
 
                                         if (DispathInfo[inumber].P505 == "2")
                                         {
@@ -1260,7 +1260,7 @@ namespace InverterEdgeV32netcore
 
 
                                         DataToProtocol.SQLname = Program.SQLname;
-                                        DataToProtocol.SQLTableName = Program.SQLRealDataSheetName + time1;
+                                        DataToProtocol.SQLTableName = Program.SQLRealDataSheetName + monthSuffix;
 
                                         // Slot 9 is always stored as "0" for this type.
                                         // CapacitorVoltage was already taken from the raw value
