@@ -138,13 +138,13 @@ namespace InverterEdgeV32netcore
 
                                     DatatoMySQL.Add(DispathInfo[inumber].VectorName);
 
-                                    String time = DateTime.Now.ToLocalTime().ToString("yyyy_MM_dd");//当前年月
+                                    String currentDate = DateTime.Now.ToLocalTime().ToString("yyyy_MM_dd");//当前年月
                                     // The first seven characters are year and month, e.g.
                                     // "yyyy_MM". They are used as the table-name suffix, so each
                                     // month goes to its own table.
-                                    String monthSuffix = time.Substring(0, 7);
+                                    String monthSuffix = currentDate.Substring(0, 7);
 
-                                    DatatoMySQL.Add(time.Replace("_", "/"));
+                                    DatatoMySQL.Add(currentDate.Replace("_", "/"));
                                     // The millisecond part is not padded: 7 ms gives "7ms" and 123
                                     // ms gives "123ms". DateTime.Now is read separately for each
                                     // part.
