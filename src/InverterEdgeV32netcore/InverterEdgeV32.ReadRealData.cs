@@ -210,10 +210,10 @@ namespace InverterEdgeV32netcore
                                             }
 
 
-                                            ArrayList tmp_1;
+                                            ArrayList cuValues;
                                             // Copy taken before the Clear, so the r4705 = 0 log
                                             // below can still show this pass's CU values.
-                                            tmp_1 = new ArrayList(DatatoMySQL);
+                                            cuValues = new ArrayList(DatatoMySQL);
                                             //读写其他项目前，清零
                                             DatatoMySQL.Clear();
 
@@ -333,7 +333,7 @@ namespace InverterEdgeV32netcore
                                             // Logs only; nothing is written back to the drive.
                                             if (result_D.Readresult[0] == "0" && Convert.ToSingle(CapacitorVoltage) > 500)//报警时，记录参数值
                                             {
-                                                MethodLibrary.WriteLog(Program.LogPath, "r4705=0,看看其他参数" + string.Join(",", (string[])tmp_1.ToArray(typeof(string))));
+                                                MethodLibrary.WriteLog(Program.LogPath, "r4705=0,看看其他参数" + string.Join(",", (string[])cuValues.ToArray(typeof(string))));
                                             }
 
                                         }
