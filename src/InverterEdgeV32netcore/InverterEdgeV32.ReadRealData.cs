@@ -421,18 +421,18 @@ namespace InverterEdgeV32netcore
                                         //不读报警故障虽然有报警和故障值
                                         if (DatatoMySQL[7].ToString() != "0")
                                         {
-                                            ArrayList tmp_1 = new ArrayList();
-                                            // tmp_1 is the same list as DatatoMySQL, not a copy.
-                                            // Writing the fault text into tmp_1[5] and the "A"
-                                            // prefix into tmp_1[6] changes the record that is sent
+                                            ArrayList eventRecord = new ArrayList();
+                                            // eventRecord is the same list as DatatoMySQL, not a copy.
+                                            // Writing the fault text into eventRecord[5] and the "A"
+                                            // prefix into eventRecord[6] changes the record that is sent
                                             // further down. It also changes the DatatoMySQL[5]
                                             // value that failgo_MM_S.MyValue receives.
-                                            tmp_1 = DatatoMySQL;
+                                            eventRecord = DatatoMySQL;
 
                                             if (DatatoMySQL[5].ToString() != "0")//第一次B柜和C柜没有故障，只有A柜有故障。第二次D,E也会有故障
                                             {
 
-                                                tmp_1[5] = ("");
+                                                eventRecord[5] = ("");
 
                                                 MethodLibrary.ParameterStruct[] fault_number = new MethodLibrary.ParameterStruct[8];
                                                 for (int ii = 0; ii < 8; ii++)
@@ -475,13 +475,13 @@ namespace InverterEdgeV32netcore
                                                     string hexString = Convert.ToString(UInt32.Parse(result_fault_value.Readresult[j]), 16).ToUpper();
                                                     string fs = "F" + result_fault.Readresult[j] + "-" + binaryString + "/" + decimalString + "/" + hexString;
 
-                                                    tmp_1[5] += fs + ":";
+                                                    eventRecord[5] += fs + ":";
                                                 }
 
                                                 // Removes the trailing ":" left by the loop, e.g.
                                                 // "F1-1/1/1:F2-10/2/2:" becomes
                                                 // "F1-1/1/1:F2-10/2/2".
-                                                tmp_1[5] = tmp_1[5].ToString().Substring(0, tmp_1[5].ToString().Length - 1);
+                                                eventRecord[5] = eventRecord[5].ToString().Substring(0, eventRecord[5].ToString().Length - 1);
 
 
                                             }
@@ -491,7 +491,7 @@ namespace InverterEdgeV32netcore
                                             {
                                                 // The alarm slot is stored with an "A" prefix, e.g.
                                                 // "2050" becomes "A2050".
-                                                tmp_1[6] = "A" + tmp_1[6];
+                                                eventRecord[6] = "A" + eventRecord[6];
 
 
                                             }
@@ -501,7 +501,7 @@ namespace InverterEdgeV32netcore
                                             // r2Data is filled before MyValue is assigned. Keep
                                             // this order so anything reacting to the MyValue
                                             // change sees this pass's data.
-                                            r2BlmGo.r2Data.DataToSQL = tmp_1;
+                                            r2BlmGo.r2Data.DataToSQL = eventRecord;
                                             r2BlmGo.r2Data.VectorType = DispathInfo[inumber].VectorType;
                                             r2BlmGo.r2Data.r2status = DatatoMySQL[4].ToString();
                                             r2BlmGo.MyValue = DatatoMySQL[4].ToString();
@@ -570,13 +570,13 @@ namespace InverterEdgeV32netcore
                                         //不读报警故障虽然有报警和故障值
                                         if (DatatoMySQL[7].ToString() != "0")
                                         {
-                                            ArrayList tmp_1 = new ArrayList();
-                                            tmp_1 = DatatoMySQL;
+                                            ArrayList eventRecord = new ArrayList();
+                                            eventRecord = DatatoMySQL;
 
                                             if (DatatoMySQL[5].ToString() != "0")//第一次B柜和C柜没有故障，只有A柜有故障。第二次D,E也会有故障
                                             {
 
-                                                tmp_1[5] = ("");
+                                                eventRecord[5] = ("");
 
                                                 MethodLibrary.ParameterStruct[] fault_number = new MethodLibrary.ParameterStruct[8];
                                                 for (int ii = 0; ii < 8; ii++)
@@ -613,10 +613,10 @@ namespace InverterEdgeV32netcore
                                                     string hexString = Convert.ToString(UInt32.Parse(result_fault_value.Readresult[j]), 16).ToUpper();
                                                     string fs = "F" + result_fault.Readresult[j] + "-" + binaryString + "/" + decimalString + "/" + hexString;
 
-                                                    tmp_1[5] += fs + ":";
+                                                    eventRecord[5] += fs + ":";
                                                 }
 
-                                                tmp_1[5] = tmp_1[5].ToString().Substring(0, tmp_1[5].ToString().Length - 1);
+                                                eventRecord[5] = eventRecord[5].ToString().Substring(0, eventRecord[5].ToString().Length - 1);
 
 
                                             }
@@ -624,13 +624,13 @@ namespace InverterEdgeV32netcore
 
                                             if (DatatoMySQL[6].ToString() != "0")//第一次没有报警，第二次有报警
                                             {
-                                                tmp_1[6] = "A" + tmp_1[6];
+                                                eventRecord[6] = "A" + eventRecord[6];
 
 
                                             }
 
 
-                                            r2SlmGo.r2Data.DataToSQL = tmp_1;
+                                            r2SlmGo.r2Data.DataToSQL = eventRecord;
                                             r2SlmGo.r2Data.VectorType = DispathInfo[inumber].VectorType;
                                             r2SlmGo.r2Data.r2status = DatatoMySQL[4].ToString();
                                             r2SlmGo.MyValue = DatatoMySQL[4].ToString();
@@ -700,13 +700,13 @@ namespace InverterEdgeV32netcore
 
                                             if (DatatoMySQL[7].ToString() != "0")
                                             {
-                                                ArrayList tmp_1 = new ArrayList();
-                                                tmp_1 = DatatoMySQL;
+                                                ArrayList eventRecord = new ArrayList();
+                                                eventRecord = DatatoMySQL;
 
                                                 if (DatatoMySQL[5].ToString() != "0")//第一次B柜和C柜没有故障，只有A柜有故障。第二次D,E也会有故障
                                                 {
 
-                                                    tmp_1[5] = ("");
+                                                    eventRecord[5] = ("");
 
                                                     MethodLibrary.ParameterStruct[] fault_number = new MethodLibrary.ParameterStruct[8];
                                                     for (int ii = 0; ii < 8; ii++)
@@ -743,18 +743,18 @@ namespace InverterEdgeV32netcore
                                                         string hexString = Convert.ToString(UInt32.Parse(result_fault_value.Readresult[j]), 16).ToUpper();
                                                         string fs = "F" + result_fault.Readresult[j] + "-" + binaryString + "/" + decimalString + "/" + hexString;
 
-                                                        tmp_1[5] += fs + ":";
+                                                        eventRecord[5] += fs + ":";
                                                     }
-                                                    tmp_1[5] = tmp_1[5].ToString().Substring(0, tmp_1[5].ToString().Length - 1);
+                                                    eventRecord[5] = eventRecord[5].ToString().Substring(0, eventRecord[5].ToString().Length - 1);
 
                                                 }
                                                 if (DatatoMySQL[6].ToString() != "0")//第一次没有报警，第二次有报警
                                                 {
-                                                    tmp_1[6] = "A" + tmp_1[6];
+                                                    eventRecord[6] = "A" + eventRecord[6];
                                                 }
 
 
-                                                r2AlmGo.r2Data.DataToSQL = tmp_1;
+                                                r2AlmGo.r2Data.DataToSQL = eventRecord;
                                                 r2AlmGo.r2Data.VectorType = DispathInfo[inumber].VectorType;
                                                 r2AlmGo.r2Data.r2status = DatatoMySQL[4].ToString();
                                                 r2AlmGo.MyValue = DatatoMySQL[4].ToString();
@@ -898,13 +898,13 @@ namespace InverterEdgeV32netcore
 
                                         if (DatatoMySQL[7].ToString() != "0")
                                         {
-                                            ArrayList tmp_1 = new ArrayList();
-                                            tmp_1 = DatatoMySQL;
+                                            ArrayList eventRecord = new ArrayList();
+                                            eventRecord = DatatoMySQL;
 
                                             if (DatatoMySQL[5].ToString() != "0")//第一次B柜和C柜没有故障，只有A柜有故障。第二次D,E也会有故障
                                             {
 
-                                                tmp_1[5] = ("");
+                                                eventRecord[5] = ("");
 
                                                 MethodLibrary.ParameterStruct[] fault_number = new MethodLibrary.ParameterStruct[8];
                                                 for (int ii = 0; ii < 8; ii++)
@@ -941,19 +941,19 @@ namespace InverterEdgeV32netcore
                                                     string hexString = Convert.ToString(UInt32.Parse(result_fault_value.Readresult[j]), 16).ToUpper();
                                                     string fs = "F" + result_fault.Readresult[j] + "-" + binaryString + "/" + decimalString + "/" + hexString;
 
-                                                    tmp_1[5] += fs + ":";
+                                                    eventRecord[5] += fs + ":";
                                                 }
-                                                tmp_1[5] = tmp_1[5].ToString().Substring(0, tmp_1[5].ToString().Length - 1);
+                                                eventRecord[5] = eventRecord[5].ToString().Substring(0, eventRecord[5].ToString().Length - 1);
 
                                             }
                                             if (DatatoMySQL[6].ToString() != "0")//第一次没有报警，第二次有报警
                                             {
-                                                tmp_1[6] = "A" + tmp_1[6];
+                                                eventRecord[6] = "A" + eventRecord[6];
                                             }
 
 
                                             r2go_MM[inumber].r2Data.r2status = DatatoMySQL[4].ToString();
-                                            r2go_MM[inumber].r2Data.DataToSQL = tmp_1;
+                                            r2go_MM[inumber].r2Data.DataToSQL = eventRecord;
                                             r2go_MM[inumber].r2Data.VectorType = DispathInfo[inumber].VectorType;
                                             r2go_MM[inumber].MyValue = DatatoMySQL[4].ToString();
 
@@ -1134,12 +1134,12 @@ namespace InverterEdgeV32netcore
 
                                         if (DatatoMySQL[7].ToString() != "0")
                                         {
-                                            ArrayList tmp_1 = new ArrayList();
-                                            tmp_1 = DatatoMySQL;
+                                            ArrayList eventRecord = new ArrayList();
+                                            eventRecord = DatatoMySQL;
                                             if (DatatoMySQL[5].ToString() != "0")//第一次B柜和C柜没有故障，只有A柜有故障。第二次D,E也会有故障
                                             {
 
-                                                tmp_1[5] = ("");
+                                                eventRecord[5] = ("");
 
                                                 MethodLibrary.ParameterStruct[] fault_number = new MethodLibrary.ParameterStruct[8];
                                                 for (int ii = 0; ii < 8; ii++)
@@ -1176,22 +1176,22 @@ namespace InverterEdgeV32netcore
                                                     string hexString = Convert.ToString(UInt32.Parse(result_fault_value.Readresult[j]), 16).ToUpper();
                                                     string fs = "F" + result_fault.Readresult[j] + "-" + binaryString + "/" + decimalString + "/" + hexString;
 
-                                                    tmp_1[5] += fs + ":";
+                                                    eventRecord[5] += fs + ":";
                                                 }
 
-                                                tmp_1[5] = tmp_1[5].ToString().Substring(0, tmp_1[5].ToString().Length - 1);
+                                                eventRecord[5] = eventRecord[5].ToString().Substring(0, eventRecord[5].ToString().Length - 1);
 
                                             }
 
                                             if (DatatoMySQL[6].ToString() != "0")//第一次没有报警，第二次有报警
                                             {
-                                                tmp_1[6] = "A" + tmp_1[6];
+                                                eventRecord[6] = "A" + eventRecord[6];
 
 
                                             }
 
                                             r2gql_MM_[inumber].r2Data.r2status = DatatoMySQL[4].ToString();
-                                            r2gql_MM_[inumber].r2Data.DataToSQL = tmp_1;
+                                            r2gql_MM_[inumber].r2Data.DataToSQL = eventRecord;
                                             r2gql_MM_[inumber].r2Data.VectorType = DispathInfo[inumber].VectorType;
                                             r2gql_MM_[inumber].MyValue = DatatoMySQL[4].ToString();
                                             ThreadParameterStruct[][] hh = new ThreadParameterStruct[1][];
