@@ -506,13 +506,13 @@ namespace InverterEdgeV32netcore
                                             r2BlmGo.r2Data.r2status = DatatoMySQL[4].ToString();
                                             r2BlmGo.MyValue = DatatoMySQL[4].ToString();
 
-                                            ThreadParameterStruct[][] hh = new ThreadParameterStruct[1][];
-                                            hh[0] = new ThreadParameterStruct[DispathInfo.Count()];
-                                            hh[0] = DispathInfo;
+                                            ThreadParameterStruct[][] entrySet = new ThreadParameterStruct[1][];
+                                            entrySet[0] = new ThreadParameterStruct[DispathInfo.Count()];
+                                            entrySet[0] = DispathInfo;
                                             // The handler gets the whole entry set, wrapped in a
                                             // one-element array, and it is set before MyValue for
                                             // the same reason as above.
-                                            failgo_MM_S.r2Data = hh;
+                                            failgo_MM_S.r2Data = entrySet;
 
                                             failgo_MM_S.MyValue = DatatoMySQL[5].ToString();
                                             
@@ -634,10 +634,10 @@ namespace InverterEdgeV32netcore
                                             r2SlmGo.r2Data.VectorType = DispathInfo[inumber].VectorType;
                                             r2SlmGo.r2Data.r2status = DatatoMySQL[4].ToString();
                                             r2SlmGo.MyValue = DatatoMySQL[4].ToString();
-                                            ThreadParameterStruct[][] hh = new ThreadParameterStruct[1][];
-                                            hh[0] = new ThreadParameterStruct[DispathInfo.Count()];
-                                            hh[0] = DispathInfo;
-                                            failgql_MM_S.r2Data = hh;
+                                            ThreadParameterStruct[][] entrySet = new ThreadParameterStruct[1][];
+                                            entrySet[0] = new ThreadParameterStruct[DispathInfo.Count()];
+                                            entrySet[0] = DispathInfo;
+                                            failgql_MM_S.r2Data = entrySet;
                                             failgql_MM_S.MyValue = DatatoMySQL[5].ToString();
 
                                         }
@@ -760,10 +760,10 @@ namespace InverterEdgeV32netcore
                                                 r2AlmGo.MyValue = DatatoMySQL[4].ToString();
 
 
-                                                ThreadParameterStruct[][] hh = new ThreadParameterStruct[1][];
-                                                hh[0] = new ThreadParameterStruct[DispathInfo.Count()];
-                                                hh[0] = DispathInfo;
-                                                failgo_ALM.r2Data = hh;
+                                                ThreadParameterStruct[][] entrySet = new ThreadParameterStruct[1][];
+                                                entrySet[0] = new ThreadParameterStruct[DispathInfo.Count()];
+                                                entrySet[0] = DispathInfo;
+                                                failgo_ALM.r2Data = entrySet;
                                                 failgo_ALM.MyValue = DatatoMySQL[5].ToString();
 
 
@@ -957,10 +957,10 @@ namespace InverterEdgeV32netcore
                                             r2go_MM[inumber].r2Data.VectorType = DispathInfo[inumber].VectorType;
                                             r2go_MM[inumber].MyValue = DatatoMySQL[4].ToString();
 
-                                            ThreadParameterStruct[][] hh = new ThreadParameterStruct[1][];
-                                            hh[0] = new ThreadParameterStruct[DispathInfo.Count()];
-                                            hh[0] = DispathInfo;
-                                            failgql_MM_[inumber].r2Data = hh;
+                                            ThreadParameterStruct[][] entrySet = new ThreadParameterStruct[1][];
+                                            entrySet[0] = new ThreadParameterStruct[DispathInfo.Count()];
+                                            entrySet[0] = DispathInfo;
+                                            failgql_MM_[inumber].r2Data = entrySet;
                                             failgql_MM_[inumber].MyValue = DatatoMySQL[5].ToString();
 
                                         }
@@ -1194,10 +1194,10 @@ namespace InverterEdgeV32netcore
                                             r2gql_MM_[inumber].r2Data.DataToSQL = eventRecord;
                                             r2gql_MM_[inumber].r2Data.VectorType = DispathInfo[inumber].VectorType;
                                             r2gql_MM_[inumber].MyValue = DatatoMySQL[4].ToString();
-                                            ThreadParameterStruct[][] hh = new ThreadParameterStruct[1][];
-                                            hh[0] = new ThreadParameterStruct[DispathInfo.Count()];
-                                            hh[0] = DispathInfo;
-                                            failgo_MM_[inumber].r2Data = hh;
+                                            ThreadParameterStruct[][] entrySet = new ThreadParameterStruct[1][];
+                                            entrySet[0] = new ThreadParameterStruct[DispathInfo.Count()];
+                                            entrySet[0] = DispathInfo;
+                                            failgo_MM_[inumber].r2Data = entrySet;
 
                                             failgo_MM_[inumber].MyValue = DatatoMySQL[5].ToString();
                                         }
