@@ -473,9 +473,9 @@ namespace InverterEdgeV32netcore
                                                     string binaryString = Convert.ToString(UInt32.Parse(result_fault_value.Readresult[j]), 2);
                                                     string decimalString = result_fault_value.Readresult[j];
                                                     string hexString = Convert.ToString(UInt32.Parse(result_fault_value.Readresult[j]), 16).ToUpper();
-                                                    string fs = "F" + result_fault.Readresult[j] + "-" + binaryString + "/" + decimalString + "/" + hexString;
+                                                    string faultEntry = "F" + result_fault.Readresult[j] + "-" + binaryString + "/" + decimalString + "/" + hexString;
 
-                                                    eventRecord[5] += fs + ":";
+                                                    eventRecord[5] += faultEntry + ":";
                                                 }
 
                                                 // Removes the trailing ":" left by the loop, e.g.
@@ -611,9 +611,9 @@ namespace InverterEdgeV32netcore
                                                     string binaryString = Convert.ToString(UInt32.Parse(result_fault_value.Readresult[j]), 2);
                                                     string decimalString = result_fault_value.Readresult[j];
                                                     string hexString = Convert.ToString(UInt32.Parse(result_fault_value.Readresult[j]), 16).ToUpper();
-                                                    string fs = "F" + result_fault.Readresult[j] + "-" + binaryString + "/" + decimalString + "/" + hexString;
+                                                    string faultEntry = "F" + result_fault.Readresult[j] + "-" + binaryString + "/" + decimalString + "/" + hexString;
 
-                                                    eventRecord[5] += fs + ":";
+                                                    eventRecord[5] += faultEntry + ":";
                                                 }
 
                                                 eventRecord[5] = eventRecord[5].ToString().Substring(0, eventRecord[5].ToString().Length - 1);
@@ -741,9 +741,9 @@ namespace InverterEdgeV32netcore
                                                         string binaryString = Convert.ToString(UInt32.Parse(result_fault_value.Readresult[j]), 2);
                                                         string decimalString = result_fault_value.Readresult[j];
                                                         string hexString = Convert.ToString(UInt32.Parse(result_fault_value.Readresult[j]), 16).ToUpper();
-                                                        string fs = "F" + result_fault.Readresult[j] + "-" + binaryString + "/" + decimalString + "/" + hexString;
+                                                        string faultEntry = "F" + result_fault.Readresult[j] + "-" + binaryString + "/" + decimalString + "/" + hexString;
 
-                                                        eventRecord[5] += fs + ":";
+                                                        eventRecord[5] += faultEntry + ":";
                                                     }
                                                     eventRecord[5] = eventRecord[5].ToString().Substring(0, eventRecord[5].ToString().Length - 1);
 
@@ -939,9 +939,9 @@ namespace InverterEdgeV32netcore
                                                     string binaryString = Convert.ToString(UInt32.Parse(result_fault_value.Readresult[j]), 2);
                                                     string decimalString = result_fault_value.Readresult[j];
                                                     string hexString = Convert.ToString(UInt32.Parse(result_fault_value.Readresult[j]), 16).ToUpper();
-                                                    string fs = "F" + result_fault.Readresult[j] + "-" + binaryString + "/" + decimalString + "/" + hexString;
+                                                    string faultEntry = "F" + result_fault.Readresult[j] + "-" + binaryString + "/" + decimalString + "/" + hexString;
 
-                                                    eventRecord[5] += fs + ":";
+                                                    eventRecord[5] += faultEntry + ":";
                                                 }
                                                 eventRecord[5] = eventRecord[5].ToString().Substring(0, eventRecord[5].ToString().Length - 1);
 
@@ -1174,9 +1174,9 @@ namespace InverterEdgeV32netcore
                                                     string binaryString = Convert.ToString(UInt32.Parse(result_fault_value.Readresult[j]), 2);
                                                     string decimalString = result_fault_value.Readresult[j];
                                                     string hexString = Convert.ToString(UInt32.Parse(result_fault_value.Readresult[j]), 16).ToUpper();
-                                                    string fs = "F" + result_fault.Readresult[j] + "-" + binaryString + "/" + decimalString + "/" + hexString;
+                                                    string faultEntry = "F" + result_fault.Readresult[j] + "-" + binaryString + "/" + decimalString + "/" + hexString;
 
-                                                    eventRecord[5] += fs + ":";
+                                                    eventRecord[5] += faultEntry + ":";
                                                 }
 
                                                 eventRecord[5] = eventRecord[5].ToString().Substring(0, eventRecord[5].ToString().Length - 1);
