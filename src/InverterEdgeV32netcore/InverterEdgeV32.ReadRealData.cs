@@ -1335,8 +1335,7 @@ namespace InverterEdgeV32netcore
                             // Any exception not caught in a branch ends the whole pass: entries
                             // after the failing one are skipped until the next pass. The log
                             // includes the partial record.
-                            string sss = ex.StackTrace;
-                            MethodLibrary.WriteLog(Program.LogPath, ex.ToString() + "---" + sss + "采集数据" + string.Join(",", (string[])DatatoMySQL.ToArray(typeof(string))));
+                            MethodLibrary.WriteLog(Program.LogPath, ex.ToString() + "---" + ex.StackTrace + "采集数据" + string.Join(",", (string[])DatatoMySQL.ToArray(typeof(string))));
 
                         }
                         #endregion
