@@ -1028,7 +1028,7 @@ namespace InverterEdgeV32netcore
                                         p_modulation[0].InverterNo = DispathInfo[inumber].parameters[0].InverterNo;
                                         p_modulation[0].ParameterDataType = "u32";
                                         p_modulation[0].ParameterIndex = 0;
-                                        MethodLibrary.ReadWriteResult result_modulation = MethodLibrary.ReadInverterParameterwithIndexbyS7(DispathInfo[inumber].Client, p_modulation);
+                                        MethodLibrary.ReadInverterParameterwithIndexbyS7(DispathInfo[inumber].Client, p_modulation);
 
 
                                         DataToProtocol.SQLname = Program.SQLname;
