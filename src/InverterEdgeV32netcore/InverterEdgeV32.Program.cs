@@ -635,27 +635,27 @@ namespace InverterEdgeV32netcore
                 string url = "";
 
                 // Characters 8-9 of "yyyy/MM/dd" are today's day of month, always two digits.
-                string aa = DateTime.Now.ToLocalTime().ToString("yyyy/MM/dd").Substring(8, 2);
+                string dayToday = DateTime.Now.ToLocalTime().ToString("yyyy/MM/dd").Substring(8, 2);
                 // Characters 0-1 of the formatted time are the hour, so the post only runs from
                 // 04:00 onward. At hours 0-3 nothing is read and Currentday keeps its value.
                 if (Convert.ToInt32(DateTime.Now.ToLocalTime().ToString("HH:ss:G").Substring(0, 2)) > 3)
                 {
-                    string bb = MySQL.GetDateForSendDatarecord(SQLname, "datarecord");
+                    string recordDate = MySQL.GetDateForSendDatarecord(SQLname, "datarecord");
 
-                    if (bb.Length >= 10)
+                    if (recordDate.Length >= 10)
                     {
-                        // Characters 8-9 of bb are taken as its day of month, the same place aa
+                        // Characters 8-9 of recordDate are taken as its day of month, the same place dayToday
                         // takes them from.
-                        Currentday = bb.Substring(8, 2);
+                        Currentday = recordDate.Substring(8, 2);
 
-                        Console.WriteLine(aa + "," + Currentday);
+                        Console.WriteLine(dayToday + "," + Currentday);
 
                         try
                         {
                             DataTable dt = MySQL.ReadDataFromSQL(SQLname, "protocolpost");
                             sqlcount = dt.Rows.Count;
                             string databasename = "datarecord";
-                            DataTable datatb = MySQL.GetDatarecord(SQLname, databasename, bb);
+                            DataTable datatb = MySQL.GetDatarecord(SQLname, databasename, recordDate);
                             DataTable optiontb = MySQL.ReadDataFromSQL(SQLname, "protocoloptions");
                             DataTable inverter = MySQL.ReadDataFromSQL(SQLname, "inverterparameter");
 
@@ -774,8 +774,8 @@ namespace InverterEdgeV32netcore
                         }
                         // Currentday ends as today's day whether the loop finished or the catch
                         // ran.
-                        Currentday = aa;
-                        Console.WriteLine(aa + "," + Currentday);
+                        Currentday = dayToday;
+                        Console.WriteLine(dayToday + "," + Currentday);
                     }
 
                 }
