@@ -654,8 +654,7 @@ namespace InverterEdgeV32netcore
                         {
                             DataTable dt = MySQL.ReadDataFromSQL(SQLname, "protocolpost");
                             sqlcount = dt.Rows.Count;
-                            string databasename = "datarecord";
-                            DataTable datatb = MySQL.GetDatarecord(SQLname, databasename, recordDate);
+                            DataTable datatb = MySQL.GetDatarecord(SQLname, "datarecord", recordDate);
                             DataTable optiontb = MySQL.ReadDataFromSQL(SQLname, "protocoloptions");
                             DataTable inverter = MySQL.ReadDataFromSQL(SQLname, "inverterparameter");
 
