@@ -749,8 +749,6 @@ namespace InverterEdgeV32netcore
                                       { "plc", plc }
                                 };
                                     MethodLibrary.WriteLog(MySQL.Logpath, (Convert.ToDateTime(datatb.Rows[j][3]).ToString("yyyy-MM-dd HH:mm:ss")) + plc);
-                                    DateTime nowtime=DateTime.Now.ToLocalTime();
-                                    string dataNos = nowtime.ToString("yyyy-MM-dd HH:mm:ss");
                                     #region 数据发送
                                     // One HTTP post is made per datarecord row. The reply is only
                                     // written to the log, and a failed post is not repeated in
@@ -797,7 +795,6 @@ namespace InverterEdgeV32netcore
 
                 //删除
                 int MonthAgo = 6;//保留n个月以内的数据
-                List<string> TableList = new List<string>();
 
                 //删除历史表
                 string currentSheetName = SQLRealDataSheetName + DateTime.Now.ToLocalTime().AddMonths(-MonthAgo).ToString("yyyy_MM_dd").Substring(0, 7);
