@@ -895,8 +895,7 @@ namespace InverterEdgeV32netcore
                     }
                     if (count1 >= total) break;
                 }
-                var test0 = testArray.Where(x => x != null).ToArray();
-                return test0;
+                return testArray.Where(x => x != null).ToArray();
             }
 
             //生成随机IP
