@@ -914,14 +914,14 @@ namespace InverterEdgeV32netcore
             /// Collects the items per HostIP so that all items of one host stay in one slot, then
             /// packs hosts into slots of about ten items.
             /// </summary>
-            static ThreadParameterStruct[][] ReorganizeArray(ThreadParameterStruct[][] test)
+            static ThreadParameterStruct[][] ReorganizeArray(ThreadParameterStruct[][] dataToThread)
             {
                 Dictionary<string, List<ThreadParameterStruct>> dict = new Dictionary<string, List<ThreadParameterStruct>>();
 
                 List<ThreadParameterStruct> allItems = new List<ThreadParameterStruct>();
 
                 // Convert input to list and populate dictionary
-                foreach (var sub in test)
+                foreach (var sub in dataToThread)
                 {
                     foreach (var item in sub)
                     {
@@ -943,7 +943,7 @@ namespace InverterEdgeV32netcore
                 ThreadParameterStruct[][] result;
                 // This counts rows, not items. With ten or fewer rows the input array is returned
                 // unchanged and is not grouped by host.
-                if (test.Count() > 10)
+                if (dataToThread.Count() > 10)
                 {
                     // Hosts are taken in the order of the reordered dictionary, most items first;
                     // the IP itself plays no part in the order.
@@ -992,8 +992,8 @@ namespace InverterEdgeV32netcore
                 }
                 else
                 {
-                    result = new ThreadParameterStruct[test.Count()][];
-                    result = test;
+                    result = new ThreadParameterStruct[dataToThread.Count()][];
+                    result = dataToThread;
 
                 }
 
