@@ -585,7 +585,7 @@ namespace InverterEdgeV32netcore
 
 
             /* ***************************前置线程****************************   */
-            public static bool boolValue = false;
+            public static bool configChanged = false;
 
 
             /* ***************************前置线程****************************   */

@@ -128,7 +128,7 @@ namespace InverterEdgeV32netcore
                             // The asset table is emptied so the restarted process rebuilds it from
                             // the new configuration.
                             MySQL.TruncateTable(SQLname, SQLAsset);
-                            boolValue = true;
+                            configChanged = true;
                             WriteLog(LogPath, "配置发生变化");
                             // On Linux the process launches its program file from the working
                             // directory again and then kills itself. On other platforms it only kills processes and relies on
