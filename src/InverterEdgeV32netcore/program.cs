@@ -28,7 +28,6 @@ namespace InverterEdgeV32netcore
             {
                 var powetrcollection = new string[4];
                 string powertar;
-                string cabinet;
                 switch (motordata[0])
                 {
                     case "0":
@@ -122,12 +121,9 @@ namespace InverterEdgeV32netcore
 
                 powetrcollection[0] = powertar;
 
-                cabinet = motordata[1];
-                powetrcollection[1] = cabinet;
-                var electriccollection = "";
+                powetrcollection[1] = motordata[1];
 
-                electriccollection = motordata[2] + "V/" + motordata[3] + "A/" + motordata[4] + "KW/" + motordata[5] + "Hz/" + motordata[6] + "rpm";
-                powetrcollection[2] = electriccollection;
+                powetrcollection[2] = motordata[2] + "V/" + motordata[3] + "A/" + motordata[4] + "KW/" + motordata[5] + "Hz/" + motordata[6] + "rpm";
 
                 var mocollection = "";
                 switch (motordata[7])
