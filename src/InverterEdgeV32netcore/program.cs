@@ -396,13 +396,13 @@ namespace InverterEdgeV32netcore
                         {
                             INVEPORT.Add(sqldatainm.Rows[i][j + 3].ToString());
                         }
-                        var tt = 0;
-                        for (int k = 0; k < INVEPORT.Count() + tt; k++)
+                        var removedCount = 0;
+                        for (int k = 0; k < INVEPORT.Count() + removedCount; k++)
                         {
-                            if (INVEPORT[k - tt] == "" || INVEPORT[k - tt] == null)
+                            if (INVEPORT[k - removedCount] == "" || INVEPORT[k - removedCount] == null)
                             {
-                                INVEPORT.RemoveAt(k - tt);
-                                tt++;
+                                INVEPORT.RemoveAt(k - removedCount);
+                                removedCount++;
                             }
                         }
                     }
@@ -413,13 +413,13 @@ namespace InverterEdgeV32netcore
                         {
                             INVEPORT_1.Add(sqldatainm.Rows[i][j + 3].ToString());
                         }
-                        var tt = 0;
-                        for (int k = 0; k < INVEPORT_1.Count() + tt; k++)
+                        var removedCount = 0;
+                        for (int k = 0; k < INVEPORT_1.Count() + removedCount; k++)
                         {
-                            if (INVEPORT_1[k - tt] == "" || INVEPORT_1[k - tt] == null)
+                            if (INVEPORT_1[k - removedCount] == "" || INVEPORT_1[k - removedCount] == null)
                             {
-                                INVEPORT_1.RemoveAt(k - tt);
-                                tt++;
+                                INVEPORT_1.RemoveAt(k - removedCount);
+                                removedCount++;
                             }
                         }
                     }
