@@ -537,19 +537,13 @@ namespace InverterEdgeV32netcore
 
                     int LastPossibeMonth = 6;
 
-                    var sqllist = new List<string>();
-
-                    var SQLRealDataSheetName5 = SQLRealDataSheetName;
-
                     DateTime dt = DateTime.Now;
                     dt = dt.ToLocalTime();
 
 
                     dt = dt.AddMonths(-LastPossibeMonth);
 
-                    DateTime date = dt;
-
-                    var sqlname = SQLRealDataSheetName5 + date.ToString("yyyy_MM_dd").Substring(0, 7);
+                    var sqlname = SQLRealDataSheetName + dt.ToString("yyyy_MM_dd").Substring(0, 7);
 
                     var Tablequeryinfo = MySQL.GetAllTableName(SQLname, sqlname);//获取所有表
 
@@ -562,7 +556,6 @@ namespace InverterEdgeV32netcore
                         //删除数据
                         MySQL.DropTable(SQLname, Sortinfo[num]);
                         freeBytes = drive.AvailableFreeSpace;
-                        var restspace = freeBytes / 1024 / 1024 / 1024;
                         num++;
                     }
 
