@@ -605,7 +605,7 @@ namespace InverterEdgeV32netcore
                 for (int i = 0; i < path.Count; i++)
                 {
                     System.IO.FileInfo FI = new System.IO.FileInfo(path[i].ToString());
-                    DateTime c1 = Convert.ToDateTime(FI.CreationTime);
+                    DateTime c1 = FI.CreationTime;
                     DateTime c2 = Convert.ToDateTime(LastSQLDate);
                     Time[i] = c2.Subtract(c1).Duration();
                     shuzu.Add(Time[i].Days);
