@@ -605,9 +605,9 @@ namespace InverterEdgeV32netcore
                 for (int i = 0; i < path.Count; i++)
                 {
                     System.IO.FileInfo FI = new System.IO.FileInfo(path[i].ToString());
-                    DateTime c1 = FI.CreationTime;
-                    DateTime c2 = Convert.ToDateTime(LastSQLDate);
-                    Time[i] = c2.Subtract(c1).Duration();
+                    DateTime createdTime = FI.CreationTime;
+                    DateTime lastDate = Convert.ToDateTime(LastSQLDate);
+                    Time[i] = lastDate.Subtract(createdTime).Duration();
                     shuzu.Add(Time[i].Days);
                 }
                 return shuzu.Min();
