@@ -655,22 +655,22 @@ namespace InverterEdgeV32netcore
                 StringBuilder stringBuilder = new StringBuilder();
                 StringBuilder stingB = new StringBuilder();
 
-                DateTime asdasd = DateTime.Now;
-                asdasd = asdasd.ToLocalTime();
+                DateTime now = DateTime.Now;
+                now = now.ToLocalTime();
 
-                stingB.AppendFormat("{0}", asdasd.ToString("G")).
+                stingB.AppendFormat("{0}", now.ToString("G")).
                     Replace("-", "").//去除“-”
                 Replace(":", "").//去除“：”
                 Replace(" ", "").//去除空格
                 Replace("/", "");//去除“/”
-                string aa = stingB.ToString();
+                string timeStamp = stingB.ToString();
 
                 if (!System.IO.Directory.Exists(MySQL.GetMySqlInstallPath(SQLname) + SQLDataPath + "\\" + SQLBackupPath + "\\"))//判断所指目录是否存在
                     System.IO.Directory.CreateDirectory(MySQL.GetMySqlInstallPath(SQLname) + SQLDataPath + "\\" + SQLBackupPath + "\\");
 
-                string bb = MySQL.GetMySqlInstallPath(SQLname) + SQLDataPath + "\\" + SQLBackupPath + "\\" + aa + ".sql";
+                string backupFile = MySQL.GetMySqlInstallPath(SQLname) + SQLDataPath + "\\" + SQLBackupPath + "\\" + timeStamp + ".sql";
 
-                stringBuilder.AppendFormat("mysqldump --quick --host=localhost --default-character-set=gbk --lock-tables --verbose  --force --port=3306 --user=root --password=" + MySQL.SQLpassword + " " + SQLname + " -r " + "\"{0}\"", bb);
+                stringBuilder.AppendFormat("mysqldump --quick --host=localhost --default-character-set=gbk --lock-tables --verbose  --force --port=3306 --user=root --password=" + MySQL.SQLpassword + " " + SQLname + " -r " + "\"{0}\"", backupFile);
                 string sb = stringBuilder.ToString();
 
                 Cmd.StartCmd(MySQL.GetMySqlInstallPath(SQLname) + "bin", sb);
