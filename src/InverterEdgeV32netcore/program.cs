@@ -671,9 +671,7 @@ namespace InverterEdgeV32netcore
                 string backupFile = MySQL.GetMySqlInstallPath(SQLname) + SQLDataPath + "\\" + SQLBackupPath + "\\" + timeStamp + ".sql";
 
                 stringBuilder.AppendFormat("mysqldump --quick --host=localhost --default-character-set=gbk --lock-tables --verbose  --force --port=3306 --user=root --password=" + MySQL.SQLpassword + " " + SQLname + " -r " + "\"{0}\"", backupFile);
-                string sb = stringBuilder.ToString();
-
-                Cmd.StartCmd(MySQL.GetMySqlInstallPath(SQLname) + "bin", sb);
+                Cmd.StartCmd(MySQL.GetMySqlInstallPath(SQLname) + "bin", stringBuilder.ToString());
             }
             #endregion 备份数据库
 
