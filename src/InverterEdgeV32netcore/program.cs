@@ -1023,14 +1023,14 @@ namespace InverterEdgeV32netcore
                 //RealData_20210721
                 DateTime dt = DateTime.Now;
                 dt = dt.ToLocalTime();
-                var SQLRealDataSheetName5 = dt.ToString("yyyy_MM_dd").Substring(0, 7);
+                var monthSuffix = dt.ToString("yyyy_MM_dd").Substring(0, 7);
 
 
-                DelName = MySQL.SQLDataExistDay(SQLname, SQLRealDataSheetName + SQLRealDataSheetName5).LastDay;
-                MySQL.DelWrongStatus(SQLname, SQLRealDataSheetName + SQLRealDataSheetName5, DelName);
-                MySQL.DelWrongStatus(SQLname, SQLRealData_ALMSheetName + SQLRealDataSheetName5, DelName);
-                MySQL.DelWrongStatus(SQLname, SQLRealData_BLMSheetName + SQLRealDataSheetName5, DelName);
-                MySQL.DelWrongStatus(SQLname, SQLRealData_SLMSheetName + SQLRealDataSheetName5, DelName);
+                DelName = MySQL.SQLDataExistDay(SQLname, SQLRealDataSheetName + monthSuffix).LastDay;
+                MySQL.DelWrongStatus(SQLname, SQLRealDataSheetName + monthSuffix, DelName);
+                MySQL.DelWrongStatus(SQLname, SQLRealData_ALMSheetName + monthSuffix, DelName);
+                MySQL.DelWrongStatus(SQLname, SQLRealData_BLMSheetName + monthSuffix, DelName);
+                MySQL.DelWrongStatus(SQLname, SQLRealData_SLMSheetName + monthSuffix, DelName);
 
             }
             #endregion
