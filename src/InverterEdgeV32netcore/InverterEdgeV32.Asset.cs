@@ -126,13 +126,13 @@ namespace InverterEdgeV32netcore
                         // Row i of the configuration is paired with Deviceinfo[i]. After the
                         // offline rows are removed, the table must still have at least
                         // Deviceinfo.Length rows.
-                        string S1 = ReadInverterconfig.Rows[i][1].ToString().Trim();
+                        string DeviceType = ReadInverterconfig.Rows[i][1].ToString().Trim();
 
                         // Only an exact "G120" or "g120" after trimming takes this branch; any
                         // other casing goes to the multi-inverter branch. In both branches the
                         // date uses "/" inside a custom format, which .NET replaces with the
                         // current culture's date separator.
-                        if (S1 == "G120" || S1 == "g120")
+                        if (DeviceType == "G120" || DeviceType == "g120")
                         {
                             //MySQL data[0] ==========设备名称 
                             Readlist.Add(ReadInverterconfig.Rows[i][0].ToString().Trim());
@@ -603,7 +603,6 @@ namespace InverterEdgeV32netcore
                                     stringsurface[6] = Deviceinfo[i][j].VectorType;
                                     // For branch three the name comes from column p + 5, while
                                     // branch one uses column 3 and branch two uses column 4.
-                                    string vaTable = ReadInverterconfig.Rows[i][4].ToString().Trim();
                                     //MySQL data[1]
                                     stringsurface[1] = ReadInverterconfig.Rows[i][p + 5].ToString().Trim();
                                     // p counts only the channels handled in this branch. The n-th
@@ -849,14 +848,14 @@ namespace InverterEdgeV32netcore
 
                     }
                     //版本号修正
-                    string aa = r964[6].Remove((r964[6].Length - 2), 2);
-                    Aesset[1] = "V" + r964[2].Substring(0, 1) + "." + r964[2].Substring(1) + "." + aa + "." + r964[6].Substring(r964[6].Length - 2, 2);
+                    string patchHigh = r964[6].Remove((r964[6].Length - 2), 2);
+                    Aesset[1] = "V" + r964[2].Substring(0, 1) + "." + r964[2].Substring(1) + "." + patchHigh + "." + r964[6].Substring(r964[6].Length - 2, 2);
                     //固件发布日期
-                    string bb = r964[4].Remove((r964[4].Length - 2), 2);
+                    string releaseMonth = r964[4].Remove((r964[4].Length - 2), 2);
                     // Worked example: r964[3]="2015" and r964[4]="1231" give "2015-12-31". A
                     // three-digit value such as "101" gives "2015-1-01", because only the last two
                     // digits are split off.
-                    Aesset[2] = r964[3] + "-" + bb + "-" + r964[4].Substring(r964[4].Length - 2, 2);
+                    Aesset[2] = r964[3] + "-" + releaseMonth + "-" + r964[4].Substring(r964[4].Length - 2, 2);
                     //PROFIBUS ADDERESS / PROFINET NAME
                     Aesset[3] = r964[5];
 
@@ -876,14 +875,14 @@ namespace InverterEdgeV32netcore
             /// <returns></returns>
             public static string SNnumber(string[] SN)
             {
-                char hus = new char();
+                char snChar = new char();
                 ArrayList SNlist = new ArrayList();
                 for (int i = 0; i < SN.Count(); i++)
                 {
                     // Each entry must be an integer string, otherwise Convert.ToInt32 throws.
                     // Nothing here catches that, so the exception reaches the caller's catch.
-                    hus = (char)Convert.ToInt32(SN[i]);
-                    SNlist.Add(hus.ToString());
+                    snChar = (char)Convert.ToInt32(SN[i]);
+                    SNlist.Add(snChar.ToString());
                 }
                 // The characters are joined with commas and the commas are then removed, so the
                 // result is the plain concatenation with every comma and NUL removed. For example,

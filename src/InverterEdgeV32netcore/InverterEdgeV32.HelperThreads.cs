@@ -29,14 +29,10 @@ namespace InverterEdgeV32netcore
                 /// <param name="sender"></param>
                 public void AuxThread1(object sender, ElapsedEventArgs e)
                 {
-                    MyTimer hg = (MyTimer)sender;
-                    object cl  = hg.Tag;
+                    MyTimer timer = (MyTimer)sender;
                     // These casts run before Reset, so a timer whose Tag is not a ThreadAuxSet
                     // throws here without pausing the readers.
-                    ThreadAuxSet cf = (ThreadAuxSet)hg.Tag;
-                    int h = e.SignalTime.Hour;
-                    int m = e.SignalTime.Minute;
-                    int s = e.SignalTime.Second;
+                    ThreadAuxSet cf = (ThreadAuxSet)timer.Tag;
                     // Pauses the user-defined reader threads. Each ThreadDefined pass waits on
                     // envent, so no new read pass starts until Set is called below, while this
                     // method writes events and switches trace channels. Every way out of this
@@ -297,17 +293,14 @@ namespace InverterEdgeV32netcore
                 public void AuxThread2(object sender, ElapsedEventArgs e)
                 {
                     MethodLibrary.WriteLog(LogPath, "进入辅助线程2");
-                    Stopwatch sw2 = System.Diagnostics.Stopwatch.StartNew();
                     try
                     {
-                        string s5;
                         string datenowforSheet;
                         int datenowforSheetnext;
-                        DateTime ds2 = DateTime.Now;
+                        DateTime now = DateTime.Now;
 
-                        ds2 = ds2.ToLocalTime();
-                        s5 = ds2.ToString("yyyy_MM_dd");
-                        datenowforSheet = s5;
+                        now = now.ToLocalTime();
+                        datenowforSheet = now.ToString("yyyy_MM_dd");
 
                         // Works out next month as two digits from the "yyyy_MM_dd" string. Month
                         // 03 gives "yyyy_04". Month 12 gives 13, which goes to the else branch and
@@ -320,7 +313,7 @@ namespace InverterEdgeV32netcore
                         }
                         else
                         {
-                            datenowforSheetnext2 = (ds2.Year + 1).ToString() + "_01";
+                            datenowforSheetnext2 = (now.Year + 1).ToString() + "_01";
                         }
 
                         // Only next month's real-data table is checked. When it is missing, all
@@ -418,30 +411,25 @@ namespace InverterEdgeV32netcore
 
                 // data must be a ThreadAuxSet. User and drive configuration are read once here, so
                 // later changes to either table are picked up only when this method runs again.
-                ThreadParameterStruct[][] md = ((ThreadAuxSet)data).DataToAux;
+                ThreadParameterStruct[][] deviceInfo = ((ThreadAuxSet)data).DataToAux;
          
-                DataTable dt1 = MySQL.ReadDataFromSQL(SQLname, SQLUserConfig);
-                DataView dv = new DataView(dt1);
-                DataTable dx = MySQL.ReadDataFromSQL(SQLname, SQLInverterConfig);
-                if (md[0][0].OfflineNO.Count != 0)
+                DataTable userConfig = MySQL.ReadDataFromSQL(SQLname, SQLUserConfig);
+                DataView dv = new DataView(userConfig);
+                DataTable inverterConfig = MySQL.ReadDataFromSQL(SQLname, SQLInverterConfig);
+                if (deviceInfo[0][0].OfflineNO.Count != 0)
                     {
-                        for (int i = md[0][0].OfflineNO.Count - 1; i >= 0; i--)
+                        for (int i = deviceInfo[0][0].OfflineNO.Count - 1; i >= 0; i--)
                         {
-                            int index = (int)md[0][0].OfflineNO[i];
-                            if (index >= 0 && index < dx.Rows.Count)
+                            int index = (int)deviceInfo[0][0].OfflineNO[i];
+                            if (index >= 0 && index < inverterConfig.Rows.Count)
                             {
-                                dx.Rows.RemoveAt(index);
+                                inverterConfig.Rows.RemoveAt(index);
                             }
                         }
                     }
-                List<string> DeviceName = new List<string>();
-                List<string> VectorName = new List<string>();
-                ArrayList Con1 = new ArrayList();
-
-                EventPublish.DataToProtocolStruct DataToMysql = new();
 
                 // With no user-defined rows, no reader thread is started.
-                if (dt1.Rows.Count != 0)
+                if (userConfig.Rows.Count != 0)
                 {
                     try
                     {
@@ -449,17 +437,16 @@ namespace InverterEdgeV32netcore
                         // and later one reader thread.
                         DataTable dt = dv.ToTable(true, "设备名称", "变频器名称");
                         UserDefinedStruct[] UserDefinedData = new UserDefinedStruct[dt.Rows.Count];
-                        ReadWriteResult[][] UserDefinedResult = new ReadWriteResult[dt.Rows.Count][];
                         for (int i = 0; i < dt.Rows.Count; i++)
                         {
                             List<string> UserCUName = new List<string>();
                             UserDefinedData[i].DeviceName = dt.Rows[i][0].ToString();
                             UserDefinedData[i].VectorName = dt.Rows[i][1].ToString();
-                            for (int j = 0; j < dt1.Rows.Count; j++)
+                            for (int j = 0; j < userConfig.Rows.Count; j++)
                             {
-                                if (UserDefinedData[i].DeviceName == dt1.Rows[j][1].ToString() && UserDefinedData[i].VectorName == dt1.Rows[j][2].ToString())
+                                if (UserDefinedData[i].DeviceName == userConfig.Rows[j][1].ToString() && UserDefinedData[i].VectorName == userConfig.Rows[j][2].ToString())
                                 {
-                                    UserCUName.Add(dt1.Rows[j][5].ToString());
+                                    UserCUName.Add(userConfig.Rows[j][5].ToString());
                                 }
                             }
 
@@ -468,7 +455,6 @@ namespace InverterEdgeV32netcore
                             UserCUName = UserCUName.Distinct().ToList();
                         UserDefinedData[i].UserCU = new UserParameters[UserCUName.Count];
 
-                        int[] UserDefinedDataIndex = new int[UserCUName.Count];
                         for (int l = 0; l < UserCUName.Count; l++)
                         {
                             UserDefinedData[i].UserCU[l].UserS7Client.client = new Sharp7.S7Client();
@@ -478,102 +464,102 @@ namespace InverterEdgeV32netcore
                             // IP is taken from column 2 (rack 0, slot 0). If several rows match,
                             // each one connects and the last IP is kept. If none matches, the
                             // client is never connected.
-                            for (int k = 0; k < dx.Rows.Count; k++)
+                            for (int k = 0; k < inverterConfig.Rows.Count; k++)
                             {
-                                if (UserCUName[l] == dx.Rows[k][3].ToString())
+                                if (UserCUName[l] == inverterConfig.Rows[k][3].ToString())
                                 {
-                                    UserDefinedData[i].UserCU[l].CUIP = dx.Rows[k][2].ToString();
+                                    UserDefinedData[i].UserCU[l].CUIP = inverterConfig.Rows[k][2].ToString();
                                     UserDefinedData[i].UserCU[l].UserS7Client.client.ConnectTo(UserDefinedData[i].UserCU[l].CUIP, 0, 0);
 
                                 }
                             }
                             //读取参数，首先判断有几个参数，和参数host号
-                            MethodLibrary.UserDefindParameters tc = new MethodLibrary.UserDefindParameters();
-                            tc.parameterNo = new List<string>();
-                            tc.InverterNO = new List<int>();
-                            tc.parameterIndex = new List<int>();
-                            tc.parameterDataType = new List<string>();
+                            MethodLibrary.UserDefindParameters cuParameters = new MethodLibrary.UserDefindParameters();
+                            cuParameters.parameterNo = new List<string>();
+                            cuParameters.InverterNO = new List<int>();
+                            cuParameters.parameterIndex = new List<int>();
+                            cuParameters.parameterDataType = new List<string>();
 
-                            tc.IsBool = new List<bool>();
-                            tc.BoolBit = new List<int>();
+                            cuParameters.IsBool = new List<bool>();
+                            cuParameters.BoolBit = new List<int>();
 
-                            for (int j = 0; j < dt1.Rows.Count; j++)
+                            for (int j = 0; j < userConfig.Rows.Count; j++)
                             {
-                                if (UserDefinedData[i].VectorName == dt1.Rows[j][2].ToString() && UserDefinedData[i].DeviceName == dt1.Rows[j][1].ToString() && UserDefinedData[i].UserCU[l].CUName == dt1.Rows[j][5].ToString())
+                                if (UserDefinedData[i].VectorName == userConfig.Rows[j][2].ToString() && UserDefinedData[i].DeviceName == userConfig.Rows[j][1].ToString() && UserDefinedData[i].UserCU[l].CUName == userConfig.Rows[j][5].ToString())
                                 {
-                                    tc.parameterNo.Add(dt1.Rows[j][7].ToString());
+                                    cuParameters.parameterNo.Add(userConfig.Rows[j][7].ToString());
                                     // Convert.ToInt16 throws for values outside -32768..32767 or
                                     // for non-numeric text. The outer catch then logs, and no
                                     // reader thread starts for any pair, because threads are
                                     // started only after the whole loop finishes.
-                                    tc.InverterNO.Add(Convert.ToInt16(dt1.Rows[j][6]));
-                                    tc.parameterIndex.Add(Convert.ToInt16(dt1.Rows[j][8]));
+                                    cuParameters.InverterNO.Add(Convert.ToInt16(userConfig.Rows[j][6]));
+                                    cuParameters.parameterIndex.Add(Convert.ToInt16(userConfig.Rows[j][8]));
 
                                     // 8-bit types are read widened to 16 bits. Bool reads a 16-bit
                                     // word and keeps the bit number from column 11. Unknown type
                                     // names fall back to u16 and are logged.
-                                    switch (dt1.Rows[j][9].ToString())
+                                    switch (userConfig.Rows[j][9].ToString())
                                     {
                                         case "Float":
-                                            tc.parameterDataType.Add("float");
-                                            tc.IsBool.Add(false);
-                                            tc.BoolBit.Add(0);
+                                            cuParameters.parameterDataType.Add("float");
+                                            cuParameters.IsBool.Add(false);
+                                            cuParameters.BoolBit.Add(0);
                                             break;
                                         case "Int8":
-                                            tc.parameterDataType.Add("i16");
-                                            tc.IsBool.Add(false);
-                                            tc.BoolBit.Add(0);
+                                            cuParameters.parameterDataType.Add("i16");
+                                            cuParameters.IsBool.Add(false);
+                                            cuParameters.BoolBit.Add(0);
                                             break;
                                         case "Int16":
-                                            tc.parameterDataType.Add("i16");
-                                            tc.IsBool.Add(false);
-                                            tc.BoolBit.Add(0);
+                                            cuParameters.parameterDataType.Add("i16");
+                                            cuParameters.IsBool.Add(false);
+                                            cuParameters.BoolBit.Add(0);
                                             break;
                                         case "Int32":
-                                            tc.parameterDataType.Add("i32");
-                                            tc.IsBool.Add(false);
-                                            tc.BoolBit.Add(0);
+                                            cuParameters.parameterDataType.Add("i32");
+                                            cuParameters.IsBool.Add(false);
+                                            cuParameters.BoolBit.Add(0);
                                             break;
                                         case "Uint8":
-                                            tc.parameterDataType.Add("u16");
-                                            tc.IsBool.Add(false);
-                                            tc.BoolBit.Add(0);
+                                            cuParameters.parameterDataType.Add("u16");
+                                            cuParameters.IsBool.Add(false);
+                                            cuParameters.BoolBit.Add(0);
                                             break;
                                         case "Uint16":
-                                            tc.parameterDataType.Add("u16");
-                                            tc.IsBool.Add(false);
-                                            tc.BoolBit.Add(0);
+                                            cuParameters.parameterDataType.Add("u16");
+                                            cuParameters.IsBool.Add(false);
+                                            cuParameters.BoolBit.Add(0);
                                             break;
                                         case "Uint32":
-                                            tc.parameterDataType.Add("u32");
-                                            tc.IsBool.Add(false);
-                                            tc.BoolBit.Add(0);
+                                            cuParameters.parameterDataType.Add("u32");
+                                            cuParameters.IsBool.Add(false);
+                                            cuParameters.BoolBit.Add(0);
                                             break;
                                         case "Bool":
-                                            tc.parameterDataType.Add("u16");
-                                            tc.IsBool.Add(true);
-                                            tc.BoolBit.Add(Convert.ToInt32(dt1.Rows[j][11]));
+                                            cuParameters.parameterDataType.Add("u16");
+                                            cuParameters.IsBool.Add(true);
+                                            cuParameters.BoolBit.Add(Convert.ToInt32(userConfig.Rows[j][11]));
                                             break;
                                         default:
-                                            tc.parameterDataType.Add("u16");
-                                            tc.IsBool.Add(false);
-                                            tc.BoolBit.Add(0);
-                                            MethodLibrary.WriteLog(LogPath, "数据类型不对:" + dt1.Rows[j][9].ToString());
+                                            cuParameters.parameterDataType.Add("u16");
+                                            cuParameters.IsBool.Add(false);
+                                            cuParameters.BoolBit.Add(0);
+                                            MethodLibrary.WriteLog(LogPath, "数据类型不对:" + userConfig.Rows[j][9].ToString());
                                             break;
                                     }
                                 }
                             }
-                            UserDefinedData[i].UserCU[l].parameters = new MethodLibrary.ParameterStruct[tc.parameterNo.Count];
-                            for (int k = 0; k < tc.parameterNo.Count; k++)
+                            UserDefinedData[i].UserCU[l].parameters = new MethodLibrary.ParameterStruct[cuParameters.parameterNo.Count];
+                            for (int k = 0; k < cuParameters.parameterNo.Count; k++)
                             {
-                                UserDefinedData[i].UserCU[l].parameters[k].ParameterNo = tc.parameterNo[k];
-                                UserDefinedData[i].UserCU[l].parameters[k].ParameterIndex = tc.parameterIndex[k];
-                                UserDefinedData[i].UserCU[l].parameters[k].InverterNo = tc.InverterNO[k];
-                                UserDefinedData[i].UserCU[l].parameters[k].ParameterDataType = tc.parameterDataType[k];
-                                if (tc.IsBool[k])
+                                UserDefinedData[i].UserCU[l].parameters[k].ParameterNo = cuParameters.parameterNo[k];
+                                UserDefinedData[i].UserCU[l].parameters[k].ParameterIndex = cuParameters.parameterIndex[k];
+                                UserDefinedData[i].UserCU[l].parameters[k].InverterNo = cuParameters.InverterNO[k];
+                                UserDefinedData[i].UserCU[l].parameters[k].ParameterDataType = cuParameters.parameterDataType[k];
+                                if (cuParameters.IsBool[k])
                                 {
                                     UserDefinedData[i].UserCU[l].parameters[k].IsBool = true;
-                                    UserDefinedData[i].UserCU[l].parameters[k].BitBool = tc.BoolBit[k];
+                                    UserDefinedData[i].UserCU[l].parameters[k].BitBool = cuParameters.BoolBit[k];
                                 }
                             }
                         }
@@ -665,8 +651,8 @@ namespace InverterEdgeV32netcore
                     // With 3 values the list holds 7 entries and gets 5 zeros. A negative
                     // difference adds nothing, so more than eight numeric values push the bool
                     // entries past index 11.
-                    int PP = (12 - DatatoUserDefinedSQL.Count);
-                    for (int j = 0; j < PP; j++)
+                    int numericPadding = (12 - DatatoUserDefinedSQL.Count);
+                    for (int j = 0; j < numericPadding; j++)
                     {
                         DatatoUserDefinedSQL.Add("0");
                     }
@@ -678,16 +664,16 @@ namespace InverterEdgeV32netcore
                         {
                             if (UserDefinedData.UserCU[j].parameters[i].IsBool)
                             {    
-                                int u = GetbitValue(Convert.ToInt32(UserDefinedResult[j].Readresult[i]), UserDefinedData.UserCU[j].parameters[i].BitBool);
-                                DatatoUserDefinedSQL.Add(u.ToString());
+                                int bitValue = GetbitValue(Convert.ToInt32(UserDefinedResult[j].Readresult[i]), UserDefinedData.UserCU[j].parameters[i].BitBool);
+                                DatatoUserDefinedSQL.Add(bitValue.ToString());
                             }
                         }
                     }
 
                     // Pads the row to 20 entries in total. For example, 12 entries after the first
                     // padding plus 2 bool entries make 14, so 6 zeros are added.
-                    int PP2 = (20 - DatatoUserDefinedSQL.Count);
-                    for (int j = 0; j < PP2; j++)
+                    int rowPadding = (20 - DatatoUserDefinedSQL.Count);
+                    for (int j = 0; j < rowPadding; j++)
                     {
                         DatatoUserDefinedSQL.Add("0");
                     }
@@ -714,11 +700,9 @@ namespace InverterEdgeV32netcore
             public void ThreadCustomerDefinedBackup(object sender, ElapsedEventArgs e)
             {
                 MyTimer timer = (MyTimer)sender;
-                object cl = timer.Tag;
 
                 int h = e.SignalTime.Hour;
                 int m = e.SignalTime.Minute;
-                int s = e.SignalTime.Second;
 
                 if (h == 0 && m==0)
                 {
@@ -732,10 +716,10 @@ namespace InverterEdgeV32netcore
                 DateTime ds = DateTime.Now;
 
                 ds = ds.ToLocalTime();
-                string s1 = ds.ToString("yyyy-MM-dd").Substring(0, 7).Replace("-", "/");
+                string currentMonth = ds.ToString("yyyy-MM-dd").Substring(0, 7).Replace("-", "/");
                 timeStamp = MySQL.GetDateForSendRealdatarecord(SQLname, SQLUserDefined);
 
-                if (s1 != timeStamp)
+                if (currentMonth != timeStamp)
                 {
                 }
             }

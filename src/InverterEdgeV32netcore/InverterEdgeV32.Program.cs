@@ -585,7 +585,7 @@ namespace InverterEdgeV32netcore
 
 
             /* ***************************前置线程****************************   */
-            public static bool boolValue = false;
+            public static bool configChanged = false;
 
 
             /* ***************************前置线程****************************   */
@@ -635,27 +635,26 @@ namespace InverterEdgeV32netcore
                 string url = "";
 
                 // Characters 8-9 of "yyyy/MM/dd" are today's day of month, always two digits.
-                string aa = DateTime.Now.ToLocalTime().ToString("yyyy/MM/dd").Substring(8, 2);
+                string dayToday = DateTime.Now.ToLocalTime().ToString("yyyy/MM/dd").Substring(8, 2);
                 // Characters 0-1 of the formatted time are the hour, so the post only runs from
                 // 04:00 onward. At hours 0-3 nothing is read and Currentday keeps its value.
                 if (Convert.ToInt32(DateTime.Now.ToLocalTime().ToString("HH:ss:G").Substring(0, 2)) > 3)
                 {
-                    string bb = MySQL.GetDateForSendDatarecord(SQLname, "datarecord");
+                    string recordDate = MySQL.GetDateForSendDatarecord(SQLname, "datarecord");
 
-                    if (bb.Length >= 10)
+                    if (recordDate.Length >= 10)
                     {
-                        // Characters 8-9 of bb are taken as its day of month, the same place aa
+                        // Characters 8-9 of recordDate are taken as its day of month, the same place dayToday
                         // takes them from.
-                        Currentday = bb.Substring(8, 2);
+                        Currentday = recordDate.Substring(8, 2);
 
-                        Console.WriteLine(aa + "," + Currentday);
+                        Console.WriteLine(dayToday + "," + Currentday);
 
                         try
                         {
                             DataTable dt = MySQL.ReadDataFromSQL(SQLname, "protocolpost");
                             sqlcount = dt.Rows.Count;
-                            string databasename = "datarecord";
-                            DataTable datatb = MySQL.GetDatarecord(SQLname, databasename, bb);
+                            DataTable datatb = MySQL.GetDatarecord(SQLname, "datarecord", recordDate);
                             DataTable optiontb = MySQL.ReadDataFromSQL(SQLname, "protocoloptions");
                             DataTable inverter = MySQL.ReadDataFromSQL(SQLname, "inverterparameter");
 
@@ -750,8 +749,6 @@ namespace InverterEdgeV32netcore
                                       { "plc", plc }
                                 };
                                     MethodLibrary.WriteLog(MySQL.Logpath, (Convert.ToDateTime(datatb.Rows[j][3]).ToString("yyyy-MM-dd HH:mm:ss")) + plc);
-                                    DateTime nowtime=DateTime.Now.ToLocalTime();
-                                    string dataNos = nowtime.ToString("yyyy-MM-dd HH:mm:ss");
                                     #region 数据发送
                                     // One HTTP post is made per datarecord row. The reply is only
                                     // written to the log, and a failed post is not repeated in
@@ -774,8 +771,8 @@ namespace InverterEdgeV32netcore
                         }
                         // Currentday ends as today's day whether the loop finished or the catch
                         // ran.
-                        Currentday = aa;
-                        Console.WriteLine(aa + "," + Currentday);
+                        Currentday = dayToday;
+                        Console.WriteLine(dayToday + "," + Currentday);
                     }
 
                 }
@@ -798,7 +795,6 @@ namespace InverterEdgeV32netcore
 
                 //删除
                 int MonthAgo = 6;//保留n个月以内的数据
-                List<string> TableList = new List<string>();
 
                 //删除历史表
                 string currentSheetName = SQLRealDataSheetName + DateTime.Now.ToLocalTime().AddMonths(-MonthAgo).ToString("yyyy_MM_dd").Substring(0, 7);
@@ -899,8 +895,7 @@ namespace InverterEdgeV32netcore
                     }
                     if (count1 >= total) break;
                 }
-                var test0 = testArray.Where(x => x != null).ToArray();
-                return test0;
+                return testArray.Where(x => x != null).ToArray();
             }
 
             //生成随机IP
@@ -919,14 +914,14 @@ namespace InverterEdgeV32netcore
             /// Collects the items per HostIP so that all items of one host stay in one slot, then
             /// packs hosts into slots of about ten items.
             /// </summary>
-            static ThreadParameterStruct[][] ReorganizeArray(ThreadParameterStruct[][] test)
+            static ThreadParameterStruct[][] ReorganizeArray(ThreadParameterStruct[][] dataToThread)
             {
                 Dictionary<string, List<ThreadParameterStruct>> dict = new Dictionary<string, List<ThreadParameterStruct>>();
 
                 List<ThreadParameterStruct> allItems = new List<ThreadParameterStruct>();
 
                 // Convert input to list and populate dictionary
-                foreach (var sub in test)
+                foreach (var sub in dataToThread)
                 {
                     foreach (var item in sub)
                     {
@@ -948,7 +943,7 @@ namespace InverterEdgeV32netcore
                 ThreadParameterStruct[][] result;
                 // This counts rows, not items. With ten or fewer rows the input array is returned
                 // unchanged and is not grouped by host.
-                if (test.Count() > 10)
+                if (dataToThread.Count() > 10)
                 {
                     // Hosts are taken in the order of the reordered dictionary, most items first;
                     // the IP itself plays no part in the order.
@@ -997,8 +992,8 @@ namespace InverterEdgeV32netcore
                 }
                 else
                 {
-                    result = new ThreadParameterStruct[test.Count()][];
-                    result = test;
+                    result = new ThreadParameterStruct[dataToThread.Count()][];
+                    result = dataToThread;
 
                 }
 

@@ -138,13 +138,13 @@ namespace InverterEdgeV32netcore
 
                                     DatatoMySQL.Add(DispathInfo[inumber].VectorName);
 
-                                    String time = DateTime.Now.ToLocalTime().ToString("yyyy_MM_dd");//当前年月
+                                    String currentDate = DateTime.Now.ToLocalTime().ToString("yyyy_MM_dd");//当前年月
                                     // The first seven characters are year and month, e.g.
                                     // "yyyy_MM". They are used as the table-name suffix, so each
                                     // month goes to its own table.
-                                    String time1 = time.Substring(0, 7);
+                                    String monthSuffix = currentDate.Substring(0, 7);
 
-                                    DatatoMySQL.Add(time.Replace("_", "/"));
+                                    DatatoMySQL.Add(currentDate.Replace("_", "/"));
                                     // The millisecond part is not padded: 7 ms gives "7ms" and 123
                                     // ms gives "123ms". DateTime.Now is read separately for each
                                     // part.
@@ -190,7 +190,7 @@ namespace InverterEdgeV32netcore
                                             r2go.MyValue = DatatoMySQL[4].ToString();
 
                                             DataToProtocol.SQLname = Program.SQLname;
-                                            DataToProtocol.SQLTableName = Program.SQLRealData_CUSheetName + time1;
+                                            DataToProtocol.SQLTableName = Program.SQLRealData_CUSheetName + monthSuffix;
                                             DataToProtocol.DatatoMySQL = DatatoMySQL;
                                             DataToProtocol.Update = false;
                                             EventPublish.DataToProtocols(DataToProtocol);
@@ -210,10 +210,10 @@ namespace InverterEdgeV32netcore
                                             }
 
 
-                                            ArrayList tmp_1;
+                                            ArrayList cuValues;
                                             // Copy taken before the Clear, so the r4705 = 0 log
                                             // below can still show this pass's CU values.
-                                            tmp_1 = new ArrayList(DatatoMySQL);
+                                            cuValues = new ArrayList(DatatoMySQL);
                                             //读写其他项目前，清零
                                             DatatoMySQL.Clear();
 
@@ -333,7 +333,7 @@ namespace InverterEdgeV32netcore
                                             // Logs only; nothing is written back to the drive.
                                             if (result_D.Readresult[0] == "0" && Convert.ToSingle(CapacitorVoltage) > 500)//报警时，记录参数值
                                             {
-                                                MethodLibrary.WriteLog(Program.LogPath, "r4705=0,看看其他参数" + string.Join(",", (string[])tmp_1.ToArray(typeof(string))));
+                                                MethodLibrary.WriteLog(Program.LogPath, "r4705=0,看看其他参数" + string.Join(",", (string[])cuValues.ToArray(typeof(string))));
                                             }
 
                                         }
@@ -380,7 +380,7 @@ namespace InverterEdgeV32netcore
                                             r2gql.MyValue = DatatoMySQL[4].ToString();
 
                                             DataToProtocol.SQLname = Program.SQLname;
-                                            DataToProtocol.SQLTableName = Program.SQLRealData_CUSheetName + time1;
+                                            DataToProtocol.SQLTableName = Program.SQLRealData_CUSheetName + monthSuffix;
                                             DataToProtocol.DatatoMySQL = DatatoMySQL;
                                             DataToProtocol.Update = false;
                                             EventPublish.DataToProtocols(DataToProtocol);
@@ -421,18 +421,18 @@ namespace InverterEdgeV32netcore
                                         //不读报警故障虽然有报警和故障值
                                         if (DatatoMySQL[7].ToString() != "0")
                                         {
-                                            ArrayList tmp_1 = new ArrayList();
-                                            // tmp_1 is the same list as DatatoMySQL, not a copy.
-                                            // Writing the fault text into tmp_1[5] and the "A"
-                                            // prefix into tmp_1[6] changes the record that is sent
+                                            ArrayList eventRecord = new ArrayList();
+                                            // eventRecord is the same list as DatatoMySQL, not a copy.
+                                            // Writing the fault text into eventRecord[5] and the "A"
+                                            // prefix into eventRecord[6] changes the record that is sent
                                             // further down. It also changes the DatatoMySQL[5]
                                             // value that failgo_MM_S.MyValue receives.
-                                            tmp_1 = DatatoMySQL;
+                                            eventRecord = DatatoMySQL;
 
                                             if (DatatoMySQL[5].ToString() != "0")//第一次B柜和C柜没有故障，只有A柜有故障。第二次D,E也会有故障
                                             {
 
-                                                tmp_1[5] = ("");
+                                                eventRecord[5] = ("");
 
                                                 MethodLibrary.ParameterStruct[] fault_number = new MethodLibrary.ParameterStruct[8];
                                                 for (int ii = 0; ii < 8; ii++)
@@ -473,15 +473,15 @@ namespace InverterEdgeV32netcore
                                                     string binaryString = Convert.ToString(UInt32.Parse(result_fault_value.Readresult[j]), 2);
                                                     string decimalString = result_fault_value.Readresult[j];
                                                     string hexString = Convert.ToString(UInt32.Parse(result_fault_value.Readresult[j]), 16).ToUpper();
-                                                    string fs = "F" + result_fault.Readresult[j] + "-" + binaryString + "/" + decimalString + "/" + hexString;
+                                                    string faultEntry = "F" + result_fault.Readresult[j] + "-" + binaryString + "/" + decimalString + "/" + hexString;
 
-                                                    tmp_1[5] += fs + ":";
+                                                    eventRecord[5] += faultEntry + ":";
                                                 }
 
                                                 // Removes the trailing ":" left by the loop, e.g.
                                                 // "F1-1/1/1:F2-10/2/2:" becomes
                                                 // "F1-1/1/1:F2-10/2/2".
-                                                tmp_1[5] = tmp_1[5].ToString().Substring(0, tmp_1[5].ToString().Length - 1);
+                                                eventRecord[5] = eventRecord[5].ToString().Substring(0, eventRecord[5].ToString().Length - 1);
 
 
                                             }
@@ -491,7 +491,7 @@ namespace InverterEdgeV32netcore
                                             {
                                                 // The alarm slot is stored with an "A" prefix, e.g.
                                                 // "2050" becomes "A2050".
-                                                tmp_1[6] = "A" + tmp_1[6];
+                                                eventRecord[6] = "A" + eventRecord[6];
 
 
                                             }
@@ -501,18 +501,18 @@ namespace InverterEdgeV32netcore
                                             // r2Data is filled before MyValue is assigned. Keep
                                             // this order so anything reacting to the MyValue
                                             // change sees this pass's data.
-                                            r2BlmGo.r2Data.DataToSQL = tmp_1;
+                                            r2BlmGo.r2Data.DataToSQL = eventRecord;
                                             r2BlmGo.r2Data.VectorType = DispathInfo[inumber].VectorType;
                                             r2BlmGo.r2Data.r2status = DatatoMySQL[4].ToString();
                                             r2BlmGo.MyValue = DatatoMySQL[4].ToString();
 
-                                            ThreadParameterStruct[][] hh = new ThreadParameterStruct[1][];
-                                            hh[0] = new ThreadParameterStruct[DispathInfo.Count()];
-                                            hh[0] = DispathInfo;
+                                            ThreadParameterStruct[][] entrySet = new ThreadParameterStruct[1][];
+                                            entrySet[0] = new ThreadParameterStruct[DispathInfo.Count()];
+                                            entrySet[0] = DispathInfo;
                                             // The handler gets the whole entry set, wrapped in a
                                             // one-element array, and it is set before MyValue for
                                             // the same reason as above.
-                                            failgo_MM_S.r2Data = hh;
+                                            failgo_MM_S.r2Data = entrySet;
 
                                             failgo_MM_S.MyValue = DatatoMySQL[5].ToString();
                                             
@@ -523,7 +523,7 @@ namespace InverterEdgeV32netcore
 
 
                                         DataToProtocol.SQLname = Program.SQLname;
-                                        DataToProtocol.SQLTableName = Program.SQLRealData_BLMSheetName + time1;
+                                        DataToProtocol.SQLTableName = Program.SQLRealData_BLMSheetName + monthSuffix;
 
                                         if (DispathInfo[inumber].P505 == "2")
                                         {
@@ -570,13 +570,13 @@ namespace InverterEdgeV32netcore
                                         //不读报警故障虽然有报警和故障值
                                         if (DatatoMySQL[7].ToString() != "0")
                                         {
-                                            ArrayList tmp_1 = new ArrayList();
-                                            tmp_1 = DatatoMySQL;
+                                            ArrayList eventRecord = new ArrayList();
+                                            eventRecord = DatatoMySQL;
 
                                             if (DatatoMySQL[5].ToString() != "0")//第一次B柜和C柜没有故障，只有A柜有故障。第二次D,E也会有故障
                                             {
 
-                                                tmp_1[5] = ("");
+                                                eventRecord[5] = ("");
 
                                                 MethodLibrary.ParameterStruct[] fault_number = new MethodLibrary.ParameterStruct[8];
                                                 for (int ii = 0; ii < 8; ii++)
@@ -611,12 +611,12 @@ namespace InverterEdgeV32netcore
                                                     string binaryString = Convert.ToString(UInt32.Parse(result_fault_value.Readresult[j]), 2);
                                                     string decimalString = result_fault_value.Readresult[j];
                                                     string hexString = Convert.ToString(UInt32.Parse(result_fault_value.Readresult[j]), 16).ToUpper();
-                                                    string fs = "F" + result_fault.Readresult[j] + "-" + binaryString + "/" + decimalString + "/" + hexString;
+                                                    string faultEntry = "F" + result_fault.Readresult[j] + "-" + binaryString + "/" + decimalString + "/" + hexString;
 
-                                                    tmp_1[5] += fs + ":";
+                                                    eventRecord[5] += faultEntry + ":";
                                                 }
 
-                                                tmp_1[5] = tmp_1[5].ToString().Substring(0, tmp_1[5].ToString().Length - 1);
+                                                eventRecord[5] = eventRecord[5].ToString().Substring(0, eventRecord[5].ToString().Length - 1);
 
 
                                             }
@@ -624,27 +624,27 @@ namespace InverterEdgeV32netcore
 
                                             if (DatatoMySQL[6].ToString() != "0")//第一次没有报警，第二次有报警
                                             {
-                                                tmp_1[6] = "A" + tmp_1[6];
+                                                eventRecord[6] = "A" + eventRecord[6];
 
 
                                             }
 
 
-                                            r2SlmGo.r2Data.DataToSQL = tmp_1;
+                                            r2SlmGo.r2Data.DataToSQL = eventRecord;
                                             r2SlmGo.r2Data.VectorType = DispathInfo[inumber].VectorType;
                                             r2SlmGo.r2Data.r2status = DatatoMySQL[4].ToString();
                                             r2SlmGo.MyValue = DatatoMySQL[4].ToString();
-                                            ThreadParameterStruct[][] hh = new ThreadParameterStruct[1][];
-                                            hh[0] = new ThreadParameterStruct[DispathInfo.Count()];
-                                            hh[0] = DispathInfo;
-                                            failgql_MM_S.r2Data = hh;
+                                            ThreadParameterStruct[][] entrySet = new ThreadParameterStruct[1][];
+                                            entrySet[0] = new ThreadParameterStruct[DispathInfo.Count()];
+                                            entrySet[0] = DispathInfo;
+                                            failgql_MM_S.r2Data = entrySet;
                                             failgql_MM_S.MyValue = DatatoMySQL[5].ToString();
 
                                         }
 
 
                                         DataToProtocol.SQLname = Program.SQLname;
-                                        DataToProtocol.SQLTableName = Program.SQLRealData_SLMSheetName + time1;
+                                        DataToProtocol.SQLTableName = Program.SQLRealData_SLMSheetName + monthSuffix;
 
                                         if (DispathInfo[inumber].P505 == "2")
                                         {
@@ -700,13 +700,13 @@ namespace InverterEdgeV32netcore
 
                                             if (DatatoMySQL[7].ToString() != "0")
                                             {
-                                                ArrayList tmp_1 = new ArrayList();
-                                                tmp_1 = DatatoMySQL;
+                                                ArrayList eventRecord = new ArrayList();
+                                                eventRecord = DatatoMySQL;
 
                                                 if (DatatoMySQL[5].ToString() != "0")//第一次B柜和C柜没有故障，只有A柜有故障。第二次D,E也会有故障
                                                 {
 
-                                                    tmp_1[5] = ("");
+                                                    eventRecord[5] = ("");
 
                                                     MethodLibrary.ParameterStruct[] fault_number = new MethodLibrary.ParameterStruct[8];
                                                     for (int ii = 0; ii < 8; ii++)
@@ -741,29 +741,29 @@ namespace InverterEdgeV32netcore
                                                         string binaryString = Convert.ToString(UInt32.Parse(result_fault_value.Readresult[j]), 2);
                                                         string decimalString = result_fault_value.Readresult[j];
                                                         string hexString = Convert.ToString(UInt32.Parse(result_fault_value.Readresult[j]), 16).ToUpper();
-                                                        string fs = "F" + result_fault.Readresult[j] + "-" + binaryString + "/" + decimalString + "/" + hexString;
+                                                        string faultEntry = "F" + result_fault.Readresult[j] + "-" + binaryString + "/" + decimalString + "/" + hexString;
 
-                                                        tmp_1[5] += fs + ":";
+                                                        eventRecord[5] += faultEntry + ":";
                                                     }
-                                                    tmp_1[5] = tmp_1[5].ToString().Substring(0, tmp_1[5].ToString().Length - 1);
+                                                    eventRecord[5] = eventRecord[5].ToString().Substring(0, eventRecord[5].ToString().Length - 1);
 
                                                 }
                                                 if (DatatoMySQL[6].ToString() != "0")//第一次没有报警，第二次有报警
                                                 {
-                                                    tmp_1[6] = "A" + tmp_1[6];
+                                                    eventRecord[6] = "A" + eventRecord[6];
                                                 }
 
 
-                                                r2AlmGo.r2Data.DataToSQL = tmp_1;
+                                                r2AlmGo.r2Data.DataToSQL = eventRecord;
                                                 r2AlmGo.r2Data.VectorType = DispathInfo[inumber].VectorType;
                                                 r2AlmGo.r2Data.r2status = DatatoMySQL[4].ToString();
                                                 r2AlmGo.MyValue = DatatoMySQL[4].ToString();
 
 
-                                                ThreadParameterStruct[][] hh = new ThreadParameterStruct[1][];
-                                                hh[0] = new ThreadParameterStruct[DispathInfo.Count()];
-                                                hh[0] = DispathInfo;
-                                                failgo_ALM.r2Data = hh;
+                                                ThreadParameterStruct[][] entrySet = new ThreadParameterStruct[1][];
+                                                entrySet[0] = new ThreadParameterStruct[DispathInfo.Count()];
+                                                entrySet[0] = DispathInfo;
+                                                failgo_ALM.r2Data = entrySet;
                                                 failgo_ALM.MyValue = DatatoMySQL[5].ToString();
 
 
@@ -771,7 +771,7 @@ namespace InverterEdgeV32netcore
 
 
                                             DataToProtocol.SQLname = Program.SQLname;
-                                            DataToProtocol.SQLTableName = Program.SQLRealData_ALMSheetName + time1;
+                                            DataToProtocol.SQLTableName = Program.SQLRealData_ALMSheetName + monthSuffix;
 
                                             if (DispathInfo[inumber].P505 == "2")
                                             {
@@ -898,13 +898,13 @@ namespace InverterEdgeV32netcore
 
                                         if (DatatoMySQL[7].ToString() != "0")
                                         {
-                                            ArrayList tmp_1 = new ArrayList();
-                                            tmp_1 = DatatoMySQL;
+                                            ArrayList eventRecord = new ArrayList();
+                                            eventRecord = DatatoMySQL;
 
                                             if (DatatoMySQL[5].ToString() != "0")//第一次B柜和C柜没有故障，只有A柜有故障。第二次D,E也会有故障
                                             {
 
-                                                tmp_1[5] = ("");
+                                                eventRecord[5] = ("");
 
                                                 MethodLibrary.ParameterStruct[] fault_number = new MethodLibrary.ParameterStruct[8];
                                                 for (int ii = 0; ii < 8; ii++)
@@ -939,28 +939,28 @@ namespace InverterEdgeV32netcore
                                                     string binaryString = Convert.ToString(UInt32.Parse(result_fault_value.Readresult[j]), 2);
                                                     string decimalString = result_fault_value.Readresult[j];
                                                     string hexString = Convert.ToString(UInt32.Parse(result_fault_value.Readresult[j]), 16).ToUpper();
-                                                    string fs = "F" + result_fault.Readresult[j] + "-" + binaryString + "/" + decimalString + "/" + hexString;
+                                                    string faultEntry = "F" + result_fault.Readresult[j] + "-" + binaryString + "/" + decimalString + "/" + hexString;
 
-                                                    tmp_1[5] += fs + ":";
+                                                    eventRecord[5] += faultEntry + ":";
                                                 }
-                                                tmp_1[5] = tmp_1[5].ToString().Substring(0, tmp_1[5].ToString().Length - 1);
+                                                eventRecord[5] = eventRecord[5].ToString().Substring(0, eventRecord[5].ToString().Length - 1);
 
                                             }
                                             if (DatatoMySQL[6].ToString() != "0")//第一次没有报警，第二次有报警
                                             {
-                                                tmp_1[6] = "A" + tmp_1[6];
+                                                eventRecord[6] = "A" + eventRecord[6];
                                             }
 
 
                                             r2go_MM[inumber].r2Data.r2status = DatatoMySQL[4].ToString();
-                                            r2go_MM[inumber].r2Data.DataToSQL = tmp_1;
+                                            r2go_MM[inumber].r2Data.DataToSQL = eventRecord;
                                             r2go_MM[inumber].r2Data.VectorType = DispathInfo[inumber].VectorType;
                                             r2go_MM[inumber].MyValue = DatatoMySQL[4].ToString();
 
-                                            ThreadParameterStruct[][] hh = new ThreadParameterStruct[1][];
-                                            hh[0] = new ThreadParameterStruct[DispathInfo.Count()];
-                                            hh[0] = DispathInfo;
-                                            failgql_MM_[inumber].r2Data = hh;
+                                            ThreadParameterStruct[][] entrySet = new ThreadParameterStruct[1][];
+                                            entrySet[0] = new ThreadParameterStruct[DispathInfo.Count()];
+                                            entrySet[0] = DispathInfo;
+                                            failgql_MM_[inumber].r2Data = entrySet;
                                             failgql_MM_[inumber].MyValue = DatatoMySQL[5].ToString();
 
                                         }
@@ -1028,11 +1028,11 @@ namespace InverterEdgeV32netcore
                                         p_modulation[0].InverterNo = DispathInfo[inumber].parameters[0].InverterNo;
                                         p_modulation[0].ParameterDataType = "u32";
                                         p_modulation[0].ParameterIndex = 0;
-                                        MethodLibrary.ReadWriteResult result_modulation = MethodLibrary.ReadInverterParameterwithIndexbyS7(DispathInfo[inumber].Client, p_modulation);
+                                        MethodLibrary.ReadInverterParameterwithIndexbyS7(DispathInfo[inumber].Client, p_modulation);
 
 
                                         DataToProtocol.SQLname = Program.SQLname;
-                                        DataToProtocol.SQLTableName = Program.SQLRealDataSheetName + time1;
+                                        DataToProtocol.SQLTableName = Program.SQLRealDataSheetName + monthSuffix;
 
                                         if (DispathInfo[inumber].P505 == "2")
                                         {
@@ -1134,12 +1134,12 @@ namespace InverterEdgeV32netcore
 
                                         if (DatatoMySQL[7].ToString() != "0")
                                         {
-                                            ArrayList tmp_1 = new ArrayList();
-                                            tmp_1 = DatatoMySQL;
+                                            ArrayList eventRecord = new ArrayList();
+                                            eventRecord = DatatoMySQL;
                                             if (DatatoMySQL[5].ToString() != "0")//第一次B柜和C柜没有故障，只有A柜有故障。第二次D,E也会有故障
                                             {
 
-                                                tmp_1[5] = ("");
+                                                eventRecord[5] = ("");
 
                                                 MethodLibrary.ParameterStruct[] fault_number = new MethodLibrary.ParameterStruct[8];
                                                 for (int ii = 0; ii < 8; ii++)
@@ -1174,30 +1174,30 @@ namespace InverterEdgeV32netcore
                                                     string binaryString = Convert.ToString(UInt32.Parse(result_fault_value.Readresult[j]), 2);
                                                     string decimalString = result_fault_value.Readresult[j];
                                                     string hexString = Convert.ToString(UInt32.Parse(result_fault_value.Readresult[j]), 16).ToUpper();
-                                                    string fs = "F" + result_fault.Readresult[j] + "-" + binaryString + "/" + decimalString + "/" + hexString;
+                                                    string faultEntry = "F" + result_fault.Readresult[j] + "-" + binaryString + "/" + decimalString + "/" + hexString;
 
-                                                    tmp_1[5] += fs + ":";
+                                                    eventRecord[5] += faultEntry + ":";
                                                 }
 
-                                                tmp_1[5] = tmp_1[5].ToString().Substring(0, tmp_1[5].ToString().Length - 1);
+                                                eventRecord[5] = eventRecord[5].ToString().Substring(0, eventRecord[5].ToString().Length - 1);
 
                                             }
 
                                             if (DatatoMySQL[6].ToString() != "0")//第一次没有报警，第二次有报警
                                             {
-                                                tmp_1[6] = "A" + tmp_1[6];
+                                                eventRecord[6] = "A" + eventRecord[6];
 
 
                                             }
 
                                             r2gql_MM_[inumber].r2Data.r2status = DatatoMySQL[4].ToString();
-                                            r2gql_MM_[inumber].r2Data.DataToSQL = tmp_1;
+                                            r2gql_MM_[inumber].r2Data.DataToSQL = eventRecord;
                                             r2gql_MM_[inumber].r2Data.VectorType = DispathInfo[inumber].VectorType;
                                             r2gql_MM_[inumber].MyValue = DatatoMySQL[4].ToString();
-                                            ThreadParameterStruct[][] hh = new ThreadParameterStruct[1][];
-                                            hh[0] = new ThreadParameterStruct[DispathInfo.Count()];
-                                            hh[0] = DispathInfo;
-                                            failgo_MM_[inumber].r2Data = hh;
+                                            ThreadParameterStruct[][] entrySet = new ThreadParameterStruct[1][];
+                                            entrySet[0] = new ThreadParameterStruct[DispathInfo.Count()];
+                                            entrySet[0] = DispathInfo;
+                                            failgo_MM_[inumber].r2Data = entrySet;
 
                                             failgo_MM_[inumber].MyValue = DatatoMySQL[5].ToString();
                                         }
@@ -1260,7 +1260,7 @@ namespace InverterEdgeV32netcore
 
 
                                         DataToProtocol.SQLname = Program.SQLname;
-                                        DataToProtocol.SQLTableName = Program.SQLRealDataSheetName + time1;
+                                        DataToProtocol.SQLTableName = Program.SQLRealDataSheetName + monthSuffix;
 
                                         // Slot 9 is always stored as "0" for this type.
                                         // CapacitorVoltage was already taken from the raw value
@@ -1335,8 +1335,7 @@ namespace InverterEdgeV32netcore
                             // Any exception not caught in a branch ends the whole pass: entries
                             // after the failing one are skipped until the next pass. The log
                             // includes the partial record.
-                            string sss = ex.StackTrace;
-                            MethodLibrary.WriteLog(Program.LogPath, ex.ToString() + "---" + sss + "采集数据" + string.Join(",", (string[])DatatoMySQL.ToArray(typeof(string))));
+                            MethodLibrary.WriteLog(Program.LogPath, ex.ToString() + "---" + ex.StackTrace + "采集数据" + string.Join(",", (string[])DatatoMySQL.ToArray(typeof(string))));
 
                         }
                         #endregion

@@ -28,7 +28,6 @@ namespace InverterEdgeV32netcore
             {
                 var powetrcollection = new string[4];
                 string powertar;
-                string cabinet;
                 switch (motordata[0])
                 {
                     case "0":
@@ -122,12 +121,9 @@ namespace InverterEdgeV32netcore
 
                 powetrcollection[0] = powertar;
 
-                cabinet = motordata[1];
-                powetrcollection[1] = cabinet;
-                var electriccollection = "";
+                powetrcollection[1] = motordata[1];
 
-                electriccollection = motordata[2] + "V/" + motordata[3] + "A/" + motordata[4] + "KW/" + motordata[5] + "Hz/" + motordata[6] + "rpm";
-                powetrcollection[2] = electriccollection;
+                powetrcollection[2] = motordata[2] + "V/" + motordata[3] + "A/" + motordata[4] + "KW/" + motordata[5] + "Hz/" + motordata[6] + "rpm";
 
                 var mocollection = "";
                 switch (motordata[7])
@@ -400,13 +396,13 @@ namespace InverterEdgeV32netcore
                         {
                             INVEPORT.Add(sqldatainm.Rows[i][j + 3].ToString());
                         }
-                        var tt = 0;
-                        for (int k = 0; k < INVEPORT.Count() + tt; k++)
+                        var removedCount = 0;
+                        for (int k = 0; k < INVEPORT.Count() + removedCount; k++)
                         {
-                            if (INVEPORT[k - tt] == "" || INVEPORT[k - tt] == null)
+                            if (INVEPORT[k - removedCount] == "" || INVEPORT[k - removedCount] == null)
                             {
-                                INVEPORT.RemoveAt(k - tt);
-                                tt++;
+                                INVEPORT.RemoveAt(k - removedCount);
+                                removedCount++;
                             }
                         }
                     }
@@ -417,13 +413,13 @@ namespace InverterEdgeV32netcore
                         {
                             INVEPORT_1.Add(sqldatainm.Rows[i][j + 3].ToString());
                         }
-                        var tt = 0;
-                        for (int k = 0; k < INVEPORT_1.Count() + tt; k++)
+                        var removedCount = 0;
+                        for (int k = 0; k < INVEPORT_1.Count() + removedCount; k++)
                         {
-                            if (INVEPORT_1[k - tt] == "" || INVEPORT_1[k - tt] == null)
+                            if (INVEPORT_1[k - removedCount] == "" || INVEPORT_1[k - removedCount] == null)
                             {
-                                INVEPORT_1.RemoveAt(k - tt);
-                                tt++;
+                                INVEPORT_1.RemoveAt(k - removedCount);
+                                removedCount++;
                             }
                         }
                     }
@@ -541,19 +537,13 @@ namespace InverterEdgeV32netcore
 
                     int LastPossibeMonth = 6;
 
-                    var sqllist = new List<string>();
-
-                    var SQLRealDataSheetName5 = SQLRealDataSheetName;
-
                     DateTime dt = DateTime.Now;
                     dt = dt.ToLocalTime();
 
 
                     dt = dt.AddMonths(-LastPossibeMonth);
 
-                    DateTime date = dt;
-
-                    var sqlname = SQLRealDataSheetName5 + date.ToString("yyyy_MM_dd").Substring(0, 7);
+                    var sqlname = SQLRealDataSheetName + dt.ToString("yyyy_MM_dd").Substring(0, 7);
 
                     var Tablequeryinfo = MySQL.GetAllTableName(SQLname, sqlname);//获取所有表
 
@@ -566,7 +556,6 @@ namespace InverterEdgeV32netcore
                         //删除数据
                         MySQL.DropTable(SQLname, Sortinfo[num]);
                         freeBytes = drive.AvailableFreeSpace;
-                        var restspace = freeBytes / 1024 / 1024 / 1024;
                         num++;
                     }
 
@@ -616,9 +605,9 @@ namespace InverterEdgeV32netcore
                 for (int i = 0; i < path.Count; i++)
                 {
                     System.IO.FileInfo FI = new System.IO.FileInfo(path[i].ToString());
-                    DateTime c1 = Convert.ToDateTime(FI.CreationTime);
-                    DateTime c2 = Convert.ToDateTime(LastSQLDate);
-                    Time[i] = c2.Subtract(c1).Duration();
+                    DateTime createdTime = FI.CreationTime;
+                    DateTime lastDate = Convert.ToDateTime(LastSQLDate);
+                    Time[i] = lastDate.Subtract(createdTime).Duration();
                     shuzu.Add(Time[i].Days);
                 }
                 return shuzu.Min();
@@ -666,25 +655,23 @@ namespace InverterEdgeV32netcore
                 StringBuilder stringBuilder = new StringBuilder();
                 StringBuilder stingB = new StringBuilder();
 
-                DateTime asdasd = DateTime.Now;
-                asdasd = asdasd.ToLocalTime();
+                DateTime now = DateTime.Now;
+                now = now.ToLocalTime();
 
-                stingB.AppendFormat("{0}", asdasd.ToString("G")).
+                stingB.AppendFormat("{0}", now.ToString("G")).
                     Replace("-", "").//去除“-”
                 Replace(":", "").//去除“：”
                 Replace(" ", "").//去除空格
                 Replace("/", "");//去除“/”
-                string aa = stingB.ToString();
+                string timeStamp = stingB.ToString();
 
                 if (!System.IO.Directory.Exists(MySQL.GetMySqlInstallPath(SQLname) + SQLDataPath + "\\" + SQLBackupPath + "\\"))//判断所指目录是否存在
                     System.IO.Directory.CreateDirectory(MySQL.GetMySqlInstallPath(SQLname) + SQLDataPath + "\\" + SQLBackupPath + "\\");
 
-                string bb = MySQL.GetMySqlInstallPath(SQLname) + SQLDataPath + "\\" + SQLBackupPath + "\\" + aa + ".sql";
+                string backupFile = MySQL.GetMySqlInstallPath(SQLname) + SQLDataPath + "\\" + SQLBackupPath + "\\" + timeStamp + ".sql";
 
-                stringBuilder.AppendFormat("mysqldump --quick --host=localhost --default-character-set=gbk --lock-tables --verbose  --force --port=3306 --user=root --password=" + MySQL.SQLpassword + " " + SQLname + " -r " + "\"{0}\"", bb);
-                string sb = stringBuilder.ToString();
-
-                Cmd.StartCmd(MySQL.GetMySqlInstallPath(SQLname) + "bin", sb);
+                stringBuilder.AppendFormat("mysqldump --quick --host=localhost --default-character-set=gbk --lock-tables --verbose  --force --port=3306 --user=root --password=" + MySQL.SQLpassword + " " + SQLname + " -r " + "\"{0}\"", backupFile);
+                Cmd.StartCmd(MySQL.GetMySqlInstallPath(SQLname) + "bin", stringBuilder.ToString());
             }
             #endregion 备份数据库
 
@@ -1036,14 +1023,14 @@ namespace InverterEdgeV32netcore
                 //RealData_20210721
                 DateTime dt = DateTime.Now;
                 dt = dt.ToLocalTime();
-                var SQLRealDataSheetName5 = dt.ToString("yyyy_MM_dd").Substring(0, 7);
+                var monthSuffix = dt.ToString("yyyy_MM_dd").Substring(0, 7);
 
 
-                DelName = MySQL.SQLDataExistDay(SQLname, SQLRealDataSheetName + SQLRealDataSheetName5).LastDay;
-                MySQL.DelWrongStatus(SQLname, SQLRealDataSheetName + SQLRealDataSheetName5, DelName);
-                MySQL.DelWrongStatus(SQLname, SQLRealData_ALMSheetName + SQLRealDataSheetName5, DelName);
-                MySQL.DelWrongStatus(SQLname, SQLRealData_BLMSheetName + SQLRealDataSheetName5, DelName);
-                MySQL.DelWrongStatus(SQLname, SQLRealData_SLMSheetName + SQLRealDataSheetName5, DelName);
+                DelName = MySQL.SQLDataExistDay(SQLname, SQLRealDataSheetName + monthSuffix).LastDay;
+                MySQL.DelWrongStatus(SQLname, SQLRealDataSheetName + monthSuffix, DelName);
+                MySQL.DelWrongStatus(SQLname, SQLRealData_ALMSheetName + monthSuffix, DelName);
+                MySQL.DelWrongStatus(SQLname, SQLRealData_BLMSheetName + monthSuffix, DelName);
+                MySQL.DelWrongStatus(SQLname, SQLRealData_SLMSheetName + monthSuffix, DelName);
 
             }
             #endregion
