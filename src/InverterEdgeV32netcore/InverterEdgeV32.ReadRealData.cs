@@ -891,8 +891,8 @@ namespace InverterEdgeV32netcore
 
                                         // result now holds the second request, so these are
                                         // positions 3 and 4 of parameters from index 15 onward.
-                                        string resultr246 = result.Readresult[3];
-                                        string resultr248 = result.Readresult[4];
+                                        string resultr207 = result.Readresult[3];
+                                        string resultp305 = result.Readresult[4];
 
 
 
@@ -1004,16 +1004,16 @@ namespace InverterEdgeV32netcore
                                         }
 
 
-                                        if (Convert.ToSingle(resultr246) != 0)
+                                        if (Convert.ToSingle(resultr207) != 0)
                                         {
-                                            // Slot 12 divided by the r246 reading, formatted to
+                                            // Slot 12 divided by the r207 reading, formatted to
                                             // two decimals, e.g. 300 / 400 gives "0.75". A zero
                                             // divisor leaves the factor at 0.
-                                            cosfi0 = (Convert.ToSingle(DatatoMySQL[12]) / Convert.ToSingle(resultr246));
+                                            cosfi0 = (Convert.ToSingle(DatatoMySQL[12]) / Convert.ToSingle(resultr207));
                                         }
-                                        if (Convert.ToSingle(resultr248) != 0)
+                                        if (Convert.ToSingle(resultp305) != 0)
                                         {
-                                            cosfi1 = (Convert.ToSingle(DatatoMySQL[12]) / Convert.ToSingle(resultr248));
+                                            cosfi1 = (Convert.ToSingle(DatatoMySQL[12]) / Convert.ToSingle(resultp305));
                                         }
 
                                         DatatoMySQL.Add(cosfi0.ToString("0.00"));
@@ -1129,8 +1129,8 @@ namespace InverterEdgeV32netcore
                                         }
 
 
-                                        string resultr246 = result.Readresult[3];
-                                        string resultr248 = result.Readresult[4];
+                                        string resultr207 = result.Readresult[3];
+                                        string resultp305 = result.Readresult[4];
 
                                         if (DatatoMySQL[7].ToString() != "0")
                                         {
@@ -1235,13 +1235,13 @@ namespace InverterEdgeV32netcore
                                         // Unlike the MM branch, slot 12 is still unscaled here. It
                                         // is scaled only further down, so these ratios use the raw
                                         // reading.
-                                        if (Convert.ToSingle(resultr246) != 0)
+                                        if (Convert.ToSingle(resultr207) != 0)
                                         {
-                                            cosfi0 = (Convert.ToSingle(DatatoMySQL[12]) / Convert.ToSingle(resultr246));
+                                            cosfi0 = (Convert.ToSingle(DatatoMySQL[12]) / Convert.ToSingle(resultr207));
                                         }
-                                        if (Convert.ToSingle(resultr248) != 0)
+                                        if (Convert.ToSingle(resultp305) != 0)
                                         {
-                                            cosfi1 = (Convert.ToSingle(DatatoMySQL[12]) / Convert.ToSingle(resultr248));
+                                            cosfi1 = (Convert.ToSingle(DatatoMySQL[12]) / Convert.ToSingle(resultp305));
                                         }
 
                                         DatatoMySQL.Add(cosfi0.ToString("0.00"));
